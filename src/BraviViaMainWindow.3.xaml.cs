@@ -1,0 +1,601 @@
+using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Reflection;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Log;
+using IXTATIX.Client.XmlHelper;
+using System.Windows.Input;
+using System.Windows.Documents;
+using System.Data.OleDb;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace IXTATIX.Client
+{
+    using MouseEventHandler = System.Windows.Input.MouseEventHandler;
+
+    /// <summary>
+    /// BraviViaMainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class BraviViaMainWindow : MetroWindow, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// 远程申报
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void doCmd()
+        {
+            // Runs every queued identity in turn. The list starts out filled by the caller, and
+            // whatever path is taken, the finally block empties it and unlocks the screen.
+            this.WriteLog("远程申报消息查询提交开始", LogLevel.Info);
+            try
+            {
+                DateTime dt = DateTime.Now;
+                //业务类型集合
+                mbblA1jotB = new List<string>();
+                //主体类型集合
+                MTllhKpEKn = new List<string>();
+
+                #region 远程申报消息查询提交
+                // With more than one identity, the remote download notice is switched off up
+                // front, so it is not raised once for each identity.
+                if (bh5lNHeqPO.Count > 1)//多身份
+                {
+                    cOmle4lwZX = true;
+                    TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
+                }
+                else
+                {
+                    cOmle4lwZX = false;
+                }
+                // The loop never advances the queue itself. It ends only when
+                // cmd_downloadReportsByXml removes the head identity or clears the list. If that
+                // method only counts a network error and returns, the same identity is tried again
+                // on the next pass.
+                while (bh5lNHeqPO.Count > 0)
+                {
+                    //循环消息处理时间
+                    if (dt.Minute * 60 + dt.Second + 3 < DateTime.Now.Minute * 60 + DateTime.Now.Second)
+                    {
+                        dt = DateTime.Now;
+                    }
+
+                    try
+                    {
+                        var map = bh5lNHeqPO[0];//得多身份信息
+                        // Only card type "2" is handled. Any other type at the head of the queue
+                        // drops every remaining identity, which ends the loop.
+                        if (map["KAKLX"] == "2")
+                        {
+                            cmd_downloadReportsByXml(ref map, 1);//登录注册获取消息
+                        }
+                        else
+                        {
+                            bh5lNHeqPO.Clear();
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        // An exception that escapes the callee stops the whole batch. The finally
+                        // block below still clears the queue and releases the locks.
+                        this.WriteLog(MethodInfo.GetCurrentMethod().Name, e.ToString());
+                        break;
+                    }
+                }
+
+                #endregion
+
+            }
+            catch (Exception ex)
+            {
+                this.WriteLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
+            }
+            finally
+            {
+                //清空身份信息
+                bh5lNHeqPO.Clear();
+                //远程申报解锁
+                TOAD_FrameworkInfomation.IsRemoteOperate = false;
+                // Flags are released only after the queue is cleared, so the screen unlocks with
+                // no identities left pending.
+                cmd_status(false);
+
+                //远程申报标记解锁
+                TabControlEnable = true;
+                DownLoading = Visibility.Collapsed;
+            }
+        }
+
+        ///常规查询消息
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void cmd_downloadReportsByXml(ref Dictionary<string, string> map, int cardType)
+        {
+            // Exceptions from any step land in the catch at the bottom. That catch either counts a
+            // network retry or aborts the batch and reports the failure.
+            try
+            {
+                var url = "https://v3.card.12366.cn/syjy/WebAPIServ.svc/CheckCkeyWin10";
+
+                IDictionary<string, string> parameters = new Dictionary<string, string>();
+                parameters.Add("tags", "i001");
+                parameters.Add("data", "{\"code\":\"02\"}");
+                parameters.Add("sign", "[{'tag':'i001'}]");
+                var rsp = "";
+
+                // The timeout is given in milliseconds, so 180000 is three minutes per request.
+                // The same value is used for every call below.
+                var res = HttpHelpers.CreatePostHttpResponse(url, parameters, 180000, null, null, Encoding.UTF8);
+                using (res)
+                {
+                    rsp = res.GetResponseContent(Encoding.UTF8);
+                }
+
+                //根据返回值中是否包含SessionKey确定是否需要签到
+
+                if (rsp.IndexOf("SessionKey") > -1)
+                {
+                    // 需要签到
+                    E63l339NlS = false;
+
+                    // The success flag is reset before cmd_login, so after the call it reflects
+                    // only the outcome of this sign-in.
+                    cmd_login();
+
+                    TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
+
+                    if (E63l339NlS)
+                    {
+                        Csbln43QwU = 0;
+                        //消息查询URL
+                        var url_bgd = "KJSWGrpSvlt?device=" + asNlof4Jdj["tag"].Replace("&", "?");
+                        parameters.Clear();
+                        parameters.Add("data", asNlof4Jdj["data"].Replace("\r\n", ""));
+                        var resJT = HttpHelpers.CreatePostHttpResponseNoUrlEncode(url_bgd, parameters, 180000, null, null, Encoding.UTF8);
+                        using (resJT)
+                        {
+                            rsp = resJT.GetResponseContent(Encoding.UTF8);
+                        }
+                        var responseM = IXTATIX.Client.Common.JsonHelper.DeserializeJsonToObject<Response>(rsp);
+                        kVVlSB3IXn = responseM.data.tinycode;
+                        m0Ul2OAjJI = responseM.data.json;
+                        SxHlEtafXD = responseM.data.gnmwsukey;
+
+                        // The later steps go ahead only when the returned gnmwsukey is exactly
+                        // "/". Any other value drops the whole queue.
+                        if (SxHlEtafXD == "/")
+                        {
+                            //远程申报消息查询
+                            this.WriteLog("【登录】 ", LogLevel.Info);
+                            if (!doLoginPost())
+                            {
+                                this.WriteLog("【登录返回异常】 ", LogLevel.Info);
+                                this.WriteLog("【返回失败】 " + rsp, LogLevel.Error);
+                                bh5lNHeqPO.Clear();
+                                Thread.Sleep(1000);
+                            }
+                        }
+                        else
+                        {
+                            PrintLogMemo("未获取到身份后台地址 ", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                            this.WriteLog("未获取到身份后台地址 ", LogLevel.Info);
+                            MakeSuggestion.ShowErrorReporter("未获取到身份后台地址 ");
+                            bh5lNHeqPO.Clear();
+                            Thread.Sleep(1000);
+                        }
+                    }
+                    else
+                    {
+                        bh5lNHeqPO.Clear();
+                        Thread.Sleep(1000);
+                    }
+                }
+                else
+                {
+                    if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                    {
+                        PrintLogMemo("正在批量消息下载任务["
+                            + map["ALKEYSJSWJG"]
+                            + "纳税人识别号:"
+                            + map["ALKEYNSRSBH"]
+                            + "]", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR);
+                        this.WriteLog("正在批量消息下载任务[" + map["ALKEYSJSWJG"] + "纳税人识别号:" + map["ALKEYNSRSBH"] + "]", LogLevel.Info);
+                    }
+                    else
+                    {
+                        PrintLogMemo("正在批量消息下载任务[" + qKMQlUYwcZ + "]", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR);
+                        this.WriteLog("正在批量消息下载任务[" + qKMQlUYwcZ + "]", LogLevel.Info);
+                    }
+
+                    Csbln43QwU = 0;
+                    //循环块并将块与块之间的字符串组装成URL
+                    var locstr = "/";
+
+                    //找起始位置
+                    var beginloc = rsp.IndexOf(locstr);
+                    // The backend address is the text between the first two "/" in the response.
+                    // For example, "a/xyz/b" gives beginloc 1 and endloc 5, so Substring(2, 3)
+                    // yields "xyz". If there is no second "/", nothing is requested and the
+                    // identity stays at the head of the queue.
+                    if (beginloc >= 0 && rsp.Length >= beginloc + 1)
+                    {
+                        //找结束位置
+                        var endloc = rsp.IndexOf(locstr, beginloc + 1);
+
+                        if (endloc >= 0)
+                        {
+                            //取到身份地址
+                            var bgdurl = rsp.Substring(beginloc + 1, endloc - beginloc - 1);
+
+                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdurl, 180000, null, null);
+                            using (res4)
+                            {
+                                rsp = res4.GetResponseContent(Encoding.UTF8);
+                            }
+
+                            //消息初始化
+                            var res2 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=goInit", 180000, null, null);
+                            using (res2)
+                            {
+                                rsp = res2.GetResponseContent(Encoding.UTF8);
+                            }
+                            var res3 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + Timestamp(DateTime.Now), 180000, null, null);
+                            using (res3)
+                            {
+                                rsp = res3.GetResponseContent(Encoding.UTF8);
+                                string code = JsonConvert.DeserializeObject<Dictionary<string, object>>(rsp)["code"].ToString();
+                                // Codes 502 and 220 mean the CA session must be renewed.
+                                // treatSKeyExpired is called once and the query below still goes
+                                // ahead.
+                                if (code.Equals("502") || code.Equals("220"))//CA认证必须重新登录
+                                {
+
+                                    var SHXYDM = ConfigInfo.SHXYDM;
+
+                                    var res6 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + Timestamp(DateTime.Now), 180000, null, null);
+                                    using (res6)
+                                    {
+                                        rsp = res6.GetResponseContent(Encoding.UTF8);
+                                    }
+
+                                }
+                            }
+
+                            //下载消息
+                            var rnd = new System.Random(Guid.NewGuid().GetHashCode());
+                            HttpWebResponse res8;
+                            // With no iccid, the identity is addressed by tax office plus taxpayer
+                            // number. Otherwise the iccid alone is used, and cxlx is not sent.
+                            if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                            {
+                                res8 = HttpHelpers.CreateGetHttpResponse(
+                                    "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next() + "&swjgdm=" + map["ALKEYSJSWJG"]
+                                        + "&nsrsbh=" + map["ALKEYNSRSBH"]
+                                        + "&ywlx=" + cardType
+                                        + "&cxlx=" + "1"
+                                        + "&source=98996700-querySBInfo-" + Timestamp(DateTime.Now), 180000, null, null);
+                                using (res8)
+                                {
+                                    rsp = res8.GetResponseContent(Encoding.UTF8);
+                                }
+                            }
+                            else
+                            {
+                                res8 = HttpHelpers.CreateGetHttpResponse(
+                                    "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next()
+                                        + "&iccid=" + qKMQlUYwcZ
+                                        + "&ywlx=" + cardType
+                                        + "&source=98996700-querySBInfo-" + Timestamp(DateTime.Now), 180000, null, null);
+                                using (res8)
+                                {
+                                    rsp = res8.GetResponseContent(Encoding.UTF8);
+                                }
+                            }
+
+                            JObject resnew = null;
+                            //正常操作消息
+                            try
+                            {
+                                // A response that is not a JSON object drops only the head
+                                // identity. The method returns with the login flag false, so the
+                                // next identity signs in again.
+                                resnew = (JObject)JsonConvert.DeserializeObject(rsp);
+                            }
+                            catch (Exception)
+                            {
+                                // This is checked before RemoveAt, so it compares the identity
+                                // being dropped with the one that follows it.
+                                if (bh5lNHeqPO.Count > 1 && bh5lNHeqPO[0]["KAKLX"] == bh5lNHeqPO[1]["KAKLX"])
+                                {
+                                    tXPlHwY3Gs = false;
+                                }
+                                bh5lNHeqPO.RemoveAt(0);
+                                E63l339NlS = false;
+                                return;
+                            }
+
+                            E63l339NlS = true;
+
+                            JObject jobj = null;
+                            //CA证书等为WorksInfo类型需处理
+                            if (resnew.ToString().Contains("WorksInfo"))
+                            {
+                                jobj = (JObject)JsonConvert.DeserializeObject(resnew["WorksInfo"].ToString());
+                            }
+                            else
+                            {
+                                jobj = resnew;
+                            }
+
+                            if (jobj.ToString().Contains("SBXX"))
+                            {
+                                string sbxx = jobj["SBXX"].ToString();
+
+                                // Both lists get one entry per successful identity in the same
+                                // order, so index i of each refers to the same identity when they
+                                // are uploaded.
+                                mbblA1jotB.Add(sbxx);
+
+                                if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                                {
+                                    // The entry is space-separated: subject id, tax office,
+                                    // taxpayer number, today as yyyyMMdd, and then 1. The iccid
+                                    // form puts the iccid in place of office and number.
+                                    MTllhKpEKn.Add(ConfigInfo.SSZTID + ' '
+                                        + map["ALKEYSJSWJG"] + ' '
+                                        + map["ALKEYNSRSBH"] + ' '
+                                        + DateTime.Now.ToString("yyyyMMdd")
+                                        + " 1");
+                                }
+                                else
+                                {
+                                    MTllhKpEKn.Add(ConfigInfo.SSZTID + ' '
+                                        + qKMQlUYwcZ + ' '
+                                        + DateTime.Now.ToString("yyyyMMdd")
+                                        + " 1");
+                                }
+
+                                // The identity is removed only after its result is stored. The
+                                // count and upload run once, after the last identity.
+                                bh5lNHeqPO.RemoveAt(0);
+
+                                if (bh5lNHeqPO.Count <= 0)
+                                {
+                                    int count = 0;
+                                    int errcount = 0;
+                                    //计算消息数
+                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(mbblA1jotB, ref count, ref errcount);
+                                    // A total of zero is treated as a failed download and asks the
+                                    // user to retry. The upload still runs with a success code.
+                                    if (count == 0)
+                                    {
+                                        this.WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
+                                        PrintLogMemo("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                    }
+                                    else
+                                    {
+                                        this.WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
+                                        PrintLogMemo("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                    }
+
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.成功.ToString();
+
+                                    UploadBgdCxxt(mbblA1jotB);
+                                }
+                            }
+                            else
+                            {
+                                if (jobj.ToString().Contains("RESULT"))
+                                {
+                                    string result = jobj["RESULT"].ToString();
+                                    // This reads bh5lNHeqPO[0] before the list is cleared below,
+                                    // so the message names the identity that failed.
+                                    string restext = "状态（提交失败）：身份信息（" + bh5lNHeqPO[0]["ALKEYSJSWJG"] + '-' + bh5lNHeqPO[0]["ALKEYNSRSBH"] + "），错误号（" + result + "）。";
+                                    this.WriteLog(restext, LogLevel.Info);
+                                    PrintLogMemo(restext, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+
+                                    Thread.Sleep(1000);
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteProgress.远程任务错误).ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = restext;
+
+                                    // A rejected submission uploads an empty list with an error
+                                    // code. Results already gathered for earlier identities are
+                                    // not sent.
+                                    UploadBgdCxxt(new List<string>());
+                                    bh5lNHeqPO.Clear();
+                                }
+                                else if (jobj.ToString().Contains("CENTERERROR"))
+                                {
+                                    // CENTERERROR skips the identity without recording any result.
+                                    // If it was the last one, the results gathered so far are
+                                    // still counted and uploaded.
+                                    bh5lNHeqPO.RemoveAt(0);
+
+                                    if (bh5lNHeqPO.Count <= 0)
+                                    {
+                                        int count = 0;
+                                        int errcount = 0;
+                                        IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(mbblA1jotB, ref count, ref errcount);
+                                        if (count == 0)
+                                        {
+                                            this.WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
+                                            PrintLogMemo("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                        }
+                                        else
+                                        {
+                                            this.WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
+                                            PrintLogMemo("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                        }
+
+                                        TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
+                                        TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.成功.ToString();
+
+                                        UploadBgdCxxt(mbblA1jotB);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                this.WriteLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
+                // The counter allows warnings for values 0 through 5, so six network errors in a
+                // row. After that the queue is dropped and a network failure is reported.
+                if (Csbln43QwU <= 5)
+                {
+                    PrintLogMemo(TOAD_FrameworkInfomation.NET_EXCEPTION_TIP, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                    Csbln43QwU = Csbln43QwU + 1;
+                }
+                else
+                {
+                    this.WriteLog("下载中断", LogLevel.Info);
+                    PrintLogMemo("下载中断", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                    bh5lNHeqPO.Clear();
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteProgress.本地任务错误).ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.网络异常.ToString();
+                    Thread.Sleep(1000);
+                    UploadBgdCxxt(new List<string>());
+                }
+            }
+        }
+
+        /// <summary>
+        /// 身份信息上传
+        /// </summary>
+        /// <param name="bgdNewXxt2">身份号集合</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UploadBgdCxxt(List<string> bgdNewXxt2)
+        {
+            // Nothing in this method sets success to false, so the reset in finally runs on every
+            // exit, including the early returns.
+            bool success = true;
+            try
+            {
+                // The success path uploads and returns at once. The notification steps below are
+                // only for error codes.
+                if (TOAD_FrameworkInfomation.BGD_Up_Expand.CODE.Equals(((int)TOAD_RemoteResult.成功).ToString()))
+                {
+                    // Only automatically started jobs pass "true" and push right afterwards.
+                    // Manual jobs just upload.
+                    if (TOAD_FrameworkInfomation.BGD_Up_Expand.COMMAND.Equals(TOAD_FrameworkInfomation.BgdInterfaceCommandAuto))
+                    {
+                        IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "true");
+                        PushBGD(null, null);
+                    }
+                    else
+                    {
+                        IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "false");
+                    }
+                    return;
+                }
+
+                // Error notification is done only when no normal query and no remote operation is
+                // in progress, and only for automatic jobs.
+                if (!(TOAD_FrameworkInfomation.IsCheckState) && !(TOAD_FrameworkInfomation.IsRemoteOperate) && TOAD_FrameworkInfomation.BGD_Up_Expand.COMMAND.Equals(TOAD_FrameworkInfomation.BgdInterfaceCommandAuto))
+                {
+                    if (!(TOAD_FrameworkInfomation.BGD_Download_Auto))
+                    {
+                        // These two codes stop automatic downloading. Any other error starts a new
+                        // remote download on the UI thread.
+                        if (TOAD_FrameworkInfomation.BGD_Up_Expand.CODE == ((int)TOAD_RemoteDomain.设置消息车牌参数).ToString() || TOAD_FrameworkInfomation.BGD_Up_Expand.CODE == ((int)TOAD_RemoteDomain.设置车牌不匹配).ToString())
+                        {
+                            Dispatcher.Invoke(new Action(RemoteStopAutoDownWork));
+                        }
+                        else
+                        {
+                            Dispatcher.Invoke(new Action(RemoteDownWork));
+                        }
+                        return;
+                    }
+
+                    IXTATIX.Client.Common.CompactPostRes mi = IXTATIX.Client.Common.BusinessDataBiz.NotifyMsgQuery(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity, string.Empty, "true");
+                    if (mi.code == 200)
+                    {
+                        foreach (IXTATIX.Client.Common.SVMsgInfo mm in mi.SVMsgInfo)
+                        {
+                            // Only the first matching message is handled. The list is replaced
+                            // with that message alone, and it is sent back as XTJL1002 carrying
+                            // the error text.
+                            if (mm.msgId.Equals(IXTATIX.Client.Common.MsgId.XTSV1001.ToString()) || mm.msgId.Equals(IXTATIX.Client.Common.MsgId.XTSV1002.ToString()) || mm.msgId.Equals(IXTATIX.Client.Common.MsgId.XTSV1003.ToString()))
+                            {
+                                mm.msgId = IXTATIX.Client.Common.MsgId.XTJL1002.ToString();
+                                mi.SVMsgInfo.Clear();
+                                mi.SVMsgInfo.Add(mm);
+                                IXTATIX.Client.Common.BusinessDataBiz.NotifyMsgUpdate(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity, mi, string.Empty, TOAD_FrameworkInfomation.BGD_Up_Expand.MSG);
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ioe)
+            {
+                Logger.Writer.Error(ioe.ToString());
+            }
+            finally
+            {
+                if (success)
+                {
+                    // The order matters. Caches and batch flags are reset before the operation
+                    // flags and the tab are released, so a new job cannot start while the old
+                    // state remains.
+                    TOAD_FrameworkInfomation.BGD_Download_Auto = true;
+
+                    ResetConfigCacheFlag();
+                    ResetBatchDownFlag();
+                    SetLoadBGZT(false);
+                    TOAD_FrameworkInfomation.KakPWD = string.Empty;
+                    //常规查询标记
+                    TOAD_FrameworkInfomation.IsCheckState = false;
+                    //远程查询标记
+                    TOAD_FrameworkInfomation.IsRemoteOperate = false;
+
+                    //远程查询异步操作
+                    TOAD_FrameworkInfomation.RemoteOperating = false;
+
+                    //远程申报标签
+                    TabControlEnable = true;
+                    DownLoading = Visibility.Collapsed;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 身份验证密码错误
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void EditKakPWDFlash()
+        {
+            try
+            {
+                // The wait indicator is switched on before the password edit starts. It is not
+                // switched off here.
+                WaitImg = true;
+
+                //身份信息验证密码修改
+                ParticularCAIdentity(KakCheckCommond.EditKakPWD);
+            }
+            catch (Exception es)
+            {
+                this.WriteLog(MethodInfo.GetCurrentMethod().Name, es.ToString());
+            }
+        }
+
+    }
+}

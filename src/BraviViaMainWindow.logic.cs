@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.PopupWindow;
+
+
+namespace IXTATIX.Client
+{
+    public partial class BraviViaMainWindow
+    {
+        #region    =========登陆=============
+        /// <summary>
+        /// 登录完成后刷新界面并启动命令线程
+        /// </summary>
+        private void cmd_loginCompleted(bool isNewRecord, DateTime beginTime, DateTime endTime)
+        {
+            // Marshals the whole completion onto the UI thread, because it updates bound
+            // properties and may open windows; callers can come from any thread.
+            this.Dispatcher.Invoke(new Action(delegate
+            {
+                if (IsCheckSerial())
+                    this.CheckSerialInfo();
+                WaitImg = false;
+                // The serial check runs first so that a failed serial stops here, before any login
+                // record is written and before the command thread starts.
+                if (!Common.TOAD_FrameworkInfomation.Serial_no_flag)
+                {
+                    Common.TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = 0.ToString();
+                    Common.TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = "序列号校验未通过";
+                    // Loads an empty account list, so no account stays selectable after a failed
+                    // serial check.
+                    this.LoadAccountList(new List<string>());
+                    return;
+                }
+
+                if (isNewRecord)
+                {
+                    var record = new Dictionary<string, string>();
+                    record["type"] = "login";
+                    // For a new record, both times are the current moment; the beginTime and
+                    // endTime arguments are used only in the else branch.
+                    record["begin_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    record["end_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    this.loginRecords.Add(record);
+                }
+                else
+                {
+                    this.loginResult = string.Empty;
+                    this.WriteLoginTime(beginTime, endTime);
+                }
+
+                this.cmdThread = new Thread(new ThreadStart(this.doCmd));
+                this.cmdThread.IsBackground = true;
+                // The command thread is set to STA before Start, because the apartment state
+                // cannot be changed once the thread is running. IsBackground lets the process exit
+                // without waiting on it.
+                this.cmdThread.SetApartmentState(ApartmentState.STA);
+                this.cmdThread.Start();
+            }));
+        }
+        #endregion
+        #region    =========大厅下载=============
+        private bool downloadBGD()
+        {
+            bool continueLogin = true;
+            // START_TIME and END_TIME are compared as yyyyMMdd strings, for example 20240105. Only
+            // a start or end day equal to today matches; a day strictly between them does not.
+            if (Common.TOAD_FrameworkInfomation.BGD_Up_Expand.START_TIME.Equals(DateTime.Now.Date.ToString("yyyyMMdd")) || Common.TOAD_FrameworkInfomation.BGD_Up_Expand.END_TIME.Equals(DateTime.Now.Date.ToString("yyyyMMdd")))
+            {
+                this.Dispatcher.Invoke(new Action(delegate
+                {
+                    this.ShowMainWindow();
+                    PopupMSGBox.Show(string.Format("{0}\r\n1.大厅当前处于更新状态,系统将会在[{1}]-[{2}]完成更新;\r\n2.云码未更新时会影响系统的稳定性，因此云码将会强制关闭无法使用直到恢复正常。 ", Common.TOAD_FrameworkInfomation.BGD_Up_Expand.MSG, Common.TOAD_FrameworkInfomation.BGD_Up_Expand.START_TIME, Common.TOAD_FrameworkInfomation.BGD_Up_Expand.END_TIME), MessageBoxButton.OK);
+                    this.Show();
+                }));
+            }
+            else if (Common.TOAD_FrameworkInfomation.BGD_Download_Auto)
+            {
+                this.Dispatcher.Invoke(new Action(delegate
+                {
+                    this.ShowMainWindow();
+                    var popup = new IXTATIX.Client.PopupWindow.PopupBGDDownloadWaring(string.Format("{0}需要更新.", Common.TOAD_FrameworkInfomation.BGD_Up_Expand.MSG));
+                    popup.Owner = this;
+                    var ds = popup.ShowDialog();
+                    this.Show();
+                    // A closed or cancelled dialog gives null, which counts as false, so login
+                    // continues.
+                    if (ds.GetValueOrDefault() == true)
+                    {
+                        // Turns auto-download off so the prompt does not show again. The 1000 ms
+                        // timer interval takes over, and false is returned to stop the login.
+                        Common.TOAD_FrameworkInfomation.BGD_Download_Auto = false;
+                        continueLogin = false;
+                        this.ShowUserInformation();
+                        Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Interval = 1000;
+                    }
+                }));
+            }
+            else
+            {
+                this.ShowMainWindow();
+            }
+            return continueLogin;
+        }
+        #endregion
+        #region    ========KAK============
+        /// <summary>
+        /// 查询KAK状态并执行秘钥校验
+        /// </summary>
+        /// <param name="command">校验命令</param>
+        private void cmd_selKakState(KakCheckCommond command)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                // cmd_login runs synchronously inside the task, so KAKState and CheckErrMsg are
+                // read only after it finishes.
+                this.cmd_login();
+                if (string.IsNullOrEmpty(TOAD_FrameworkInfomation.CheckErrMsg))
+                {
+                    // The code is the numeric value of KAKState, and the message is either the
+                    // state name or, when CheckErrMsg is set, the check error text.
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = ((int)(TOAD_FrameworkInfomation.KAKState)).ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = TOAD_FrameworkInfomation.KAKState.ToString();
+                }
+                else
+                {
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = ((int)(TOAD_FrameworkInfomation.KAKState)).ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = TOAD_FrameworkInfomation.CheckErrMsg.ToString();
+                }
+
+                if (TOAD_FrameworkInfomation.KAKState == TOAD_RemoteResult.成功)
+                {
+                    // Success always overrides the earlier code with "200". The Check branch below
+                    // compares against that exact string.
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = 200.ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = TOAD_RemoteResult.成功.ToString();
+                }
+                WaitImg = false;
+                this.KakPWDCheckCallback(command);
+            });
+        }
+
+        /// <summary>
+        /// KAK秘钥校验与修改
+        /// </summary>
+        /// <param name="command">为EditKakPWD时启用密钥修改功能</param>
+        public void KakPWDCheckCallback(KakCheckCommond command)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                var ini = new Common.IniFile();
+
+                if (command == KakCheckCommond.Check)
+                {
+                    if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
+                    {
+                        this.Dispatcher.Invoke(new Action(delegate
+                        {
+                            // The nested Invoke runs on the UI thread, so it runs at once. The
+                            // dialog blocks this task until it is closed.
+                            this.Dispatcher.Invoke(new Action(delegate
+                            {
+                                new PopupRemind(string.Format("{0}\r\n[重试次数：{1}/{2}]", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg, ConfigInfo.CHANGE_KAK_REPEAT, ConfigInfo.CHANGE_KAK_LIMIT)).ShowDialog();
+                            }));
+                        }));
+                    }
+                    else
+                    {
+                        this.Dispatcher.Invoke(new Action(delegate
+                        {
+                            new PopupRemind(string.Format("{0}\r\n解锁按钮已失效", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg)).ShowDialog();
+                        }));
+                    }
+
+                    this.EditVisibility = Visibility.Visible;
+                    this.SaveVisibility = Visibility.Collapsed;
+                    this.KakPWDEnable = false;
+                    // The stored password is read back from the ini file and decrypted, so the
+                    // in-memory value matches what is saved on disk.
+                    this.ConfigInfo.CHANGED_KAKPWD = FormatString.AESDecrypt(ini.ReadString("Config", "KAK_PWD_Changed", TOAD_FrameworkInfomation.IniFilePath));
+                    this.ShowUserInformation();
+                    this.RefreshAccountSelection();
+                    this.SetLoginState(false);
+                }
+                else if (command == KakCheckCommond.EditKakPWD)
+                {
+                    if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
+                    {
+                        this.ErrMsg_Kak_Visibility = Visibility.Visible;
+                        this.ErrMsg_Kak = TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg;
+                        // On a failed edit, the input and Save stay enabled so the user can retry.
+                        // The check code is left unchanged.
+                        TOAD_FrameworkInfomation.IsCheckState = false;
+                        this.SaveEnable = true;
+                        this.KakPWDEnable = true;
+                        return;
+                    }
+
+                    // The code and message are cleared after a successful edit, so a later check
+                    // cannot reuse the old "200".
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = string.Empty;
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
+                    this.ShowMainUserInformation();
+
+                    this.EditVisibility = Visibility.Visible;
+                    this.SaveVisibility = Visibility.Collapsed;
+                    this.KakPWDEnable = false;
+                }
+            });
+        }
+
+        #endregion
+    }
+}

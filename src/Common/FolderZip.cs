@@ -1,0 +1,394 @@
+using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace IXTATIX.Client.Common
+{
+	public class FolderZip
+	{
+		///目录压缩
+		public void CompressDirectory(string dirPath, string fileName, int level, int bufferSize = 4096)
+		{
+			byte[] buffer = null;
+
+			ZipOutputStream zipOutputStream = null;
+
+			buffer = new byte[bufferSize];
+			zipOutputStream = new ZipOutputStream(File.Create(fileName));
+
+			try
+			{
+				zipOutputStream.SetLevel(level);
+				CompressDirectory(dirPath, dirPath, zipOutputStream, buffer);
+
+				// Finish writes the central directory; without it the archive cannot be opened.
+				zipOutputStream.Finish();
+				zipOutputStream.Close();
+			}
+			finally
+			{
+				if (zipOutputStream != null)
+				{
+					zipOutputStream.Dispose();
+				}
+			}
+		}
+
+		///目录压缩
+		private void CompressDirectory(string startPath, string sourceDirectory, ZipOutputStream zipOutputStream, byte[] buffer)
+		{
+			string[] fileSystemEntries = Directory.GetFiles(sourceDirectory);
+			string[] array = Directory.GetDirectories(sourceDirectory);
+			// Relative entry prefix: with startPath "C:\\a" and sourceDirectory "C:\\a\\b\\c" this
+			// yields "\\b\\c", then "/b/c/" below. The leading slash stays in the entry name.
+			string text = sourceDirectory.Replace(startPath, "");
+			if (text != "")
+			{
+				text = text.Replace("\\", "/") + "/";
+			}
+
+			string[] array2 = fileSystemEntries;
+			for (int i = 0; i < array2.Length; i = 1 + i)
+			{
+				string text2 = array2[i];
+				ZipEntry entry = new ZipEntry(text + Path.GetFileName(text2));
+				entry.DateTime = DateTime.Now;
+				zipOutputStream.PutNextEntry(entry);
+				using (FileStream fileStream = File.OpenRead(text2))
+				{
+					int num;
+					do
+					{
+						num = fileStream.Read(buffer, 0, buffer.Length);
+						// The final Read returns 0 and writes zero bytes before the loop ends,
+						// which is harmless.
+						zipOutputStream.Write(buffer, 0, num);
+					}
+					while (num > 0);
+				}
+			}
+
+			string[] array3 = array;
+			for (int i = 0; i < array3.Length; i = 1 + i)
+			{
+				string sourceDirectory2 = array3[i];
+				// An explicit folder entry is written before recursing, so empty subfolders still
+				// appear in the archive.
+				ZipEntry directoryEntry = new ZipEntry(sourceDirectory2.Replace(startPath, "").Replace("\\", "/") + "/");
+				zipOutputStream.PutNextEntry(directoryEntry);
+				CompressDirectory(startPath, sourceDirectory2, zipOutputStream, buffer);
+			}
+		}
+
+		///文件解压缩
+		public void Extract(string zipFilePath, string extractPath, int bufferSize = 4096)
+		{
+			byte[] buffer = null;
+
+			ZipInputStream zipInputStream = null;
+			// Only '/' is trimmed before appending '\\', so an input ending in '\\' becomes
+			// "...\\\\"; Path.GetFullPath in IsInsideFolder collapses the doubled separator.
+			extractPath = extractPath.TrimEnd('/') + "\\";
+			buffer = new byte[bufferSize];
+			zipInputStream = new ZipInputStream(File.OpenRead(zipFilePath));
+
+			try
+			{
+				ZipEntry nextEntry;
+				while ((nextEntry = zipInputStream.GetNextEntry()) != null)
+				{
+					string directoryName = Path.GetDirectoryName(nextEntry.Name);
+					string fileName = Path.GetFileName(nextEntry.Name);
+					if (directoryName.Length > 0)
+					{
+						// Skips any entry whose folder would resolve outside extractPath, so names
+						// containing ".." or rooted paths cannot create folders elsewhere.
+						if (!IsInsideFolder(extractPath, extractPath + directoryName))
+						{
+							continue;
+						}
+
+						Directory.CreateDirectory(extractPath + directoryName);
+					}
+
+					// Folder-only entries (names ending in '/') have an empty file name and carry
+					// no data.
+					if (fileName == string.Empty)
+					{
+						continue;
+					}
+
+					string entryPath = extractPath + nextEntry.Name.Replace("/", "\\");
+					// Same containment check for the file itself; an entry that escapes the target
+					// is skipped and its data is never read.
+					if (!IsInsideFolder(extractPath, entryPath))
+					{
+						continue;
+					}
+
+					using (FileStream fileStream = File.Create(entryPath))
+					{
+						int count;
+						while (true)
+						{
+							count = zipInputStream.Read(buffer, 0, buffer.Length);
+							if (count <= 0)
+							{
+								break;
+							}
+
+							fileStream.Write(buffer, 0, count);
+						}
+					}
+
+				}
+			}
+			finally
+			{
+				if (zipInputStream != null)
+				{
+					zipInputStream.Dispose();
+				}
+			}
+		}
+
+		public void ZipFileDirectory(string strDirectory, string zipedFile)
+		{
+			using (FileStream fileStream = File.Create(zipedFile))
+			{
+				using (ZipOutputStream zipOutputStream = new ZipOutputStream(fileStream))
+				{
+					CompressFile(strDirectory, zipOutputStream, "");
+				}
+			}
+		}
+
+		private void CompressFile(string strDirectory, ZipOutputStream zipOutputStream, string parentFolderName)
+		{
+			string[] fileSystemEntries = Directory.GetFileSystemEntries(strDirectory);
+			// Ensures a trailing separator, although the entry names below are cut at the last
+			// '\\' of each full path.
+			if (strDirectory[strDirectory.Length - 1] != Path.DirectorySeparatorChar)
+			{
+				strDirectory += Path.DirectorySeparatorChar;
+			}
+
+			for (int i = 0; i < fileSystemEntries.Length; i = 1 + i)
+			{
+				string text = fileSystemEntries[i];
+				// Subfolders are skipped, so only the top-level files are packed.
+				if (Directory.Exists(text))
+				{
+					continue;
+				}
+
+				using (FileStream fileStream = File.OpenRead(text))
+				{
+					// Each file is read whole into memory; a file larger than int range cannot be
+					// buffered this way.
+					byte[] array = new byte[fileStream.Length];
+					fileStream.Read(array, 0, array.Length);
+					ZipEntry zipEntry = new ZipEntry(parentFolderName + text.Substring(text.LastIndexOf("\\") + 1))
+					{
+						DateTime = DateTime.Now,
+						Size = fileStream.Length
+					};
+					fileStream.Close();
+					zipOutputStream.PutNextEntry(zipEntry);
+					zipOutputStream.Write(array, 0, array.Length);
+				}
+			}
+		}
+
+		public void ZipFileDir(string strDirectory, string zipedFile, bool type)
+		{
+			// Missing folder or blank target name returns without creating any archive.
+			if (!Directory.Exists(strDirectory) || string.IsNullOrWhiteSpace(zipedFile))
+			{
+				return;
+			}
+
+			string[] fileSystemEntries = Directory.GetFiles(strDirectory);
+			// An empty folder produces no zip file at all, and type is not used.
+			if (fileSystemEntries == null || fileSystemEntries.Length == 0)
+			{
+				return;
+			}
+
+			using (FileStream fileStream = File.Create(zipedFile))
+			{
+				using (ZipOutputStream zipOutputStream = new ZipOutputStream(fileStream))
+				{
+					ZipFileExecute(fileSystemEntries, zipOutputStream);
+				}
+			}
+		}
+
+		private void ZipFileExecute(string[] fileSystemEntries, ZipOutputStream zipOutputStream)
+		{
+			int i = 0;
+			string text;
+			while (true)
+			{
+				if (i >= fileSystemEntries.Length)
+				{
+					return;
+				}
+
+				text = fileSystemEntries[i];
+				using (FileStream fileStream = File.OpenRead(text))
+				{
+					byte[] array = new byte[fileStream.Length];
+					fileStream.Read(array, 0, array.Length);
+					// Entry names are bare file names, so the archive is flat; two equal names
+					// cannot occur because they come from one folder.
+					ZipEntry zipEntry = new ZipEntry(text.Substring(text.LastIndexOf("\\") + 1));
+					zipEntry.DateTime = DateTime.Now;
+					zipEntry.Size = fileStream.Length;
+					fileStream.Close();
+					zipOutputStream.PutNextEntry(zipEntry);
+					zipOutputStream.Write(array, 0, array.Length);
+				}
+
+				i = 1 + i;
+			}
+		}
+
+		public System.Collections.Generic.List<string> UnZipExcute(string filePath, string fileDir)
+		{
+			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+			ZipInputStream zipInputStream = null;
+
+			try
+			{
+				if (!Directory.Exists(fileDir))
+				{
+					Directory.CreateDirectory(fileDir);
+				}
+
+				zipInputStream = new ZipInputStream(File.OpenRead(filePath));
+				ZipEntry nextEntry;
+				string text = fileDir;
+				string text2 = "";
+				while ((nextEntry = zipInputStream.GetNextEntry()) != null)
+				{
+					text2 = Path.GetDirectoryName(nextEntry.Name);
+					// text2 keeps only the first path segment plus its trailing '\\', e.g. "a\\b"
+					// becomes "a\\".
+					if (text2.IndexOf("\\") >= 0)
+					{
+						text2 = text2.Substring(0, text2.IndexOf("\\") + 1);
+					}
+
+					string directoryName = Path.GetDirectoryName(nextEntry.Name);
+					string fileName = Path.GetFileName(nextEntry.Name);
+					if (directoryName != "" && !IsInsideFolder(fileDir, fileDir + "\\" + directoryName))
+					{
+						continue;
+					}
+
+					if (directoryName != "")
+					{
+						if (!Directory.Exists(fileDir + "\\" + directoryName))
+						{
+							text = fileDir + "\\" + directoryName;
+							Directory.CreateDirectory(text);
+						}
+					}
+					else if (directoryName == "" && fileName != "")
+					{
+						text = fileDir;
+						// Only files at the archive root are returned in the list; files in
+						// subfolders are extracted but not listed.
+						list.Add(Path.Combine(text, fileName));
+					}
+					else if (directoryName != "" && fileName != "" && directoryName.IndexOf("\\") > 0)
+					{
+						text = fileDir + "\\" + directoryName;
+					}
+
+					// When an entry's folder equals text2 it is extracted under fileDir plus that
+					// folder.
+					if (directoryName == text2)
+					{
+						text = fileDir + "\\" + text2;
+					}
+
+					if (fileName != string.Empty && IsInsideFolder(fileDir, text + "\\" + fileName))
+					{
+						using (FileStream fileStream = File.Create(text + "\\" + fileName))
+						{
+							int num = 2048;
+							byte[] array = new byte[2048];
+							while (true)
+							{
+								num = zipInputStream.Read(array, 0, array.Length);
+								if (num <= 0)
+								{
+									break;
+								}
+
+								fileStream.Write(array, 0, num);
+							}
+
+							fileStream.Close();
+						}
+					}
+				}
+			}
+			catch (System.Exception)
+			{
+			}
+			finally
+			{
+				if (zipInputStream != null)
+				{
+					zipInputStream.Close();
+					zipInputStream.Dispose();
+				}
+			}
+
+			return list;
+		}
+
+		private static bool IsInsideFolder(string baseDir, string path)
+		{
+			// Trailing separators are trimmed and one is added back before StartsWith, so
+			// "C:\\out" does not count "C:\\outer\\x" as inside. Comparison ignores case, matching
+			// Windows paths.
+			string root = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			string full = Path.GetFullPath(path);
+			return string.Equals(full, root, StringComparison.OrdinalIgnoreCase)
+				|| full.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+		}
+
+		public void ZipFile(string strDirectory, string zipedFile)
+		{
+			try
+			{
+				string[] fileSystemEntries = null;
+				// Same behaviour as ZipFileDir, except that exceptions are swallowed and a partial
+				// archive may remain.
+				if (Directory.Exists(strDirectory) && !string.IsNullOrWhiteSpace(zipedFile))
+				{
+					fileSystemEntries = Directory.GetFiles(strDirectory);
+					if (fileSystemEntries == null || fileSystemEntries.Length == 0)
+					{
+						return;
+					}
+
+					using (FileStream fileStream = File.Create(zipedFile))
+					{
+						using (ZipOutputStream zipOutputStream = new ZipOutputStream(fileStream))
+						{
+							ZipFileExecute(fileSystemEntries, zipOutputStream);
+						}
+					}
+				}
+			}
+			catch (System.Exception)
+			{
+			}
+		}
+	}
+}

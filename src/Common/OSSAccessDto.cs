@@ -1,0 +1,103 @@
+namespace IXTATIX.Client.Common
+{
+	public class OSSAccessDto
+	{
+		private int codeValue;
+
+		private Credentials credentialsValue;
+
+		private bool successValue;
+
+		private int remainingErrorTimesValue;
+
+		private string messageValue;
+
+		private string passwordValue;
+
+		private bool updatePwdValue;
+
+		public int code
+		{
+			get
+			{
+				return codeValue;
+			}
+			set
+			{
+				codeValue = value;
+			}
+		}
+
+		public Credentials credentials
+		{
+			get
+			{
+				return credentialsValue;
+			}
+			set
+			{
+				credentialsValue = value;
+			}
+		}
+
+		public bool success
+		{
+			get
+			{
+				return successValue;
+			}
+			set
+			{
+				successValue = value;
+			}
+		}
+
+		public int remainingErrorTimes
+		{
+			get
+			{
+				return remainingErrorTimesValue;
+			}
+			set
+			{
+				remainingErrorTimesValue = value;
+			}
+		}
+
+		public string message
+		{
+			get
+			{
+				return messageValue;
+			}
+			set
+			{
+				messageValue = value;
+			}
+		}
+
+		public string password
+		{
+			get
+			{
+				return passwordValue;
+			}
+			set
+			{
+				passwordValue = value;
+			}
+		}
+
+		public bool updatePwd
+		{
+			get
+			{
+				return updatePwdValue;
+			}
+			set
+			{
+				updatePwdValue = value;
+			}
+		}
+	}
+}

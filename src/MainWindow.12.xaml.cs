@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+using IXTATIX.Client.Common;
+using System.Collections.ObjectModel;
+using IXTATIX.Client.Log;
+using MahApps.Metro.Controls;
+using System.ComponentModel;
+using System.Windows.Forms.Integration;
+using System.Windows.Controls.Primitives;
+using IXTATIX.Client.AutoPageInfoWindow;
+using System.Data.SqlClient;
+using System.Threading;
+using System.Threading.Tasks;
+using IXTATIX.Client.Service;
+using IXTATIX.Client.AutoDownWindow;
+using Microsoft.Win32;
+using System.Windows.Threading;
+using IXTATIX.Client.PopupWindow;
+using IXTATIX.Client.HtmlTools;
+
+namespace IXTATIX.Client
+{
+    public partial class MainWindow : MetroWindow, INotifyPropertyChanged
+    {
+        private sealed class LogAppendContext
+        {
+            public bool isDetail; public LogLevel level; public MainWindow window; public System.Windows.Media.SolidColorBrush colour; public string message;
+
+            /// <summary>
+            /// Runs one log entry. Info entries that are not detail entries go to the detail list,
+            /// and Operate entries go to the operation list. Every entry is then written to the
+            /// logger, whatever its level.
+            /// </summary>
+            internal void Append()
+            {
+                if (!this.isDetail && this.level == LogLevel.Info)
+                {
+                    bool flag = this.window.LogDetailData.Count > 0;
+                    if (flag)
+                    {
+                        // The newest entry sits at index 0. Its "<br/>" is removed before a new
+                        // entry is inserted above it, so only the top entry keeps the marker.
+                        this.window.LogDetailData.First<DisPlayLogData>().DisPlayInfo = this.window.LogDetailData.First<DisPlayLogData>().DisPlayInfo.Replace("<br/>", "");
+                    }
+                    ObservableCollection<DisPlayLogData> logDetailData = this.window.LogDetailData;
+                    int index = 0;
+                    DisPlayLogData item = new DisPlayLogData
+                    {
+                        DisPlayColour = this.colour,
+                        DisPlayInfo = string.Format("{0}:{1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), this.message)
+                    };
+                    // Inserting at index 0 keeps the list newest-first.
+                    logDetailData.Insert(index, item);
+                }
+                else if (this.level == LogLevel.Operate)
+                {
+                    bool flag2 = this.window.LogData.Count > 0;
+                    if (flag2)
+                    {
+                        this.window.LogData.First<DisPlayLogData>().DisPlayInfo = this.window.LogData.First<DisPlayLogData>().DisPlayInfo.Replace("<br/>", "");
+                    }
+                    this.window.LogData.Insert(0, new DisPlayLogData
+                    {
+                        DisPlayColour = this.colour,
+                        DisPlayInfo = string.Format("{0}:{1}", this.message.Contains("Start") ? "" : DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), this.message)
+                    });
+                    // The first-run placeholder is shown only while sA1KPtUGY2 is null or empty.
+                    // This check runs on every Operate entry.
+                    bool flag3 = this.window.sA1KPtUGY2 == null || this.window.sA1KPtUGY2.Count == 0;
+                    if (flag3)
+                    {
+                        this.window.FirstBgdlogDisplay = Visibility.Visible;
+                    }
+                    else
+                    {
+                        this.window.FirstBgdlogDisplay = Visibility.Collapsed;
+                    }
+                }
+                // The file log gets the message with "<br/>" removed, and the colour as the
+                // brush's text form.
+                Logger.Writer.Log(this.message.Replace("<br/>", ""), this.level, this.colour.ToString());
+            }
+        }
+
+        private sealed class UpdatePromptContext
+        {
+            public MainWindow window; public string serverUrl;
+
+            internal void Show()
+            {
+                this.window.ShowMainWindow();
+                // TrimEnd('/') prevents a double slash when serverUrl already ends with one.
+                PopupPortWaring popup = new PopupPortWaring("请下载最新版本至" + this.serverUrl.TrimEnd('/') + "/download/ToolServer.exe运行");
+                popup.Owner = this.window;
+                bool? flag = popup.ShowDialog();
+                // ShowDialog returns bool?, so a closed dialog (null) counts the same as false and
+                // closes the window.
+                if (flag == true)
+                {
+                    // Wt1QmTH0aw runs on a pool thread so the UI thread is not blocked.
+                    Task.Factory.StartNew(new Action(this.window.Wt1QmTH0aw));
+                }
+                else
+                {
+                    this.window.Close(null, null);
+                }
+            }
+        }
+
+        private sealed partial class WorkStartContext
+        {
+            public MainWindow window; public bool addRecord; public DateTime startDate; public DateTime endDate;
+
+            /// <summary>
+            /// Order matters here. The serial check runs first, and everything after it depends on
+            /// Serial_no_flag.
+            /// </summary>
+            internal void Start()
+            {
+                if (MainWindow.IsCheckSerial())
+                {
+                    this.window.REAQjp0Ndg();
+                }
+                this.window.WaitImg = false;
+                // If the serial check failed, the code turns off auto-download, writes ZWT_ID into
+                // the ini file, and passes an empty list to k0tBgE9NW4. It then returns before any
+                // worker thread is started.
+                if (!TOAD_FrameworkInfomation.Serial_no_flag)
+                {
+                    this.window.Pk6B0Vnp73();
+                    this.window.hdpB6JoCtZ();
+                    this.window.q5VBC6PQdI();
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = 0.ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = "校验失败";
+                    this.window.ConfigInfo.AutoDown = false;
+                    this.window.AutoDownHeader = (this.window.ConfigInfo.AutoDown ? "详情日志无数据" : "详情日志界面无显示");
+                    IniFile iniFile = new IniFile();
+                    iniFile.Write("BASE_INFO", "ZWT_ID", CommonHelper.DESDecrypt(""), TOAD_FrameworkInfomation.IniFilePath);
+                    this.window.k0tBgE9NW4(new List<string>(), null);
+                    return;
+                }
+                // With addRecord set, one record is added with the same timestamp for start and
+                // end. Otherwise the pending download number is cleared and the given date range
+                // is passed on.
+                if (this.addRecord)
+                {
+                    Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                    dictionary["serial_no"] = "已验证";
+                    dictionary["start_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    dictionary["end_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    this.window.AxrBUCfRYR.Add(dictionary);
+                }
+                else
+                {
+                    TOAD_FrameworkInfomation.BgdNoToDownload = string.Empty;
+                    this.window.kl0BKuh6RD(this.startDate, this.endDate);
+                }
+                // jXsBs4yqL5 is reset before the new thread starts, so doCmd begins from that
+                // state.
+                this.window.jXsBs4yqL5 = false;
+                this.window.fPWBkZt3c6 = new Thread(new ThreadStart(this.window.doCmd));
+                // Because the thread is a background thread, it does not keep the process alive
+                // after the window closes.
+                this.window.fPWBkZt3c6.IsBackground = true;
+                // The apartment state must be set before Start(). Setting it afterwards throws.
+                this.window.fPWBkZt3c6.SetApartmentState(ApartmentState.STA);
+                this.window.fPWBkZt3c6.Start();
+            }
+        }
+
+        /// <summary>
+        /// 出口退税管理功能
+        /// </summary>
+        public partial class ModelDataXML
+        {
+            /// <summary>
+            /// Every paging and date field is kept as a string.
+            /// </summary>
+            public string pageSize { get; set; }
+            public string curPage { get; set; }
+            public string entryId { get; set; }
+            public string startDate { get; set; }
+            public string endDate { get; set; }
+            public string decType { get; set; }
+            public string certno { get; set; }
+        }
+
+        /// <summary>
+        /// 出口退税管理功能,弹窗使用
+        /// </summary>
+        public class ModelDataDetails
+        {
+            public string entryId { get; set; }
+            public string decType { get; set; }
+        }
+    }
+}

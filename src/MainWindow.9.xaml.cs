@@ -1,0 +1,299 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+using System.Windows.Forms;
+using System.ComponentModel;
+using IXTATIX.Client.Utils;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Service;
+using MessageBox = System.Windows.MessageBox;
+using Point = System.Windows.Point;
+
+namespace IXTATIX.Client
+{
+    public partial class MainWindow : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// 根据等待状态刷新提示文字
+        /// </summary>
+        private void UpdateWaiting()
+        {
+            switch (GetWaitState())
+            {
+                case WaitState.None:
+                    // WaitState.None clears the text. Values that are not listed leave the current
+                    // text unchanged.
+                    Waiting = string.Empty;
+                    break;
+                case WaitState.Login:
+                    Waiting = "正在登录，请稍候...";
+                    break;
+                case WaitState.Verify:
+                    Waiting = "正在验证，请稍候...";
+                    break;
+                case WaitState.Download:
+                    Waiting = "正在下载，请稍候...";
+                    break;
+                case WaitState.Upload:
+                    Waiting = "正在上传，请稍候...";
+                    break;
+            }
+        }
+
+        private void notifyIcon_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (e.Button == System.Windows.Forms.MouseButtons.Left)
+            {
+                // A left click toggles the window: any state other than Normal shows it, and
+                // Normal hides it.
+                if (this.WindowState != WindowState.Normal)
+                {
+                    Show(null, null);
+                }
+                else
+                {
+                    Hide(null, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 清空提示信息
+        /// </summary>
+        private void ClearTip()
+        {
+            ShowTip("");
+        }
+
+        #region 验证外网
+        /// <summary>
+        /// 验证外网
+        /// </summary>
+        private void TryConnect()
+        {
+            //判断外网是否通畅
+            DateTime begin;
+            try
+            {
+                begin = DateTime.Now;
+
+                alertText = "";
+                BWWBOaPiyE = new WindowWebBrowser();
+                BWWBOaPiyE.Navigate(i9UBXylIe9);
+                // Both handlers are attached after Navigate is called. They only run on later
+                // pumps through DoEvents, so the first navigation is still handled.
+                BWWBOaPiyE.Navigated += BWWBOaPiyE.webBrowser1_Navigated;
+                BWWBOaPiyE.Navigated += BWWBOaPiyE.webBrowser1_Navigated2;
+
+                BWWBOaPiyE.Visible = true;
+                BWWBOaPiyE.Show();
+
+
+                // Busy-wait on the UI thread. DoEvents lets the browser control process its
+                // messages so ReadyState and IsBusy can change; without it this loop would never
+                // end. The loop has no time limit.
+                while (BWWBOaPiyE.ReadyState != WebBrowserReadyState.Complete || BWWBOaPiyE.IsBusy)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    continue;
+                }
+
+                if (BWWBOaPiyE.ReadyState == WebBrowserReadyState.Complete)
+                {
+                    // If the first load already lands on the verification address, the password
+                    // step is skipped and the result is read straight away.
+                    if (BWWBOaPiyE.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") || BWWBOaPiyE.Url.ToString().Contains("hdsecMail"))
+                    {
+                        dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
+                        LogInfo("已处理页面中的密保信息", Common.LogLevel.Info);
+                        TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
+                        jXsBs4yqL5 = true;
+                    }
+                    else
+                    {
+                        //输入密码
+                        HtmlDocument doc = BWWBOaPiyE.Document;
+                        // Assumes the page has an element with id "passwdCut"; if it is missing,
+                        // the null reference goes to the outer catch.
+                        doc.GetElementById("passwdCut").SetAttribute("value", TOAD_FrameworkInfomation.KakPWD);
+                        HtmlElement login_ok = doc.GetElementById("loginButton");
+                        // If there is no login button, the password is filled in but never
+                        // submitted, and the loop below waits for a change of address.
+                        if (login_ok != null)
+                        {
+                            login_ok.InvokeMember("Click");
+                        }
+
+                        LogInfo("正在处理页面中的密保信息", Common.LogLevel.Info);
+
+                        begin = DateTime.Now;
+
+                        // Keep pumping messages until the page has finished loading and has moved
+                        // to an address containing the hdsecApp path or "hdsecMail"; either
+                        // address counts as passed verification, and every other exit from this
+                        // loop is a failure.
+                        while (BWWBOaPiyE.ReadyState != WebBrowserReadyState.Complete || BWWBOaPiyE.IsBusy || !BWWBOaPiyE.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") &&!BWWBOaPiyE.Url.ToString().Contains("hdsecMail"))
+                        {
+                            try
+                            {
+                                // A non-empty AlertText here means the portal showed a message
+                                // after the password was submitted. That message is recorded as
+                                // the error and the method stops with a failed state.
+                                alertText = BWWBOaPiyE.AlertText;
+                                if (ValidationHelper.IsNotEmpty(alertText))
+                                {
+                                    LogInfo(alertText, Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                    Expand alertExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
+                                    int alertTmp = 0;
+                                    alertExpand.VERSION = alertTmp.ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = alertText;
+                                    TOAD_FrameworkInfomation.CheckErrMsg = alertText;
+                                    TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
+                                    return;
+                                }
+
+                                // Measured from the moment the password was submitted, because
+                                // begin is reset just before this loop.
+                                TimeSpan useTime = DateTime.Now.Subtract(begin);
+                                if (useTime.Minutes == 2)
+                                {
+                                    LogInfo("验证超时，请重新验证", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                    Expand timeoutExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
+                                    int timeoutTmp = 0;
+                                    timeoutExpand.VERSION = timeoutTmp.ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证超时";
+                                    TOAD_FrameworkInfomation.CheckErrMsg = "验证超时";
+                                    IXTATIX.Client.Common.TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
+                                    return;
+                                }
+
+                                // Pumps messages once per pass so the browser can keep navigating
+                                // and raise its alerts.
+                                System.Windows.Forms.Application.DoEvents();
+                            }
+                            catch (Exception ee)
+                            {
+                                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
+                                Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
+                                int tmp = 0;
+                                expand.VERSION = tmp.ToString();
+
+                                TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "本次验证出错!";
+
+                                TOAD_FrameworkInfomation.CheckErrMsg = "本次验证出错!";
+                                TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
+                                return;
+                            }
+                            
+                        }
+
+                        //密保完成
+                        dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
+                        LogInfo("正在处理页面中的密保信息", Common.LogLevel.Info);
+                        TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
+                        jXsBs4yqL5 = true;
+                    }
+
+                }
+            }
+            catch (Exception ee)
+            {
+                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
+                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, WindowLogUtil.GetTraceLogString(IXTATIX.Client.Common.ErrorCode.ER001.ToString(), string.Concat(this.GetType()).Split('.')[this.GetType().ToString().Split('.').Length - 1], ee));
+                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
+                Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
+                int tmp = 0;
+                expand.VERSION = tmp.ToString();
+
+                TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证过程中发生异常,请按F12截图上报";
+                TOAD_FrameworkInfomation.CheckErrMsg = "验证过程中发生异常,请按F12截图上报";
+                TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
+            }
+         
+        }
+        #endregion 验证外网
+
+        #region 访问税局取值
+        /// <summary>
+        /// 访问税局取值
+        /// </summary>
+        private void GetResultFromTax()
+        {
+            try
+            {
+                HtmlElement code_image = BWWBOaPiyE.Document.GetElementById("HDSEC_SEAL_PIC");
+
+                // Sets the width to 0 and then to 36 before the image is moved under the body and
+                // the page's checkSeal script is called.
+                code_image.SetAttribute("width", "0");
+                code_image.SetAttribute("width", "36");
+                // AppendChild on a node that is already in the document moves it, so the seal
+                // image becomes a direct child of the body.
+                BWWBOaPiyE.Document.Body.AppendChild(code_image);
+                BWWBOaPiyE.Document.InvokeScript("HDSEC_APP.checkSeal();");
+            }
+            catch (Exception ee)
+            {
+                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
+
+                TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
+                TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证过程中发生异常,请按F12截图上报";
+                MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
+                InitialCodeName(AxrBUCfRYR);
+            }
+
+        }
+        #endregion 访问税局取值
+        #region 二级证书验证
+        /// <summary>
+        /// 二级密码验证
+        /// </summary>
+        private void KakAuthentication()
+        {
+            // jXsBs4yqL5 is read right after this call, so whether verification counts as passed
+            // depends on what cmd_login_new leaves it set to.
+            cmd_login_new();
+            IXTATIX.Client.Common.TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
+
+            if (jXsBs4yqL5)
+            {
+                ShowInfo("验证成功");
+                WaitImg = false;
+                login_B(false);
+                IXTATIX.Client.Common.TOAD_FrameworkInfomation.NavgationAlert = false;
+                // Both branches end by clearing the wait state, which also clears the waiting
+                // text.
+                SetWaitState(WaitState.None);
+            }
+            else
+            {
+                // The failure branch pauses for one second before it reports the error.
+                System.Threading.Thread.Sleep(1000);
+                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Info);
+                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, "服务器上存在数据，正在等待下载。");
+
+                // Falls back to the fixed text when BGD_Up_Expand is null or its Login is empty.
+                if (IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand == null || !ValidationHelper.IsNotEmpty(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand.Login))
+                {
+                    ShowTip("服务器上存在数据，正在等待下载。");
+                }
+                else
+                {
+                    ShowTip(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand.Login);
+                }
+
+                MakeSuggestion.ShowErrorReporter("网络异常，请检查网络环境。");
+                WaitImg = false;
+                login_B(false);
+                IXTATIX.Client.Common.TOAD_FrameworkInfomation.NavgationAlert = false;
+                SetWaitState(WaitState.None);
+            }
+        }
+        #endregion 二级证书验证
+    }
+}

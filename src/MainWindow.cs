@@ -1,0 +1,576 @@
+using IWshRuntimeLibrary;
+using MahApps.Metro.Controls;
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Windows;
+using System.Windows.Markup;
+using System.Windows.Media;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Service;
+
+namespace IXTATIX.Client
+{
+	public partial class MainWindow : MetroWindow, INotifyPropertyChanged, IComponentConnector
+	{
+		public string BgdNo
+		{
+			get
+			{
+				// The declaration number lives in static TOAD_FrameworkInfomation.BgdNoToDownload,
+				// not in this window. Code that writes that static directly changes the value
+				// without raising PropertyChanged for BgdNo.
+				return TOAD_FrameworkInfomation.BgdNoToDownload;
+			}
+			set
+			{
+				TOAD_FrameworkInfomation.BgdNoToDownload = value;
+				this.OnPropertyChanged("BgdNo");
+			}
+		}
+
+		public bool IsByBgdNo
+		{
+			get
+			{
+				return this.iymKbaxwvL;
+			}
+			set
+			{
+				this.iymKbaxwvL = value;
+				this.OnPropertyChanged("IsByBgdNo");
+			}
+		}
+
+		public bool IsByDate
+		{
+			get
+			{
+				return this.VkjKvZyWNB;
+			}
+			set
+			{
+				this.VkjKvZyWNB = value;
+				this.OnPropertyChanged("IsByDate");
+			}
+		}
+
+		public ConfigEntity ConfigInfo
+		{
+			get
+			{
+				return this.sL4KAUZtea;
+			}
+			set
+			{
+				this.sL4KAUZtea = value;
+				this.OnPropertyChanged("ConfigInfo");
+			}
+		}
+
+		public Visibility EditVisibility
+		{
+			get
+			{
+				return this.HDAKhFDuk9;
+			}
+			set
+			{
+				this.HDAKhFDuk9 = value;
+				this.OnPropertyChanged("EditVisibility");
+			}
+		}
+
+		public Visibility SaveVisibility
+		{
+			get
+			{
+				return this.WxNKe4Rnw6;
+			}
+			set
+			{
+				this.WxNKe4Rnw6 = value;
+				this.OnPropertyChanged("SaveVisibility");
+			}
+		}
+
+		public Visibility ErrMsg_Date_Visibility
+		{
+			get
+			{
+				return this.wo7KRGD1Vw;
+			}
+			set
+			{
+				this.wo7KRGD1Vw = value;
+				this.OnPropertyChanged("ErrMsg_Date_Visibility");
+			}
+		}
+
+		public Visibility ErrMsg_Kak_Visibility
+		{
+			get
+			{
+				return this.paPKfCpEOK;
+			}
+			set
+			{
+				this.paPKfCpEOK = value;
+				this.OnPropertyChanged("ErrMsg_Kak_Visibility");
+			}
+		}
+
+		public Visibility ErrMsg_Kak_Auto_Visibility
+		{
+			get
+			{
+				return this.uduKIa2kKG;
+			}
+			set
+			{
+				this.uduKIa2kKG = value;
+				this.OnPropertyChanged("ErrMsg_Kak_Auto_Visibility");
+			}
+		}
+
+		public string ErrMsg_Date
+		{
+			get
+			{
+				return this.ylMKT4ITSw;
+			}
+			set
+			{
+				this.ylMKT4ITSw = value;
+				this.OnPropertyChanged("ErrMsg_Date");
+			}
+		}
+
+		public string ErrMsg_Kak
+		{
+			get
+			{
+				return this.HKPKMACb2p;
+			}
+			set
+			{
+				this.HKPKMACb2p = value;
+				this.OnPropertyChanged("ErrMsg_Kak");
+			}
+		}
+
+		public string AutoDownHeader
+		{
+			get
+			{
+				return this.Jk6KNSbUCU;
+			}
+			set
+			{
+				this.Jk6KNSbUCU = value;
+				this.OnPropertyChanged("AutoDownHeader");
+			}
+		}
+
+		public Visibility NoAuthorityUser
+		{
+			get
+			{
+				return this.iCRK3vcZlx;
+			}
+			set
+			{
+				this.iCRK3vcZlx = value;
+				// NoAuthorityUser and AuthorityUser both write RightColour, in opposite senses.
+				// Whichever setter runs last decides the colour, so they should be set in
+				// agreement. Values other than Collapsed or Visible, such as Hidden, leave the
+				// colour unchanged.
+				if (value == Visibility.Collapsed)
+				{
+					this.RightColour = Brushes.Green;
+				}
+				else if (value == Visibility.Visible)
+				{
+					this.RightColour = Brushes.Red;
+				}
+				this.OnPropertyChanged("NoAuthorityUser");
+			}
+		}
+
+		public Visibility AuthorityUser
+		{
+			get
+			{
+				return this.Uf3KnpFsvt;
+			}
+			set
+			{
+				this.Uf3KnpFsvt = value;
+				// Collapsed here means red, the reverse of NoAuthorityUser.
+				if (value == Visibility.Collapsed)
+				{
+					this.RightColour = Brushes.Red;
+				}
+				else if (value == Visibility.Visible)
+				{
+					this.RightColour = Brushes.Green;
+				}
+				this.OnPropertyChanged("AuthorityUser");
+			}
+		}
+
+		public Visibility LoginUser
+		{
+			get
+			{
+				return this.xeJKE7xswd;
+			}
+			set
+			{
+				this.xeJKE7xswd = value;
+				this.OnPropertyChanged("LoginUser");
+			}
+		}
+
+		public Visibility LogoutUser
+		{
+			get
+			{
+				return this.pHCKS6mYgE;
+			}
+			set
+			{
+				this.pHCKS6mYgE = value;
+				this.OnPropertyChanged("LogoutUser");
+			}
+		}
+
+		public Brush RightColour
+		{
+			get
+			{
+				return this.dLcK2c9i4I;
+			}
+			set
+			{
+				this.dLcK2c9i4I = value;
+				this.OnPropertyChanged("RightColour");
+			}
+		}
+
+		public bool TabControlEnable
+		{
+			get
+			{
+				return this.FEdKmgpNb1;
+			}
+			set
+			{
+				this.FEdKmgpNb1 = value;
+				// Dispatcher.Invoke is synchronous, so RefreshTabControl finishes before listeners
+				// are notified. From a worker thread the setter blocks until the UI thread runs
+				// it; on the UI thread it runs inline.
+				this.Dispatcher.Invoke(new Action(this.RefreshTabControl), new object[0]);
+				this.OnPropertyChanged("TabControlEnable");
+			}
+		}
+
+		public string AuthorityEndDate
+		{
+			get
+			{
+				return this.TJSKtUTu56;
+			}
+			set
+			{
+				this.TJSKtUTu56 = value;
+				this.OnPropertyChanged("AuthorityEndDate");
+			}
+		}
+
+		public string AuthorityCount
+		{
+			get
+			{
+				return this.VqbKJaDtkQ;
+			}
+			set
+			{
+				this.VqbKJaDtkQ = value;
+				this.OnPropertyChanged("AuthorityCount");
+			}
+		}
+
+		public Visibility WaitingState
+		{
+			get
+			{
+				return this.WTwKjcnMaK;
+			}
+			set
+			{
+				this.WTwKjcnMaK = value;
+				this.OnPropertyChanged("WaitingState");
+			}
+		}
+
+		public bool SaveEnable
+		{
+			get
+			{
+				return this.h9dKo2aSuT;
+			}
+			set
+			{
+				this.h9dKo2aSuT = value;
+				this.OnPropertyChanged("SaveEnable");
+			}
+		}
+
+		public bool KakPWDEnable
+		{
+			get
+			{
+				return this.AZGKOjPlI5;
+			}
+			set
+			{
+				this.AZGKOjPlI5 = value;
+				this.OnPropertyChanged("KakPWDEnable");
+			}
+		}
+
+		public Visibility DownLoading
+		{
+			get
+			{
+				return this.ShPKXbJmHR;
+			}
+			set
+			{
+				this.ShPKXbJmHR = value;
+				this.OnPropertyChanged("DownLoading");
+			}
+		}
+
+		public Visibility FirstBgdlogDisplay
+		{
+			get
+			{
+				return this.xSxK1tIspU;
+			}
+			set
+			{
+				this.xSxK1tIspU = value;
+				this.OnPropertyChanged("FirstBgdlogDisplay");
+			}
+		}
+
+		public string ProgressInfoText
+		{
+			get
+			{
+				return this.pBuKHN3C1Y;
+			}
+			set
+			{
+				this.pBuKHN3C1Y = value;
+				this.OnPropertyChanged("ProgressInfoText");
+			}
+		}
+
+		public Brush ProgressInfoBrush
+		{
+			get
+			{
+				return this.y9OKZRYrih;
+			}
+			set
+			{
+				// Brushes are compared by reference, so assigning the same instance raises no
+				// notification. An equal but distinct brush still notifies.
+				if (value == this.y9OKZRYrih)
+				{
+					return;
+				}
+				this.y9OKZRYrih = value;
+				this.OnPropertyChanged("ProgressInfoBrush");
+			}
+		}
+
+		public string XmlFilePath
+		{
+			get
+			{
+				return this.m7oKaNf9sk;
+			}
+			set
+			{
+				this.m7oKaNf9sk = value;
+				this.OnPropertyChanged("XmlFilePath");
+			}
+		}
+
+		public bool IsHandling
+		{
+			get
+			{
+				return this.bK1K4nAKoq;
+			}
+			set
+			{
+				this.bK1K4nAKoq = value;
+				this.OnPropertyChanged("IsHandling");
+			}
+		}
+
+		public string Waiting
+		{
+			get
+			{
+				return this.hgSKVkKGGf;
+			}
+			set
+			{
+				this.hgSKVkKGGf = value;
+				this.OnPropertyChanged("Waiting");
+			}
+		}
+
+		private IntPtr HwndMessagePInvoke3(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+		{
+			// The window hook shows the main window only for message 170. It always returns zero
+			// and never sets handled, so every message, 170 included, still reaches the other
+			// handlers.
+			bool flag = msg == 170;
+			if (flag)
+			{
+				this.ShowMainWindow();
+			}
+			return IntPtr.Zero;
+		}
+
+		private void InitTrayIcon()
+		{
+			// Menu order is maximise, minimise, exit. Double-clicking the icon is handled
+			// separately by Event_Tray_MouseDoubleClick.
+			this.BokB3bV36B = new System.Windows.Forms.NotifyIcon();
+			this.BokB3bV36B.Icon = Resource.客户端浏览器;
+			this.BokB3bV36B.Visible = true;
+			this.BokB3bV36B.Text = this.Title;
+			System.Windows.Forms.MenuItem menuItem = new System.Windows.Forms.MenuItem("退出");
+			menuItem.Click += this.Close;
+			System.Windows.Forms.MenuItem menuItem2 = new System.Windows.Forms.MenuItem("最大化窗口");
+			menuItem2.Click += this.Show;
+			System.Windows.Forms.MenuItem menuItem3 = new System.Windows.Forms.MenuItem("最小化窗口");
+			menuItem3.Click += this.Hide;
+			System.Windows.Forms.MenuItem[] menuItems = new System.Windows.Forms.MenuItem[]
+			{
+				menuItem2,
+				menuItem3,
+				menuItem
+			};
+			this.BokB3bV36B.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
+			this.BokB3bV36B.MouseDoubleClick += this.Event_Tray_MouseDoubleClick;
+		}
+
+		private bool CreateShortcut()
+		{
+			string filePath = System.Windows.Forms.Application.ExecutablePath;
+			string fileName = Path.GetFileNameWithoutExtension(filePath);
+			string startupFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+			// The shortcut is named after the executable. For example, C:\App\Client.exe gives
+			// <Startup>\Client.lnk.
+			string text = startupFolderPath + "\\" + fileName + ".lnk";
+			IWshShortcut iwshShortcut = null;
+			try
+			{
+				// WshShell.CreateShortcut loads an existing .lnk at this path, or returns a blank
+				// one that is not yet written to disk.
+				iwshShortcut = (IWshShortcut)new WshShell().CreateShortcut(text);
+				// An existing shortcut that already points at this executable, compared ignoring
+				// case, is kept as is. A shortcut with a different target, for example left by an
+				// earlier install location, is overwritten.
+				if (System.IO.File.Exists(text) && iwshShortcut.TargetPath.Equals(filePath, StringComparison.CurrentCultureIgnoreCase))
+				{
+					return true;
+				}
+				iwshShortcut.TargetPath = filePath;
+				iwshShortcut.Arguments = string.Empty;
+				iwshShortcut.WorkingDirectory = System.Windows.Forms.Application.StartupPath;
+				iwshShortcut.WindowStyle = 7;
+				iwshShortcut.Description = fileName;
+				iwshShortcut.Save();
+				return true;
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				iwshShortcut = null;
+			}
+			return false;
+		}
+
+		public void ShowMainWindow()
+		{
+			// A negative Left is treated as the window being off screen. The size is reset and the
+			// window is centred in the work area. For example, a 1920x1040 work area and 642x452
+			// actual size give Left 639 and Top 294.
+			if (base.Left < 0.0)
+			{
+				this.Width = 642.0;
+				this.Height = 452.0;
+				// ActualWidth and ActualHeight are used here rather than the Width and Height just
+				// assigned.
+				this.Left = SystemParameters.WorkArea.Width / 2.0 - this.ActualWidth / 2.0;
+				this.Top = SystemParameters.WorkArea.Height / 2.0 - this.ActualHeight / 2.0;
+			}
+			this.Show();
+			this.WindowState = WindowState.Normal;
+			// Topmost is set and left on, so the window stays above others after it is shown.
+			this.Topmost = true;
+			this.Activate();
+		}
+
+		private void Write(string message, LogLevel logType, bool isBold = false)
+		{
+			// Without a background colour given, the log line is written on a transparent
+			// background.
+			this.Write(message, logType, Brushes.Transparent, isBold);
+		}
+
+		private void Write(string message, LogLevel logType, SolidColorBrush backgroundColor, bool isBold = false)
+		{
+			MainWindow.LogWriteState state = new MainWindow.LogWriteState();
+			state.IsBold = isBold;
+			state.LogType = logType;
+			state.Window = this;
+			state.BackgroundColor = backgroundColor;
+			state.Message = message;
+			try
+			{
+				// The append runs synchronously on the application's UI thread, so callers on any
+				// thread block until the line is added. Failures are logged through CommonFunction
+				// instead of being thrown to the caller.
+				System.Windows.Application.Current.Dispatcher.Invoke(new Action(state.AppendToLog), new object[0]);
+			}
+			catch (Exception ex)
+			{
+				CommonFunction.LogWrite(LogLevel.ERROR, ex.ToString());
+			}
+		}
+
+		private void EmptyHandler()
+		{
+		}
+
+		private void AcceptInterface_Received(object sender, AcceptInterfaceEventArgs e)
+		{
+			// The event may be raised off the UI thread, so HandleAcceptInterface is marshalled
+			// synchronously onto this window's dispatcher.
+			this.Dispatcher.Invoke(new Action(this.HandleAcceptInterface), new object[0]);
+		}
+	}
+}
