@@ -1,5 +1,3 @@
-using CommonLib.Logger;
-using IXTATIX.Client.Common.ThreadProxy;
 using System.Runtime.Serialization.Json;
 
 namespace IXTATIX.Client.Common

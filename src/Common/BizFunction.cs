@@ -311,6 +311,22 @@ namespace IXTATIX.Client.Common
             return null;
         }
 
+        /// <summary>
+        /// 3DES-CBC 加密字符串为 Base64（同 ExtendLogic.EncodeCBCstr）
+        /// </summary>
+        public static string EncodeCBCstr(string data, string key)
+        {
+            return IXTATIX.Client.Sign.ExtendLogic.EncodeCBCstr(data, key);
+        }
+
+        /// <summary>
+        /// 解密 EncodeCBCstr 的结果（同 ExtendLogic.DecodeCBCstr）
+        /// </summary>
+        public static string DecodeCBCstr(string data, string key)
+        {
+            return IXTATIX.Client.Sign.ExtendLogic.DecodeCBCstr(data, key);
+        }
+
         #endregion 
 
         #region  加密解码字符串

@@ -112,6 +112,8 @@ namespace IXTATIX.Client.Common {
 
                 }
                 string rtnHttp = new StreamReader(resp.GetResponseStream(), Encoding.GetEncoding(ContentEncoding)).ReadToEnd();
+                // Closing the response gives its connection back for the next request.
+                resp.Close();
 
                 res = DeserializeJsonToObject<CompactPostRes>(rtnHttp);
 
@@ -147,7 +149,8 @@ namespace IXTATIX.Client.Common {
                     StringBuilder buffer = new StringBuilder();
                     buffer.Append("&").Append(string.Join("&", parameters.Select(x => x.Key + "=" + x.Value).ToArray()));
 
-                    byte[] data = Encoding.UTF8.GetBytes(Url + buffer.ToString());
+                    // The body is the fields alone; the URL is where the request goes, not a field.
+                    byte[] data = Encoding.UTF8.GetBytes(buffer.ToString().TrimStart('&'));
                     request.ContentLength = data.Length;
                     Stream outStream = request.GetRequestStream();
                     outStream.Write(data, 0, data.Length);
@@ -160,7 +163,10 @@ namespace IXTATIX.Client.Common {
                         ContentEncoding = "UTF-8"; //默认编码 
 
                     }
-                    return new StreamReader(resp.GetResponseStream(), Encoding.GetEncoding(ContentEncoding)).ReadToEnd();
+                    string rtnHttp = new StreamReader(resp.GetResponseStream(), Encoding.GetEncoding(ContentEncoding)).ReadToEnd();
+                    // Closing the response gives its connection back for the next request.
+                    resp.Close();
+                    return rtnHttp;
 
                 }
                 else

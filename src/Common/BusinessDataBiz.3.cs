@@ -209,11 +209,11 @@ namespace IXTATIX.Client.Common
             {
                 if (!string.IsNullOrEmpty(filePath))
                 {
-                    result = PutObject(accessDto: accessDto, filePath: filePath, cloudFileName: $"{accessDto.GetLowerFolderPath()}/{cloudFileName}", bufferData: null);
+                    result = PutObject(dto: accessDto, localFilePath: filePath, fileKey: $"{accessDto.GetLowerFolderPath()}/{cloudFileName}", content: null);
                 }
                 else if (!string.IsNullOrEmpty(bufferData))
                 {
-                    result = PutObject(accessDto: accessDto, filePath: "", cloudFileName: $"{accessDto.GetLowerFolderPath()}/{cloudFileName}", bufferData: bufferData);
+                    result = PutObject(dto: accessDto, localFilePath: "", fileKey: $"{accessDto.GetLowerFolderPath()}/{cloudFileName}", content: bufferData);
                 }
             }
             catch (Exception ex)
@@ -258,7 +258,7 @@ namespace IXTATIX.Client.Common
         public static void SetCryptHttpStr(ref string str)
         {
             var ff = string.Empty;
-            ff = Marshal.PtrToStringAnsi(W97rAHUZQI(str, 1));
+            ff = Marshal.PtrToStringAnsi(Crypt_Str(str, 1));
             ff = ff.Replace("+", "_");
             ff = ff.Replace("/", "-");
             str = ff;
@@ -322,7 +322,7 @@ namespace IXTATIX.Client.Common
             int result = 0;
             try
             {
-                result = GetObject(accessDto: dto, filePath: filePath, cloudFileName: $"{dto.GetLowerFolderPath()}/{cloudFileName}");
+                result = GetObjectPartly(dto: dto, localFilePath: filePath, fileKey: $"{dto.GetLowerFolderPath()}/{cloudFileName}");
             }
             catch (Exception ex)
             {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Web.Services.Protocols;
 using System.Collections.Generic;
 using System.IO;
-using IXTATIX.Client.Common.DataModel;
 
 using Aliyun.OpenServices;
 using Aliyun.OpenServices.OpenStorageService;
@@ -67,7 +66,7 @@ namespace IXTATIX.Client.Common
             int iResult = 0;
             // The shared static client is rebuilt from the DTO's credentials on every call, so
             // later calls such as DownloadPart use the last one created.
-            y4qrOqlf4S = new OssClient(dto.OSSEndpoint, dto.OSSAccessKeyId, dto.OSSAccessKeySecret, dto.OSSSecurityToken);
+            ossClient = new OssClient(dto.OSSEndpoint, dto.OSSAccessKeyId, dto.OSSAccessKeySecret, dto.OSSSecurityToken);
             ClientConfiguration conf = new ClientConfiguration();
             try
             {
@@ -81,7 +80,7 @@ namespace IXTATIX.Client.Common
                         meta.ContentType = "application/xml";
                         // Both upload branches send the same content type and encoding metadata.
                         meta.ContentEncoding = "application/x-gzip";
-                        y4qrOqlf4S.PutObject(dto.OSSBucketName, fileKey, fs, meta);
+                        ossClient.PutObject(dto.OSSBucketName, fileKey, fs, meta);
                     }
                 }
                 else if (!string.IsNullOrEmpty(content))
@@ -93,7 +92,7 @@ namespace IXTATIX.Client.Common
                         var meta = new ObjectMetadata();
                         meta.ContentType = "application/xml";
                         meta.ContentEncoding = "application/x-gzip";
-                        y4qrOqlf4S.PutObject(dto.OSSBucketName, fileKey, ms, meta);
+                        ossClient.PutObject(dto.OSSBucketName, fileKey, ms, meta);
                     }
                 }
             }
@@ -136,13 +135,13 @@ namespace IXTATIX.Client.Common
             int partSize = 1 * 1024 * 1024 * 10;
             try
             {
-                y4qrOqlf4S = new OssClient(dto.OSSEndpoint, dto.OSSAccessKeyId, dto.OSSAccessKeySecret, dto.OSSSecurityToken);
+                ossClient = new OssClient(dto.OSSEndpoint, dto.OSSAccessKeyId, dto.OSSAccessKeySecret, dto.OSSSecurityToken);
                 using (var fileStream = new FileStream(localFilePath, FileMode.OpenOrCreate))
                 {
                     var bufferStream = new BufferedStream(fileStream);
                     // The object size comes from its metadata, and the part count and ranges are
                     // all derived from it.
-                    totalSize = y4qrOqlf4S.GetObjectMetadata(dto.OSSBucketName, fileKey).ContentLength;
+                    totalSize = ossClient.GetObjectMetadata(dto.OSSBucketName, fileKey).ContentLength;
                     // A zero-length object gives zero parts, so the loop never runs and only the
                     // opened or created local file remains.
                     pathCount = GetFileParCount(totalSize, partSize);
@@ -229,7 +228,7 @@ namespace IXTATIX.Client.Common
                 // other type throws InvalidCastException.
                 var getObjectRequest = new GetObjectRequest((string)bucketName, (string)key);
                 getObjectRequest.SetRange(start, end);
-                var ossObject = y4qrOqlf4S.GetObject(getObjectRequest);
+                var ossObject = ossClient.GetObject(getObjectRequest);
                 // The segment is copied through a 1 MiB buffer, so at most ten reads are needed
                 // for a full part.
                 var readBytes = new byte[1048576];

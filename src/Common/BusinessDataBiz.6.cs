@@ -212,7 +212,7 @@ namespace IXTATIX.Client.Common
                 List<string> AreasList = new List<string>();
                 // Each array element is added with ToString(), so string elements keep their JSON
                 // quotes in the list. The timeout is 5000 ms.
-                JArray ja = JArray.Parse(HttpHelpers.GetResponseString(HttpHelpers.CreateGetHttpResponse(TOAD_FrameworkInfomation.URL_WEB_SERVER + "/orginfo/orgonline", 5000, "", null), Encoding.UTF8));
+                JArray ja = JArray.Parse(HttpHelpers.GetResponseString(HttpHelpers.CreateGetHttpResponse("http://" + TOAD_FrameworkInfomation.URL_WEB_SERVER + "/orginfo/orgonline", 5000, "", null), Encoding.UTF8));
                 if (ja != null)
                 {
                     foreach (var item in ja)
@@ -232,7 +232,7 @@ namespace IXTATIX.Client.Common
         public static bool IsDownloadBgd()
         {
             // The configuration is reloaded first so the area name and code are current.
-            ConfigurationInfo.InitConfigurationInfo(ConfigurationInfo.CfgEntity);
+            ConfigurationInfo.LoadConfiguration();
             // Areas matched by IsAreaNameSZ skip the customs declaration list download; everywhere
             // else it is required.
             if (Pub.IsAreaNameSZ(ConfigurationInfo.CfgEntity.AreaName, Pub.GetComFlag(ConfigurationInfo.CfgEntity.Code).ToString()))
@@ -267,6 +267,16 @@ namespace IXTATIX.Client.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CheckSKPInfo(ref string errMsg)
         {
+            // 加签前校验本地企业与税控盘信息
+            ConfigEntity config = ConfigurationInfo.CfgEntity;
+            if (string.IsNullOrEmpty(config.Code) || string.IsNullOrEmpty(config.CName))
+            {
+                errMsg = "企业信息不完整，请先登录并保存企业信息。";
+            }
+            else if (string.IsNullOrEmpty(config.SkpPWD))
+            {
+                errMsg = "税控盘密码为空，请先设置税控盘密码。";
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

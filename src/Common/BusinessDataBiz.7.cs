@@ -74,21 +74,21 @@ namespace IXTATIX.Client.Common
             try
             {
                 IWebProxy oIWebProxy = GlobalProxySelection.Select;
-                Sy2rXC9AjW = oIWebProxy.GetType().GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oIWebProxy, null) as WebProxy;
+                wp = oIWebProxy.GetType().GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oIWebProxy, null) as WebProxy;
 
-                if (Sy2rXC9AjW.Address != null)
+                if (wp.Address != null)
                 {
                     ClientConfiguration config = new ClientConfiguration();
-                    config.ProxyHost = Sy2rXC9AjW.Address.Host;
-                    config.ProxyPort = Sy2rXC9AjW.Address.Port;
+                    config.ProxyHost = wp.Address.Host;
+                    config.ProxyPort = wp.Address.Port;
 
                     //有代理地址，则加载
-                    y4qrOqlf4S = new OssClient(new Uri(dto.credentials.prefix), dto.credentials.securityToken, dto.credentials.accessKeyId, dto.credentials.accessKeySecret, config);
+                    ossClient = new OssClient(new Uri(dto.credentials.prefix), dto.credentials.accessKeyId, dto.credentials.accessKeySecret, dto.credentials.securityToken, config);
                 }
                 else
                 {
                     //无代理地址，则正常加载
-                    y4qrOqlf4S = new OssClient(dto.credentials.prefix, dto.credentials.securityToken, dto.credentials.accessKeyId, dto.credentials.accessKeySecret);
+                    ossClient = new OssClient(dto.credentials.prefix, dto.credentials.accessKeyId, dto.credentials.accessKeySecret, dto.credentials.securityToken);
                 }
 
                 ListObjectsRequest listObjectsRequest = new ListObjectsRequest(dto.credentials.bucket);
@@ -96,7 +96,7 @@ namespace IXTATIX.Client.Common
                 listObjectsRequest.Prefix = fileKey;
                 listObjectsRequest.Delimiter = "/";
                 listObjectsRequest.Marker = fileKey;
-                foreach (var objectSummary in y4qrOqlf4S.ListObjects(listObjectsRequest).ObjectSummaries)
+                foreach (var objectSummary in ossClient.ListObjects(listObjectsRequest).ObjectSummaries)
                 {
                     //跳过目录本身
                     if (fileKey.Contains(objectSummary.Key.TrimEnd('/')))
@@ -342,26 +342,26 @@ namespace IXTATIX.Client.Common
 
             IWebProxy p = GlobalProxySelection.Select;
             PropertyInfo pp = p.GetType().GetProperty("WebProxy", BindingFlags.Instance | BindingFlags.NonPublic);
-            Sy2rXC9AjW = pp.GetValue(p, null) as WebProxy;
+            wp = pp.GetValue(p, null) as WebProxy;
 
-            if (Sy2rXC9AjW.Address != null)
+            if (wp.Address != null)
             {
                 ClientConfiguration config = new ClientConfiguration();
-                config.ProxyHost = Sy2rXC9AjW.Address.Host;
-                config.ProxyPort = Sy2rXC9AjW.Address.Port;
+                config.ProxyHost = wp.Address.Host;
+                config.ProxyPort = wp.Address.Port;
 
                 //有代理地址，则加载
-                y4qrOqlf4S = new OssClient(new Uri(dto.credentials.prefix), dto.credentials.securityToken, dto.credentials.accessKeyId, dto.credentials.accessKeySecret, config);
+                ossClient = new OssClient(new Uri(dto.credentials.prefix), dto.credentials.accessKeyId, dto.credentials.accessKeySecret, dto.credentials.securityToken, config);
             }
             else
             {
                 //无代理地址，则正常加载
-                y4qrOqlf4S = new OssClient(dto.credentials.prefix, dto.credentials.securityToken, dto.credentials.accessKeyId, dto.credentials.accessKeySecret);
+                ossClient = new OssClient(dto.credentials.prefix, dto.credentials.accessKeyId, dto.credentials.accessKeySecret, dto.credentials.securityToken);
             }
 
             try
             {
-                y4qrOqlf4S.DeleteObject(dto.credentials.bucket, fileKey);
+                ossClient.DeleteObject(dto.credentials.bucket, fileKey);
             }
             catch (OssException ex)
             {
@@ -477,7 +477,7 @@ namespace IXTATIX.Client.Common
         public static string GetAllUsersDesktopFolderPath()
         {
             StringBuilder sbPath = new StringBuilder(260);
-            iNLrJRSLA2(IntPtr.Zero, 25, IntPtr.Zero, 0, sbPath);
+            SHGetFolderPath(IntPtr.Zero, 25, IntPtr.Zero, 0, sbPath);
             return sbPath.ToString();
         }
         #endregion
@@ -487,7 +487,7 @@ namespace IXTATIX.Client.Common
         public static string GetAllUsersStartMenuPath()
         {
             StringBuilder sbPath = new StringBuilder(260);
-            iNLrJRSLA2(IntPtr.Zero, 23, IntPtr.Zero, 0, sbPath);
+            SHGetFolderPath(IntPtr.Zero, 23, IntPtr.Zero, 0, sbPath);
             return sbPath.ToString();
         }
         #endregion
@@ -522,7 +522,7 @@ namespace IXTATIX.Client.Common
         {
             try
             {
-                return Marshal.PtrToStringAnsi(xTIroXA7Dd(xml_in));
+                return Marshal.PtrToStringAnsi(SpcGetErrMsg(xml_in));
             }
             catch (AccessViolationException e)
             {
@@ -550,7 +550,7 @@ namespace IXTATIX.Client.Common
             try
             {
                 return Marshal.PtrToStringAnsi(
-                    rROrjxb9pt(dzkak_pwd, xml_in));
+                    dataDecrypt2(dzkak_pwd, xml_in));
             }
             catch (AccessViolationException e)
             {

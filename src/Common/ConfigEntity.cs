@@ -1,4 +1,3 @@
-using Common;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -10,7 +9,7 @@ namespace IXTATIX.Client.Common
     /// name, and the setters from HGDM to Key also set _HGDMIsDirty so the caller can tell that
     /// company details, logins or the download schedule were edited.
     /// </summary>
-    public class ConfigEntity : INotifyPropertyChanged
+    public partial class ConfigEntity : INotifyPropertyChanged
     {
 
         /// <summary>

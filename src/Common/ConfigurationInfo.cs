@@ -141,7 +141,7 @@ namespace IXTATIX.Client.Common
                 if (!string.IsNullOrEmpty(CfgEntity.HGDM))
                 {
                     CfgEntity.HGDM = BizFunction.DESDecrypst(CfgEntity.HGDM, TOAD_FrameworkInfomation.KEY);
-                    Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + "\\" + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
+                    Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
                 }
 
                 CfgEntity.KakPWD = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
@@ -367,7 +367,7 @@ namespace IXTATIX.Client.Common
                     }
                 }
 
-                Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + "\\" + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
+                Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
             }
             catch (Exception ex)
             {
@@ -542,6 +542,17 @@ namespace IXTATIX.Client.Common
         #region 实体
 
         public static ConfigEntity CfgEntity;
+
+        /// <summary>
+        /// [CompanyTemp] 中的键名
+        /// </summary>
+        public static class CompTemp
+        {
+            /// <summary>
+            /// 定制版本名（升级检查按此筛选，空为 Default）
+            /// </summary>
+            public const string SystemCustom = "SystemCustom";
+        }
 
         #endregion 实体
     }

@@ -99,5 +99,27 @@ namespace IXTATIX.Client.Common
 				folderAddrValue = value;
 			}
 		}
+
+		/// <summary>
+		/// 存储桶（即 bucketName）
+		/// </summary>
+		public string bucket
+		{
+			get
+			{
+				return bucketNameValue;
+			}
+		}
+
+		/// <summary>
+		/// 访问地址前缀（即 endPoint）
+		/// </summary>
+		public string prefix
+		{
+			get
+			{
+				return endPointValue;
+			}
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Tls;
+using CertificateRequest = Org.BouncyCastle.Crypto.Tls.CertificateRequest;
 
 namespace IXTATIX.Client.Common
 {

@@ -99,5 +99,56 @@ namespace IXTATIX.Client.Common
 				updatePwdValue = value;
 			}
 		}
+
+		/// <summary>
+		/// 临时凭证中的 OSS 访问信息
+		/// </summary>
+		public string OSSEndpoint
+		{
+			get
+			{
+				return credentials.endPoint;
+			}
+		}
+
+		public string OSSAccessKeyId
+		{
+			get
+			{
+				return credentials.accessKeyId;
+			}
+		}
+
+		public string OSSAccessKeySecret
+		{
+			get
+			{
+				return credentials.accessKeySecret;
+			}
+		}
+
+		public string OSSSecurityToken
+		{
+			get
+			{
+				return credentials.securityToken;
+			}
+		}
+
+		public string OSSBucketName
+		{
+			get
+			{
+				return credentials.bucketName;
+			}
+		}
+
+		/// <summary>
+		/// 上传目录：凭证目录去掉末尾的 / 并转小写
+		/// </summary>
+		public string GetLowerFolderPath()
+		{
+			return credentials.folderAddr.TrimEnd('/').ToLower();
+		}
 	}
 }

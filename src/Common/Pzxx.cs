@@ -105,5 +105,24 @@ namespace IXTATIX.Client.Common
         /// 平台数据下载
         /// </summary>
         public string xthxsb { get; set; }
+        /// <summary>
+        /// 企业端配置：通道编码、名称、通讯方式、企业地址、核对快照日期
+        /// </summary>
+        public string QPTdrbm { get; set; }
+        public string QTdrbm { get; set; }
+        public string QPTdrmc { get; set; }
+        public string CommunicationWay { get; set; }
+        public string EnterpriseURL { get; set; }
+        public string CollateSnapshotDate { get; set; }
+        /// <summary>
+        /// 企业端配置：比对、模式、附件同步、申报出库模块、Kafka（文本形式的数字或标志）
+        /// </summary>
+        public string IsEp3dComparison { get; set; }
+        public string MoniMode { get; set; }
+        public string MaxFjShGs { get; set; }
+        public string DqFjShBs { get; set; }
+        public string ShcwModelHanding { get; set; }
+        public string OpenKafkaCloudService { get; set; }
+        public string KafkaBootstrapServers { get; set; }
     }
 }

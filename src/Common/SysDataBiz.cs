@@ -211,6 +211,38 @@ namespace IXTATIX.Client.Common
             object[] objs = new object[] { obj };
             typeBusinessDataBiz.GetMethod("SJTQ_Vfp", types).Invoke(objBusinessDataBiz, objs);
         }
+        /// <summary>
+        /// 加载加密狗（组件的 YmfpAddDog），失败时忽略
+        /// </summary>
+        public static void YmfpAddDog()
+        {
+            try
+            {
+                typeBusinessDataBiz.GetMethod("YmfpAddDog", Type.EmptyTypes).Invoke(objBusinessDataBiz, null);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 数据备份：参数数组 (isCloud, zipFilePath, returnValue, backUpFileName) 整体传给组件，
+        /// 组件把结果写回 obj[2]；调用失败时 obj[2] 为 -91
+        /// </summary>
+        public static void DataBackup(object[] obj)
+        {
+            try
+            {
+                Type[] types = new Type[] { typeof(Object[]) };
+                object[] objs = new object[] { obj };
+                typeBusinessDataBiz.GetMethod("DataBackup", types).Invoke(objBusinessDataBiz, objs);
+            }
+            catch (Exception ex)
+            {
+                obj[2] = -91;
+            }
+        }
+
         public static void AutoUpLoadData()
         {
 

@@ -8,10 +8,8 @@ using IXTATIX.Client.Entity;
 using IXTATIX.Client.Service;
 using IXTATIX.Client.WebSocketService;
 using System.Data;
-using solratra.lib;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using IXTATIX.UI.Progress;
 
 
 namespace IXTATIX.Client.Common
@@ -19,7 +17,7 @@ namespace IXTATIX.Client.Common
     /// <summary>
     /// 框架基础参数 方便访问
     /// </summary>
-    public class TOAD_FrameworkInfomation
+    public partial class TOAD_FrameworkInfomation
     {
         /// <summary>
         /// Because this is a const, its value is compiled into every assembly that reads it. Those
@@ -33,9 +31,10 @@ namespace IXTATIX.Client.Common
         /// <summary>
         /// The path is resolved against the application base directory, not the current working
         /// directory, so it stays the same however the client is launched. It is fixed once, when
-        /// the type is first used.
+        /// the type is first used. LogPath is the log folder, ending in a separator, so log file
+        /// names are appended to it directly.
         /// </summary>
-        public static readonly string LogPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Log\\IXTATIX_BGD_Operate.log");
+        public static readonly string LogPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Log\\");
         public static readonly string NetLogPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Log\\IXTATIX_BGD_Net.log");
         public static readonly string IniFilePath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "IXTATIX_BGD_ClientConfig.ini");
         public static readonly string YdtIniFilePath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "IXTATIX_BGD_Config.ini");
@@ -260,13 +259,13 @@ namespace IXTATIX.Client.Common
         public static bool Serial_no_flag = false;//true处于生成流程编号过程中，否则没有
         public static bool Serial_bravivia_flag = false;//true 申报状态 false 暂存状态
         /// <summary>
-        /// Each colour string is parsed when the class is first touched. An invalid string throws
-        /// there and surfaces as a TypeInitializationException on any member of this class. WPF
-        /// reads eight hex digits as alpha, red, green, blue.
+        /// Each colour string is parsed on the first read of its brush, which is then kept; the class
+        /// itself holds no WPF-typed field, so its other members load without WPF. WPF reads eight hex
+        /// digits as alpha, red, green, blue.
         /// </summary>
-        public static SolidColorBrush IMP_LEVEL_COLOR = new SolidColorBrush((Color)ColorConverter.ConvertFromString( "#009FFFff"));
-        public static SolidColorBrush ERR_LEVEL_COLOR = new SolidColorBrush((Color)ColorConverter.ConvertFromString( "#ff0003ff"));
-        public static SolidColorBrush NOR_LEVEL_COLOR = new SolidColorBrush((Color)ColorConverter.ConvertFromString( "#ff16ff00"));
+        public static SolidColorBrush IMP_LEVEL_COLOR { get { return LevelColour(ref _impLevelColour, "#009FFFff"); } }
+        public static SolidColorBrush ERR_LEVEL_COLOR { get { return LevelColour(ref _errLevelColour, "#ff0003ff"); } }
+        public static SolidColorBrush NOR_LEVEL_COLOR { get { return LevelColour(ref _norLevelColour, "#ff16ff00"); } }
         /// <summary>
         /// This two-character separator must not occur naturally in log text, or splitting an entry
         /// will cut it in the wrong place.
@@ -276,17 +275,17 @@ namespace IXTATIX.Client.Common
         /// <summary>
         /// DES对称密钥
         /// </summary>
-        public static string KEY = "YOUR_DES_KEY";
+        public static string KEY { get { return ReadKey("KEY", "YOUR_DES_KEY"); } }
 
         /// <summary>
         /// 云端连接的序号
         /// </summary>
         public static string Crypt_Key
         {
-            // Returns a constant on every read. Nothing is stored.
+            // Read from the ini file ([Keys] Crypt_Key) on every read; the placeholder is the default.
             get
             {
-                return "YOUR_CRYPT_KEY";
+                return ReadKey("Crypt_Key", "YOUR_CRYPT_KEY");
             }
         }
 
@@ -321,7 +320,7 @@ namespace IXTATIX.Client.Common
             {
                 // This URL ends with the same path as TokenServiceMethod, "/gjl/myhq". If one
                 // changes, keep the two in line.
-                return "http://203.0.113.10:5008/gjl/myhq";
+                return OnServerHost("http://203.0.113.10:5008/gjl/myhq");
             }
         }
         public static string DES_YZM_Key
@@ -335,13 +334,13 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "YOUR_DES_SERIAL_KEY";
+                return ReadKey("DES_SERIAL_Key", "YOUR_DES_SERIAL_KEY");
             }
         }
         /// <summary>
         /// websocket连接地址
         /// </summary>
-        public static string WebSocketURL = "ws://203.0.113.10/ws";
+        public static string WebSocketURL { get { return OnServerHost("ws://203.0.113.10/ws"); } }
         /// <summary>
         /// 发送移动端验证码接口URl
         /// </summary>
@@ -349,7 +348,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10/lanrifen/xtts/encryt/sendMessage";
+                return OnServerHost("http://203.0.113.10/lanrifen/xtts/encryt/sendMessage");
             }
         }
         /// <summary>
@@ -359,7 +358,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10/lanrifen/xtts/encryt/validateMessage";
+                return OnServerHost("http://203.0.113.10/lanrifen/xtts/encryt/validateMessage");
             }
         }
         /// <summary>
@@ -369,7 +368,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10/lanrifen/xtts/encryt/generatorNo";
+                return OnServerHost("http://203.0.113.10/lanrifen/xtts/encryt/generatorNo");
             }
         }
         /// <summary>
@@ -379,7 +378,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10/lanrifen/xtts/encryt/queryStatus";
+                return OnServerHost("http://203.0.113.10/lanrifen/xtts/encryt/queryStatus");
             }
         }
 
@@ -387,7 +386,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10/lanrifen/xtts/encryt/saveFeedBack";
+                return OnServerHost("http://203.0.113.10/lanrifen/xtts/encryt/saveFeedBack");
             }
         }
         /// <summary>
@@ -402,7 +401,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "http://203.0.113.10";
+                return OnServerHost("http://203.0.113.10");
             }
         }
 
@@ -413,7 +412,7 @@ namespace IXTATIX.Client.Common
         {
             get
             {
-                return "203.0.113.10";
+                return OnServerHost("203.0.113.10");
             }
         }
 

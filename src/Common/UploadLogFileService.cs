@@ -22,13 +22,14 @@ namespace IXTATIX.Client.Common
             // The prefix comes from the global configuration, not from configEntity. An empty code
             // gives no prefix and no underscore.
             string dka_code = string.IsNullOrEmpty(ConfigurationInfo.CfgEntity.HGDM) ? "" : ConfigurationInfo.CfgEntity.HGDM + "_";//纳税人编码
-            // This must match the name under which the day's log is written, or no file is found.
+            // The day's log is read from the file ConfigurationInfo writes it to (LogPath + <code>_<yyyyMMdd>.log);
+            // sendFileName is only the name the upload carries.
             string sendFileName = "IXTATIX_" + dka_code + DateTime.Now.ToString("yyyyMMdd") + "_TSSBLOG";//当天的日志文件名
-            string logText = GetLastFileName(TOAD_FrameworkInfomation.LogPath + sendFileName);//读取日志文件内容
+            string logText = GetLastFileName(TOAD_FrameworkInfomation.LogPath + dka_code + DateTime.Now.ToString("yyyyMMdd") + ".log");//读取日志文件内容
             // Only the upload name changes. Date plus seconds go before the suffix, e.g.
             // IXTATIX_<code>_<yyyyMMdd><yyyyMMddss>_TSSBLOG.
             sendFileName = sendFileName.Replace("_TSSBLOG", DateTime.Now.ToString("yyyyMMddss") + "_TSSBLOG");//上传文件名
-            return Service.BusinessData.BusinessDataBiz.SaveSuggestPost(configEntity, message, sendFileName, logText, typeId);
+            return BusinessDataBiz.SaveSuggestPost(configEntity, message, sendFileName, logText, typeId);
         }
 
         /// <summary>

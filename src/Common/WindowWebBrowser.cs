@@ -2,12 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using IXTATIX.Client.Common;
-using IXTATIX.Client.Service.BusinessData;
-using IXTATIX.Client.Service.Common;
-using IXTATIX.CMD.Data;
-using IXTATIX.CMD.Testing;
 using System.Windows;
-using IXTATIX.CMD.Crypto;
 using Org.BouncyCastle.Security;
 using IXTATIX.Client.Log;
 

@@ -17,6 +17,14 @@ namespace IXTATIX.Client.Entity
             set { _token = value; }
         }
 
+        /// <summary>
+        /// 启动该任务的消息（即 Token）
+        /// </summary>
+        public SVMsgInfo StartFunction
+        {
+            get { return _token; }
+        }
+
 
 
         public string DisplayText

@@ -124,7 +124,7 @@ namespace IXTATIX.Client.Log
             // are read here.
             MethodBase methodBase = this.caller.GetMethod();
             Type type = methodBase.DeclaringType;
-            string value = string.Format("{0}::{1}", text, type.Name, methodBase.Name);
+            string value = string.Format("{0} {1}::{2}", text, type.Name, methodBase.Name);
             // Carriage returns are dropped and trailing newlines trimmed first, so a message that
             // only ends in a newline still counts as a single line.
             string[] array = this.message.Replace("\r", "").TrimEnd(new char[] { '\n' }).Split(new char[] { '\n' });

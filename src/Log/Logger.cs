@@ -238,7 +238,8 @@ namespace IXTATIX.Client.Log
 
                                 if (colour.Trim().StartsWith(Message.Log_Colour))
                                 {
-                                    logData.DisPlayColour = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(colour.Trim().Replace(Message.Log_Colour,"").Replace("",""))); 
+                                    // The colour ends at the field's closing '>'; the marker is put back for the converter.
+                                    logData.DisPlayColour = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(Message.Log_Colour + colour.Trim().Replace(Message.Log_Colour,"").Split('>')[0].Trim())); 
                                 }
                             }
 

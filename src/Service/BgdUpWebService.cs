@@ -29,7 +29,7 @@ namespace IXTATIX.Client.Service
         private string SWCode = "";
 
         //报文加解密密钥
-        private const string CbcKey = "CBC_KEY_PLACEHOLDER";
+        private static string CbcKey { get { return TOAD_FrameworkInfomation.ReadKey("CbcKey", "CBC_KEY_PLACEHOLDER"); } }
 
         public BgdUpWebService()
         { 
@@ -84,7 +84,7 @@ namespace IXTATIX.Client.Service
                 TRAN_SWCODE = this.SWCode,
                 TRAN_TOKEN = "",
                 TRAN_SEQ = Guid.NewGuid().ToString("N"),//流水号
-                TRAN_DATE = DateTime.Now.ToString("yyyyMMddHHmmssSSS"), //时间
+                TRAN_DATE = DateTime.Now.ToString("yyyyMMddHHmmssfff"), //时间
                 RTN_STATUS_INFO = new RtnStatusInfo() { RTN_CODE = "", RTN_MSG = "", },
                 RTN_DATA_INFO = new RtnDataInfo() { PAGE_NUM = "", PAGE_TOTAL_NUM = "", }
 
@@ -168,7 +168,7 @@ namespace IXTATIX.Client.Service
                 TRAN_SWCODE = this.SWCode,
                 TRAN_TOKEN = tranToken,
                 TRAN_SEQ = Guid.NewGuid().ToString("N"),//流水号
-                TRAN_DATE = DateTime.Now.ToString("yyyyMMddHHmmssSSS"), //时间
+                TRAN_DATE = DateTime.Now.ToString("yyyyMMddHHmmssfff"), //时间
                 RTN_STATUS_INFO = new RtnStatusInfo() { RTN_CODE = "", RTN_MSG = "", },
                 RTN_DATA_INFO = new RtnDataInfo() { PAGE_NUM = "", PAGE_TOTAL_NUM = "", }
 

@@ -12,7 +12,7 @@ namespace IXTATIX.Client.Service
     {
         public static readonly BgdUploadOSS Instance = new BgdUploadOSS();
 
-        public const String DEFAULT_BASEURL = "gw.open.1688.com";
+        public static String DEFAULT_BASEURL { get { return Common.TOAD_FrameworkInfomation.ReadIniSetting("ProServerURL", "DEFAULT_BASEURL", "gw.open.1688.com"); } }
         public const String DEFAULT_APP_KEY = "YOUR_APP_KEY";
         public const String DEFAULT_SECRET_KEY = "YOUR_SECRET_KEY";
         public const String DEFAULT_DEFAULT_NAMESPACE = "ali.intl.onetouch";

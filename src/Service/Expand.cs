@@ -18,7 +18,7 @@ namespace IXTATIX.Client.Service
         private string msg;
         public string MSG { get { return msg; } set { msg = value; } }
 
-        private string command;
+        internal string command;
         public string COMMAND { get { return command; } set { command = value; } }
 
         private string key;
@@ -35,5 +35,44 @@ namespace IXTATIX.Client.Service
         /// </summary>
         private List<string> files;
         public List<string> FILE { get { return files; } set { files = value; } }
+
+        /// <summary>
+        /// 请求、客户端与操作的附加信息
+        /// </summary>
+        public string SerialNo { get; set; }
+        public string Parameter { get; set; }
+        public string ClientId { get; set; }
+        public string IsAuto { get; set; }
+        public string Remark { get; set; }
+        public string Sequence { get; set; }
+        public string FrmName { get; set; }
+        public string request_id { get; set; }
+        public string VERSION { get; set; }
+        public string Login { get; set; }
+
+        /// <summary>
+        /// 登录信息获取、验证与远程访问的结果
+        /// </summary>
+        public string GetCookieNum { get; set; }
+        public string GetCookieErrMsg { get; set; }
+        public string CWXX { get; set; }
+        public string dzsw_status { get; set; }
+        public string dzsw_result { get; set; }
+
+        /// <summary>
+        /// 设置结果码（CODE）
+        /// </summary>
+        public void SetERROR(string code)
+        {
+            CODE = code;
+        }
+
+        /// <summary>
+        /// 设置结果信息（MSG）
+        /// </summary>
+        public void SetContent(string content)
+        {
+            MSG = content;
+        }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.IO;
+using System.Management;
+using System.Text;
 using System.Security.Cryptography;
 using IXTATIX.Client.Log;
 
@@ -60,6 +62,58 @@ namespace IXTATIX.Client.Sign
                 Logger.Writer.Error(ex.ToString());
             }
             return null;
+        }
+
+        /// <summary>
+        /// 3DES-CBC 加密字符串：密钥为 key 的 UTF8 字节（16 或 24 字节），IV 取密钥前 8 字节，结果为 Base64
+        /// </summary>
+        public static string EncodeCBCstr(string data, string key)
+        {
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+            byte[] iv = keyBytes.Take(8).ToArray();
+            return Convert.ToBase64String(Des3EncodeCBC(keyBytes, iv, Encoding.UTF8.GetBytes(data)));
+        }
+
+        /// <summary>
+        /// 3DES-CBC 解密 EncodeCBCstr 的结果；Des3DecodeCBC 按密文长度返回，末尾补的 0 字节在此去掉
+        /// </summary>
+        public static string DecodeCBCstr(string data, string key)
+        {
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+            byte[] iv = keyBytes.Take(8).ToArray();
+            byte[] plain = Des3DecodeCBC(keyBytes, iv, Convert.FromBase64String(data));
+            if (plain == null)
+            {
+                return string.Empty;
+            }
+            int length = plain.Length;
+            while (length > 0 && plain[length - 1] == 0)
+            {
+                length--;
+            }
+            return Encoding.UTF8.GetString(plain, 0, length);
+        }
+
+        /// <summary>
+        /// 获取CPU编号（处理器ID），取不到时为空串
+        /// </summary>
+        public static string get_CPU_NO()
+        {
+            try
+            {
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select ProcessorId from Win32_Processor"))
+                {
+                    foreach (ManagementObject processor in searcher.Get())
+                    {
+                        return Convert.ToString(processor["ProcessorId"]);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Writer.Error(ex.ToString());
+            }
+            return string.Empty;
         }
     }
 }

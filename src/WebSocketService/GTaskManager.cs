@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.WebReference;
-using IXTATIX.Client.WebSocketService.Services;
 
 namespace IXTATIX.Client.WebSocketService
 {

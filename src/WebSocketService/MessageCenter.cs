@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.Log;
 using System.Timers;
+using Logger = IXTATIX.Client.Log.Logger;
 
 namespace IXTATIX.Client.WebSocketService
 {
@@ -64,18 +65,20 @@ namespace IXTATIX.Client.WebSocketService
                 this.notify = new Notifier(new Action<NotificationMessage>(onNotifier));                
 
                 string url;
-                url = TOAD_FrameworkInfomation.WebSocketURL + CalculateConnectionToken();
+                url = TOAD_FrameworkInfomation.WebSocketURL + "?" + CalculateConnectionToken();
                 this.webSocket = new WebSocket(url);                
                 this.webSocket.OnMessage += OnMessage;
                 this.webSocket.OnOpen += new EventHandler(WebSocketOpen);
                 this.webSocket.OnError += new EventHandler<ErrorEventArgs>(WebSocketError);              
                 this.webSocket.OnClose += new EventHandler<CloseEventArgs>(WebSocketClose);
-                this.webSocket.ConnectAsync();
 
+                // The timer exists before connecting, since WebSocketOpen stops it.
                 timer = new System.Timers.Timer();
                 timer.Interval = timeOut * 1000;
                 timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
                 timer.Stop();
+                this.temp_key = ConfigurationInfo.HGDM ?? string.Empty;
+                this.webSocket.ConnectAsync();
             }
             catch (Exception ex)
             {
@@ -208,7 +211,12 @@ namespace IXTATIX.Client.WebSocketService
             }
             try
             {
-                flag = this.webSocket.Send(strMsg);
+                // websocket-sharp's Send returns nothing: the message goes out only on an open connection.
+                flag = this.webSocket.ReadyState == WebSocketState.Open;
+                if (flag)
+                {
+                    this.webSocket.Send(strMsg);
+                }
                 if (!flag)
                 {
                     Logger.Writer.Error((string)"SendMessage Error");
@@ -249,8 +257,7 @@ namespace IXTATIX.Client.WebSocketService
         {
             if (this.eHandlers.ContainsKey(EventType))
             {
-                this.eHandlers.Remove(EventType);
-                return true;
+                return this.eHandlers[EventType].RemoveHandler(handler);
             }
             return false;
         }
@@ -279,7 +286,15 @@ namespace IXTATIX.Client.WebSocketService
             NotificationMessage result = new NotificationMessage();
             try
             {
-                rawDataString = rawDataString.Replace("&quot;", "\"").Replace("&lt;", "}").Replace("&gt;", "{");
+                rawDataString = rawDataString.Replace("&quot;", "\"").Replace("&lt;", "{").Replace("&gt;", "}");
+                // A JSON object is a command (command, key, md5List, ...) that the reply builders answer;
+                // a JSON array is a list of server messages.
+                if (rawDataString.TrimStart().StartsWith("{"))
+                {
+                    JsonConvert.PopulateObject(rawDataString, result);
+                    result.EnumActionType = (ActionType.Message);
+                    return result;
+                }
                 result.Messages = (List<SVMsgInfo>)(JsonConvert.DeserializeObject<List<SVMsgInfo>>(rawDataString));
                 result.EnumActionType = (ActionType.Message);
             }
@@ -301,12 +316,12 @@ namespace IXTATIX.Client.WebSocketService
                     stringBuilder.Append((object)"\"");
                     stringBuilder.Append((object)keyValuePair.Key);
                     stringBuilder.Append((object)"\":");
-                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"{"))
+                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"["))
                     {
                         stringBuilder.Append((object)"\"");
                     }
                     stringBuilder.Append(keyValuePair.Value);
-                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"{"))
+                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"["))
                     {
                         stringBuilder.Append((object)"\"");
                     }
@@ -417,10 +432,13 @@ namespace IXTATIX.Client.WebSocketService
             {
                 return;
             }
-            if (this.webSocket.ReadyState != WebSocketState.Connecting)
+            if (this.webSocket.ReadyState != WebSocketState.Open)
             {
                 return;
             }
+            // A requested close does not reconnect: the close handler and the retry timer are taken off first.
+            this.webSocket.OnClose -= WebSocketClose;
+            timer.Stop();
             this.webSocket.Close();
         }
     }

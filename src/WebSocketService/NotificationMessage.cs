@@ -1,9 +1,6 @@
 using System;
 using IXTATIX.Client.Common;
-using IXTATIX.Client.Core;
-using IXTATIX.Client.Main;
 using System.Collections.Generic;
-using IXTATIX.Client.ClientService;
 using System.Windows.Interop;
 using System.Windows.Forms;
 

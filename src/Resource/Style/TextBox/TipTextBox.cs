@@ -76,6 +76,9 @@ namespace IXTATIX.Client.Resource.Style.TextBox
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TipTextBox),
 
                         new FrameworkPropertyMetadata(typeof(TipTextBox)));
+            // That style is TipTextBox.xaml beside this file, given as the Style default.
+            StyleProperty.OverrideMetadata(typeof(TipTextBox), new FrameworkPropertyMetadata(
+                ((ResourceDictionary)Application.LoadComponent(new System.Uri("/IXTATIX.Client;component/Resource/Style/TextBox/TipTextBox.xaml", System.UriKind.Relative)))[typeof(TipTextBox)]));
 
         }
 

@@ -79,6 +79,7 @@ namespace com.ixvonex.openapi.client.http
                 Stream receiveStream = response.GetResponseStream();
                 StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
                 string returnStr = streamReader.ReadToEnd();
+                response.Close();
                 return returnStr;
             }
             else
@@ -109,6 +110,7 @@ namespace com.ixvonex.openapi.client.http
                     Stream receiveStream = response.GetResponseStream();
                     StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
                     string returnStr = streamReader.ReadToEnd();
+                    response.Close();
                     return returnStr;
                 }
                 catch (WebException e)
@@ -126,6 +128,7 @@ namespace com.ixvonex.openapi.client.http
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
                     Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
+                    httpResponse.Close();
                     throw exception;
                 }
             }
@@ -167,6 +170,7 @@ namespace com.ixvonex.openapi.client.http
                 SerializerProvider serializerProvider = SerializerProvider.getInstance();
                 DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
                 ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                response.Close();
 
                 // The deserialized wrapper's Result is cast to T. If the payload type does not
                 // match T, this throws InvalidCastException.
@@ -202,6 +206,7 @@ namespace com.ixvonex.openapi.client.http
                     SerializerProvider serializerProvider = SerializerProvider.getInstance();
                     DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
                     ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                    response.Close();
 
                     return (T)(tmpResponseWrapper.Result);
                 }
@@ -217,6 +222,7 @@ namespace com.ixvonex.openapi.client.http
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
                     Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
+                    httpResponse.Close();
                     throw exception;
                 }
             }

@@ -46,9 +46,8 @@ namespace com.ixvonex.openapi.client.serialize
         public System.Exception buildException(Stream istream, int statusCode, string charSet) {
             String errCode = null;
             String errMsg = null;
-            // Rewinds to the start, so the stream must be seekable; a body already consumed
-            // elsewhere is read again from byte zero.
-            istream.Position = 0;
+            // A seekable stream is rewound to the start; an HTTP error stream is read as it comes.
+            if (istream.CanSeek) istream.Position = 0;
             DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(ErrorExceptionDesc));
             ErrorExceptionDesc ee = (ErrorExceptionDesc)ser.ReadObject(istream);
             errCode = ee.getError_code();
