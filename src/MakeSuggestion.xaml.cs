@@ -35,6 +35,17 @@ namespace IXTATIX.Client
             get { return TitleText == "提出意见"; }
         }
 
+        /// <summary>
+        /// 错误报告（ShowErrorReporter 打开）：未发送就关闭时自动上传（AUTOUPLOAD）。
+        /// 上传日志（主窗口打开）为 false。
+        /// </summary>
+        public bool IsReport { get; set; }
+
+        /// <summary>
+        /// 由打开者设置的窗口刷新标志（BraviVia 主窗口关闭对话框后自己刷新配置，设为 false）。
+        /// </summary>
+        public bool UpdateWindow { get; set; }
+
         #region 属性
 
         private ConfigEntity _configEntity = new ConfigEntity();
@@ -116,6 +127,14 @@ namespace IXTATIX.Client
             ConfigEntity = ConfigurationInfo.GetCompTempInfos();
         }
 
+        /// <summary>
+        /// 以给定标题打开："提出意见"发送意见，其它标题上传当天的日志文件。
+        /// </summary>
+        public MakeSuggestion(string titleText) : this()
+        {
+            TitleText = titleText;
+        }
+
         #endregion
 
         private void Move_Window(object sender, MouseButtonEventArgs e)
@@ -173,7 +192,7 @@ namespace IXTATIX.Client
             // Error-report mode only. Closing without a successful send still uploads the message
             // in the background as "AUTOUPLOAD". A successful send sets _needClosgeMainWindow,
             // which skips this so the report is not uploaded twice.
-            if (!IsMakeSuggestion && !_needClosgeMainWindow)
+            if (IsReport && !IsMakeSuggestion && !_needClosgeMainWindow)
             {
                 Task.Factory.StartNew(() =>
                 {
@@ -193,9 +212,9 @@ namespace IXTATIX.Client
             // The user's details are stored locally before sending, so they are kept even when the
             // send fails.
             ConfigurationInfo.SetCompTempInfo(config.Code, config.NsrdjNo, config.HGDM, config.SwCode);
-            ConfigurationInfo.SetCompTempInfo("PhoneNum", config.Phone);
-            ConfigurationInfo.SetCompTempInfo("SwNsrxm", config.UserName);
-            ConfigurationInfo.SetCompTempInfo("SwCName", config.CName);
+            ConfigurationInfo.SetCompTempInfo("Phone", config.Phone);
+            ConfigurationInfo.SetCompTempInfo("UserName", config.UserName);
+            ConfigurationInfo.SetCompTempInfo("CName", config.CName);
             if (IsMakeSuggestion)
             {
                 return BusinessDataBiz.SaveSuggestPost(config, content, string.Empty, string.Empty, type);
@@ -266,7 +285,8 @@ namespace IXTATIX.Client
                 if (XTBZ.HTS.ToString().Equals(TOAD_FrameworkInfomation.XTBZ))
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        MakeSuggestion win = new MakeSuggestion("提出意见");
+                        MakeSuggestion win = new MakeSuggestion("错误报告");
+                        win.IsReport = true;
                         win.Message = message;
                         ExceptionRecorder.Instance.SetExceptionDate(message);//将异常纪录下来
                         win.Close();
@@ -275,7 +295,8 @@ namespace IXTATIX.Client
                     return (bool?)Application.Current.Dispatcher.Invoke(new Func<bool?>(() =>
                     {
                         //弹出提示信息框              
-                        MakeSuggestion win = new MakeSuggestion("提出意见");
+                        MakeSuggestion win = new MakeSuggestion("错误报告");
+                        win.IsReport = true;
                         // In report mode the button reads "关 闭", but it still sends when clicked.
                         win.BtnContent = "关 闭";
                         win.Message = message;

@@ -39,7 +39,7 @@ namespace IXTATIX.Client
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             GetServiceUrl(false);
-            ((System.Windows.Forms.WebBrowser)dd.Child).Navigate("http://101.71.8.93:8081/tzzx/index.html");
+            ((System.Windows.Forms.WebBrowser)dd.Child).Navigate(TOAD_FrameworkInfomation.ReadIniSetting("ProServerURL", "OnlineServiceUrl", "http://101.71.8.93:8081/tzzx/index.html"));
             ((System.Windows.Forms.WebBrowser)dd.Child).ScriptErrorsSuppressed = true;
         }
 

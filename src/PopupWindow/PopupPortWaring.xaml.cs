@@ -59,6 +59,14 @@ namespace IXTATIX.Client.PopupWindow
             
             this.DataContext = this;
         }
+
+        /// <summary>
+        /// 显示提示文本的窗口
+        /// </summary>
+        public PopupPortWaring(string remindText) : this()
+        {
+            this.RemindText = remindText;
+        }
         #endregion Constructor
 
         #region 事件处理

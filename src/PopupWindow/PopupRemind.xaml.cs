@@ -92,6 +92,14 @@ namespace IXTATIX.Client.PopupWindow
             sb.Begin();
         }
 
+        /// <summary>
+        /// 显示一条提醒文字（详细按钮默认隐藏）。
+        /// </summary>
+        public PopupRemind(string remindText) : this()
+        {
+            RemindText = remindText;
+        }
+
 
         /// <summary>
         /// Closing runs twice: the first call is cancelled and starts the slide-down; when that
