@@ -358,7 +358,7 @@ namespace IXTATIX.Client
                 Process process = processes[i];
                 if (process.Id != current.Id)
                 {
-                    if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == current.MainModule.FileName)
+                    if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == process.MainModule.FileName)
                     {
                         return process;
                     }

@@ -122,7 +122,7 @@ namespace IXTATIX.Client
         /// </summary>
         internal static bool StringContains(string text, string value) { return text.Contains(value); }
         internal static int GetListCount(List<Dictionary<string, string>> list) { return list.Count; }
-        internal static string CreatePostResponse(string url, string postData, string cookies, Encoding encoding, int content) { return HttpHelpers.CreatePostHttpResponseDL(url, postData, cookies, encoding, content); }
+        internal static string CreatePostResponse(string url, string postData, string cookies, Encoding encoding, int content) { using (HttpWebResponse response = BrowserHelper.BroHelper_XMLHttpRequest(url, postData, cookies, encoding, content)) { return response.GetResponseString(encoding); } }
         internal static JObject ParseJObject(string json) { return JObject.Parse(json); }
         internal static JToken GetJObjectItem(JObject jObject, string propertyName) { return jObject[propertyName]; }
         internal static void SetPageSize(ModelDataXML model, string value) { model.pageSize = value; }
@@ -183,7 +183,7 @@ namespace IXTATIX.Client
         /// only pageSize "20" serializes as {"pageSize":"20","curPage":null,...}.
         /// </summary>
         internal static string SerializeObject(object value) { return JsonConvert.SerializeObject(value); }
-        internal static string CreatePostResponseWithTime(string url, string postData, string cookies, string param4, string param5, string param6, Encoding encoding, int content) { return HttpHelpers.CreatePostHttpResponseDLRDTime(url, postData, cookies, param4, param5, param6, encoding, content); }
+        internal static string CreatePostResponseWithTime(string url, string postData, string cookies, string param4, string param5, string param6, Encoding encoding, int content) { using (HttpWebResponse response = BrowserHelper.BroHelper_XMLHttpRequest(url, postData, cookies, param4, param5, param6, encoding, content)) { return response.GetResponseString(encoding); } }
         /// <summary>
         /// Later items shift down by one. Removing while counting upward skips the item that
         /// follows, so removal loops should run from the end.
@@ -199,7 +199,6 @@ namespace IXTATIX.Client
         internal static int GetConfigDateIndex(ConfigEntity config) { return config.DateIndex; }
         internal static bool IsStartDownBgd(DateTime checkDate, int dateIndex) { return BusinessDataBiz.IsStartDownBgd(checkDate, dateIndex); }
         internal static DateTime GetNextAutoDownTime(DateTime checkDate, int dateIndex, int timeIndex) { return BusinessDataBiz.GetNextAutoDownTime(checkDate, dateIndex, timeIndex); }
-        internal static void SetShowInTaskbar(Window window, bool show) { window.ShowInTaskbar = show; }
         internal static void SetHandled(RoutedEventArgs args, bool handled) { args.Handled = handled; }
         /// <summary>
         /// The result is -1 when the value is absent, and SubstringFrom(text, -1) throws. A match
@@ -214,7 +213,7 @@ namespace IXTATIX.Client
         /// OverflowException beyond the Int32 range.
         /// </summary>
         internal static int ConvertToInt32(string value) { return Convert.ToInt32(value); }
-        internal static string GbToUnicode(string[] values) { return BizFunction.GBToUnicode(values); }
+        internal static string[] GbToUnicode(string[] values) { return BizFunction.GBToUnicode(values); }
         /// <summary>
         /// An existing file is overwritten. With UTF8 encoding, the written file starts with a byte
         /// order mark.

@@ -12,16 +12,13 @@ using MahApps.Metro.Controls;
 using System.ComponentModel;
 using System.Windows.Forms.Integration;
 using System.Windows.Controls.Primitives;
-using IXTATIX.Client.AutoPageInfoWindow;
 using System.Data.SqlClient;
 using System.Threading;
 using System.Threading.Tasks;
 using IXTATIX.Client.Service;
-using IXTATIX.Client.AutoDownWindow;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using IXTATIX.Client.PopupWindow;
-using IXTATIX.Client.HtmlTools;
 
 namespace IXTATIX.Client
 {
@@ -69,9 +66,9 @@ namespace IXTATIX.Client
                         DisPlayColour = this.colour,
                         DisPlayInfo = string.Format("{0}:{1}", this.message.Contains("Start") ? "" : DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), this.message)
                     });
-                    // The first-run placeholder is shown only while sA1KPtUGY2 is null or empty.
+                    // The first-run placeholder is shown only while logData is null or empty.
                     // This check runs on every Operate entry.
-                    bool flag3 = this.window.sA1KPtUGY2 == null || this.window.sA1KPtUGY2.Count == 0;
+                    bool flag3 = this.window.logData == null || this.window.logData.Count == 0;
                     if (flag3)
                     {
                         this.window.FirstBgdlogDisplay = Visibility.Visible;
@@ -128,20 +125,20 @@ namespace IXTATIX.Client
                 }
                 this.window.WaitImg = false;
                 // If the serial check failed, the code turns off auto-download, writes ZWT_ID into
-                // the ini file, and passes an empty list to k0tBgE9NW4. It then returns before any
+                // the ini file, and passes an empty list to HnBGD_UP. It then returns before any
                 // worker thread is started.
                 if (!TOAD_FrameworkInfomation.Serial_no_flag)
                 {
-                    this.window.Pk6B0Vnp73();
-                    this.window.hdpB6JoCtZ();
-                    this.window.q5VBC6PQdI();
+                    this.window.TimerStop();
+                    this.window.StopKak_Check_AutoBefore_Timer();
+                    this.window.StopKak_Check_BeforeHour_Timer();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = 0.ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = "校验失败";
                     this.window.ConfigInfo.AutoDown = false;
                     this.window.AutoDownHeader = (this.window.ConfigInfo.AutoDown ? "详情日志无数据" : "详情日志界面无显示");
                     IniFile iniFile = new IniFile();
-                    iniFile.Write("BASE_INFO", "ZWT_ID", CommonHelper.DESDecrypt(""), TOAD_FrameworkInfomation.IniFilePath);
-                    this.window.k0tBgE9NW4(new List<string>(), null);
+                    iniFile.IniWriteValue("BASE_INFO", "ZWT_ID", CommonHelper.DESDecrypt(""), TOAD_FrameworkInfomation.IniFilePath);
+                    this.window.HnBGD_UP(new List<string>(), null);
                     return;
                 }
                 // With addRecord set, one record is added with the same timestamp for start and
@@ -150,15 +147,16 @@ namespace IXTATIX.Client
                 if (this.addRecord)
                 {
                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                    dictionary["API_CODE"] = "1010-BGD-UPLOAD";
                     dictionary["serial_no"] = "已验证";
-                    dictionary["start_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    dictionary["end_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    dictionary["RQ"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    dictionary["RQ1"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     this.window.AxrBUCfRYR.Add(dictionary);
                 }
                 else
                 {
                     TOAD_FrameworkInfomation.BgdNoToDownload = string.Empty;
-                    this.window.kl0BKuh6RD(this.startDate, this.endDate);
+                    this.window.InitData(this.startDate, this.endDate);
                 }
                 // jXsBs4yqL5 is reset before the new thread starts, so doCmd begins from that
                 // state.
@@ -180,14 +178,23 @@ namespace IXTATIX.Client
         {
             /// <summary>
             /// Every paging and date field is kept as a string.
+            /// 报关单列表查询的条件：查询类型、页号、报文ID、报关单号、序列号、报关单类型、已下载的最大报关单号
             /// </summary>
-            public string pageSize { get; set; }
-            public string curPage { get; set; }
-            public string entryId { get; set; }
-            public string startDate { get; set; }
-            public string endDate { get; set; }
-            public string decType { get; set; }
-            public string certno { get; set; }
+            public string QueryType { get; set; }
+            public string PageNo { get; set; }
+            public string XmlId { get; set; }
+            public string BgdH { get; set; }
+            public string Seqno { get; set; }
+            public string BgdT { get; set; }
+            public string XzMaxBgdH { get; set; }
+
+            /// <summary>
+            /// 序列化为查询请求的 JSON 报文
+            /// </summary>
+            public string serializeToJSON()
+            {
+                return SerializeObject(this);
+            }
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using IXTATIX.Client.Service;
 using IXTATIX.Client.PopupWindow;
 using System.Windows.Forms;
 using System.Windows.Controls;
-using IXTATIX.Client.Bussiness;
 using System.Xml.Serialization;
 using System.Security.Policy;
 using System.Windows.Resources;

@@ -17,14 +17,11 @@ using System.Threading;
 using System.IO.Compression;
 using System.Data;
 using System.Timers;
-using System.Net.Json;
-using IXTATIX.Common;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Linq;
 using System.Windows.Interop;
 using IXTATIX.Client.Log;
 using System.Windows.Resources;
-using IXTATIX.Client.Tool;
 using System.Linq.Expressions;
 using System.Data.OleDb;
 using System.ComponentModel.Design;
@@ -71,7 +68,7 @@ namespace IXTATIX.Client
                 if (CODE.Equals(200.ToString()))
                 {
                     //写服务器，标记文件已导入
-                    BusinessDataBiz.SerialUploadBgdNo(TOAD_FrameworkInfomation.BGD_Up_Expand.CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, ep5BmtWObL);
+                    BusinessDataBiz.SerialUploadBgdNo((expand ?? TOAD_FrameworkInfomation.BGD_Up_Expand).CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, ep5BmtWObL);
                     List<String> strFileBgdNoList = new List<string>();
                     foreach (String strPath in strImportPath)
                     {
@@ -80,7 +77,7 @@ namespace IXTATIX.Client
                         string base64String = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(strPath));
                         strFileBgdNoList.Add(base64String);
                     }
-                    IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand.FILE = strFileBgdNoList;
+                    (expand ?? IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand).FILE = strFileBgdNoList;
                 }
                 bool isShowSuccBox = false;
                 // The success path runs outside a password check when the call is remote, or when
@@ -99,13 +96,13 @@ namespace IXTATIX.Client
                 }
                 if (!isShowSuccBox)
                 {
-                    ShowLog(string.Format("代理客户端MainWindow-自动升级组件开关：{0},{1}请求：{2}-该请求是否远程操作：{3}", IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsCheckState.ToString(), MSG, COMMAND, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsRemoteOperate.ToString()), LogLevel.Warn, false);
+                    Write(string.Format("代理客户端MainWindow-自动升级组件开关：{0},{1}请求：{2}-该请求是否远程操作：{3}", IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsCheckState.ToString(), MSG, COMMAND, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsRemoteOperate.ToString()), LogLevel.Warn, false);
                     // Returning here still runs the finally block, so the state flags are reset on
                     // this path too.
                     return;
                 }
 
-                ShowLog("正在启动报关单上传关务系统", LogLevel.Info, false);
+                Write("正在启动报关单上传关务系统", LogLevel.Info, false);
                 BgdUpWebService service = new BgdUpWebService();
                 JObject jsonObject = new JObject();
                 if (expand == null)//正常报关单功能，评估报关单导入功能
@@ -169,8 +166,8 @@ namespace IXTATIX.Client
                             //批量报关单-原有：成功导入N笔记录提示信息
                             if (importCount > 0)
                             {
-                                ShowLog(string.Format("成功导入{0}笔记录，未导入{1}笔记录", importCount.ToString(), newCount.ToString()), LogLevel.Info, false);
-                                SendLogInfo(string.Format("成功导入{0}笔记录，未导入{1}笔记录", importCount.ToString(), newCount.ToString()), Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                Write(string.Format("成功导入{0}笔记录，未导入{1}笔记录", importCount.ToString(), newCount.ToString()), LogLevel.Info, false);
+                                Write(string.Format("成功导入{0}笔记录，未导入{1}笔记录", importCount.ToString(), newCount.ToString()), Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                             }
 
                         }
@@ -178,8 +175,8 @@ namespace IXTATIX.Client
                         {
                             if (importCount > 0)
                             {
-                                ShowLog("" + jsonObject["SERR_MSG"].ToString(), LogLevel.Info, false);
-                                SendLogInfo("" + jsonObject["SERR_MSG"].ToString(), Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                Write("" + jsonObject["SERR_MSG"].ToString(), LogLevel.Info, false);
+                                Write("" + jsonObject["SERR_MSG"].ToString(), Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                             }
                         }
                     }
@@ -189,8 +186,8 @@ namespace IXTATIX.Client
                     //KO，提示错误信息
                     if (importCount > 0)
                     {
-                        ShowLog("" + status.RTN_MSG, LogLevel.Info, false);
-                        SendLogInfo("" + status.RTN_MSG, Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                        Write("" + status.RTN_MSG, LogLevel.Info, false);
+                        Write("" + status.RTN_MSG, Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     }
                 }
             }
@@ -199,8 +196,8 @@ namespace IXTATIX.Client
                 //KO，提示错误信息
                 if (importCount > 0)
                 {
-                    ShowLog("网页获取报关单失败", LogLevel.Info, false);
-                    SendLogInfo("网页获取报关单失败", Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write("网页获取报关单失败", LogLevel.Info, false);
+                    Write("网页获取报关单失败", Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 }
                 IXTATIX.Client.Log.Logger.Writer.Error(ex.ToString());
                 MakeSuggestion.ShowErrorReporter("网页获取报关单失败");
@@ -230,6 +227,7 @@ namespace IXTATIX.Client
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD = string.Empty;
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsCheckState = false;
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsRemoteOperate = false;
+                IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsQuerying = false;
                 if (!string.IsNullOrEmpty(MSG))
                 {
                     //如果状态不属于如下状态，即是返回客户端动作，则将远程调用锁定转为空闲，否则，是返回操作动作状态，则保留远程调用锁定状态
@@ -258,9 +256,9 @@ namespace IXTATIX.Client
                 IniFile ini = new IniFile();
                 // The component hash is written upper-case under the system section of the ini
                 // file.
-                ini.WriteString(TOAD_FrameworkInfomation.SystemCode, "HnKakFileMd5", ConfigInfo.AutoVerCode.ToUpper(), TOAD_FrameworkInfomation.IniFilePath);
+                ini.IniWriteValue(TOAD_FrameworkInfomation.SystemCode, "HnKakFileMd5", ConfigInfo.AutoVerCode.ToUpper(), TOAD_FrameworkInfomation.IniFilePath);
 
-                SendLogInfo("成功升级报关单组件", Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                Write("成功升级报关单组件", Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
 
             }
             catch (Exception ex)
@@ -278,32 +276,32 @@ namespace IXTATIX.Client
             {
                 //若存在定时器，则关闭
                 TimerStop();
-                // A button press with no interval and a start time already passed runs the upgrade
-                // once, about one second later.
-                if (isBtn && ConfigInfo.AutoDownCheckInterval == 0 && DateTime.Now > ConfigInfo.AutoDownTime)
+                // A button press with no download hour on a download day runs the download once,
+                // about one second later.
+                if (isBtn && ConfigInfo.TimeIndex == 0 && IsStartDownBgd(DateTime.Now, ConfigInfo.DateIndex))
                 {
                     //初始化定时器，1秒后执行一次升级
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer = new System.Timers.Timer();
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Interval = 1000;
-                    IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(BGD_Up_Timer_Elapsed);
+                    IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(BgdUpTimer_Elapsed);
                     //开始计时
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Enabled = true;
                     return;
                 }
 
                 // An interval of zero or less means no scheduled upgrade.
-                if (ConfigInfo.AutoDownCheckInterval <= 0)
+                if (ConfigInfo.TimeIndex <= 0)
                 {
                     TimerStop();
                     return;
                 }
 
-                DateTime tNext = GetNextAutoDownTime(DateTime.Now, ConfigInfo.AutoDownTime, ConfigInfo.AutoDownCheckInterval);
+                DateTime tNext = GetNextAutoDownTime(DateTime.Now, ConfigInfo.DateIndex, ConfigInfo.TimeIndex);
 
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer = new System.Timers.Timer();//初始化定时器
                 //设置报关单自动升级定时器的时间间隔,毫秒
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Interval = (tNext - DateTime.Now).TotalMilliseconds;
-                IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(BGD_Up_Timer_Elapsed);
+                IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(BgdUpTimer_Elapsed);
                 //开始计时
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Timer.Enabled = true;
             }
@@ -499,7 +497,7 @@ namespace IXTATIX.Client
         {
             try
             {
-                MakeSuggestion makeSuggest = new MakeSuggestion();
+                MakeSuggestion makeSuggest = new MakeSuggestion("上传日志");
                 // Opened as a log upload, not an error report. Owner keeps the dialog over this
                 // window and modal to it.
                 makeSuggest.IsReport = false;
@@ -528,7 +526,7 @@ namespace IXTATIX.Client
                 PWDUp = false;
                 // The configured password must be exactly 8 characters. Anything else counts as
                 // not configured.
-                if (ConfigInfo.HnPWD.ToString().Length != 8)
+                if (ConfigInfo.KakPWD.ToString().Length != 8)
                 {
                     ErrMsg_Kak = "报关单服务器口令不能为空,请联系管理员进行配置";
                     ErrMsg_Kak_Visibility = Visibility.Visible;
@@ -550,7 +548,7 @@ namespace IXTATIX.Client
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
                 // The password is copied into shared state for SubCheck. The finally block of
                 // HnBGD_UP clears it again.
-                IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD = ConfigInfo.HnPWD.ToString();
+                IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD = ConfigInfo.KakPWD.ToString();
                 Check();
             }
             catch (Exception ex)

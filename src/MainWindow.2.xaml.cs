@@ -9,7 +9,6 @@ using System.Timers;
 using IXTATIX.Client.Common;
 using System.Collections.ObjectModel;
 using IXTATIX.Client.Log;
-using WsWebConfig = IXTATIX.DataAccess.Common.WsWebConfig;
 using System.Threading;
 using System.ComponentModel;
 using System.Web;
@@ -25,7 +24,7 @@ namespace IXTATIX.Client
 
         private bool IsBackDoor = true;
         private MainButton selectedButton;
-        private System.Windows.Forms.NotifyIcon notifyIcon = null;
+        private System.Windows.Forms.NotifyIcon BokB3bV36B = null;
         private string ExePath = string.Empty;
         private string appFullName = string.Empty;
         private System.Timers.Timer t;
@@ -100,7 +99,7 @@ namespace IXTATIX.Client
         private ObservableCollection<DisPlayLogData> logDetailData;
         private bool isBusy;
         private bool isFirstLoad = true;
-        private ConfigEntity configEntity = new ConfigEntity();
+        private ConfigEntity sL4KAUZtea = new ConfigEntity();
         private Visibility panel1Visibility;
         private Visibility panel2Visibility = Visibility.Collapsed;
         private Visibility panel3Visibility = Visibility.Collapsed;
@@ -162,7 +161,7 @@ namespace IXTATIX.Client
             this.DataContext = this;
             this.InitializeMainWindow();
             this.SourceInitialized += new EventHandler(MainWindow_SourceInitialized);
-            this.Closing += new CancelEventHandler(MainWindow_Closing);
+            this.Closing += new CancelEventHandler(Window_Closing);
             this.IsFunctionEnable = true;
             // Start date defaults to the first day of the current month, e.g. on 18 March 2024 it
             // becomes 1 March 2024; EDate keeps the moment of construction.
@@ -207,9 +206,7 @@ namespace IXTATIX.Client
             set
             {
                 cmbcpcodeVisibal = value;
-                // The notification uses the field name in lower case rather than the property
-                // name, so a binding to CmbcpcodeVisibal is not refreshed by this setter.
-                this.OnPropertyChanged("cmbcpcodeVisibal");
+                this.OnPropertyChanged("CmbcpcodeVisibal");
             }
         }
 
@@ -227,7 +224,7 @@ namespace IXTATIX.Client
             }
             // The hook can only be attached once SourceInitialized has given the window a native
             // handle, which is why it is done here and not in the constructor.
-            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(WndProc));
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(HwndMessagePInvoke3));
         }
 
         public bool PWDUp

@@ -66,7 +66,7 @@ namespace IXTATIX.Client
             }
             catch (Exception exception)
             {
-                ((Logger)TOAD_FrameworkInfomation.SFRQzmsgrp).EMvP1fBrSk(exception.ToString());
+                WriteErrorLog(GetLogWriter(), exception.ToString());
             }
         }
 
@@ -82,7 +82,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OpenLink_Click(object sender, RoutedEventArgs e)
         {
-            JosKu4qEqZhw2hJFzJP.NMKWsNuh10yJJE(JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6136));
+            StartProcess((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6136));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -96,7 +96,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             this.ErrMsg_Date_Visibility = Visibility.Collapsed;
             // Keeps the current password so that Cancel can put it back.
-            this.mtUBJ8J9i4 = this.ConfigInfo.kaPwd;
+            this.mtUBJ8J9i4 = this.ConfigInfo.KakPWD;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,7 +108,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Visibility = Visibility.Collapsed;
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             // Restores the value saved when editing began and drops any unsaved edit.
-            this.ConfigInfo.kaPwd = this.mtUBJ8J9i4;
+            this.ConfigInfo.KakPWD = this.mtUBJ8J9i4;
             this.PWDUp = false;
         }
 
@@ -135,7 +135,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OtherLink_Click(object sender, RoutedEventArgs e)
         {
-            JosKu4qEqZhw2hJFzJP.NMKWsNuh10yJJE(JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(7332));
+            StartProcess((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(7332));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -179,9 +179,9 @@ namespace IXTATIX.Client
                 base.Hide();
                 base.ShowInTaskbar = false;
                 this.LogDetailData = new ObservableCollection<DisPlayLogData>();
-                this.LogData = ((Logger)TOAD_FrameworkInfomation.SFRQzmsgrp).ReadLog();
+                this.LogData = GetLogWriter().ReadLog();
                 // A null or empty log list shows the first-log display instead.
-                if ((this.sA1KPtUGY2 == null) || (this.sA1KPtUGY2.Count == 0))
+                if ((this.logData == null) || (this.logData.Count == 0))
                 {
                     this.FirstBgdlogDisplay = Visibility.Visible;
                 }
@@ -196,7 +196,7 @@ namespace IXTATIX.Client
             }
             catch (Exception exception)
             {
-                ((Logger)TOAD_FrameworkInfomation.SFRQzmsgrp).EMvP1fBrSk(exception.ToString());
+                WriteErrorLog(GetLogWriter(), exception.ToString());
             }
         }
 
@@ -205,6 +205,7 @@ namespace IXTATIX.Client
         private void RestartTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             TOAD_FrameworkInfomation.FlagIsUpdate = false;
+            CheckNeedUpdate();
             int tickCount = Environment.TickCount;
             // Environment.TickCount is a signed count of milliseconds since boot. It turns
             // negative after about 24.9 days of uptime (2^31 ms), and that is when this path
@@ -280,12 +281,12 @@ namespace IXTATIX.Client
                 {
                     return;
                 }
-                this.Pk6B0Vnp73();
+                this.TimerStop();
                 now = DateTime.Now;
                 file = new IniFile();
                 // The window starts KaiSyb + 1 days back. With KaiSyb = 3 and now on the 10th, it
                 // runs from the 6th to now.
-                beginDate = now.AddDays((double)(-(this.ConfigInfo.KaiSyb + 1)));
+                beginDate = now.AddDays((double)(-(this.ConfigInfo.DaysIndex + 1)));
                 endDate = now;
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.ClientId = TOAD_FrameworkInfomation.ClientId;
@@ -299,32 +300,32 @@ namespace IXTATIX.Client
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
-                    this.Pk6B0Vnp73();
-                    this.hdpB6JoCtZ();
-                    this.q5VBC6PQdI();
+                    this.TimerStop();
+                    this.StopKak_Check_AutoBefore_Timer();
+                    this.StopKak_Check_BeforeHour_Timer();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultCode = 300.ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultMessage = TOAD_RemoteResult.客户端无此功能.ToString();
-                    this.ConfigInfo.IsAutoDownload = false;
-                    this.AutoDownHeader = (string)(this.ConfigInfo.IsAutoDownload ? JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9262) : JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(8892));
-                    file.IniWriteValue((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9286), EncryptHelper.Encrypt((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9306)), TOAD_FrameworkInfomation.IniFilePath);
-                    this.k0tBgE9NW4(new List<string>(), null);
+                    this.ConfigInfo.AutoDown = false;
+                    this.AutoDownHeader = (string)(this.ConfigInfo.AutoDown ? JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9262) : JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(8892));
+                    file.IniWriteValue((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9286), EncodeBase64((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9306)), TOAD_FrameworkInfomation.IniFilePath);
+                    this.HnBGD_UP(new List<string>(), null);
                     return;
                 }
                 // An empty decrypted port card password gives code 307. The same shutdown of auto
                 // download follows as in the branch above.
-                if (string.IsNullOrEmpty(EncryptHelper.Decrypt((string)file.OVBNrmY9bG2VHj0NElE((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
+                if (string.IsNullOrEmpty(DecodeBase64((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultCode = 307.ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultMessage = TOAD_RemoteResult.口岸卡密码为空.ToString();
-                    this.Pk6B0Vnp73();
-                    this.hdpB6JoCtZ();
-                    this.q5VBC6PQdI();
-                    this.ConfigInfo.IsAutoDownload = false;
-                    this.AutoDownHeader = (string)(this.ConfigInfo.IsAutoDownload ? JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9262) : JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(8892));
-                    file.IniWriteValue((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9286), EncryptHelper.Encrypt((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9306)), TOAD_FrameworkInfomation.IniFilePath);
-                    this.k0tBgE9NW4(new List<string>(), null);
+                    this.TimerStop();
+                    this.StopKak_Check_AutoBefore_Timer();
+                    this.StopKak_Check_BeforeHour_Timer();
+                    this.ConfigInfo.AutoDown = false;
+                    this.AutoDownHeader = (string)(this.ConfigInfo.AutoDown ? JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9262) : JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(8892));
+                    file.IniWriteValue((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9286), EncodeBase64((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(9306)), TOAD_FrameworkInfomation.IniFilePath);
+                    this.HnBGD_UP(new List<string>(), null);
                     return;
                 }
                 // Blocks this timer thread in 5000 ms steps until no other operation holds
@@ -333,8 +334,8 @@ namespace IXTATIX.Client
                 {
                     System.Threading.Thread.Sleep(0x1388);
                 }
-                this.yZtQ2hokSI(TOAD_FrameworkInfomation.Log_Split, Common.LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                this.yZtQ2hokSI((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6416), Common.LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                this.Write(TOAD_FrameworkInfomation.Log_Split, Common.LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                this.Write((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6416), Common.LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // IsInFlag and the disabled tabs mark this download as running. The catch clears
                 // IsInFlag if starting the download throws.
@@ -342,12 +343,12 @@ namespace IXTATIX.Client
                 this.TabControlEnable = false;
                 // The password is read from the ini file again here, since the check above did not
                 // keep it.
-                TOAD_FrameworkInfomation.KakPWD = EncryptHelper.Decrypt((string)file.OVBNrmY9bG2VHj0NElE((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
-                this.bUNBB9Iafg(beginDate, endDate, Common.ActionCommand.LocalBGDDownload, false);
+                TOAD_FrameworkInfomation.KakPWD = DecodeBase64((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
+                this.DownloadBGD(beginDate, endDate, Common.ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception exception)
             {
-                ((Logger)TOAD_FrameworkInfomation.SFRQzmsgrp).EMvP1fBrSk(exception.ToString());
+                WriteErrorLog(GetLogWriter(), exception.ToString());
                 // Clears the busy state so later timer ticks and the restart check are not left
                 // waiting forever.
                 IsInFlag = false;

@@ -15,14 +15,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
-using IXTATIX.Client.Bll;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.Log;
 using IXTATIX.Client.Service;
-using IXTATIX.Client.Tax;
-using IXTATIX.Client.Tools;
-using IXTATIX.Client.Dll.Common;
 using System.Text;
 using System.Data;
 using DataTable = System.Data.DataTable;
@@ -85,7 +81,7 @@ namespace IXTATIX.Client
         private void CopyLink_Click(object sender, EventArgs e)
         {
             System.Windows.Clipboard.SetText(this.hyperlink0.NavigateUri.ToString());
-            EY_MessageBox.MessageBoxShow("复制成功!", MessageBoxButton.OK);
+            ShowMessage("复制成功!", MessageBoxButton.OK);
         }
 
         private void SearchBtn_Click(object sender, RoutedEventArgs e)
@@ -99,7 +95,7 @@ namespace IXTATIX.Client
                 // locked.
                 if (TOAD_FrameworkInfomation.IsQuerying || !TabControlEnable)
                 {
-                    EY_MessageBox.MessageBoxShow(this, "", MessageBoxButton.OK);
+                    ShowOwnedMessage(this, "", MessageBoxButton.OK);
                     return;
                 }
                 // From here on, every early return must reset IsQuerying and TabControlEnable, or
@@ -126,13 +122,13 @@ namespace IXTATIX.Client
                 }
                 ErrMsg_Date_Visibility = Visibility.Collapsed;
 
-                LogWrite(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                LogWrite("调用查询", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                Write(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                Write("调用查询", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
 
                 // Without a saved user name the query stops before any download state is created.
-                if (string.IsNullOrEmpty(ConfigInfo.KakUserName))
+                if (string.IsNullOrEmpty(ConfigInfo.UserName))
                 {
-                    LogWrite("", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write("", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     TOAD_FrameworkInfomation.IsQuerying = false;
                     TabControlEnable = true;
                     this.DownLoading = Visibility.Collapsed;
@@ -140,13 +136,13 @@ namespace IXTATIX.Client
                 }
 
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
-                TOAD_FrameworkInfomation.BGD_Up_Expand.Sequence = TOAD_Function.GetSequence();
+                TOAD_FrameworkInfomation.BGD_Up_Expand.Sequence = Guid.NewGuid().ToString("N");
                 TOAD_FrameworkInfomation.BGD_Up_Expand.FrmName = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Message = "";
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // The password is read from the INI file again on every search, so edits to the
                 // file take effect without a restart.
-                TOAD_FrameworkInfomation.KakPWD = Secret.UCode2String(new IniFile().IniReadValue("TGS", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = DecodeBase64(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
 
                 if (IsByBgdNo)
                 {
@@ -165,7 +161,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                LogHandler.ErrorLog(WriteFileLog.GetMethodName(), ex.ToString());
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString());
             }
         }
         /// <summary>
@@ -184,19 +180,19 @@ namespace IXTATIX.Client
                 // The fail list is a new list built from the current chunks, so later changes to
                 // AxrBUCfRYR do not change it.
                 THREAD_ThreadWork.QueryFailList = new List<Dictionary<string, string>>(AxrBUCfRYR);
-                Log4jeo.DefaultLogger.WARN(" 111");
+                Logger.Writer.Warn(" 111");
                 THREAD_ThreadWork.nCurrentRecordQuery = AxrBUCfRYR.Count;
-                Log4jeo.DefaultLogger.WARN(" 2222");
+                Logger.Writer.Warn(" 2222");
                 THREAD_ThreadWork.totalcountGDan = Decimal.Parse(THREAD_ThreadWork.nCurrentRecordQuery.ToString());
-                Log4jeo.DefaultLogger.WARN(" 333");
+                Logger.Writer.Warn(" 333");
                 THREAD_ThreadWork.firshQuery = true;
-                Log4jeo.DefaultLogger.WARN(" 4444");
+                Logger.Writer.Warn(" 4444");
                 // Only the first chunk is passed here. If InitData logged an error and added
                 // nothing, the raw begin and end dates are used instead.
                 THREAD_ThreadWork.DownloadBGD(THREAD_ThreadWork.nCurrentRecordQuery > 0 ? AxrBUCfRYR[0]["RQ"] : begin.ToString("yyyy-MM-dd"),
                     THREAD_ThreadWork.nCurrentRecordQuery > 0 ? AxrBUCfRYR[0]["RQ1"] : end.ToString("yyyy-MM-dd"),
-                    BGD_Down_Query.GetActionCommand(BGD_Down_Query.LocalBGDDownload), otherCond);
-                Log4jeo.DefaultLogger.WARN(" 555");
+                    cmd, otherCond);
+                Logger.Writer.Warn(" 555");
             };
             System.Threading.Thread thread = new System.Threading.Thread(ts);
             // The worker runs in a single-threaded apartment so that COM or UI objects created on
@@ -223,7 +219,7 @@ namespace IXTATIX.Client
                 if (montCount == 0)
                 {
                     Dictionary<string, string> dic = new Dictionary<string, string>();
-                    dic[""] = "";
+                    dic["API_CODE"] = "1010-BGD-UPLOAD";
                     dic["RQ"] = beginTime.ToString("yyyy-MM-dd");
                     dic["RQ1"] = endTime.ToString("yyyy-MM-dd");
                     AxrBUCfRYR.Add(dic);
@@ -238,7 +234,7 @@ namespace IXTATIX.Client
                         // DaysInMonth accounts for leap years, so a February chunk ends on the
                         // 28th or 29th.
                         int day = DateTime.DaysInMonth(beginYear, beginMonth);
-                        dic[""] = "";
+                        dic["API_CODE"] = "1010-BGD-UPLOAD";
                         DateTime b_Begindate = new DateTime(beginYear, beginMonth, 1);
                         dic["RQ1"] = b_Begindate.AddDays(day - 1).ToString("yyyy-MM-dd");
                         AxrBUCfRYR.Add(dic);
@@ -259,7 +255,7 @@ namespace IXTATIX.Client
                     if (montCount == 0)
                     {
                         Dictionary<string, string> dic = new Dictionary<string, string>();
-                        dic[""] = "";
+                        dic["API_CODE"] = "1010-BGD-UPLOAD";
                         dic["RQ"] = CurrMon_Begin;
                         dic["RQ1"] = endTime.ToString("yyyy-MM-dd");
                         AxrBUCfRYR.Add(dic);
@@ -269,7 +265,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                LogHandler.ErrorLog(WriteFileLog.GetMethodName(), ex.ToString());
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString());
             }
         }
         public void cmd_login_new()
@@ -277,13 +273,13 @@ namespace IXTATIX.Client
             // Invoke is synchronous, so DoLogin finishes on the UI thread before the log line
             // below is written.
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(DoLogin), new object[0]);
-            LogWrite("开始请求登录信息", LogLevel.Info, false);
+            Write("开始请求登录信息", LogLevel.Info, false);
         }
         public void cmd_login()
         {
             try
             {
-                LogWrite("开始请求登录信息", LogLevel.Info, false);
+                Write("开始请求登录信息", LogLevel.Info, false);
 
                 string html;
 
@@ -306,21 +302,21 @@ namespace IXTATIX.Client
                 {
                     string pattern = "value=\"(.+?)\"";
 
-                    CPeKlsGopJ = new Regex(pattern + "logSig").Match(html).Groups["logSig"].Value;
-                    SsuKQ0txqP = new Regex(pattern + "nodeSessionId").Match(html).Groups["nodeSessionId"].Value;
-                    JFxKBpTSNS = new Regex(pattern + "jSessionID").Match(html).Groups["jSessionID"].Value;
+                    CPeKlsGopJ = new Regex(pattern + "logSig").Match(html).Groups[1].Value;
+                    SsuKQ0txqP = new Regex(pattern + "nodeSessionId").Match(html).Groups[1].Value;
+                    JFxKBpTSNS = new Regex(pattern + "jSessionID").Match(html).Groups[1].Value;
                 }
                 catch (Exception ex)
                 {
-                    LogHandler.ErrorLog(WriteFileLog.GetMethodName(), ex.ToString());
+                    CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString());
                 }
 
-                ShowBrowser(new WBReadCard(readCard));
+                InvokeReadCard(new WBReadCard(readCard));
             }
             catch (Exception ex)
             {
-                LogHandler.ErrorLog(WriteFileLog.GetMethodName(), ERR_CodeHandler.GetErrorInfo(ErrorCode.ER001.ToString(), "登录安全认证客户端信息失败:", ex.ToString()));
-                LogWrite("版本停止支持，无法请求登录信息", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER001.ToString(), "登录安全认证客户端信息失败:", ex.ToString()));
+                Write("版本停止支持，无法请求登录信息", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 MakeSuggestion.ShowErrorReporter("版本停止支持，无法请求登录信息");
 
                 // A cookie count of "0" records that no session was obtained.
@@ -360,7 +356,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                LogHandler.ErrorLog(WriteFileLog.GetMethodName(), ex.ToString());
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString());
             }
 
         }

@@ -90,7 +90,7 @@ namespace IXTATIX.Client
                 else
                 {
                     i = responseStr.IndexOf("')\"><font style=\"color: blue;text-decoration:underline\";id=\"imgUrl\">") + 1;
-                    if (i < 0)
+                    if (i < 1)
                     {
                         return false;
                     }
@@ -204,7 +204,7 @@ namespace IXTATIX.Client
             System.Windows.Forms.WebBrowser webBrowser;
             String url;
 
-            TOAD_Utilities.logger("构造parameters:", LogLevel.Info, false);
+            Write("构造parameters:", LogLevel.Info, false);
 
             {
 
@@ -216,7 +216,7 @@ namespace IXTATIX.Client
             url = (AppDomain.CurrentDomain.BaseDirectory + "/nfp/CJBCAIS.exe").Replace("{oldValue}", "{newValue}");
 
             // The handler is attached before Navigate so that the completion event is not missed.
-            webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(webBrowser_DocumentCompleted);
+            webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(webBrowser_KAK_DocumentCompleted);
 
             webBrowser.Navigate(url);
 

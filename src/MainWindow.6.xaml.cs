@@ -14,69 +14,69 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void webBrowser_KAK_DocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
         {
-            IkiwCiyNqenlb6SFD9c(S9rKKE8mtf);
+            ClearDictionary(S9rKKE8mtf);
             System.Windows.Forms.WebBrowser webBrowser_KAK = (System.Windows.Forms.WebBrowser)sender;
-            t0T1rxyneAwxrGTh9uA(webBrowser_KAK, true);
+            SetScriptErrorsSuppressed(webBrowser_KAK, true);
 
             #region 口岸卡远程请求处理
-            object kakResult = JvYtlmypsxYoRkoLsTx(vI4etkyOGjBcTkKLD6c(webBrowser_KAK), "setVal", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });//传参
+            object kakResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), "setVal", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });//传参
 
             // A null result ends the handler here. The branches below call kakResult.ToString()
             // and would throw on null.
             if (kakResult == null)
             {
-                VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                yZtQ2hokSI((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), kLr5B9WXvZ545tYJKls(ErrorCode.ER002.ToString(), eVv5vHWhh285mfQDS8r(9546)));
-                bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
-                GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
+                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER002.ToString(), eVv5vHWhh285mfQDS8r(9546)));
+                SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
+                SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
                 MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
-                fY3cWJqfK11I0uWVHhX(1000);
-                k0tBgE9NW4(new List<string>(), null);
+                SleepFor(1000);
+                HnBGD_UP(new List<string>(), null);
                 return;
             }
 
             // The order of these tests matters. The success test comes first. Both failure
             // branches that follow require the same first match, and the not-connected test is
             // tried before the password test.
-            if (rJUIq4yXf7UDvfnN1be(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3244)))
+            if (StringEquals(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3244)))
             {
                 #region 提取口岸卡信息
                 // The card fields are stored before the key request. They stay in S9rKKE8mtf even
                 // when that request fails.
                 S9rKKE8mtf["ns0:SPKAD1_CCAA_SYRQ"] = kakResult.ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_DTHCAN"] = Bkp1Iuyo3YT8KO6MWM2(vI4etkyOGjBcTkKLD6c(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_STHCAN"] = Bkp1Iuyo3YT8KO6MWM2(vI4etkyOGjBcTkKLD6c(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
+                S9rKKE8mtf["unknow field:CCAA_SYRQ_DTHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
+                S9rKKE8mtf["unknow field:CCAA_SYRQ_STHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
                 string userId;
-                S9rKKE8mtf["USERID"] = userId = Bkp1Iuyo3YT8KO6MWM2(vI4etkyOGjBcTkKLD6c(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
+                S9rKKE8mtf["USERID"] = userId = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
                 this.MIiK9d7wIB = userId;
                 #endregion
 
-                object keyResult = JvYtlmypsxYoRkoLsTx(vI4etkyOGjBcTkKLD6c(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
+                object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
                 // Each failure branch logs the error, writes "0" and a message under
                 // BGD_Up_Expand, shows the error reporter, waits 1000, then calls k0tBgE9NW4 with
                 // an empty list.
                 if (keyResult == null)
                 {
-                    VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    yZtQ2hokSI((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                    mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), kLr5B9WXvZ545tYJKls(ErrorCode.ER009.ToString(), eVv5vHWhh285mfQDS8r(9590)));
-                    bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
-                    GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
+                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER009.ToString(), eVv5vHWhh285mfQDS8r(9590)));
+                    SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
+                    SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
                     MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
-                    fY3cWJqfK11I0uWVHhX(1000);
-                    k0tBgE9NW4(new List<string>(), null);
+                    SleepFor(1000);
+                    HnBGD_UP(new List<string>(), null);
                 }
-                else if (JQAZFsycR9tWeoTC41I(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9618)))
+                else if (StringContains(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9618)))
                 {
-                    VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    yZtQ2hokSI((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                    mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), quLJRhyQ4EAMtGnyYU8(ErrorCode.ER010.ToString(), eVv5vHWhh285mfQDS8r(9444), bwsCNey72QbL65uyDKZ(eVv5vHWhh285mfQDS8r(9626), ubEeTNyDY0NbrmqGkXW(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9664), ""))));
-                    bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
-                    GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
+                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER010.ToString(), eVv5vHWhh285mfQDS8r(9444), ConcatTwo(eVv5vHWhh285mfQDS8r(9626), ReplaceString(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9664), ""))));
+                    SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
+                    SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
                     MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
-                    fY3cWJqfK11I0uWVHhX(1000);
-                    k0tBgE9NW4(new List<string>(), null);
+                    SleepFor(1000);
+                    HnBGD_UP(new List<string>(), null);
                 }
                 else
                 {
@@ -85,53 +85,53 @@ namespace IXTATIX.Client
                     Ng9KcuYEIQ = keyResult.ToString();
                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                     jXsBs4yqL5 = true;
-                    ayqpknq6ZDFmg8OJ7eZ(webBrowser_KAK);
+                    DisposeObject(webBrowser_KAK);
                 }
             }
-            else if (JQAZFsycR9tWeoTC41I(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3378))
-                && (JQAZFsycR9tWeoTC41I(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9674)) || JQAZFsycR9tWeoTC41I(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9696))))
+            else if (StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3378))
+                && (StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9674)) || StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9696))))
             {
                 //未连接口岸卡
-                VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
-                yZtQ2hokSI((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
+                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 // Here "304" is written instead of "0", and no error reporter is shown for a card
                 // that is not connected.
-                bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "304");
-                GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, TOAD_RemoteResult.未连接口岸卡.ToString());
-                fY3cWJqfK11I0uWVHhX(1000);
-                k0tBgE9NW4(new List<string>(), null);
+                SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "304");
+                SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, TOAD_RemoteResult.未连接口岸卡.ToString());
+                SleepFor(1000);
+                HnBGD_UP(new List<string>(), null);
             }
-            else if (JQAZFsycR9tWeoTC41I(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3378))
-                && JQAZFsycR9tWeoTC41I(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3428)))
+            else if (StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3378))
+                && StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3428)))
             {
                 //口岸卡密码错误
-                string checkErrMsg = (string)ubEeTNyDY0NbrmqGkXW(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
+                string checkErrMsg = (string)ReplaceString(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
 
                 // The message is also kept in CheckErrMsg so other code can read it after this
                 // handler returns.
                 TOAD_FrameworkInfomation.CheckErrMsg = checkErrMsg;
 
-                VZAQS4uJOb(checkErrMsg, LogLevel.Info, false);
-                yZtQ2hokSI(checkErrMsg, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(checkErrMsg, LogLevel.Info, false);
+                Write(checkErrMsg, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 // The code "306" marks this password case under BGD_Up_Expand.
-                bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "306");
-                GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, checkErrMsg);
-                fY3cWJqfK11I0uWVHhX(1000);
-                k0tBgE9NW4(new List<string>(), null);
+                SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "306");
+                SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, checkErrMsg);
+                SleepFor(1000);
+                HnBGD_UP(new List<string>(), null);
                 // KAKState is set only after the user-facing steps have run, and only in this
                 // branch and the success branch.
                 TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.口岸卡密码错误次数;
             }
             else
             {
-                yZtQ2hokSI((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
-                mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), quLJRhyQ4EAMtGnyYU8(ErrorCode.ER003.ToString(), eVv5vHWhh285mfQDS8r(9444), kakResult.ToString()));
-                bamt6oqEKTAiy1LLku7(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
-                GGwaO6q8CkgFJc7pwTM(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
+                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER003.ToString(), eVv5vHWhh285mfQDS8r(9444), kakResult.ToString()));
+                SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
+                SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
                 MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
-                fY3cWJqfK11I0uWVHhX(1000);
-                k0tBgE9NW4(new List<string>(), null);
+                SleepFor(1000);
+                HnBGD_UP(new List<string>(), null);
             }
             #endregion
         }
@@ -141,17 +141,17 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void doCmd()
         {
-            VZAQS4uJOb((string)eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
+            Write((string)eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
             try
             {
-                DateTime oldtime = mguxgqW4XTOKeHPXdYK();
+                DateTime oldtime = DateTime.Now;
 
                 gelB2gIql4 = new List<string>();
                 ep5BmtWObL = new List<string>();
                 // With more than one queued request the flag is set and remote download
                 // notification is turned off. With exactly one request the flag is cleared and the
                 // notification setting is left as it was.
-                if (Sg4e1dyRZ9jHN2yHFtZ(AxrBUCfRYR) > 1)
+                if (GetListCount(AxrBUCfRYR) > 1)
                 {
                     BDgBtbmahU = true;
                     TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
@@ -164,20 +164,20 @@ namespace IXTATIX.Client
                 // The queue count is rechecked on every pass, and the first entry is always the
                 // one handled. An exception inside the body breaks out of the loop, so the
                 // remaining entries are not attempted in this call.
-                while (Sg4e1dyRZ9jHN2yHFtZ(AxrBUCfRYR) > 0)
+                while (GetListCount(AxrBUCfRYR) > 0)
                 {
                     // 防止第一次上传报关单的之间与第二次上传报关单之间间隔时间过短导致上传失败
-                    if ((oldtime.Minute * 60 + oldtime.Second + 3) < (mguxgqW4XTOKeHPXdYK().Minute * 60 + mguxgqW4XTOKeHPXdYK().Second))
+                    if ((oldtime.Minute * 60 + oldtime.Second + 3) < (DateTime.Now.Minute * 60 + DateTime.Now.Second))
                     {
-                        oldtime = mguxgqW4XTOKeHPXdYK();
+                        oldtime = DateTime.Now;
                     }
 
                     try
                     {
                         Dictionary<string, string> apiPara = AxrBUCfRYR[0];
-                        // Only entries whose API_CODE matches the upload code are processed. Every
-                        // other entry goes to the call below together with the whole queue.
-                        if (rJUIq4yXf7UDvfnN1be(apiPara["API_CODE"], "1010-BGD-UPLOAD"))
+                        // Only entries whose API_CODE matches the upload code are processed. Any
+                        // other entry clears the whole queue.
+                        if (StringEquals(apiPara["API_CODE"], "1010-BGD-UPLOAD"))
                         {
                             //上传
                             cmd_downloadReportsByXml_New(ref apiPara, 1);
@@ -185,30 +185,31 @@ namespace IXTATIX.Client
                         }
                         else
                         {
-                            dAa5eUylVDOpJNcjmOs(AxrBUCfRYR);
+                            ClearRows(AxrBUCfRYR);
                         }
                     }
                     catch (Exception ex)
                     { 
-                        mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), ex.ToString()); 
+                        CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString()); 
                         break;
                     }
                 }
             }
             catch (Exception ex) 
             { 
-                mZ3SI3qAg3efDts5J5k(Uif6mpqkB4qjDSi0JOU(), ex.ToString()); 
+                CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString()); 
             }
             finally
             {
                 // This runs on every exit, including the break and the outer catch. The queue call
                 // and the UI reset below therefore happen whether or not the requests succeeded.
-                dAa5eUylVDOpJNcjmOs(AxrBUCfRYR);
+                ClearRows(AxrBUCfRYR);
 
                 // These lines restore the remote-operation flag, the tab control and the download
                 // indicator, so the window is usable again after any outcome.
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
-                jnSffpqReMAa7oZXyJI(false);
+                TOAD_FrameworkInfomation.IsQuerying = false;
+                SetRemoteOperating(false);
                 TabControlEnable = true;
                 DownLoading = Visibility.Collapsed;
             }

@@ -7,7 +7,7 @@ namespace IXTATIX.Client
 	using System.Windows.Forms;
 	using MahApps.Metro.Controls;
 	using IXTATIX.Client.Common;
-	using IXTATIX.Client.Common.Log4Net;
+	using IXTATIX.Client.Log;
 	using System.Threading;
 	using System.Text;
 	using System.Text.RegularExpressions;
@@ -44,13 +44,13 @@ namespace IXTATIX.Client
 				}
 				catch (Exception regexEx)
 				{
-					TraceUtil.Error(regexEx.Message);
+					Logger.Writer.Error(regexEx.Message);
 				}
 				Dispatcher.Invoke(new WBReadCard(ReadCard));
 			}
 			catch (Exception ex)
 			{
-                TraceUtil.Error(ErrorCode.ER005.ToString() + " " + ex.Message);
+                Logger.Writer.Error(ErrorCode.ER005.ToString() + " " + ex.Message);
                 SetKakState("登录卡认证失败");
                 MakeSuggestion.ShowErrorReporter("登录卡认证失败");
             }
@@ -97,7 +97,7 @@ namespace IXTATIX.Client
 				else
 				{
 					startIndex = Html2.IndexOf("='") + 1;
-					if (startIndex < 0)
+					if (startIndex < 1)
 					{
 						return false;
 					}
@@ -162,8 +162,8 @@ namespace IXTATIX.Client
 			var UUID = c.Document.InvokeScript("getAQInfo", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });
 			if (UUID == null)
 			{
-				TraceUtil.Error(ErrorCode.ER006 + "页面错误");
-				TraceUtil.Error("登录卡认证失败");
+				Logger.Writer.Error(ErrorCode.ER006 + "页面错误");
+				Logger.Writer.Error("登录卡认证失败");
 				SetKakState("登录卡认证失败");
 				MakeSuggestion.ShowErrorReporter("登录卡认证失败");
 				Thread.Sleep(1000);
@@ -174,8 +174,8 @@ namespace IXTATIX.Client
 			{
 				if (!UUID.ToString().StartsWith("error"))
 				{
-					TraceUtil.Error(ErrorCode.ER008 + " " + UUID.ToString());
-					TraceUtil.Error("登录卡认证失败");
+					Logger.Writer.Error(ErrorCode.ER008 + " " + UUID.ToString());
+					Logger.Writer.Error("登录卡认证失败");
 					SetKakState("登录卡认证失败");
 					MakeSuggestion.ShowErrorReporter("登录卡认证失败");
 					Thread.Sleep(1000);
@@ -191,8 +191,8 @@ namespace IXTATIX.Client
 
 				if (!UUID.ToString().StartsWith("error:"))
 				{
-					TraceUtil.Error(ErrorCode.ER007 + " " + UUID.ToString());
-					TraceUtil.Error("登录卡认证失败");
+					Logger.Writer.Error(ErrorCode.ER007 + " " + UUID.ToString());
+					Logger.Writer.Error("登录卡认证失败");
 					SetKakState("登录卡认证失败");
 					MakeSuggestion.ShowErrorReporter("登录卡认证失败");
 					Thread.Sleep(1000);
@@ -213,8 +213,8 @@ namespace IXTATIX.Client
 			var result = c.Document.InvokeScript("taxctrlCode", new string[] { TOAD_FrameworkInfomation.KakPWD, "" });
 			if (result == null)
 			{
-				TraceUtil.Error(ErrorCode.ER012 + "js错误");
-				TraceUtil.Error("登录卡认证失败");
+				Logger.Writer.Error(ErrorCode.ER012 + "js错误");
+				Logger.Writer.Error("登录卡认证失败");
 				SetKakState("登录卡认证失败");
 				MakeSuggestion.ShowErrorReporter("登录卡认证失败");
 				Thread.Sleep(1000);
@@ -223,8 +223,8 @@ namespace IXTATIX.Client
 
 			if (result.ToString().StartsWith("error"))
 			{
-				TraceUtil.Error(ErrorCode.ER013 + " " + string.Format("发送请求:{0}", result.ToString().Replace("error:", "")));
-				TraceUtil.Error("登录卡认证失败");
+				Logger.Writer.Error(ErrorCode.ER013 + " " + string.Format("发送请求:{0}", result.ToString().Replace("error:", "")));
+				Logger.Writer.Error("登录卡认证失败");
 				SetKakState("登录卡认证失败");
 				MakeSuggestion.ShowErrorReporter("登录卡认证失败");
 				Thread.Sleep(1000);

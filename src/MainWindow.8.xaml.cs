@@ -10,8 +10,8 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Interop;
 
-using IXTATIX.Client.BLL;
 using IXTATIX.Client.Common;
+using IXTATIX.Client.Log;
 using MahApps.Metro.Controls;
 using System.Web.Services.Protocols;
 using System.ServiceModel;
@@ -74,7 +74,7 @@ namespace IXTATIX.Client
             {
                 // Any failure during key parsing or decryption is logged in full, but the user
                 // only sees the tampered-file message.
-                LogHelper.WriteLog(ConfigHelper.GetLogAbsolutePath(), ex.ToString());
+                Logger.Writer.Error(ex.ToString());
                 ShowMessageBox("您导入的报文内容已被篡改或不是申报报文，请检查报文内容!");
                 return false;
             }
@@ -89,8 +89,8 @@ namespace IXTATIX.Client
             ErrMsg_Kak = string.Empty;
             ErrMsg_Kak_Visibility = Visibility.Collapsed;
 
-            // The configured software name must be exactly 8 characters long.
-            if (ConfigInfo.SYS_SoftName.Length != 8)
+            // The configured port-card password must be exactly 8 characters long.
+            if (ConfigInfo.KakPWD.Length != 8)
             {
                 ErrMsg_Kak = "";
                 ErrMsg_Kak_Visibility = Visibility.Visible;
@@ -169,7 +169,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog(ConfigHelper.GetLogAbsolutePath(), ex.ToString());
+                Logger.Writer.Error(ex.ToString());
                 IsProgressEnabled = false;
                 this.ConnectStatus = ConnectStatus.None;
                 try

@@ -5,8 +5,8 @@ using System.Windows.Threading;
 
 using System.Windows.Forms;
 using System.ComponentModel;
-using IXTATIX.Client.Utils;
 using IXTATIX.Client.Common;
+using IXTATIX.Client.Log;
 using IXTATIX.Client.Service;
 using MessageBox = System.Windows.MessageBox;
 using Point = System.Windows.Point;
@@ -107,7 +107,7 @@ namespace IXTATIX.Client
                     if (BWWBOaPiyE.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") || BWWBOaPiyE.Url.ToString().Contains("hdsecMail"))
                     {
                         dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
-                        LogInfo("已处理页面中的密保信息", Common.LogLevel.Info);
+                        Write("已处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                         jXsBs4yqL5 = true;
                     }
@@ -126,7 +126,7 @@ namespace IXTATIX.Client
                             login_ok.InvokeMember("Click");
                         }
 
-                        LogInfo("正在处理页面中的密保信息", Common.LogLevel.Info);
+                        Write("正在处理页面中的密保信息", Common.LogLevel.Info);
 
                         begin = DateTime.Now;
 
@@ -142,9 +142,9 @@ namespace IXTATIX.Client
                                 // after the password was submitted. That message is recorded as
                                 // the error and the method stops with a failed state.
                                 alertText = BWWBOaPiyE.AlertText;
-                                if (ValidationHelper.IsNotEmpty(alertText))
+                                if (!IsEmpty(alertText))
                                 {
-                                    LogInfo(alertText, Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                    Write(alertText, Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                                     Expand alertExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
                                     int alertTmp = 0;
                                     alertExpand.VERSION = alertTmp.ToString();
@@ -159,7 +159,7 @@ namespace IXTATIX.Client
                                 TimeSpan useTime = DateTime.Now.Subtract(begin);
                                 if (useTime.Minutes == 2)
                                 {
-                                    LogInfo("验证超时，请重新验证", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                    Write("验证超时，请重新验证", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                                     Expand timeoutExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
                                     int timeoutTmp = 0;
                                     timeoutExpand.VERSION = timeoutTmp.ToString();
@@ -175,8 +175,8 @@ namespace IXTATIX.Client
                             }
                             catch (Exception ee)
                             {
-                                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
+                                Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                Logger.Writer.Error(ee.ToString());
                                 Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
                                 int tmp = 0;
                                 expand.VERSION = tmp.ToString();
@@ -192,7 +192,7 @@ namespace IXTATIX.Client
 
                         //密保完成
                         dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
-                        LogInfo("正在处理页面中的密保信息", Common.LogLevel.Info);
+                        Write("正在处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                         jXsBs4yqL5 = true;
                     }
@@ -201,9 +201,9 @@ namespace IXTATIX.Client
             }
             catch (Exception ee)
             {
-                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
-                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, WindowLogUtil.GetTraceLogString(IXTATIX.Client.Common.ErrorCode.ER001.ToString(), string.Concat(this.GetType()).Split('.')[this.GetType().ToString().Split('.').Length - 1], ee));
-                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                Logger.Writer.Error(ee.ToString());
+                Logger.Writer.Error(ERR_CodeHandler.GetErrorInfo(IXTATIX.Client.Common.ErrorCode.ER001.ToString(), string.Concat(this.GetType()).Split('.')[this.GetType().ToString().Split('.').Length - 1], ee.ToString()));
+                Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                 MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
                 Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
                 int tmp = 0;
@@ -238,13 +238,13 @@ namespace IXTATIX.Client
             }
             catch (Exception ee)
             {
-                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, ee.ToString());
+                Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                Logger.Writer.Error(ee.ToString());
 
                 TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证过程中发生异常,请按F12截图上报";
                 MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
-                InitialCodeName(AxrBUCfRYR);
+                ClearRows(AxrBUCfRYR);
             }
 
         }
@@ -262,7 +262,7 @@ namespace IXTATIX.Client
 
             if (jXsBs4yqL5)
             {
-                ShowInfo("验证成功");
+                ShowInfoMessage("验证成功");
                 WaitImg = false;
                 login_B(false);
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.NavgationAlert = false;
@@ -274,11 +274,11 @@ namespace IXTATIX.Client
             {
                 // The failure branch pauses for one second before it reports the error.
                 System.Threading.Thread.Sleep(1000);
-                LogInfo("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Info);
-                LogContext.GetInstance.WritePipe(WindowLogUtil.LogFileName, "服务器上存在数据，正在等待下载。");
+                Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Info);
+                Logger.Writer.Error("服务器上存在数据，正在等待下载。");
 
                 // Falls back to the fixed text when BGD_Up_Expand is null or its Login is empty.
-                if (IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand == null || !ValidationHelper.IsNotEmpty(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand.Login))
+                if (IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand == null || IsEmpty(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand.Login))
                 {
                     ShowTip("服务器上存在数据，正在等待下载。");
                 }

@@ -453,9 +453,9 @@ namespace IXTATIX.Client
 		private void InitTrayIcon()
 		{
 			// Menu order is maximise, minimise, exit. Double-clicking the icon is handled
-			// separately by Event_Tray_MouseDoubleClick.
+			// separately by notifyIcon_MouseClick.
 			this.BokB3bV36B = new System.Windows.Forms.NotifyIcon();
-			this.BokB3bV36B.Icon = Resource.客户端浏览器;
+			this.BokB3bV36B.Icon = GetAppIcon();
 			this.BokB3bV36B.Visible = true;
 			this.BokB3bV36B.Text = this.Title;
 			System.Windows.Forms.MenuItem menuItem = new System.Windows.Forms.MenuItem("退出");
@@ -471,7 +471,7 @@ namespace IXTATIX.Client
 				menuItem
 			};
 			this.BokB3bV36B.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
-			this.BokB3bV36B.MouseDoubleClick += this.Event_Tray_MouseDoubleClick;
+			this.BokB3bV36B.MouseDoubleClick += this.notifyIcon_MouseClick;
 		}
 
 		private bool CreateShortcut()
@@ -543,22 +543,22 @@ namespace IXTATIX.Client
 
 		private void Write(string message, LogLevel logType, SolidColorBrush backgroundColor, bool isBold = false)
 		{
-			MainWindow.LogWriteState state = new MainWindow.LogWriteState();
-			state.IsBold = isBold;
-			state.LogType = logType;
-			state.Window = this;
-			state.BackgroundColor = backgroundColor;
-			state.Message = message;
+			MainWindow.LogAppendContext state = new MainWindow.LogAppendContext();
+			state.isDetail = isBold;
+			state.level = logType;
+			state.window = this;
+			state.colour = backgroundColor;
+			state.message = message;
 			try
 			{
 				// The append runs synchronously on the application's UI thread, so callers on any
-				// thread block until the line is added. Failures are logged through CommonFunction
+				// thread block until the line is added. Failures are logged through the logger
 				// instead of being thrown to the caller.
-				System.Windows.Application.Current.Dispatcher.Invoke(new Action(state.AppendToLog), new object[0]);
+				System.Windows.Application.Current.Dispatcher.Invoke(new Action(state.Append), new object[0]);
 			}
 			catch (Exception ex)
 			{
-				CommonFunction.LogWrite(LogLevel.ERROR, ex.ToString());
+				IXTATIX.Client.Log.Logger.Writer.Log(ex.ToString(), LogLevel.ERROR);
 			}
 		}
 
@@ -568,9 +568,9 @@ namespace IXTATIX.Client
 
 		private void AcceptInterface_Received(object sender, AcceptInterfaceEventArgs e)
 		{
-			// The event may be raised off the UI thread, so HandleAcceptInterface is marshalled
+			// The event may be raised off the UI thread, so ShowMainWindow is marshalled
 			// synchronously onto this window's dispatcher.
-			this.Dispatcher.Invoke(new Action(this.HandleAcceptInterface), new object[0]);
+			this.Dispatcher.Invoke(new Action(this.ShowMainWindow), new object[0]);
 		}
 	}
 }

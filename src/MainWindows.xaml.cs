@@ -31,7 +31,7 @@ namespace IXTATIX.Client {
                     // or not it succeeds.
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
                     if ((jXsBs4yqL5 == false)) {
-                        Log((string)("登录失败！"), IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write((string)("登录失败！"), IXTATIX.Client.Common.LogLevel.Info, false);
                         AxrBUCfRYR.Clear();
                         Thread.Sleep(1000);
                         return;
@@ -41,7 +41,7 @@ namespace IXTATIX.Client {
                 // finally block even when parsing fails and the method returns.
                 System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(DBuB1CSvX4, "", dZoBHvKSYg, System.Text.Encoding.Default, 2);
                 try {
-                    string html = IXTATIX.Client.Common.BrowserHelper.GetResphonseText(rsp, System.Text.Encoding.Default);
+                    string html = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rsp, System.Text.Encoding.Default);
                     Newtonsoft.Json.Linq.JObject home = null;
                     try {
                         home = ((Newtonsoft.Json.Linq.JObject)(JsonConvert.DeserializeObject(html)));
@@ -57,11 +57,11 @@ namespace IXTATIX.Client {
                         P11BaDvBxR = home["swh"].ToString();
                     }
                     catch (System.Exception e) {
-                        Log("获取登录信息异常", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                        IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), (e.ToString()));
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
-                        IXTATIX.Client.Common.MakeSuggestion.ShowErrorReporter("获取登录信息异常");
+                        Write("获取登录信息异常", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                        IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, (e.ToString()));
+                        SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
+                        SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
+                        MakeSuggestion.ShowErrorReporter("获取登录信息异常");
                         AxrBUCfRYR.Clear();
                         return;
                     }
@@ -92,11 +92,11 @@ namespace IXTATIX.Client {
                             count++;
                             Thread.Sleep(4000);
                             if ((count > 6)) {
-                                Log("获取登录信息异常", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                                IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), "获取报关单列表的请求uri为空 !");
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
-                                IXTATIX.Client.Common.MakeSuggestion.ShowErrorReporter("获取登录信息异常");
+                                Write("获取登录信息异常", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, "获取报关单列表的请求uri为空 !");
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
+                                MakeSuggestion.ShowErrorReporter("获取登录信息异常");
                                 AxrBUCfRYR.Clear();
                                 return;
                             }
@@ -105,28 +105,28 @@ namespace IXTATIX.Client {
                         Ng9KcuYEIQ = BWWBOaPiyE.cenoText;
                     }
 
-                    // When BgdNoToDownload is empty, map must hold 背景号 and 序列号 even for the XmlId
+                    // When BgdNoToDownload is empty, map must hold the range RQ and RQ1 even for the XmlId
                     // path below, or the lookup throws before any request is sent.
                     if (String.IsNullOrEmpty(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload)) {
-                        Log("需要下载的报关单号为：" + map["背景号"] + ":" + map["序列号"], IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                        Log("需要下载的报关单号为：" + map["背景号"] + ":" + map["序列号"], IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write("需要下载的报关单号为：" + map["RQ"] + ":" + map["RQ1"], IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                        Write("需要下载的报关单号为：" + map["RQ"] + ":" + map["RQ1"], IXTATIX.Client.Common.LogLevel.Info, false);
                     }
                     else {
-                        Log("关联的报关单号为：" + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                        Log("关联的报关单号为：" + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload, IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write("关联的报关单号为：" + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                        Write("关联的报关单号为：" + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload, IXTATIX.Client.Common.LogLevel.Info, false);
                     }
                     string Result = "";
                     string url = "/ceweb/ceweb_custDeclareSearch.do?action=CeB2BnordeclareLog";
                     IXTATIX.Client.MainWindow.ModelDataXML data = new IXTATIX.Client.MainWindow.ModelDataXML();
                     data.QueryType = "0";
                     data.PageNo = "1";
-                    // A map with more than two entries is sent with its 背景号 and 序列号 and an empty
+                    // A map with more than two entries is sent with its range RQ and RQ1 and an empty
                     // XmlId. Otherwise only 背景代码 is sent. A map that lacks the needed keys throws
                     // KeyNotFoundException, which the outer handler treats as a retryable failure.
                     if ((map.Count > 2)) {
                         data.XmlId = "";
-                        data.BgdH = map["背景号"];
-                        data.Seqno = map["序列号"];
+                        data.BgdH = map["RQ"];
+                        data.Seqno = map["RQ1"];
                     }
                     else {
                         data.XmlId = map["背景代码"];
@@ -142,7 +142,7 @@ namespace IXTATIX.Client {
                     string bgdNoSig;
                     System.Net.HttpWebResponse rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, null, null, System.Text.Encoding.Default, 2);
                     try {
-                        Result = IXTATIX.Client.Common.BrowserHelper.GetResphonseText(rspToken, System.Text.Encoding.Default);
+                        Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                     }
                     finally {
                         if ((rspToken != null)) {
@@ -157,16 +157,16 @@ namespace IXTATIX.Client {
                         home = ((Newtonsoft.Json.Linq.JObject)(JsonConvert.DeserializeObject(Result)));
                     }
                     catch (System.Exception e) {
-                        Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                        Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                        IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), e.ToString());
+                        Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                        IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, e.ToString());
                         // Only the head entry is removed here, not the whole queue, so entries
                         // after it still remain for later calls.
                         AxrBUCfRYR.RemoveAt(0);
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
+                        SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
+                        SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                         Thread.Sleep(1000);
-                        MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                        HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                         return;
                     }
 
@@ -190,14 +190,14 @@ namespace IXTATIX.Client {
                             Thread.Sleep(2000);
                             if ((reloginCount > 6)) {
                                 jXsBs4yqL5 = false;
-                                IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), "重新登录失败 !");
-                                Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                                Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, "重新登录失败 !");
+                                Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                                Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 AxrBUCfRYR.Clear();
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                                 Thread.Sleep(1000);
-                                MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 return;
                             }
                         }
@@ -206,7 +206,7 @@ namespace IXTATIX.Client {
                         // is parsed again from it below.
                         rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, BWWBOaPiyE.sginText, "1", System.Text.Encoding.Default, 2);
                         try {
-                            Result = IXTATIX.Client.Common.BrowserHelper.GetResphonseText(rspToken, System.Text.Encoding.Default);
+                            Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                         }
                         finally {
                             if ((rspToken != null)) {
@@ -217,14 +217,14 @@ namespace IXTATIX.Client {
                             home = ((Newtonsoft.Json.Linq.JObject)(JsonConvert.DeserializeObject(Result)));
                         }
                         catch (System.Exception e) {
-                            Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                            Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                            IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), e.ToString());
+                            Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                            Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                            IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, e.ToString());
                             AxrBUCfRYR.RemoveAt(0);
-                            IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
-                            IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
+                            SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
+                            SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                             Thread.Sleep(1000);
-                            MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                            HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                             return;
                         }
                     }
@@ -237,20 +237,20 @@ namespace IXTATIX.Client {
                         // "success" further down.
                         if ((home.ToString().Contains("bgdNo1List") == true)) {
                             string bgdNo1List = home["bgdNo1List"].ToString();
-                            // The received bgdNo1List is passed through SelfEncrypt with KakPWD.
+                            // The received bgdNo1List is decrypted through the card's DataDecrypt with KakPWD.
                             // Its result is checked for the "<error>" marker before anything is
                             // added to gelB2gIql4.
-                            bgdNoSig = IXTATIX.Client.Common.SelfEncrypt.encrypt_1_by_kak(IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD, bgdNo1List);
-                            if ((bgdNoSig.Contains("<error>") == false)) {
+                            bgdNoSig = IXTATIX.Client.Common.BusinessDataBiz.DataDecrypt(IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD, bgdNo1List);
+                            if ((bgdNoSig.Contains("<error>") == true)) {
                                 AxrBUCfRYR.Clear();
-                                Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                                Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                                IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), string.Concat(IXTATIX.Client.Common.ErrorCode.ER011.ToString(), "：", CommonString.解密报关单号为空 + bgdNoSig));
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
-                                IXTATIX.Client.Common.MakeSuggestion.ShowErrorReporter("获取登录信息异常");
+                                Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                                Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, string.Concat(IXTATIX.Client.Common.ErrorCode.ER011.ToString(), "：", CommonString.解密报关单号为空 + bgdNoSig));
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
+                                MakeSuggestion.ShowErrorReporter("获取登录信息异常");
                                 Thread.Sleep(1000);
-                                MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 return;
                             }
                             gelB2gIql4.Add(bgdNoSig);
@@ -258,8 +258,8 @@ namespace IXTATIX.Client {
                                 // Each row in ep5BmtWObL is one comma-separated line: tax number,
                                 // the declaration identifiers, a timestamp in yyyyMMddHHmmss form,
                                 // and the fixed text 成功. When BgdNoToDownload is set, that single
-                                // value takes the place of the 背景号 and 序列号 pair.
-                                ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + map["背景号"] + "," + map["序列号"] + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
+                                // value takes the place of the RQ and RQ1 pair.
+                                ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + map["RQ"] + "," + map["RQ1"] + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
                             }
                             else {
                                 ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
@@ -278,16 +278,16 @@ namespace IXTATIX.Client {
                                 // 成功.
                                 IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
                                 if ((successCount == 0)) {
-                                    Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
-                                    Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                    Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
+                                    Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                 }
                                 else {
-                                    Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
-                                    Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                    Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
+                                    Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                 }
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                MainWindow.showUploadResult(gelB2gIql4, null);
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
+                                HnBGD_UP(gelB2gIql4, null);
                             }
                         }
                         else {
@@ -297,13 +297,13 @@ namespace IXTATIX.Client {
                                 string msg = home["msg"].ToString();
                                 // AxrBUCfRYR[0] is read before the queue is cleared at 245.
                                 // Clearing it earlier would make this index throw.
-                                string UploadFault = ("code:" + AxrBUCfRYR[0]["背景号"] + ",data=" + AxrBUCfRYR[0]["序列号"] + ",msg=" + msg + ";\r\n");
-                                Log(UploadFault, IXTATIX.Client.Common.LogLevel.Info, false);
-                                Log(UploadFault, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                string UploadFault = ("code:" + AxrBUCfRYR[0]["RQ"] + ",data=" + AxrBUCfRYR[0]["RQ1"] + ",msg=" + msg + ";\r\n");
+                                Write(UploadFault, IXTATIX.Client.Common.LogLevel.Info, false);
+                                Write(UploadFault, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 Thread.Sleep(1000);
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, UploadFault);
-                                MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, UploadFault);
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 AxrBUCfRYR.Clear();
                             }
                             else if ((home.ToString().Contains("success") == true)) {
@@ -313,48 +313,48 @@ namespace IXTATIX.Client {
                                     int failCount = 0;
                                     IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
                                     if ((successCount == 0)) {
-                                        Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
-                                        Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                        Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
+                                        Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                     }
                                     else {
-                                        Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
-                                        Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                        Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
+                                        Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                     }
-                                    IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
-                                    IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                    MainWindow.showUploadResult(gelB2gIql4, null);
+                                    SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
+                                    SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
+                                    HnBGD_UP(gelB2gIql4, null);
                                 }
                             }
                             else {
                                 // The raw reply is written to the log before the queue is dropped
                                 // and status 0 with 失败 is reported.
-                                IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), home.ToString());
+                                IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, home.ToString());
                                 AxrBUCfRYR.Clear();
-                                Log("获取报关单列表异常。", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.失败.ToString());
-                                MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                                Write("获取报关单列表异常。", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.失败.ToString());
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                             }
                         }
                     }
                     else {
-                        if ((home["success"].ToString().Equals("false") == true)) {
+                        if ((home["success"].ToString().Equals("false") == true) && !((home["msg"] != null) && (home["msg"].ToString().Contains("客户名称包含特殊字符") == true))) {
                             AxrBUCfRYR.RemoveAt(0);
                             if ((AxrBUCfRYR.Count <= 0)) {
                                 int successCount = 0;
                                 int failCount = 0;
                                 IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
                                 if ((successCount == 0)) {
-                                    Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
-                                    Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                    Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
+                                    Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                 }
                                 else {
-                                    Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
-                                    Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                    Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
+                                    Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                 }
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                MainWindow.showUploadResult(gelB2gIql4, null);
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
+                                HnBGD_UP(gelB2gIql4, null);
                             }
                         }
                         else {
@@ -364,12 +364,12 @@ namespace IXTATIX.Client {
                                         && (home["msg"] != null)) 
                                         && (home["msg"].ToString().Contains("客户名称包含特殊字符") == true))) {
                                 string msg = home["msg"].ToString();
-                                Log(msg, IXTATIX.Client.Common.LogLevel.Info, false);
-                                Log(msg, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                                Write(msg, IXTATIX.Client.Common.LogLevel.Info, false);
+                                Write(msg, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 Thread.Sleep(1000);
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
-                                IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, msg);
-                                MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                                SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
+                                SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, msg);
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 AxrBUCfRYR.Clear();
                             }
                             else {
@@ -382,63 +382,63 @@ namespace IXTATIX.Client {
                                     int failCount = 0;
                                     IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
                                     if ((successCount == 0)) {
-                                        Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
-                                        Log(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                        Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
+                                        Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                     }
                                     else {
-                                        Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
-                                        Log(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
+                                        Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Info, false);
+                                        Write(("成功：" + successCount + "， 失败：" + failCount), IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
                                     }
-                                    IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
-                                    IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                    MainWindow.showUploadResult(gelB2gIql4, null);
+                                    SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
+                                    SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
+                                    HnBGD_UP(gelB2gIql4, null);
                                 }
                             }
                         }
                     }
                 }
                 catch (System.Exception ee) {
-                    IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), (ee.ToString()));
+                    IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, (ee.ToString()));
                     // noUBqx1IB9 is never reset in this method, so it counts caught failures
                     // across calls. The first six failures (0 through 5) only log and leave the
                     // queue untouched so the same entry can be tried again. After that, jXsBs4yqL5
                     // is cleared, so the next call logs in again, and the whole queue is dropped.
                     if ((noUBqx1IB9 <= 5)) {
-                        Log(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                        Write(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                         noUBqx1IB9++;
                     }
                     else {
                         jXsBs4yqL5 = false;
-                        Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                        Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                        Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                         AxrBUCfRYR.Clear();
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
-                        IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
+                        SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
+                        SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                         Thread.Sleep(1000);
-                        MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                        HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                         return;
                     }
                 }
             }
             catch (System.Exception ex) {
-                IXTATIX.Client.RetryHelper.SusLog(CommonMethod.GetCurrentMethodInfo(), (ex.ToString()));
+                IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, (ex.ToString()));
                 // This is the same retry budget as the inner handler. It also catches failures
                 // from the first request and from the sign-in step, which have no handler of their
                 // own. Here the else branch simply ends the method, because nothing follows the
                 // handler.
                 if ((noUBqx1IB9 <= 5)) {
-                    Log(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     noUBqx1IB9++;
                 }
                 else {
                     jXsBs4yqL5 = false;
-                    Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
-                    Log(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
+                    Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     AxrBUCfRYR.Clear();
-                    IXTATIX.Client.DataHelper.UpdateFrameworkInfo(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
-                    IXTATIX.Client.DataHelper.UpdateFrameworkInfomation(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
+                    SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
+                    SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                     Thread.Sleep(1000);
-                    MainWindow.showUploadResult(new System.Collections.Generic.List<string>(), null);
+                    HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                 }
             }
         }

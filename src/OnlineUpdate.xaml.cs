@@ -203,10 +203,10 @@ namespace IXTATIX.Client
                     Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
                             TOAD_FrameworkInfomation.LocalFilePathName), true);
 
-                GetObjectPartly2(TOAD_FrameworkInfomation.BucketName, TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "",
-                    UpdateHelper.GetDir(TOAD_FrameworkInfomation.LocalFilePathName) + "" + TOAD_FrameworkInfomation.NewSysVerUrl + "",
+                GetObjectPartly2(TOAD_FrameworkInfomation.BucketName, TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + ".zip",
+                    UpdateHelper.GetDir(TOAD_FrameworkInfomation.LocalFilePathName) + @"\" + TOAD_FrameworkInfomation.NewSysVerUrl + ".zip",
                     UpdateHelper.GetObjectSize(TOAD_FrameworkInfomation.BucketName,
-                    TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + ""));
+                    TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + ".zip"));
 
                 UpdateHelper.NewUpdate();
             }

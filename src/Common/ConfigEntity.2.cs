@@ -135,6 +135,13 @@ namespace IXTATIX.Client.Common
         public string Version { get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); } }
         #endregion
 
+        #region 报关单组件
+        /// <summary>
+        /// 报关单组件的校验码（保存时写入 ini 的 HnKakFileMd5）
+        /// </summary>
+        public string AutoVerCode { get; set; }
+        #endregion
+
         #region 登录用户
         public string userId { get; set; }
         public string realName { get; set; }

@@ -42,14 +42,31 @@ namespace IXTATIX.Client.Common
         }
 
         /// <summary>
-        /// 按指定编码读出响应正文
+        /// 按指定编码读出响应正文（也可作扩展方法调用）
         /// </summary>
-        public static string GetResponseString(HttpWebResponse response, Encoding encoding)
+        public static string GetResponseString(this HttpWebResponse response, Encoding encoding)
         {
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), encoding))
             {
                 return reader.ReadToEnd();
             }
+        }
+
+        /// <summary>
+        /// 把 Cookie 文本（"名=值; 名=值"）拆成字典
+        /// </summary>
+        public static Dictionary<string, string> GetCookies(string cookieText)
+        {
+            Dictionary<string, string> cookies = new Dictionary<string, string>();
+            foreach (string item in (cookieText ?? string.Empty).Split(';'))
+            {
+                int index = item.IndexOf('=');
+                if (index > 0)
+                {
+                    cookies[item.Substring(0, index).Trim()] = item.Substring(index + 1).Trim();
+                }
+            }
+            return cookies;
         }
 
         private static HttpWebResponse PostForm(string url, IDictionary<string, string> parameters, int? timeout, string userAgent, CookieCollection cookies, Encoding requestEncoding, bool urlEncode)

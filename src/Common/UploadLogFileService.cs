@@ -22,10 +22,10 @@ namespace IXTATIX.Client.Common
             // The prefix comes from the global configuration, not from configEntity. An empty code
             // gives no prefix and no underscore.
             string dka_code = string.IsNullOrEmpty(ConfigurationInfo.CfgEntity.HGDM) ? "" : ConfigurationInfo.CfgEntity.HGDM + "_";//纳税人编码
-            // The day's log is read from the file ConfigurationInfo writes it to (LogPath + <code>_<yyyyMMdd>.log);
-            // sendFileName is only the name the upload carries.
+            // The log is read from the file the Logger writes (Logger.Writer.File); sendFileName is only
+            // the name the upload carries.
             string sendFileName = "IXTATIX_" + dka_code + DateTime.Now.ToString("yyyyMMdd") + "_TSSBLOG";//当天的日志文件名
-            string logText = GetLastFileName(TOAD_FrameworkInfomation.LogPath + dka_code + DateTime.Now.ToString("yyyyMMdd") + ".log");//读取日志文件内容
+            string logText = GetLastFileName(Logger.Writer.File);//读取日志文件内容
             // Only the upload name changes. Date plus seconds go before the suffix, e.g.
             // IXTATIX_<code>_<yyyyMMdd><yyyyMMddss>_TSSBLOG.
             sendFileName = sendFileName.Replace("_TSSBLOG", DateTime.Now.ToString("yyyyMMddss") + "_TSSBLOG");//上传文件名

@@ -184,6 +184,7 @@ namespace IXTATIX.Client.PopupWindow
         private void Window_Loaded(Object sender, RoutedEventArgs e)
         {
             string str = TOAD_FrameworkInfomation.LogPath + TOAD_FrameworkInfomation.GetXmlInfoFileName;
+            this.RemindText = string.Format("客户端已升级到 {0} 版本。", TOAD_FrameworkInfomation.CurrSysVersion);
             this.detailInfo = IXTATIX.Client.Common.UpdateHelper.GetLocalSysVerInfo(str);
             // The link is shown only when the file exists and yields non-empty text.
             if (!File.Exists(str) || string.IsNullOrEmpty(this.detailInfo))
