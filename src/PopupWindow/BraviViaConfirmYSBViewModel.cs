@@ -11,6 +11,23 @@ namespace IXTATIX.Client.PopupWindow
     /// </summary>
     public class BraviViaConfirmYSBViewModel : PopupMsgViewModelBase
     {
+        #region Property
+
+        private bool isOk;
+        /// <summary>
+        /// 已确认：置为 true 时视图（PopupMsgView.IsWindowClosed 绑定此属性）关闭
+        /// </summary>
+        public bool IsOk
+        {
+            get { return isOk; }
+            set
+            {
+                isOk = value;
+                OnPropertyChanged("IsOk");
+            }
+        }
+        #endregion
+
         #region CTOR
 
         /// <summary>

@@ -18,6 +18,15 @@ namespace IXTATIX.Client.PopupWindow
         public SVMsgInfo Token { get; set; }
 
         /// <summary>
+        /// 关闭的提醒窗口的消息（即 Token）。
+        /// </summary>
+        public SVMsgInfo MsgInfo
+        {
+            get { return Token; }
+            set { Token = value; }
+        }
+
+        /// <summary>
         /// 构造关闭提醒窗口事件参数。
         /// </summary>
         public CloseRemindEventArgs(SVMsgInfo token)

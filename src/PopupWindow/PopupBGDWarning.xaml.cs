@@ -52,6 +52,16 @@ namespace IXTATIX.Client.PopupWindow
         }
 
         /// <summary>
+        /// 以提示文字打开（如报关单下载需更新的提示）
+        /// </summary>
+        /// <param name="remindText">提示文字</param>
+        public PopupBGDWaring(string remindText)
+            : this()
+        {
+            this.RemindText = remindText;
+        }
+
+        /// <summary>
         /// 关闭窗口
         /// </summary>
         private void btnExit_Click(object sender, RoutedEventArgs e)

@@ -65,7 +65,7 @@ namespace IXTATIX.Client.PopupWindow
                 },
                 {
                     "YHZH",
-                    BizFunction.DESDecrypst(new IniFile().IniReadValue("IniSection", "IniKey", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY)
+                    BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY)
                 },
                 {
                     "CLIENT_HGSBM",

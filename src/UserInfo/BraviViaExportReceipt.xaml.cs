@@ -1,10 +1,13 @@
 using MahApps.Metro.Controls;
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
 using IXTATIX.Client.Common;
+using IXTATIX.Client.Log;
 using System.IO.Compression;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -105,13 +108,44 @@ namespace IXTATIX.Client.UserInfo
             }
         }
 
+        /// <summary>
+        /// 导出：把服务器上待补录发票号的报关单（InvnoNullBgdQuery）写入另存的 .xlsx 文件，供填写发票号后导入
+        /// </summary>
         private void hlk_out_Click(object sender, RoutedEventArgs e)
         {
             // The worker runs in STA, the apartment WPF and clipboard or dialog code require.
             System.Threading.Thread newWindowThread = new System.Threading.Thread(
               new System.Threading.ThreadStart(() =>
               {
-                 
+                  System.Windows.Forms.SaveFileDialog saveFile = new System.Windows.Forms.SaveFileDialog();
+                  saveFile.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);//默认桌面
+                  saveFile.Filter = "Xlsx数据 (*.xlsx)|*.xlsx";
+                  saveFile.FileName = "报关单发票号.xlsx";
+                  if (saveFile.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                  {
+                      return;
+                  }
+                  BtnEnable = false;
+                  try
+                  {
+                      CompactPostRes res = BusinessDataBiz.InvnoNullBgdQuery(ConfigurationInfo.CfgEntity);
+                      if (res.HttpStatusCode != 200 || res.InvNoBgdNoList == null)
+                      {
+                          ShowErrMsg(string.Format("查询待补录发票号的报关单失败，返回码：{0}", res.HttpStatusCode));
+                          return;
+                      }
+                      InvNoBgdExcel.Write(saveFile.FileName, res.InvNoBgdNoList);
+                      ShowErrMsg(string.Format("已导出{0}张报关单到{1}，填写发票号后请导入。", res.InvNoBgdNoList.Count, saveFile.FileName));
+                  }
+                  catch (Exception ex)
+                  {
+                      Logger.Writer.Error(ex.ToString());
+                      ShowErrMsg("导出失败：" + ex.Message);
+                  }
+                  finally
+                  {
+                      BtnEnable = true;
+                  }
               }));
             // Set the apartment state
             newWindowThread.SetApartmentState(System.Threading.ApartmentState.STA);
@@ -143,18 +177,52 @@ namespace IXTATIX.Client.UserInfo
             }
         }
 
+        /// <summary>
+        /// 导入：读出所选 .xlsx 文件中的报关单及其发票号，提交服务器（InvnoBgdUpdate）
+        /// </summary>
         private void btnLoad_Click(object sender, RoutedEventArgs e)
         {
             System.Threading.Thread newWindowThread = new System.Threading.Thread(
               new System.Threading.ThreadStart(() =>
               {
-                  
+                  if (string.IsNullOrEmpty(ExcelFilePath) || !File.Exists(ExcelFilePath))
+                  {
+                      ShowErrMsg("请先选择要导入的Excel文件。");
+                      return;
+                  }
+                  BtnEnable = false;
+                  try
+                  {
+                      List<InvNoBgd> list = InvNoBgdExcel.Read(ExcelFilePath);
+                      CompactPostRes res = BusinessDataBiz.InvnoBgdUpdate(ConfigurationInfo.CfgEntity, list);
+                      ShowErrMsg(res.code == 200
+                          ? string.Format("已导入{0}张报关单的发票号。", list.Count)
+                          : string.Format("导入失败，返回码：{0}", res.code));
+                  }
+                  catch (Exception ex)
+                  {
+                      Logger.Writer.Error(ex.ToString());
+                      ShowErrMsg("导入失败：" + ex.Message);
+                  }
+                  finally
+                  {
+                      BtnEnable = true;
+                  }
               }));
             // Set the apartment state
             newWindowThread.SetApartmentState(System.Threading.ApartmentState.STA);
             newWindowThread.IsBackground = true;
             // Make the thread a background thread
             newWindowThread.Start();
+        }
+
+        /// <summary>
+        /// 在画面下方显示处理结果
+        /// </summary>
+        private void ShowErrMsg(string msg)
+        {
+            ErrMsg = msg;
+            ErrMsgVisibility = Visibility.Visible;
         }
 
         /// <summary>

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using IXTATIX.Client.Tools.Json;
 using MahApps.Metro.Controls.Dialogs;
-using IXTATIX.Client.TaxPayerService;
-using IXTATIX.Client.Svd;
 
 namespace IXTATIX.Client.UserInfo
 {

@@ -245,6 +245,54 @@ namespace IXTATIX.Client.UserInfo
             set { _authorityCount = value; this.OnPropertyChanged("AuthorityCount"); }
         }
 
+        /// <summary>
+        /// 已授权用户：授权到期日与次数一栏（HaveRight）是否显示
+        /// </summary>
+        public Visibility AuthorityUser
+        {
+            get { return HaveRight; }
+            set { HaveRight = value; this.OnPropertyChanged("AuthorityUser"); }
+        }
+
+        private Visibility _noAuthorityUser = Visibility.Visible;
+
+        /// <summary>
+        /// 未授权用户：查看界面的购买链接是否显示
+        /// </summary>
+        public Visibility NoAuthorityUser
+        {
+            get { return _noAuthorityUser; }
+            set { _noAuthorityUser = value; this.OnPropertyChanged("NoAuthorityUser"); }
+        }
+
+        private bool _updateWindow;
+
+        /// <summary>
+        /// true：修改登录信息（显示编辑界面）；false：查看当前用户信息（显示查看界面）
+        /// </summary>
+        public bool UpdateWindow
+        {
+            get { return _updateWindow; }
+            set
+            {
+                _updateWindow = value;
+                EditVisibility = value ? Visibility.Visible : Visibility.Collapsed;
+                ViewVisibility = value ? Visibility.Collapsed : Visibility.Visible;
+                this.OnPropertyChanged("UpdateWindow");
+            }
+        }
+
+        private string _currentUserData = string.Empty;
+
+        /// <summary>
+        /// 查看界面的标题
+        /// </summary>
+        public string CurrentUserData
+        {
+            get { return _currentUserData; }
+            set { _currentUserData = value; this.OnPropertyChanged("CurrentUserData"); }
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -291,6 +339,17 @@ namespace IXTATIX.Client.UserInfo
             }
         }
 
+        /// <summary>
+        /// 按主窗口的授权状态打开：已授权用户查看当前信息，未授权用户填写登录信息
+        /// </summary>
+        public UserLogin(Visibility authorityUser)
+            : this()
+        {
+            AuthorityUser = authorityUser;
+            NoAuthorityUser = authorityUser == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
+            UpdateWindow = authorityUser != Visibility.Visible;
+        }
+
         #endregion
 
 
@@ -325,8 +384,23 @@ namespace IXTATIX.Client.UserInfo
             }
         }
 
+        /// <summary>
+        /// 向服务器查询企业配置，取服务器登记的纳税人识别号和企业名称；查不到时二者为空。
+        /// Title 为显示在不一致一栏下的提示。
+        /// </summary>
         private void GetNsrsbhCName(ref string nsrsbh, ref string cname, ref string Title)
         {
+            CompactPostRes res = BusinessDataBiz.QyPzxxQuery(ConfigInfo);
+            if (res.Code == 200 && res.Data != null)
+            {
+                nsrsbh = res.Data.shxyNo ?? string.Empty;
+                cname = res.Data.qyMc ?? string.Empty;
+                Title = "与服务器登记的企业信息不一致";
+            }
+            else
+            {
+                Title = string.IsNullOrEmpty(res.msg) ? "服务器未查到该企业的登记信息" : res.msg;
+            }
         }
 
         /// <summary>
@@ -690,7 +764,7 @@ namespace IXTATIX.Client.UserInfo
                 timer.Stop();
                 timer.Dispose();
                 V_Code = 60;
-                YZM_Msg = "YZM_RESEND_TEXT";
+                YZM_Msg = "发送验证码";
                 this.YZMEnbale = true;
             }
         }
@@ -712,20 +786,21 @@ namespace IXTATIX.Client.UserInfo
         }
 
         /// <summary>
-        /// The owner must be a MainWindow, or the casts throw. Invoke waits for the UI thread, so
+        /// The owner is either main window (MainWindow or BraviViaMainWindow); both have
+        /// WaitingState, AuthorityEndDate and AuthorityCount. Invoke waits for the UI thread, so
         /// the waiting state is shown before the query starts.
         /// </summary>
         private void QueryCustomorInfoThread()
         {
             this.Dispatcher.Invoke(new Action(delegate()
             {
-                ((MainWindow)this.Owner).WaitingState = Visibility.Visible;
+                ((dynamic)this.Owner).WaitingState = Visibility.Visible;
             }));
             // This runs on the worker thread, so the service query does not block the UI.
             GetDayCountThread();
             this.Dispatcher.Invoke(new Action(delegate()
             {
-                MainWindow mainWindow = (MainWindow)this.Owner;
+                dynamic mainWindow = this.Owner;
                 mainWindow.AuthorityEndDate = AuthorityEndDate;
                 mainWindow.AuthorityCount = AuthorityCount;
                 mainWindow.WaitingState = Visibility.Collapsed;
@@ -734,9 +809,9 @@ namespace IXTATIX.Client.UserInfo
 
         private void GetDayCountThread()
         {
-            // The key is read from the ini file and decrypted with the framework key before it is
-            // sent with the query.
-            string key = BizFunction.DESDecrypst(new IniFile().IniReadValue("INI_SECTION", "INI_KEY", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
+            // The saved login phone is read from the ini file (SaveConfiguration writes it
+            // DES-encrypted with the framework key) and decrypted before it is sent with the query.
+            string key = BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
             CompactPostRes res = BusinessDataBiz.ClientQuerySerial(ConfigInfo.HGDM, ConfigInfo.Code, ConfigInfo.QYLX, ConfigInfo.CName, key, "QUERY_ARG_1", "QUERY_ARG_2");
             // Only a 200 response updates the count and end date. Any other code leaves the
             // previous values in place.
@@ -745,7 +820,7 @@ namespace IXTATIX.Client.UserInfo
                 AuthorityCount = res.SerialPostRes.dataCount.ToString();
                 // The end date returned by the service is parsed with Convert.ToDateTime, then
                 // reformatted for display.
-                AuthorityEndDate = Convert.ToDateTime(res.SerialPostRes.endDate).ToString("DATE_FORMAT");
+                AuthorityEndDate = Convert.ToDateTime(res.SerialPostRes.endDate).ToString("yyyy-MM-dd");
             }
         }
 

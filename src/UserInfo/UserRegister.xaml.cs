@@ -179,7 +179,7 @@ namespace IXTATIX.Client.UserInfo
                         res = BusinessDataBiz.QyPzxxQuery(ConfigurationInfo.CfgEntity);
                         DialogResult = true;
                         Close();
-                        BraviViaUserRegister register = new BraviViaUserRegister(Visibility.Visible, true);
+                        BraviViaUserLogin register = new BraviViaUserLogin(Visibility.Visible, true);
                         register.ConfigInfo = ConfigurationInfo.CfgEntity;
                         register.ShowInTaskbar = false;
                         register.ShowDialog();
