@@ -247,7 +247,7 @@ namespace IXTATIX.Client.UserInfo
             set
             {
                 _DateCollection = value;
-                OnPropertyChanged("_DateCollection");
+                OnPropertyChanged("DateCollection");
             }
         }
 
@@ -260,7 +260,7 @@ namespace IXTATIX.Client.UserInfo
             set
             {
                 _SystemStartDateCollection = value;
-                OnPropertyChanged("_SystemStartDateCollection");
+                OnPropertyChanged("SystemStartDateCollection");
             }
         }
         public Dictionary<int, string> CKFPTypeCollection
@@ -269,7 +269,7 @@ namespace IXTATIX.Client.UserInfo
             set
             {
                 _CKFPTypeCollection = value;
-                OnPropertyChanged("_CKFPTypeCollection");
+                OnPropertyChanged("CKFPTypeCollection");
             }
         }
         /// <summary>
@@ -281,7 +281,7 @@ namespace IXTATIX.Client.UserInfo
             set
             {
                 _DownloadBGDDateTimeOffset = value;
-                OnPropertyChanged("_DownloadBGDDateTimeOffset");
+                OnPropertyChanged("DownloadBGDDateTimeOffset");
             }
         }
 
@@ -294,7 +294,7 @@ namespace IXTATIX.Client.UserInfo
             set
             {
                 _DownloadBGDHour = value;
-                OnPropertyChanged("_DownloadBGDHour");
+                OnPropertyChanged("DownloadBGDHour");
             }
         }
 
@@ -310,6 +310,20 @@ namespace IXTATIX.Client.UserInfo
                 OnPropertyChanged("TabSelectedIndex");
             }
         }
+
+        /// <summary>
+        /// 打开时显示的页：0 企业信息，1 登录信息，2 设置（申报下载管理打开此页）
+        /// </summary>
+        public int PwdExpired
+        {
+            get { return TabSelectedIndex; }
+            set { TabSelectedIndex = value; }
+        }
+
+        /// <summary>
+        /// 保存成功后是否把保存的配置交给所有者窗口（其 ConfigInfo）；调用方自行刷新时为 false
+        /// </summary>
+        public bool UpdateWindow { get; set; }
         /// <summary>
         /// 用户登录
         /// </summary>
@@ -344,6 +358,22 @@ namespace IXTATIX.Client.UserInfo
                 DownloadBGDDateTimeOffset.Add(i, i.ToString() + "天");
             }
         }
+
+        /// <summary>
+        /// 编辑当前配置打开
+        /// </summary>
+        /// <param name="visible">设置页是否显示</param>
+        /// <param name="isLogin">是否为首次登录（注册后）：以口岸卡登录校验，保存后记录登录并首次同步报关单，退出即退出程序</param>
+        public BraviViaUserLogin(Visibility visible, bool isLogin)
+            : this()
+        {
+            SettingRight = visible;
+            IsLogin = isLogin;
+            if (ConfigurationInfo.CfgEntity != null)
+            {
+                ConfigInfo = ConfigurationInfo.CfgEntity;
+            }
+        }
         /// <summary>
         /// 页面加载
         /// </summary>
@@ -353,7 +383,9 @@ namespace IXTATIX.Client.UserInfo
         {
             txtUserName.Focus();
             Phone = Regex.Replace(ConfigInfo.Phone, "-", "");
-            ZhfwptmmEnable = BusinessDataBiz.GetOnlineAreas().Contains(ConfigInfo.SwCode);
+            // GetOnlineAreas returns null when the area list cannot be fetched.
+            List<string> onlineAreas = BusinessDataBiz.GetOnlineAreas();
+            ZhfwptmmEnable = onlineAreas != null && onlineAreas.Contains(ConfigInfo.SwCode);
             cb_serviceStartTime.SelectionChanged += new SelectionChangedEventHandler(ComboBox_SelectionChanged);
         }
         /// <summary>
@@ -396,13 +428,13 @@ namespace IXTATIX.Client.UserInfo
                 ErrMsgVisibility = Visibility.Visible;
                 return;
             }
-            if (!new Regex("^[1-9]\\d{0,999}$").IsMatch(ConfigInfo.Mail))
+            if (!new Regex("^[1-9]\\d{0,999}$").IsMatch(ConfigInfo.KakPWD))
             {
                 ErrMsg = "口岸卡密码包含了非数字字符（该口岸卡还是旧系统发行的，口岸卡密码只能包含数字）";
                 ErrMsgVisibility = Visibility.Visible;
                 return;
             }
-            if (PopupMSGBox.Show("登陆信息未填写邮箱，是否继续登陆？", MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (string.IsNullOrEmpty(ConfigInfo.Mail) && PopupMSGBox.Show("登陆信息未填写邮箱，是否继续登陆？", MessageBoxButton.YesNo) == MessageBoxResult.No)
             {
                 PopupMSGBox.Show("XTHXSB_DISABLED_NOTICE");
                 ConfigInfo.Xthxsb = false;
@@ -410,6 +442,21 @@ namespace IXTATIX.Client.UserInfo
             else
             {
                 ConfigInfo.Xthxsb = true;
+            }
+
+            if (IsLogin)
+            {
+                // 首次登录：先以口岸卡登录校验，KakPWDCheckCallback 再修改企业配置、保存、记录登录并首次同步
+                TabControlEnable = false;
+                Thread kakThread = new Thread(() =>
+                {
+                    cmd_login();
+                    KakPWDCheckCallback();
+                });
+                kakThread.SetApartmentState(ApartmentState.STA);
+                kakThread.IsBackground = true;
+                kakThread.Start();
+                return;
             }
 
             var v1 = BusinessDataBiz.QyPzxxUpdate(ConfigInfo);
@@ -424,6 +471,10 @@ namespace IXTATIX.Client.UserInfo
 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (UpdateWindow && this.Owner != null)
+                {
+                    ((dynamic)this.Owner).ConfigInfo = ConfigurationInfo.CfgEntity;
+                }
                 this.DialogResult = true;
                 this.Close();
             }));
@@ -699,7 +750,7 @@ namespace IXTATIX.Client.UserInfo
                         ErrMsgVisibility = Visibility.Visible;
                         return;
                     }
-                    if (!new Regex("^[1-9]\\d{0,999}$").IsMatch(ConfigInfo.Mail))
+                    if (!new Regex("^[1-9]\\d{0,999}$").IsMatch(ConfigInfo.KakPWD))
                     {
                         ErrMsg = "口岸卡密码包含了非数字字符（该口岸卡还是旧系统发行的，口岸卡密码只能包含数字）";
                         ErrMsgVisibility = Visibility.Visible;

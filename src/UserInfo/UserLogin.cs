@@ -265,22 +265,10 @@ namespace IXTATIX.Client.UserInfo
             set { _noAuthorityUser = value; this.OnPropertyChanged("NoAuthorityUser"); }
         }
 
-        private bool _updateWindow;
-
         /// <summary>
-        /// true：修改登录信息（显示编辑界面）；false：查看当前用户信息（显示查看界面）
+        /// 登录成功后是否把保存的配置交给所有者窗口（其 ConfigInfo）；调用方自行刷新时为 false
         /// </summary>
-        public bool UpdateWindow
-        {
-            get { return _updateWindow; }
-            set
-            {
-                _updateWindow = value;
-                EditVisibility = value ? Visibility.Visible : Visibility.Collapsed;
-                ViewVisibility = value ? Visibility.Collapsed : Visibility.Visible;
-                this.OnPropertyChanged("UpdateWindow");
-            }
-        }
+        public bool UpdateWindow { get; set; }
 
         private string _currentUserData = string.Empty;
 
@@ -340,14 +328,16 @@ namespace IXTATIX.Client.UserInfo
         }
 
         /// <summary>
-        /// 按主窗口的授权状态打开：已授权用户查看当前信息，未授权用户填写登录信息
+        /// 按主窗口的授权状态打开：已授权用户查看当前信息（查看界面），未授权用户填写登录信息（编辑界面）
         /// </summary>
         public UserLogin(Visibility authorityUser)
             : this()
         {
+            Visibility noAuthorityUser = authorityUser == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
             AuthorityUser = authorityUser;
-            NoAuthorityUser = authorityUser == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
-            UpdateWindow = authorityUser != Visibility.Visible;
+            NoAuthorityUser = noAuthorityUser;
+            ViewVisibility = authorityUser;
+            EditVisibility = noAuthorityUser;
         }
 
         #endregion
@@ -716,6 +706,10 @@ namespace IXTATIX.Client.UserInfo
                     // to close.
                     this.Dispatcher.BeginInvoke(new Action(delegate()
                     {
+                        if (UpdateWindow && this.Owner != null)
+                        {
+                            ((dynamic)this.Owner).ConfigInfo = ConfigurationInfo.CfgEntity;
+                        }
                         this.DialogResult = true;
                         this.Close();
                     }));

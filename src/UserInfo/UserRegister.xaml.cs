@@ -213,9 +213,22 @@ namespace IXTATIX.Client.UserInfo
             }
         }
 
+        /// <summary>
+        /// 注册页要开新窗口的链接在本窗口内打开，注册完成后页面上的 #qylx 才能被 UploadUserinfo 读到
+        /// </summary>
         private void WebBrowserShowOnNewWindow(object sender, CancelEventArgs e)
         {
-
+            e.Cancel = true;
+            HtmlElement link = this.webBrowserShow.Document == null ? null : this.webBrowserShow.Document.ActiveElement;
+            string url = link == null ? null : link.GetAttribute("href");
+            if (string.IsNullOrEmpty(url))
+            {
+                url = this.webBrowserShow.StatusText;
+            }
+            if (!string.IsNullOrEmpty(url))
+            {
+                this.webBrowserShow.Navigate(url);
+            }
         }
 
         private void UserRegister_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
