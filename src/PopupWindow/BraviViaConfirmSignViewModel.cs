@@ -269,6 +269,44 @@ namespace IXTATIX.Client.PopupWindow
         /// <param name="args"></param>
         private void BraviViaConfirmSign(object args)
         {
+            // 加签数据确认回报主服务器
+            CompactPostRes signRes = BusinessDataBiz.Md5SignListUpdate(ConfigurationInfo.CfgEntity, this.JQDataInfo);
+
+            CompactPostRes doRes = signRes;
+            if (signRes.returncode == 200)
+            {
+                // 确认信息已处理
+                this.SVMsgInfo.msgId = MsgId.XTJL1004.ToString();
+                this.CompactPost.SVMsgInfo.Clear();
+                this.CompactPost.SVMsgInfo.Add(this.SVMsgInfo);
+                doRes = BusinessDataBiz.NotifyMsgUpdate(ConfigurationInfo.CfgEntity, this.CompactPost, string.Empty, string.Empty);
+            }
+
+            // 返回结果
+            if (signRes.returncode == 200 && doRes.code == 200)
+            {
+                BusinessDataBiz.NotifyMsgDelete(ConfigurationInfo.CfgEntity, this.CompactPost);
+
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    // 消息显示
+                    PopupMSGBox.Show("加签确认已处理。");
+
+                    // 关闭画面
+                    ((dynamic)args).DialogResult = true;
+                }), new object[0]);
+            }
+            else
+            {
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    // 再次刷新查询
+                    this.LoadSignInfo(args);
+
+                    // 消息显示
+                    PopupMSGBox.Show(string.Format("加签确认处理失败：{0}", doRes.code.ToString()));
+                }), new object[0]);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using IXTATIX.Client.Common;
+using IXTATIX.StandIn;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>The stand-in server on a free port and the client ini pointing at it.</summary>
+    public sealed class DialogServer : IDisposable
+    {
+        public const string Key24 = "0123456789abcdefABCDEF01";
+        public readonly StandInServer Server;
+
+        public DialogServer()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "w5-" + Guid.NewGuid().ToString("N"));
+            Server = new StandInServer(TOAD_FrameworkInfomation.IniFilePath, data);
+            Server.Start();
+            File.WriteAllText(TOAD_FrameworkInfomation.IniFilePath,
+                "[ProServerURL]\nServerHost=" + Server.ServerHost + "\n[Keys]\nKEY=" + Key24 + "\nDES_SERIAL_Key=" + Key24
+                + "\nCrypt_Key=" + Key24 + "\nHttpCenterKeyString=" + Key24 + "\n");
+            ConfigurationInfo.CfgEntity = new ConfigEntity();
+        }
+
+        public void Dispose() => Server.Stop();
+    }
+
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<DialogServer> { }
+
+    [Collection("server")]
+    public class DialogJobTests
+    {
+        private readonly StandInServer server;
+
+        public DialogJobTests(DialogServer fixture)
+        {
+            server = fixture.Server;
+        }
+
+        private static JObject Last(StandInServer s, string route) => JObject.Parse(File.ReadAllText(s.Files(route).Last()));
+
+        [Fact]
+        public void SmsLogin_SendsValidatesConfirmsSavesAndRecordsLogin()
+        {
+            var config = new ConfigEntity { HGDM = "3100000001", Code = "91310000MA1FL0001X", CName = "测试贸易有限公司", QYLX = "1", Phone = "13800000001" };
+            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
+
+            // btnYZM_Click → SendMessageThread
+            Assert.True(BusinessDataBiz.SendMessage(config.Phone));
+            string code = server.SmsCode(config.Phone);
+            // LoginThread: a wrong code is refused, the sent one accepted
+            Assert.False(BusinessDataBiz.ValidateMessage(config.Phone, "000000" == code ? "111111" : "000000", config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
+            Assert.True(BusinessDataBiz.ValidateMessage(config.Phone, code, config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
+            // GetNsrsbhCName: the server confirms the company
+            CompactPostRes company = BusinessDataBiz.QyPzxxQuery(config);
+            Assert.Equal(200, company.Code);
+            Assert.Equal(config.Code, (string)company.Data.shxyNo);
+            Assert.Equal(config.CName, (string)company.Data.qyMc);
+            ConfigurationInfo.CfgEntity = config;
+            Assert.True(ConfigurationInfo.SaveConfiguration());
+            Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(config.HGDM, config.Code, config.CName, config.QYLX, config.Phone).code);
+            Assert.Equal(config.HGDM, (string)Last(server, "AddPopenidMapUrl")["hgdm"]);
+
+            // GetDayCountThread: the saved phone goes to the serial query, which the licence server refuses
+            string phone = BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
+            Assert.Equal(config.Phone, phone);
+            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(config.HGDM, config.Code, config.QYLX, config.CName, phone, "QUERY_ARG_1", "QUERY_ARG_2").code);
+        }
+
+        [Fact]
+        public void BraviViaLogin_UpdatesSettingsAndSavesOnlyWhenTheServerAccepts()
+        {
+            var config = new ConfigEntity { HGDM = "3100000002", Code = "91310000MA1FL0002X", CName = "乙公司", UserName = "op", SkpPWD = "123456", KakPWD = "12345678" };
+            ConfigurationInfo.CfgEntity = config;
+            // Login_Click: QyPzxxUpdate must answer 200 before the settings are saved
+            Assert.NotEqual(200, BusinessDataBiz.QyPzxxUpdate(config).code);
+            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
+            Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
+            Assert.Equal(config.Code, (string)Last(server, "Hx")["query"]["Nsrsbh"]);
+            Assert.True(ConfigurationInfo.SaveConfiguration());
+            Assert.Equal(BizFunction.EncodeBase64(config.KakPWD), new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+        }
+
+        [Fact]
+        public void Registration_DecodesUserInfoIsRefusedTheSerialAndRecordsTheLogin()
+        {
+            // The registration page's #qylx holds the user info, 3DES-CBC under DES_YZM_Key.
+            string page = StandInServer.EncodeCBCstr("{\"hgdm\":\"3100000003\",\"shxydm\":\"91310000MA1FL0003X\",\"qymc\":\"丙公司\",\"qylx\":\"2\",\"mobile\":\"13800000003\",\"userguid\":\"u3\",\"qyId\":\"q3\"}",
+                TOAD_FrameworkInfomation.DES_YZM_Key);
+            var user = Newtonsoft.Json.JsonConvert.DeserializeObject<UserInfoPostRes>(BizFunction.DecodeCBCstr(page, TOAD_FrameworkInfomation.DES_YZM_Key));
+            Assert.Equal("丙公司", user.qymc);
+
+            // UploadUserinfo: the licence server refuses, so the BraviVia flag stays off and the login is recorded
+            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(user.hgdm, user.shxydm, user.qylx, user.qymc, user.mobile, "", "").code);
+            Assert.True(Last(server, "jobCZURL")["refused"].Value<bool>());
+            ConfigurationInfo.CfgEntity = new ConfigEntity { HGDM = user.hgdm, Code = user.shxydm, CName = user.qymc, QYLX = user.qylx, Phone = user.mobile, QyId = user.qyId };
+            Assert.True(ConfigurationInfo.SaveConfiguration());
+            Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(user.hgdm, user.shxydm, user.qymc, user.qylx, user.mobile).code);
+            Assert.Equal(user.shxydm, (string)Last(server, "AddPopenidMapUrl")["shxyNo"]);
+        }
+
+        [Fact]
+        public void FirstSync_UploadsTheDeclarationsThenMarksTheCompanyInitialised()
+        {
+            var config = new ConfigEntity { HGDM = "3100000004", Code = "91310000MA1FL0004X", CName = "丁公司", QyId = "q4" };
+            ConfigurationInfo.CfgEntity = config;
+            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
+            // doShowSyncData: SerialUploadBgdNoNew, then IsInit and QyPzxxUpdate
+            var data = new System.Collections.Generic.List<string> { "<BGD><NO>310120240000000001</NO></BGD>" };
+            var names = new System.Collections.Generic.List<string> { config.Code + @"\20240101\20240131\20240201000000.xml" };
+            Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(config, data, names, "1"));
+            config.IsInit = true;
+            Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
+        }
+
+        [Fact]
+        public void ExportReceipt_ExportsTheListToXlsxAndImportsTheFilledInvoiceNumbers()
+        {
+            var config = new ConfigEntity { Code = "91310000MA1FL0005X", QyId = "q5", UserGuid = "u5" };
+            ConfigurationInfo.CfgEntity = config;
+            var pending = new System.Collections.Generic.List<InvNoBgd> { new InvNoBgd { bgdNo = "310120240000000005", ljDate = "2024-01-05", htNo = "HT-5" } };
+            Assert.Equal(200, BusinessDataBiz.InvnoBgdUpdate(config, pending).code);
+
+            // hlk_out_Click: the pending list into the .xlsx the user saves
+            CompactPostRes res = BusinessDataBiz.InvnoNullBgdQuery(config);
+            Assert.Equal(200, res.HttpStatusCode);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            UserInfo.InvNoBgdExcel.Write(path, res.InvNoBgdNoList);
+
+            // btnLoad_Click: the picked .xlsx back to the server
+            var rows = UserInfo.InvNoBgdExcel.Read(path);
+            File.Delete(path);
+            Assert.Equal(new[] { "310120240000000005", "2024-01-05", "HT-5" }, new[] { rows[0].bgdNo, rows[0].ljDate, rows[0].htNo });
+            rows[0].invNo = "INV-5";
+            Assert.Equal(200, BusinessDataBiz.InvnoBgdUpdate(config, rows).code);
+            Assert.Equal("INV-5", BusinessDataBiz.InvnoNullBgdQuery(config).InvNoBgdNoList.Single().invNo);
+        }
+
+        [Fact]
+        public void MessagePopups_ConfirmAndRejectUpdateThenDeleteTheMessage()
+        {
+            var config = new ConfigEntity { Code = "91310000MA1FL0006X", CName = "戊公司", SkpPWD = "123456", QyId = "q6", UserGuid = "u6" };
+            ConfigurationInfo.CfgEntity = config;
+            string sb = server.SeedMessage(new { msgId = "XTSV2001", sbYm = "202401", qyId = "q6", msgTitle = "申报确认" });
+            string sign = server.SeedMessage(new { msgId = "XTSV1004", sbYm = "202401", qyId = "q6", msgTitle = "加签确认" });
+            server.SeedSignData(config.Code, new { sbYm = "202401", fileName = "sign.xml", path = "202401/sign.xml", version = "1", type = "1" });
+
+            // BraviViaConfirmSBViewModel: Loaded → QueryDataWork; Cancel → RejectSubmit with the reason
+            var sbPost = BusinessDataBiz.NotifyMsgQuery(config, MsgId.XTSV2001.ToString(), "");
+            Assert.Equal(200, sbPost.code);
+            var sbMsg = sbPost.SVMsgInfo.Single(m => m.sbYm == "202401");
+            sbPost.SVMsgInfo.Clear();
+            sbPost.SVMsgInfo.Add(sbMsg);
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgUpdate(config, sbPost, "金额不符", "").code);
+            Assert.Equal("金额不符", Find(Last(server, "QueryAndUpdatePzxxNoSignUrl"), "FailureReason"));
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(config, sbPost).code);
+            Assert.DoesNotContain(server.Messages, m => (string)m["Guid"] == sb);
+
+            // BraviViaConfirmSignViewModel: Loaded → LoadSignInfo; OK → CheckSKPInfo → BraviViaConfirmSign
+            var signPost = BusinessDataBiz.NotifyMsgQuery(config, string.Empty, "Md5Sign");
+            var signMsg = signPost.SVMsgInfo.Single(m => m.msgId == "XTSV1004");
+            var signData = BusinessDataBiz.Md5SignListQuery(config).JQDataInfo.Single(j => j.sbYm == "202401");
+            string errMsg = string.Empty;
+            BusinessDataBiz.CheckSKPInfo(ref errMsg);
+            Assert.Equal(string.Empty, errMsg);
+            Assert.Equal(200, BusinessDataBiz.Md5SignListUpdate(config, signData).returncode);
+            signPost.SVMsgInfo.Clear();
+            signPost.SVMsgInfo.Add(signMsg);
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgUpdate(config, signPost, string.Empty, string.Empty).code);
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(config, signPost).code);
+            Assert.DoesNotContain(server.Messages, m => (string)m["Guid"] == sign);
+        }
+
+        private static string Find(JToken t, string name) =>
+            t.SelectTokens("$.." + name).Select(v => (string)v).FirstOrDefault();
+    }
+}
