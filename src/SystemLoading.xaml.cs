@@ -7,7 +7,6 @@ using IXTATIX.Client.Common;
 using System.Windows;
 using System.Threading;
 using MahApps.Metro.Controls;
-using IXTATIX.Client.Common.TSSBCBService;
 using System.ComponentModel;
 using IXTATIX.Client.Log;
 using System.Net;
@@ -17,7 +16,6 @@ using Newtonsoft.Json.Linq;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
-using IXTATIX.Client.Business;
 using WebBrowser = System.Windows.Forms.WebBrowser;
 using HtmlElement = System.Windows.Forms.HtmlElement;
 using WebBrowserReadyState = System.Windows.Forms.WebBrowserReadyState;
@@ -141,6 +139,7 @@ namespace IXTATIX.Client
         {
             // 清除列表
             _mapList.Clear();
+            WaitImg = true;
 
             // 同步数据线程
             Thread thread = new Thread(prepareSyncRange);
@@ -550,6 +549,7 @@ namespace IXTATIX.Client
                 _mapList.Clear();
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.RemoteOperating = false;
+                WaitImg = false;
             }
         }
 
@@ -594,7 +594,7 @@ namespace IXTATIX.Client
                         }
 
                         //解析
-                        IXTATIX.Client.Common.Response r = JsonHelper.DeserializeJsonToObject<IXTATIX.Client.Common.Response>(res);
+                        IXTATIX.Client.Common.Response r = BusinessDataBiz.DeserializeJsonToObject<IXTATIX.Client.Common.Response>(res);
                         certInfo = r.response.uCertInfo;
                         otherInfo = r.response.otherInfo;
                         returnCode = r.response.returnCode;
@@ -621,7 +621,7 @@ namespace IXTATIX.Client
                 }
                 else
                 {
-                    mMsg = string.Format("正在查询远端【{0}--{1}】的报关信息", map["KSSB"], map["PD"]);
+                    Msg = string.Format("正在查询远端【{0}--{1}】的报关信息", map["KSSB"], map["PD"]);
                     constErrorNo = 0;
                     int beginIndex = res.IndexOf("\"");
                     if (beginIndex >= 0 && res.Length >= beginIndex + 1)
@@ -784,9 +784,10 @@ namespace IXTATIX.Client
 
         private void doShowSyncData(List<string> dayFilesList)
         {
+            // 下载失败（返回码非200）时保留失败提示
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                Msg = "下载完成";
+                Msg = TOAD_FrameworkInfomation.BGD_Up_Expand.CODE.Equals(200.ToString()) ? "下载完成" : "同步失败";
             }));
             try
             {

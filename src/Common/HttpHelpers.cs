@@ -44,7 +44,7 @@ namespace IXTATIX.Client.Common
         /// <summary>
         /// 按指定编码读出响应正文
         /// </summary>
-        public static string GetResponseString(HttpWebResponse response, Encoding encoding)
+        public static string GetResponseString(this HttpWebResponse response, Encoding encoding)
         {
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), encoding))
             {
