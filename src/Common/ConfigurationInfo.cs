@@ -145,10 +145,12 @@ namespace IXTATIX.Client.Common
                 }
 
                 CfgEntity.KakPWD = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
-                CfgEntity.AutoDown = Convert.ToBoolean(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "AutoDown", TOAD_FrameworkInfomation.IniFilePath)));
-                CfgEntity.DateIndex = Convert.ToInt32(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
-                CfgEntity.TimeIndex = Convert.ToInt32(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "TimeIndex", TOAD_FrameworkInfomation.IniFilePath)));
-                CfgEntity.DaysIndex = Convert.ToInt32(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DaysIndex", TOAD_FrameworkInfomation.IniFilePath)));
+                // A fresh ini has none of these keys: an empty value reads as false / 0 (Convert.ToBoolean("") and
+                // Convert.ToInt32("") threw and ended the load before the company fields below were read).
+                CfgEntity.AutoDown = bool.TryParse(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "AutoDown", TOAD_FrameworkInfomation.IniFilePath)), out bool autoDown) && autoDown;
+                CfgEntity.DateIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
+                CfgEntity.TimeIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "TimeIndex", TOAD_FrameworkInfomation.IniFilePath)));
+                CfgEntity.DaysIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DaysIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 CfgEntity.QYLX = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYLX", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.UserGuid = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "GUID", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.QyId = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYGUID", TOAD_FrameworkInfomation.IniFilePath));

@@ -234,17 +234,12 @@ namespace IXTATIX.Client.Common
             try
             {
                 OssObject obj = ossClient.GetObject(bucketName, key);
-                StringBuilder stringBuilder = new StringBuilder();
-                using (Stream stream = obj.Content)
+                // Decoded as one text: decoding each 1 KB read alone broke a multi-byte character that
+                // straddled two reads, and the version list no longer parsed.
+                using (StreamReader reader = new StreamReader(obj.Content, System.Text.Encoding.Default))
                 {
-                    byte[] buf = new byte[1024];
-                    int byteRead = 0;
-                    while ((byteRead = stream.Read(buf, 0, 1024)) != 0)
-                    {
-                        stringBuilder.Append(System.Text.Encoding.Default.GetString(buf, 0, byteRead));
-                    }
+                    return reader.ReadToEnd();
                 }
-                return stringBuilder.ToString();
             }
             catch
             {

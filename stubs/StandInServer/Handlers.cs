@@ -370,7 +370,16 @@ namespace IXTATIX.StandIn
                 var p = Parse(hx.Replace('+', ' ')) as JObject;
                 Save(route, new JObject { ["query"] = p ?? (JToken)hx, ["appSecret"] = secret, ["token"] = q["token"] });
                 if (p == null || Company(p) == "") return Fail(400, "hxpara with Nsrsbh or QPTdrbm expected");
-                lock (store) s = companies.TryGetValue(Str(p, "Nsrsbh"), out var c) || companies.TryGetValue(Str(p, "QPTdrbm"), out c) ? (JObject)c.DeepClone() : null;
+                // QyPzxxUpdate sends the query's form with the settings in hxpara beside the query's own keys:
+                // its non-null values are saved before the settings are answered.
+                bool update = p.Properties().Any(x => !new[] { "QPTdrbm", "Nsrsbh", "Nsrmc", "ExeVersionFile" }.Contains(x.Name));
+                lock (store)
+                {
+                    if (update && !companies.ContainsKey(Str(p, "Nsrsbh")) && !companies.ContainsKey(Str(p, "QPTdrbm"))) companies[Company(p)] = new JObject();
+                    s = companies.TryGetValue(Str(p, "Nsrsbh"), out var c) || companies.TryGetValue(Str(p, "QPTdrbm"), out c) ? c : null;
+                    if (update) s.Merge(new JObject(p.Properties().Where(x => x.Value.Type != JTokenType.Null)));
+                    s = (JObject)s?.DeepClone();
+                }
                 if (s == null) return Fail(404, "no settings for " + Company(p));
                 return Reply.Json(new JObject { ["Code"] = 200, ["code"] = 200, ["msg"] = "settings of " + Company(p), ["Result"] = s.ToString(Formatting.None) });
             }

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using com.ixvonex.openapi.client;
+using com.ixvonex.openapi.client.exception;
+using com.ixvonex.openapi.client.policy;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Service;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>S4/S5 BGD numbers and files to the company server, S13 SOAP upload, S14 OSS through the gateway, S12 cloud backup.</summary>
+    [Collection("server")]
+    public class BgdUploadTests
+    {
+        // A downloaded declaration: one fpdm with its date, two line numbers beside it.
+        private const string Declaration = "<data><bgd><head><fpdm>530120240001</fpdm><ljrq>20240102</ljrq></head><fphx>1</fphx><fphx>12</fphx></bgd></data>";
+
+        private readonly ServerFixture env;
+
+        public BgdUploadTests(ServerFixture env)
+        {
+            this.env = env;
+        }
+
+        private string Attachment(string route, string name) =>
+            File.ReadAllText(Path.Combine(env.Server.Files(route).Last().Replace(".json", ""), name));
+
+        [Fact]
+        public void BgdNumbersAreCountedFromTheFileAndUploadedWithIt()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            int bgdCount = 0, rowCount = 0;
+            BusinessDataBiz.GetBgdNumInfo(new List<string> { Declaration, Declaration }, ref bgdCount, ref rowCount);
+            Assert.Equal(new[] { 2, 4 }, new[] { bgdCount, rowCount });
+
+            List<BgdNoEntity> numbers = BusinessDataBiz.GetBgdNoList(new List<string> { Declaration });
+            Assert.Equal(new[] { "530120240001001", "530120240001012" }, numbers.Select(n => n.bgdNo));
+            Assert.All(numbers, n => Assert.Equal("20240102", n.ljDate));
+            // One malformed document discards the whole list.
+            Assert.Empty(BusinessDataBiz.GetBgdNoList(new List<string> { Declaration, "<data><fpdm>" }));
+
+            CompactPostRes res = BusinessDataBiz.SerialUploadBgdNo(c.HGDM, c.Code, c.Phone, c.UserGuid, numbers,
+                new List<string> { Declaration }, new List<string> { "bgd1.xml" });
+            Assert.Equal(200, res.code);
+            JObject kept = env.Last("generatorNo");
+            Assert.Equal(c.HGDM, (string)kept["token"]["hgdm"]);
+            Assert.Equal("530120240001001", (string)kept["body"][0]["bgdNo"]);
+            Assert.Equal(Declaration, Attachment("generatorNo", "bgd1.xml"));
+        }
+
+        [Fact]
+        public void NewRouteFallsBackToInlineUploadWithoutTheSigningDll()
+        {
+            // COption.dll (the card vendor's) is not on this machine: TestSerialSignState fails and the files go inline.
+            ConfigEntity c = ServerFixture.Company();
+            Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(c, new List<string> { Declaration }, new List<string> { "new1.xml" }, "1"));
+            JObject kept = env.Last("queryStatus");
+            Assert.Equal("updateYwBgdClpathForBravivia", (string)kept["ywlx"]);
+            Assert.Equal(c.NsrdjNo, (string)kept["param"]["shxyNo"]);
+            Assert.Equal(Declaration, Attachment("queryStatus", "new1.xml"));
+        }
+
+        [Fact]
+        public void NewRouteStoresTheFileInOssAndNoticesItsPath()
+        {
+            // The pieces the new route uses once it holds temporary OSS access: the access answer, PutObject, the notice.
+            ConfigEntity c = ServerFixture.Company();
+            string prms = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"SHXY_NO\":\"" + c.Code + "\",\"FOLDER\":\"TD8\"}"));
+            // (GetHttpResponse posts no body; Mono then sends no Content-Length, which the listener refuses, so the answer is fetched here.)
+            string answer = new WebClient().UploadString(TOAD_FrameworkInfomation.ServicesCommonUrl + "?method=w.v9.securityService.obtainTempPublicKeySecret.get&client=kxfwpt&params=" + prms, "");
+            OSSAccessDto access = BusinessDataBiz.JsonDeserialize<OSSAccessDto>(answer);
+            Assert.Equal(0, access.code);
+
+            Assert.Equal(0, BusinessDataBiz.PutObject(access, "", access.GetLowerFolderPath() + "/oss1.xml", Declaration));
+            Assert.Equal(Declaration, File.ReadAllText(Path.Combine(Aliyun.OpenServices.OpenStorageService.OssClient.StorageRoot, "oss.local", access.OSSBucketName, "td8", "oss1.xml")));
+
+            TOAD_FrameworkInfomation.Serial_bravivia_flag = true;
+            Assert.Equal(200, BusinessDataBiz.NoticeSerialBgdPath(c, new List<string> { "oss1.xml" }, "1").code);
+            TOAD_FrameworkInfomation.Serial_bravivia_flag = false;
+            JObject param = (JObject)env.Last("queryStatus")["param"];
+            Assert.Equal(new[] { "oss1.xml", "1", "bravivia", c.QyId }, new[] { (string)param["bgdFileName"][0], (string)param["autoFlag"], (string)param["requestSource"], (string)param["qyId"] });
+        }
+
+        [Fact]
+        public void SoapUploadGetsATokenThenSendsTheFiles()
+        {
+            string path = Convert.ToBase64String(Encoding.UTF8.GetBytes(@"C:\BGD\530120240001.xml"));
+            JObject reply = new BgdUpWebService().BGD_UP(new Expand { CPCODE = "4403960001", FILE = new List<string> { path } });
+
+            Assert.Equal("2000", (string)reply["BGD_UPResult"]["DATA_MODEL"]["Response"]["RTN_CODE"]);
+            Assert.Equal("2000", (string)reply["BGD_UPResult"]["MSG"]["Data"][0]["BINPUTFLAG"]);
+            var calls = env.Server.Files("ycsb").Skip(env.Server.Files("ycsb").Length - 2).Select(f => JObject.Parse(File.ReadAllText(f))).ToArray();
+            Assert.Equal(new[] { "EG010001", "EG009951" }, calls.Select(x => (string)x["request"]["SERVICE"]["HEAD"]["TRAN_ID"]));
+            Assert.Equal("4403960001", (string)calls[0]["request"]["SERVICE"]["HEAD"]["EXPAND"]["CPCODE"]);
+        }
+
+        [Fact]
+        public void OssTokenUploadAndNoticeGoThroughTheSignedGateway()
+        {
+            OSSTokenResponse token = BgdUploadOSS.Instance.GetOssToken();
+            Assert.Equal("200", token.code);
+
+            string zip = Path.Combine(env.Temp, "EPORT_530120240001.zip");
+            File.WriteAllBytes(zip, Encoding.UTF8.GetBytes(Declaration));
+            Assert.True(BgdUploadOSS.Instance.UploadBgdToYDTOSS(zip, token.data));
+            Assert.True(File.Exists(Path.Combine(Aliyun.OpenServices.OpenStorageService.OssClient.StorageRoot,
+                "oss-cn-beijing.aliyuncs.com", BgdUploadOSS.OSS_BUCKETNAME, "saas", "EPORT", "EPORT_530120240001.zip")));
+
+            NotifyFileResponse notice = BgdUploadOSS.Instance.NotifyResult(new Dictionary<string, string>
+            {
+                { "notifyFileName", "EPORT_530120240001.zip" }, { "fileName", "EPORT_530120240001.zip" }, { "fileMd5", BusinessDataBiz.GetMD5HashFromFile(zip) }
+            });
+            Assert.Equal(new[] { "200", "saas/EPORT/EPORT_530120240001.zip" }, new[] { notice.code, notice.data });
+        }
+
+        [Fact]
+        public void GatewayRefusesAWrongSignature()
+        {
+            var client = new SyncAPIClient(BgdUploadOSS.DEFAULT_APP_KEY, "not-the-secret", BgdUploadOSS.DEFAULT_BASEURL);
+            var request = new Request { ApiId = new APIId { Name = BgdUploadOSS.GET_TOKEN_METHOD, NamespaceValue = BgdUploadOSS.DEFAULT_DEFAULT_NAMESPACE, Version = 1 } };
+            var e = Assert.Throws<OceanException>(() => client.send<OSSTokenResponse>(request, new RequestPolicy()));
+            Assert.Contains("signature", e.Message);
+            Assert.Equal("signature missing or wrong", (string)env.Last("applyOssLoginToken")["error"]);
+        }
+    }
+}

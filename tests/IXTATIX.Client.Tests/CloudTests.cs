@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Aliyun.OpenServices.OpenStorageService;
+using IXTATIX.Client.Common;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>S10 update check and ranged download from the OSS update folder, S12 cloud backup upload.</summary>
+    [Collection("server")]
+    public class CloudTests
+    {
+        private readonly ServerFixture env;
+
+        public CloudTests(ServerFixture env)
+        {
+            this.env = env;
+        }
+
+        private static string Put(string host, string bucket, string key, byte[] content)
+        {
+            string path = Path.Combine(new[] { OssClient.StorageRoot, host, bucket }.Concat(key.Split('/')).ToArray());
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, content);
+            return path;
+        }
+
+        [Fact]
+        public void UpdateIsFoundInTheVersionListAndDownloadedInRanges()
+        {
+            string bucket = TOAD_FrameworkInfomation.BucketName;
+            TOAD_FrameworkInfomation.CurrSysVersionType = "RELEASE";
+            Assert.Equal(-87, UpdateHelper.CheckNeedUpdate());
+
+            // Newest first; a list longer than one 1 KB read, with Chinese tags across the read boundaries.
+            string versions = string.Concat(Enumerable.Range(100, 60).Reverse().Select(i => "<RELEASE><版本>9.0.0." + i + "</版本></RELEASE>"));
+            Put("updates.example", bucket, TOAD_FrameworkInfomation.GetXmlListFileName,
+                Encoding.UTF8.GetBytes("<ROOT><SYSTEM_VARIABLE><RELEASE><Default><Ver>" + versions + "</Ver></Default></RELEASE></SYSTEM_VARIABLE></ROOT>"));
+            Put("updates.example", bucket, "CKUpgradeClient/9.0.0.159/" + TOAD_FrameworkInfomation.GetXmlInfoFileName, Encoding.UTF8.GetBytes(
+                "<ROOT><SYSTEM_VARIABLE><RELEASE><Ver><RELEASE><版本>9.0.0.159</版本><UpdatedDetail>UpdatedDetail: 修正下载</UpdatedDetail></RELEASE></Ver></RELEASE></SYSTEM_VARIABLE></ROOT>"));
+            byte[] package = new byte[25000];
+            new Random(7).NextBytes(package);
+            Put("updates.example", bucket, "CKUpgradeClient/9.0.0.159/9.0.0.159", package);
+
+            Assert.Equal(0, UpdateHelper.CheckNeedUpdate());
+            Assert.True(TOAD_FrameworkInfomation.FlagIsUpdate);
+            Assert.Equal(new[] { "9.0.0.159", "9.0.0.159", "修正下载" },
+                new[] { TOAD_FrameworkInfomation.NewSysVersion, TOAD_FrameworkInfomation.NewSysVerUrl, TOAD_FrameworkInfomation.UpdatedDetail });
+
+            // OnlineUpdate's download: 10240-byte ranges written in place.
+            string key = TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl;
+            long size = UpdateHelper.GetObjectSize(bucket, key);
+            string local = Path.Combine(env.Temp, "update.bin");
+            using (var file = new FileStream(local, FileMode.OpenOrCreate))
+            {
+                var buffered = new BufferedStream(file);
+                int parts = UpdateHelper.CalPartCount(size, 10240);
+                Assert.Equal(3, parts);
+                for (int i = 0; i < parts; i++)
+                    UpdateHelper.Download(buffered, 10240L * i, Math.Min(10240L * (i + 1), size) - 1, local, bucket, key);
+                buffered.Flush();
+            }
+            Assert.Equal(package, File.ReadAllBytes(local));
+        }
+
+        [Fact]
+        public void SilentBackupIsUploadedToTheCompanysCloudFolder()
+        {
+            ServerFixture.Company();
+            TOAD_FrameworkInfomation.ossAccessInfo = new OSSAccessDto
+            {
+                credentials = new Credentials { endPoint = "http://backup.local", bucketName = "backups", folderAddr = "qy-001/", accessKeyId = "id", accessKeySecret = "s", securityToken = "t" }
+            };
+            TOAD_FrameworkInfomation.backUpFilePath = Path.Combine(env.Temp, BusinessDataBiz.GetCloudFileName("AX") + ".zip");
+            File.WriteAllText(TOAD_FrameworkInfomation.backUpFilePath, "backup");
+
+            Assert.Equal(0, BusinessDataBiz.UpLoadFile(new List<string>(), true));
+            Assert.Equal("backup", File.ReadAllText(Path.Combine(OssClient.StorageRoot, "backup.local", "backups", "qy-001", Path.GetFileName(TOAD_FrameworkInfomation.backUpFilePath))));
+        }
+    }
+}

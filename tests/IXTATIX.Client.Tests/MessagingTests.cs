@@ -1,0 +1,99 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Entity;
+using IXTATIX.Client.Log;
+using IXTATIX.Client.WebSocketService;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>S15 websocket message centre, S11 feedback with the day's log, S17 logging to file.</summary>
+    [Collection("server")]
+    public class MessagingTests
+    {
+        private readonly ServerFixture env;
+
+        public MessagingTests(ServerFixture env)
+        {
+            this.env = env;
+        }
+
+        [Fact]
+        public void PushedTaskReachesTheRegisteredHandlerWhichReplies()
+        {
+            ServerFixture.Company();
+            MessageCenter center = MessageCenter.GetInstance();
+            NotificationMessage got = null;
+            var received = new ManualResetEventSlim();
+            WebSocketEventHandler handler = m =>
+            {
+                got = m;
+                center.CheckStateNotify(m.Messages[0].MsgId, TOAD_RemoteResult.成功);
+                received.Set();
+            };
+            Assert.True(center.AddEventListener(ActionType.Message, handler));
+            try
+            {
+                center.InitWebSocket();
+                Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 1));
+                Assert.Equal("qy-001", (string)env.Last("wsconnect")["decoded"]["cpcode"]);
+
+                Assert.Equal(1, env.Server.PushTask(new { msgId = "XTSV1004", sbYm = "202403", msgTitle = "报关单<下载>完成" }));
+                Assert.True(received.Wait(10000));
+                SVMsgInfo task = got.Messages.Single();
+                Assert.Equal("[202403]报关单<下载>完成", new GTaskEntity(task).DisplayText);
+
+                Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length > 0));
+                JToken reply = env.Last("ws")["reply"];
+                Assert.Equal(new[] { "XTSV1004", "4403960001", "0" }, new[] { (string)reply["value"], (string)reply["rescode"], (string)reply["result"] });
+            }
+            finally
+            {
+                center.RemoveEventListener(ActionType.Message, handler);
+                center.Close();
+            }
+            Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 0));
+        }
+
+        [Fact]
+        public void DaysLogIsUploadedWithTheSuggestion()
+        {
+            ServerFixture.Company();
+            Assert.True(ConfigurationInfo.SaveConfiguration());
+            Logger.Writer.Operate("上传日志测试行");
+
+            Assert.True(new UploadLogFileService().UploadLogFile(ConfigurationInfo.CfgEntity, "意见：请改进", "2"));
+            JObject kept = env.Last("saveFeedBack");
+            Assert.Equal("意见：请改进", (string)kept["text"]);
+            Assert.StartsWith("IXTATIX_4403960001_", (string)kept["datastr"]["logName"]);
+            Assert.Contains("上传日志测试行", (string)kept["datastr"]["logText"]);
+        }
+
+        [Fact]
+        public void LogLinesCarryLevelCallerAndColourAndLowerLevelsAreDropped()
+        {
+            string before = Logger.Writer.File;
+            Logger.Writer.File = Path.Combine(env.Temp, "test.log");
+            try
+            {
+                Logger.Writer.Operate("报关单已上传", "#FF16FF00 ");
+                Logger.Writer.Error("上传失败");
+                Logger.Writer.Level = LogLevel.Error;
+                Logger.Writer.Operate("不应写出");
+            }
+            finally
+            {
+                Logger.Writer.Level = LogLevel.Operate;
+                Logger.Writer.File = before;
+            }
+            string[] lines = File.ReadAllLines(Path.Combine(env.Temp, "test.log"));
+            // ReadLog (which builds WPF brushes, so it cannot run here) cuts the colour 10 characters after " <Operate,".
+            Assert.Contains(lines, l => l.EndsWith(" <Operate,#FF16FF00 > 报关单已上传"));
+            Assert.Contains(lines, l => l.EndsWith("[Error] MessagingTests::" + nameof(LogLinesCarryLevelCallerAndColourAndLowerLevelsAreDropped) + " 上传失败"));
+            Assert.DoesNotContain(lines, l => l.Contains("不应写出"));
+        }
+    }
+}

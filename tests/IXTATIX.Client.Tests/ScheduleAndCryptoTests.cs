@@ -1,0 +1,76 @@
+using System;
+using IXTATIX.Client.Common;
+using IXTATIX.Client.Entity;
+using IXTATIX.Client.Service;
+using IXTATIX.Client.Sign;
+using IXTATIX.StandIn;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC, S16 TOAD message unpack and replies.</summary>
+    [Collection("server")]
+    public class ScheduleAndCryptoTests
+    {
+        // Tuesday 5 March 2024, 10:30.
+        private static readonly DateTime Now = new DateTime(2024, 3, 5, 10, 30, 0);
+
+        [Fact]
+        public void NextAutoDownloadTimeFollowsDailyWeekdayAndMonthDayRules()
+        {
+            // timeIndex is one above the hour; a time already passed, or equal to now, moves on.
+            Assert.Equal(new DateTime(2024, 3, 6, 8, 0, 0), BusinessDataBiz.GetNextAutoDownTime(Now, 0, 9));
+            Assert.Equal(new DateTime(2024, 3, 5, 11, 0, 0), BusinessDataBiz.GetNextAutoDownTime(Now, 0, 12));
+            Assert.Equal(new DateTime(2024, 3, 6, 10, 0, 0), BusinessDataBiz.GetNextAutoDownTime(new DateTime(2024, 3, 5, 10, 0, 0), 0, 11));
+            // dateIndex 1-6 Monday to Saturday, 7 Sunday.
+            Assert.Equal(new DateTime(2024, 3, 11, 9, 0, 0), BusinessDataBiz.GetNextAutoDownTime(Now, 1, 10));
+            Assert.Equal(new DateTime(2024, 3, 10, 9, 0, 0), BusinessDataBiz.GetNextAutoDownTime(Now, 7, 10));
+            // dateIndex 8 and up: month day dateIndex-7; a month without the day is skipped.
+            Assert.Equal(new DateTime(2024, 3, 31, 9, 0, 0), BusinessDataBiz.GetNextAutoDownTime(Now, 38, 10));
+            Assert.Equal(new DateTime(2024, 5, 31, 9, 0, 0), BusinessDataBiz.GetNextAutoDownTime(new DateTime(2024, 4, 1), 38, 10));
+
+            Assert.True(BusinessDataBiz.IsStartDownBgd(Now, 2));
+            Assert.False(BusinessDataBiz.IsStartDownBgd(Now, 7));
+            Assert.True(BusinessDataBiz.IsStartDownBgd(Now, 12));
+            Assert.Equal(new DateTime(2024, 3, 5, 17, 0, 0), BusinessDataBiz.GetNextCheckKakTime(Now));
+            Assert.Equal(new DateTime(2024, 3, 6, 17, 0, 0), BusinessDataBiz.GetNextCheckKakTime(Now.Date.AddHours(17)));
+            // Card checks: the scheduled weekday itself in the late window, the day before in the early one, never at weekends.
+            Assert.True(BusinessDataBiz.IsCheckKakState(Now, 2, 20));
+            Assert.True(BusinessDataBiz.IsCheckKakState(Now, 3, 5));
+            Assert.False(BusinessDataBiz.IsCheckKakState(Now, 3, 20));
+            Assert.False(BusinessDataBiz.IsCheckKakState(new DateTime(2024, 3, 9), 0, 20));
+        }
+
+        [Fact]
+        public void CbcRoundTripsWithTheServersCipher()
+        {
+            // 24 UTF-8 bytes: a whole number of blocks, so a full padding block must be stripped.
+            const string text = "报关单号5301-2024{}\"";
+            string sent = ExtendLogic.EncodeCBCstr(text, TOAD_FrameworkInfomation.DES_YZM_Key);
+            Assert.Equal(text, StandInServer.DecodeCBCstr(sent, "YOUR_DES_YZM_KEY"));
+            Assert.Equal(sent, BizFunction.EncodeCBCstr(text, TOAD_FrameworkInfomation.DES_YZM_Key));
+
+            string received = StandInServer.EncodeCBCstr(text, ServerFixture.SerialKey);
+            Assert.Equal(text, ExtendLogic.DecodeCBCstr(received, TOAD_FrameworkInfomation.DES_SERIAL_Key));
+            Assert.Equal(text, received.DecodeCBCstr(ServerFixture.SerialKey));
+        }
+
+        [Fact]
+        public void ToadMessageIsUnpackedAndAnswered()
+        {
+            string sent = StandInServer.EncodeCBCstr("{\"msg_body\":{\"command\":\"bgdDownload\",\"cpcode\":\"4403960001\",\"key\":\"k1\"}}", ServerFixture.CryptKey);
+            TOAD_MessageEntity message = TOAD_DealMessage.UnpackMessage(sent);
+            Assert.Equal(new[] { "bgdDownload", "4403960001", "k1" }, new[] { message.command, message.cpcode, message.key });
+
+            message.msg = "{x}";
+            JObject reply = JObject.Parse(TOAD_DealMessage.BGDDownloadNotify(message, TOAD_RemoteResult.未连接口岸卡));
+            Assert.Equal(new[] { "bgdDownload", "4403960001", "2", "<x>" }, new[] { (string)reply["command"], (string)reply["cpcode"], (string)reply["result"], (string)reply["err_msg"] });
+            JObject done = JObject.Parse(TOAD_DealMessage.JQFinish(message, "0"));
+            Assert.Equal("k1", (string)done["msg_body"]["key"]);
+
+            Assert.Null(TOAD_DealMessage.UnpackMessage(StandInServer.EncodeCBCstr("{\"command\":\"bgdDownload\"}", ServerFixture.CryptKey)));
+            Assert.Null(TOAD_DealMessage.UnpackMessage("not a message"));
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Linq;
+using IXTATIX.Client.Common;
+using Xunit;
+
+namespace IXTATIX.Client.Tests
+{
+    /// <summary>S6 company settings query/update, S7 server messages and signing data.</summary>
+    [Collection("server")]
+    public class SettingsAndMessageTests
+    {
+        private readonly ServerFixture env;
+
+        public SettingsAndMessageTests(ServerFixture env)
+        {
+            this.env = env;
+        }
+
+        [Fact]
+        public void SettingsAreQueriedIntoTheConfigAndUpdatedOnTheServer()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            env.Server.SeedCompany(c.Code, new { Nsrsbh = c.Code, QPTdrbm = "QP01", CommunicationWay = "2", MoniMode = "3", IsEp3dComparison = "1", MaxFjShGs = "5" });
+
+            Assert.Equal(200, BusinessDataBiz.QyPzxxQuery(c).Code);
+            Assert.Equal(new object[] { "QP01", "2", 3, true, 5, 2 }, new object[] { c.QPTdrbm, c.CommunicationWay, c.MoniMode, c.IsEp3dComparison, c.SyncFjdzsphSum, c.ShcwModelHanding });
+
+            c.CommunicationWay = "4";
+            Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(c).Code);
+            Assert.Equal("4", (string)env.Server.Company(c.Code)["CommunicationWay"]);
+
+            // A company the server does not know: the settings fall back to their defaults.
+            c.Code = "91440300MA5NONE00Z";
+            Assert.Equal(404, BusinessDataBiz.QyPzxxQuery(c).Code);
+            Assert.Equal(new object[] { "", 1, false }, new object[] { c.CommunicationWay, c.MoniMode, c.IsEp3dComparison });
+        }
+
+        [Fact]
+        public void MessageIsQueriedUpdatedAndDeleted()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            string guid = env.Server.SeedMessage(new { MsgId = "XTSV1004", qyId = c.QyId, msgTitle = "报关单已下载", MsgStatus = "0" });
+
+            CompactPostRes found = BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004");
+            Assert.Equal(guid, found.SVMsgInfo.Single().Guid);
+
+            found.SVMsgInfo[0].MsgStatus = "1";
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgUpdate(c, found, "已处理").HttpStatusCode);
+            var held = env.Server.Messages.Single(m => (string)m["Guid"] == guid);
+            Assert.Equal(new[] { "1", "已处理" }, new[] { (string)held["MsgStatus"], (string)held["FailureReason"] });
+
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
+            Assert.DoesNotContain(env.Server.Messages, m => (string)m["Guid"] == guid);
+            Assert.Equal(404, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
+            Assert.Empty(BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004").SVMsgInfo);
+        }
+
+        [Fact]
+        public void SigningDataIsListedUpdatedAndItsMessageDeletedOnTheMainServer()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            env.Server.SeedSignData(c.Code, new { fileName = "sign1.xml", path = "/a", version = "1", type = "t", md5Sign = new { sign1 = "m1" } });
+
+            CompactPostRes list = BusinessDataBiz.Md5SignListQuery(c);
+            JQDataInfo entry = list.JQDataInfo.Single();
+            Assert.Equal("sign1.xml", entry.fileName);
+
+            entry.version = "2";
+            Assert.Equal(200, BusinessDataBiz.Md5SignListUpdate(c, entry).returncode);
+            Assert.Equal("2", BusinessDataBiz.Md5SignListQuery(c).JQDataInfo.Single().version);
+            Assert.Equal(c.QYLX, (string)env.Last("Connection")["data"]["qylx"]);
+
+            env.Server.SeedMessage(new { svmsgid = "sv-1", fssj = "20240102" });
+            var sms = new CompactPostRes { SVMsgInfo = new System.Collections.Generic.List<SVMsgInfo> { new SVMsgInfo { svmsgid = "sv-1", fssj = "20240102" } } };
+            Assert.Equal(200, BusinessDataBiz.NotifyMsgDeleteOnMain(c, sms).returncode);
+            Assert.DoesNotContain(env.Server.Messages, m => (string)m["svmsgid"] == "sv-1");
+        }
+    }
+}
