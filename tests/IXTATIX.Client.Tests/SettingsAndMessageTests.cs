@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using IXTATIX.Client.Common;
 using Xunit;
@@ -35,7 +36,7 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void MessageIsQueriedUpdatedAndDeleted()
+        public void MessageIsQueriedUpdatedAndDeletedAndBgdListKept()
         {
             ConfigEntity c = ServerFixture.Company();
             string guid = env.Server.SeedMessage(new { MsgId = "XTSV1004", qyId = c.QyId, msgTitle = "报关单已下载", MsgStatus = "0" });
@@ -52,6 +53,10 @@ namespace IXTATIX.Client.Tests
             Assert.DoesNotContain(env.Server.Messages, m => (string)m["Guid"] == guid);
             Assert.Equal(404, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
             Assert.Empty(BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004").SVMsgInfo);
+
+            var bgd = new InvNoBgd { bgdNo = "530120240001001", invNo = "INV-1", tsFlag = "1" };
+            Assert.Equal(200, BusinessDataBiz.InvnoBgdUpdate(c, new List<InvNoBgd> { bgd }).HttpStatusCode);
+            Assert.Equal("INV-1", BusinessDataBiz.InvnoNullBgdQuery(c).InvNoBgdNoList.Single(x => x.bgdNo == bgd.bgdNo).invNo);
         }
 
         [Fact]
@@ -70,7 +75,7 @@ namespace IXTATIX.Client.Tests
             Assert.Equal(c.QYLX, (string)env.Last("Connection")["data"]["qylx"]);
 
             env.Server.SeedMessage(new { svmsgid = "sv-1", fssj = "20240102" });
-            var sms = new CompactPostRes { SVMsgInfo = new System.Collections.Generic.List<SVMsgInfo> { new SVMsgInfo { svmsgid = "sv-1", fssj = "20240102" } } };
+            var sms = new CompactPostRes { SVMsgInfo = new List<SVMsgInfo> { new SVMsgInfo { svmsgid = "sv-1", fssj = "20240102" } } };
             Assert.Equal(200, BusinessDataBiz.NotifyMsgDeleteOnMain(c, sms).returncode);
             Assert.DoesNotContain(env.Server.Messages, m => (string)m["svmsgid"] == "sv-1");
         }
