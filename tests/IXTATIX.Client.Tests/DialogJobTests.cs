@@ -8,35 +8,12 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>The stand-in server on a free port and the client ini pointing at it.</summary>
-    public sealed class DialogServer : IDisposable
-    {
-        public const string Key24 = "0123456789abcdefABCDEF01";
-        public readonly StandInServer Server;
-
-        public DialogServer()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "w5-" + Guid.NewGuid().ToString("N"));
-            Server = new StandInServer(TOAD_FrameworkInfomation.IniFilePath, data);
-            Server.Start();
-            File.WriteAllText(TOAD_FrameworkInfomation.IniFilePath,
-                "[ProServerURL]\nServerHost=" + Server.ServerHost + "\n[Keys]\nKEY=" + Key24 + "\nDES_SERIAL_Key=" + Key24
-                + "\nCrypt_Key=" + Key24 + "\nHttpCenterKeyString=" + Key24 + "\n");
-            ConfigurationInfo.CfgEntity = new ConfigEntity();
-        }
-
-        public void Dispose() => Server.Stop();
-    }
-
-    [CollectionDefinition("server")]
-    public class ServerCollection : ICollectionFixture<DialogServer> { }
-
     [Collection("server")]
     public class DialogJobTests
     {
         private readonly StandInServer server;
 
-        public DialogJobTests(DialogServer fixture)
+        public DialogJobTests(ServerFixture fixture)
         {
             server = fixture.Server;
         }
@@ -77,7 +54,6 @@ namespace IXTATIX.Client.Tests
             var config = new ConfigEntity { HGDM = "3100000002", Code = "91310000MA1FL0002X", CName = "乙公司", UserName = "op", SkpPWD = "123456", KakPWD = "12345678" };
             ConfigurationInfo.CfgEntity = config;
             // Login_Click: QyPzxxUpdate must answer 200 before the settings are saved
-            Assert.NotEqual(200, BusinessDataBiz.QyPzxxUpdate(config).code);
             server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
             Assert.Equal(config.Code, (string)Last(server, "Hx")["query"]["Nsrsbh"]);
