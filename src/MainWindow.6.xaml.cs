@@ -54,7 +54,7 @@ namespace IXTATIX.Client
 
                 object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
                 // Each failure branch logs the error, writes "0" and a message under
-                // BGD_Up_Expand, shows the error reporter, waits 1000, then calls k0tBgE9NW4 with
+                // BGD_Up_Expand, shows the error reporter, waits 1000, then calls HnBGD_UP with
                 // an empty list.
                 if (keyResult == null)
                 {

@@ -24,7 +24,7 @@ namespace IXTATIX.Client {
             try {
                 S5rBZu4Pmg = "";
                 // jXsBs4yqL5 is checked again after cmd_login_new. When the login still fails, the
-                // whole queue is dropped and the method returns without calling showUploadResult.
+                // whole queue is dropped and the method returns without calling HnBGD_UP.
                 if ((jXsBs4yqL5 == false)) {
                     cmd_login_new();
                     // NeedTONotifyRemoteBGDDownload is cleared after every login attempt, whether
@@ -152,7 +152,7 @@ namespace IXTATIX.Client {
                     home = null;
                     try {
                         // A reply that cannot be parsed as a JSON object is reported as 网络异常 with
-                        // status 301. An empty list is still passed to showUploadResult so the
+                        // status 301. An empty list is still passed to HnBGD_UP so the
                         // caller gets a result.
                         home = ((Newtonsoft.Json.Linq.JObject)(JsonConvert.DeserializeObject(Result)));
                     }
@@ -265,7 +265,7 @@ namespace IXTATIX.Client {
                                 ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
                             }
                             // AxrBUCfRYR acts as a queue with its head at index 0, and each call
-                            // consumes one entry. The summary, the status 200 and showUploadResult
+                            // consumes one entry. The summary, the status 200 and HnBGD_UP
                             // run only when the last entry has been taken. Earlier calls return
                             // without reporting anything.
                             AxrBUCfRYR.RemoveAt(0);
