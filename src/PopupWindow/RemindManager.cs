@@ -96,7 +96,7 @@ namespace IXTATIX.Client.PopupWindow
                                 remindWindow = new PopupRemind(token.msgTitle)
                                 {
                                     ButtonVisibility = Visibility.Visible,
-                                    ButtonContent = ""
+                                    ButtonContent = "查看详细"
                                 };
                                 break;
                             case MsgId.XTSV1001:   //旧的main窗口消息ID
@@ -117,7 +117,7 @@ namespace IXTATIX.Client.PopupWindow
                                 remindWindow = new PopupRemind(token.msgTitle)
                                 {
                                     ButtonVisibility = Visibility.Visible,
-                                    ButtonContent = ""
+                                    ButtonContent = "查看详细"
                                 };
                                 break;
                         }
