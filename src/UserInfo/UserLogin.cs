@@ -479,6 +479,18 @@ namespace IXTATIX.Client.UserInfo
         }
         #endregion
 
+        #region 注册
+        /// <summary>
+        /// 打开注册页：注册并通过序列号查询后转到 BraviVia 登录
+        /// </summary>
+        private void btnRegister_Click(object sender, RoutedEventArgs e)
+        {
+            UserRegister userRegister = new UserRegister();
+            userRegister.Owner = this;
+            userRegister.ShowDialog();
+        }
+        #endregion
+
         #region 购买
         private void btbBuy_Click(object sender, RoutedEventArgs e)
         {
