@@ -11,14 +11,14 @@ namespace IXTATIX.Client.Tests
     [Collection("server")]
     public class DialogJobTests
     {
+        private readonly ServerFixture fixture;
         private readonly StandInServer server;
 
         public DialogJobTests(ServerFixture fixture)
         {
+            this.fixture = fixture;
             server = fixture.Server;
         }
-
-        private static JObject Last(StandInServer s, string route) => JObject.Parse(File.ReadAllText(s.Files(route).Last()));
 
         [Fact]
         public void SmsLogin_SendsValidatesConfirmsSavesAndRecordsLogin()
@@ -32,15 +32,16 @@ namespace IXTATIX.Client.Tests
             // LoginThread: a wrong code is refused, the sent one accepted
             Assert.False(BusinessDataBiz.ValidateMessage(config.Phone, "000000" == code ? "111111" : "000000", config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
             Assert.True(BusinessDataBiz.ValidateMessage(config.Phone, code, config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
-            // GetNsrsbhCName: the server confirms the company
+            // GetNsrsbhCName: the server confirms the company it knows, and no other
+            ConfigurationInfo.CfgEntity = config;
+            Assert.NotEqual(200, BusinessDataBiz.QyPzxxQuery(new ConfigEntity { Code = "91310000MA1FL9999X", CName = config.CName }).Code);
             CompactPostRes company = BusinessDataBiz.QyPzxxQuery(config);
             Assert.Equal(200, company.Code);
             Assert.Equal(config.Code, (string)company.Data.shxyNo);
             Assert.Equal(config.CName, (string)company.Data.qyMc);
-            ConfigurationInfo.CfgEntity = config;
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(config.HGDM, config.Code, config.CName, config.QYLX, config.Phone).code);
-            Assert.Equal(config.HGDM, (string)Last(server, "AddPopenidMapUrl")["hgdm"]);
+            Assert.Equal(config.HGDM, (string)fixture.Last("AddPopenidMapUrl")["hgdm"]);
 
             // GetDayCountThread: the saved phone goes to the serial query, which the licence server refuses
             string phone = BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
@@ -49,14 +50,13 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void BraviViaLogin_UpdatesSettingsAndSavesOnlyWhenTheServerAccepts()
+        public void BraviViaLogin_UpdatesTheServerSettingsThenSaves()
         {
             var config = new ConfigEntity { HGDM = "3100000002", Code = "91310000MA1FL0002X", CName = "乙公司", UserName = "op", SkpPWD = "123456", KakPWD = "12345678" };
             ConfigurationInfo.CfgEntity = config;
             // Login_Click: QyPzxxUpdate must answer 200 before the settings are saved
-            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
-            Assert.Equal(config.Code, (string)Last(server, "Hx")["query"]["Nsrsbh"]);
+            Assert.Equal(config.Code, (string)fixture.Last("Hx")["query"]["Nsrsbh"]);
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(BizFunction.EncodeBase64(config.KakPWD), new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
         }
@@ -72,11 +72,11 @@ namespace IXTATIX.Client.Tests
 
             // UploadUserinfo: the licence server refuses, so the BraviVia flag stays off and the login is recorded
             Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(user.hgdm, user.shxydm, user.qylx, user.qymc, user.mobile, "", "").code);
-            Assert.True(Last(server, "jobCZURL")["refused"].Value<bool>());
+            Assert.True(fixture.Last("jobCZURL")["refused"].Value<bool>());
             ConfigurationInfo.CfgEntity = new ConfigEntity { HGDM = user.hgdm, Code = user.shxydm, CName = user.qymc, QYLX = user.qylx, Phone = user.mobile, QyId = user.qyId };
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(user.hgdm, user.shxydm, user.qymc, user.qylx, user.mobile).code);
-            Assert.Equal(user.shxydm, (string)Last(server, "AddPopenidMapUrl")["shxyNo"]);
+            Assert.Equal(user.shxydm, (string)fixture.Last("AddPopenidMapUrl")["shxyNo"]);
         }
 
         [Fact]
@@ -84,7 +84,6 @@ namespace IXTATIX.Client.Tests
         {
             var config = new ConfigEntity { HGDM = "3100000004", Code = "91310000MA1FL0004X", CName = "丁公司", QyId = "q4" };
             ConfigurationInfo.CfgEntity = config;
-            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
             // doShowSyncData: SerialUploadBgdNoNew, then IsInit and QyPzxxUpdate
             var data = new System.Collections.Generic.List<string> { "<BGD><NO>310120240000000001</NO></BGD>" };
             var names = new System.Collections.Generic.List<string> { config.Code + @"\20240101\20240131\20240201000000.xml" };
@@ -132,7 +131,7 @@ namespace IXTATIX.Client.Tests
             sbPost.SVMsgInfo.Clear();
             sbPost.SVMsgInfo.Add(sbMsg);
             Assert.Equal(200, BusinessDataBiz.NotifyMsgUpdate(config, sbPost, "金额不符", "").code);
-            Assert.Equal("金额不符", Find(Last(server, "QueryAndUpdatePzxxNoSignUrl"), "FailureReason"));
+            Assert.Equal("金额不符", Find(fixture.Last("QueryAndUpdatePzxxNoSignUrl"), "FailureReason"));
             Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(config, sbPost).code);
             Assert.DoesNotContain(server.Messages, m => (string)m["Guid"] == sb);
 
