@@ -173,7 +173,8 @@ namespace IXTATIX.Client
 
             this.ShutdownMode = ShutdownMode.OnMainWindowClose;
 
-            MainWindow w = new MainWindow();
+            // 程序配置中有 BraviVia_ 服务配置的是 BraviVia 安装
+            dynamic w = string.IsNullOrEmpty(BizFunction.ReadFlagInfo().Code) ? (object)new MainWindow() : new BraviViaMainWindow();
             w.AuthorityUser = System.Windows.Visibility.Collapsed;
             w.NoAuthorityUser = System.Windows.Visibility.Visible;
             w.LoginUser = System.Windows.Visibility.Visible;

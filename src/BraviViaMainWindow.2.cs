@@ -38,7 +38,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ee)
             {
-                Logger.Error(ee.ToString());
+                Log.Logger.Writer.Error(ee.ToString());
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -78,11 +78,12 @@ namespace IXTATIX.Client
                 }
                 else
                 {
-                    num = headhtml.IndexOf("action=\"") + 1;
+                    num = headhtml.IndexOf("action=\"");
                     if (num < 0)
                     {
                         return false;
                     }
+                    num += "action=".Length;
                     str = "http://ehandle.etax.chinatax.gov.cn:80";
                 }
                 if (headhtml.Length < num + 1)
@@ -123,7 +124,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void readCard()
         {
-            gDn9RoiKYo("开始读卡", LogLevel.Info, false);
+            LogMessage("开始读卡", LogLevel.Info, false);
             WebBrowser webBrowser = new WebBrowser();
             webBrowser.ScriptErrorsSuppressed = true;
             string readCardDate = string.Concat(Guid.NewGuid().ToString(), "ixvovik").Replace("\\", "/");
@@ -149,13 +150,13 @@ namespace IXTATIX.Client
             object obj = webBrowser.Document.InvokeScript("certClick", new string[] { this.MfBltn3MjO, this.q7GlJp1WsF, TOAD_FrameworkInfomation.KakPWD });
             if (obj == null)
             {
-                gDn9RoiKYo("查询证书与进入主页错误,请检查本地口岸卡电子税务局环境并重试", LogLevel.Info, false);
-                Sx49f3aZAe("查询证书与进入主页错误,请检查本地口岸卡电子税务局环境并重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                LogMessage("查询证书与进入主页错误,请检查本地口岸卡电子税务局环境并重试", LogLevel.Info, false);
+                WriteLog("查询证书与进入主页错误,请检查本地口岸卡电子税务局环境并重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetERROR(0.ToString());
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent("登录失败,请重试");
                 MakeSuggestion.ShowErrorReporter("登录失败,请重试");
                 Thread.Sleep(1000);
-                kXH9UEi0l3(new List<string>());
+                UploadBgdCxxt(new List<string>());
                 return;
             }
             if (obj.ToString() == "成功")
@@ -173,45 +174,45 @@ namespace IXTATIX.Client
             }
             if (!obj.ToString().Contains("错误"))
             {
-                Sx49f3aZAe("登录失败,请重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                gDn9RoiKYo("登录失败,请重试", LogLevel.Info, false);
+                WriteLog("登录失败,请重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                LogMessage("登录失败,请重试", LogLevel.Info, false);
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetERROR(0.ToString());
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent("登录失败,请重试");
                 Thread.Sleep(1000);
-                kXH9UEi0l3(new List<string>());
+                UploadBgdCxxt(new List<string>());
                 return;
             }
             if (obj.ToString().Contains("未连接到登录系统") || obj.ToString().Contains("无法连接口岸卡安全盒"))
             {
-                gDn9RoiKYo("口岸卡驱动未安装或无法连接口岸卡安全盒,请检查电子税务局环境并重试", LogLevel.Info, false);
-                Sx49f3aZAe("口岸卡驱动未安装或无法连接口岸卡安全盒,请检查电子税务局环境并重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                LogMessage("口岸卡驱动未安装或无法连接口岸卡安全盒,请检查电子税务局环境并重试", LogLevel.Info, false);
+                WriteLog("口岸卡驱动未安装或无法连接口岸卡安全盒,请检查电子税务局环境并重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetERROR(304.ToString());
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent(TOAD_RemoteResult.未连接口岸卡.ToString());
                 Thread.Sleep(1000);
-                kXH9UEi0l3(new List<string>());
+                UploadBgdCxxt(new List<string>());
                 return;
             }
             if (obj.ToString().Contains("密码错误"))
             {
                 string content = obj.ToString().Replace("错误信息:", "");
                 TOAD_FrameworkInfomation.CheckErrMsg = content;
-                gDn9RoiKYo(content, LogLevel.Info, false);
-                Sx49f3aZAe(content, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                LogMessage(content, LogLevel.Info, false);
+                WriteLog(content, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetERROR(306.ToString());
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent(content);
                 Thread.Sleep(1000);
-                kXH9UEi0l3(new List<string>());
+                UploadBgdCxxt(new List<string>());
                 TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.口岸卡密码错误次数;
                 return;
             }
-            Sx49f3aZAe("登录失败,请重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-            gDn9RoiKYo("登录失败,请重试", LogLevel.Info, false);
-            gDn9RoiKYo(obj.ToString(), LogLevel.Error, false);
+            WriteLog("登录失败,请重试", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+            LogMessage("登录失败,请重试", LogLevel.Info, false);
+            LogMessage(obj.ToString(), LogLevel.Error, false);
             TOAD_FrameworkInfomation.BGD_Up_Expand.SetERROR(0.ToString());
             TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent("登录失败,请重试");
             MakeSuggestion.ShowErrorReporter("登录失败,请重试");
             Thread.Sleep(1000);
-            kXH9UEi0l3(new List<string>());
+            UploadBgdCxxt(new List<string>());
         }
     }
 }

@@ -98,7 +98,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                Logger.IxtatixLogger.Error(ex.ToString());
+                Logger.Writer.Error(ex.ToString());
                 SaveEnable = true;
                 KakPWDEnable = true;
                 TabControlEnable = true;
@@ -134,6 +134,13 @@ namespace IXTATIX.Client
 
         void btnExportDataFilePath_Click(object sender, RoutedEventArgs e)
         {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    ConfigInfo.SavePath = dialog.SelectedPath;
+                }
+            }
         }
 
         void btnConfirmOperate_Click(object sender, RoutedEventArgs e)
@@ -148,7 +155,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                Logger.IxtatixLogger.Error(ex.ToString());
+                Logger.Writer.Error(ex.ToString());
             }
         }
 
@@ -169,7 +176,7 @@ namespace IXTATIX.Client
         private void Close(object sender, EventArgs e)
         {
             //托盘隐藏
-            this.Wf7lPh98IX.Visible = false;
+            this._notifyIcon.Visible = false;
             // Environment.Exit ends the process at once, so no closing handlers run. The tray icon
             // is hidden first so it does not linger in the notification area.
             Environment.Exit(0);
@@ -194,13 +201,13 @@ namespace IXTATIX.Client
                 this.ShowInTaskbar = false;
 
                 LogDetailData = new ObservableCollection<DisPlayLogData>();
-                LogData = ((Logger)Logger.IxtatixLogger).ReadLog();
+                LogData = Logger.Writer.ReadLog();
 
                 #region 验证日志数据是否为空
                 // When no log was read, a placeholder line is added so the log view is not empty.
-                if (this.JFLQ7BmAuH == null || this.JFLQ7BmAuH.Count == 0)
+                if (this.LogData == null || this.LogData.Count == 0)
                 {
-                    this.LogData.Add(new DisPlayLogData() { Operate = "没有客户端日志数据!" });
+                    this.LogData.Add(new DisPlayLogData() { DisPlayInfo = "没有客户端日志数据!" });
                 }
                 #endregion
 
@@ -215,7 +222,7 @@ namespace IXTATIX.Client
                 ReadDayBool();
 
                 //获取系统公告提示信息
-                NotifyMsgQuery().ContinueWith(new Action<Task<bool>>(NotifyMsgQueryCompleted));
+                getWebSocketResult().ContinueWith(new Action<Task<bool>>(NotifyMsgQueryCompleted));
 
                 // From the configured day of the month onward, auto download is switched off and
                 // the upload timer is set to fire after one second.
@@ -231,17 +238,17 @@ namespace IXTATIX.Client
                 // Each BACK_VAL is shown only once, even when several messages share it.
                 foreach (var item in result.SVMsgInfo)
                 {
-                    if (strList.Contains(item.BACK_VAL))
+                    if (strList.Contains(item.BusinessId))
                     {
                         continue;
                     }
-                    strList.Add(item.BACK_VAL);
-                    ShowNotifyMsg(result, item.BACK_VAL);
+                    strList.Add(item.BusinessId);
+                    ShowNotifyMsg(result, item.BusinessId);
                 }
             }
             catch (Exception ex)
             {
-                Logger.IxtatixLogger.Error(ex.ToString());
+                Logger.Writer.Error(ex.ToString());
             }
         }
 
@@ -268,7 +275,7 @@ namespace IXTATIX.Client
                 }
 
                 //托盘隐藏
-                this.Wf7lPh98IX.Visible = false;
+                this._notifyIcon.Visible = false;
 
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -396,19 +403,19 @@ namespace IXTATIX.Client
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultCode = 0.ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultDesc = "未执行下载";
-                    SetSuccessBgdNoList(new List<string>());
+                    UploadBgdCxxt(new List<string>());
                     return;
                 }
 
                 // An empty CLEAR_LOG_UIN value ends the run with code 307, so the download never
                 // starts without a port card password.
-                if (String.IsNullOrEmpty(iniFileEntity.ReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString()))
+                if (String.IsNullOrEmpty(iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString()))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultCode = 307.ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.ResultDesc = TOAD_RemoteResult.口岸卡密码为空.ToString();
-                    SetSuccessBgdNoList(new List<string>());
+                    UploadBgdCxxt(new List<string>());
                     return;
                 }
 
@@ -418,8 +425,8 @@ namespace IXTATIX.Client
                     System.Threading.Thread.Sleep(5000);
                 }
 
-                AddLog(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                AddLog("开始自动下载报关单数据", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                WriteLog(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                WriteLog("开始自动下载报关单数据", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
 
                 // The tab control is locked and the saving state set before the download starts,
                 // matching what a manual save does.
@@ -429,13 +436,13 @@ namespace IXTATIX.Client
 
                 // The password is read from the ini file again here, not taken from the value
                 // checked above.
-                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.ReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString();
+                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString();
 
                 ExportInfomation(prevDate2, endDate, ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception ex)
             {
-                Logger.IxtatixLogger.Error(ex.ToString());
+                Logger.Writer.Error(ex.ToString());
                 // On failure the saving state is cleared and the progress indicator hidden, so the
                 // window is not left looking busy.
                 IniToolSaveCheck(false);

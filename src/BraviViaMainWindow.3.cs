@@ -11,6 +11,7 @@ using System.Resources;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,6 +19,7 @@ using System.Windows.Documents;
 using System.Windows.Forms;
 using IXTATIX.Client;
 using IXTATIX.Client.Common;
+using IXTATIX.Client.PopupWindow;
 using Control = System.Windows.Forms.Control;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Process = System.Diagnostics.Process;
@@ -109,6 +111,72 @@ namespace IXTATIX.Client
             #region 接收客户端返回的口岸状态 及操作日志
             try
             {
+                // KAK秘钥校验与修改：Check 提示校验结果，EditKakPWD 恢复编辑状态
+                if (commond == KakCheckCommond.Check || commond == KakCheckCommond.EditKakPWD)
+                {
+                    Task.Factory.StartNew(() =>
+                    {
+                        var ini = new Common.IniFile();
+
+                        if (commond == KakCheckCommond.Check)
+                        {
+                            if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
+                            {
+                                this.Dispatcher.Invoke(new Action(delegate
+                                {
+                                    // The nested Invoke runs on the UI thread, so it runs at once. The
+                                    // dialog blocks this task until it is closed.
+                                    this.Dispatcher.Invoke(new Action(delegate
+                                    {
+                                        new PopupRemind(string.Format("{0}\r\n[重试次数：{1}/{2}]", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg, ConfigurationInfo.GetKaPwdErrorCount(ConfigInfo.Code), TOAD_FrameworkInfomation.KaPwdErrorMaxCount)).ShowDialog();
+                                    }));
+                                }));
+                            }
+                            else
+                            {
+                                this.Dispatcher.Invoke(new Action(delegate
+                                {
+                                    new PopupRemind(string.Format("{0}\r\n解锁按钮已失效", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg)).ShowDialog();
+                                }));
+                            }
+
+                            this.EditVisibility = Visibility.Visible;
+                            this.SaveVisibility = Visibility.Collapsed;
+                            this.KakPWDEnable = false;
+                            // The stored password is read back from the ini file and decrypted, so the
+                            // in-memory value matches what is saved on disk.
+                            this.ConfigInfo.KakPWD = BusinessDataBiz.AesDecrypt(ini.IniReadValue("Config", "KAK_PWD_Changed", TOAD_FrameworkInfomation.IniFilePath));
+                            this.ShowUserInformation();
+                            this.RefreshAccountSelection();
+                            this.SetLoginState(false);
+                        }
+                        else if (commond == KakCheckCommond.EditKakPWD)
+                        {
+                            if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
+                            {
+                                this.ErrMsg_Kak_Visibility = Visibility.Visible;
+                                this.ErrMsg_Kak = TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg;
+                                // On a failed edit, the input and Save stay enabled so the user can retry.
+                                // The check code is left unchanged.
+                                TOAD_FrameworkInfomation.IsCheckState = false;
+                                this.SaveEnable = true;
+                                this.KakPWDEnable = true;
+                                return;
+                            }
+
+                            // The code and message are cleared after a successful edit, so a later check
+                            // cannot reuse the old "200".
+                            TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = string.Empty;
+                            TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
+                            this.ShowUserInformation();
+
+                            this.EditVisibility = Visibility.Visible;
+                            this.SaveVisibility = Visibility.Collapsed;
+                            this.KakPWDEnable = false;
+                        }
+                    });
+                }
+                else
                 // The callback can arrive from the checker thread, so the dialog is opened through
                 // the Dispatcher on the UI thread.
                 this.Dispatcher.Invoke(new Action(() =>
@@ -156,8 +224,8 @@ namespace IXTATIX.Client
             {
                 IniFile iniFile = new IniFile();
                 // The password is stored TripleDES-encrypted. Kak_Check_Before reads it back with
-                // the matching TripleDESDecrypt, so both must change together.
-                iniFile.WriteValue("KAK", "KakPWD", DecryptTransfer.TripleDESEncrypt(ConfigInfo.KakPWD), TOAD_FrameworkInfomation.IniFilePath);
+                // the matching DESDecrypst, so both must change together.
+                iniFile.IniWriteValue("KAK", "KakPWD", BizFunction.DESEncrypt(ConfigInfo.KakPWD, TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
                 WriteLog("口岸卡密码已保存", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
             }
             catch (Exception ex)
@@ -203,7 +271,7 @@ namespace IXTATIX.Client
 
                 // The password is reloaded from the INI file, so the check uses the last saved
                 // value rather than unsaved input.
-                TOAD_FrameworkInfomation.KakPWD = DecryptTransfer.TripleDESDecrypt(new IniFile().ReadValue("KAK", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = BizFunction.DESDecrypst(new IniFile().IniReadValue("KAK", "KakPWD", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
 
                 KakPWDCheck(KakCheckCommond.AutoDownBefore);
             }
@@ -223,7 +291,7 @@ namespace IXTATIX.Client
                 // timers firing.
                 StopAutoDown();
 
-                DateTime timer = GetAutoDown_DateTime(DateTime.Now, ConfigInfo.AutoDownHour, ConfigInfo.AutoDownMinute);
+                DateTime timer = BusinessDataBiz.GetNextAutoDownTime(DateTime.Now, ConfigInfo.DateIndex, ConfigInfo.TimeIndex);
 
                 TOAD_FrameworkInfomation.BGD_Up_Timer = new Timer();
 
@@ -242,7 +310,7 @@ namespace IXTATIX.Client
                     TOAD_FrameworkInfomation.BGD_Up_Timer.Interval = differ.TotalMilliseconds;
                 }
 
-                TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(Time_Elapsed);
+                TOAD_FrameworkInfomation.BGD_Up_Timer.Elapsed += new ElapsedEventHandler(BGDLoadTimer_InDownLoad);
 
                 TOAD_FrameworkInfomation.BGD_Up_Timer.Enabled = true;
             }
@@ -302,7 +370,7 @@ namespace IXTATIX.Client
             {
                 StopBeforeHour();
 
-                DateTime current_DateTime = GetAutoDown_DateTime(DateTime.Now, ConfigInfo.AutoDownHour, ConfigInfo.AutoDownMinute);
+                DateTime current_DateTime = BusinessDataBiz.GetNextAutoDownTime(DateTime.Now, ConfigInfo.DateIndex, ConfigInfo.TimeIndex);
 
                 TimeSpan differ = current_DateTime.AddHours(-1) - DateTime.Now; //自动下载前1小时提前进行口岸检测
 
@@ -314,7 +382,7 @@ namespace IXTATIX.Client
 
                     differ = current_DateTime.AddHours(-1) - DateTime.Now;
                     TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Interval = differ.TotalMilliseconds;
-                    TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Elapsed += new ElapsedEventHandler(AutoCheckKak);
+                    TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Elapsed += new ElapsedEventHandler(Kak_Check_AutoBefore_Timer_Event);
 
                     TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Enabled = true;
                 }
@@ -332,7 +400,7 @@ namespace IXTATIX.Client
                         // Already inside the last hour, so check almost at once instead of
                         // skipping the check for this run.
                         TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Interval = 1000;
-                        TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Elapsed += new ElapsedEventHandler(AutoCheckKak);
+                        TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Elapsed += new ElapsedEventHandler(Kak_Check_AutoBefore_Timer_Event);
 
                         TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer.Enabled = true;
                     }
@@ -352,13 +420,13 @@ namespace IXTATIX.Client
             {
                 StopBefore();
 
-                DateTime current_DateTime = GetAutoDown_DateTime(DateTime.Now);
+                DateTime current_DateTime = BusinessDataBiz.GetNextCheckKakTime(DateTime.Now);
 
                 // This interval is the full time to the returned DateTime. A negative or zero
                 // value is rejected by Timer.Interval and ends up in the catch.
                 TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer = new Timer();
                 TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer.Interval = (current_DateTime - DateTime.Now).TotalMilliseconds;
-                TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer.Elapsed += new ElapsedEventHandler(AutoCheckKak);
+                TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer.Elapsed += new ElapsedEventHandler(Kak_Check_AutoBefore_Timer_Event);
                 TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer.Enabled = true;
             }
             catch (Exception ex)

@@ -16,7 +16,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Log;
-using IXTATIX.Client.XmlHelper;
 using System.Windows.Input;
 using System.Windows.Documents;
 using System.Data.OleDb;
@@ -40,7 +39,7 @@ namespace IXTATIX.Client
         {
             // Runs every queued identity in turn. The list starts out filled by the caller, and
             // whatever path is taken, the finally block empties it and unlocks the screen.
-            this.WriteLog("远程申报消息查询提交开始", LogLevel.Info);
+            this.LogMessage("远程申报消息查询提交开始", LogLevel.Info);
             try
             {
                 DateTime dt = DateTime.Now;
@@ -91,7 +90,7 @@ namespace IXTATIX.Client
                     {
                         // An exception that escapes the callee stops the whole batch. The finally
                         // block below still clears the queue and releases the locks.
-                        this.WriteLog(MethodInfo.GetCurrentMethod().Name, e.ToString());
+                        CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, e.ToString());
                         break;
                     }
                 }
@@ -101,7 +100,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                this.WriteLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
+                CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
             }
             finally
             {
@@ -111,7 +110,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // Flags are released only after the queue is cleared, so the screen unlocks with
                 // no identities left pending.
-                cmd_status(false);
+                TOAD_FrameworkInfomation.IsQuerying = false;
 
                 //远程申报标记解锁
                 TabControlEnable = true;
@@ -140,7 +139,7 @@ namespace IXTATIX.Client
                 var res = HttpHelpers.CreatePostHttpResponse(url, parameters, 180000, null, null, Encoding.UTF8);
                 using (res)
                 {
-                    rsp = res.GetResponseContent(Encoding.UTF8);
+                    rsp = res.GetResponseString(Encoding.UTF8);
                 }
 
                 //根据返回值中是否包含SessionKey确定是否需要签到
@@ -158,17 +157,16 @@ namespace IXTATIX.Client
 
                     if (E63l339NlS)
                     {
-                        Csbln43QwU = 0;
                         //消息查询URL
-                        var url_bgd = "KJSWGrpSvlt?device=" + asNlof4Jdj["tag"].Replace("&", "?");
+                        var url_bgd = new Uri(url).GetLeftPart(UriPartial.Authority) + "/KJSWGrpSvlt?device=" + asNlof4Jdj["tag"].Replace("&", "?");
                         parameters.Clear();
                         parameters.Add("data", asNlof4Jdj["data"].Replace("\r\n", ""));
                         var resJT = HttpHelpers.CreatePostHttpResponseNoUrlEncode(url_bgd, parameters, 180000, null, null, Encoding.UTF8);
                         using (resJT)
                         {
-                            rsp = resJT.GetResponseContent(Encoding.UTF8);
+                            rsp = resJT.GetResponseString(Encoding.UTF8);
                         }
-                        var responseM = IXTATIX.Client.Common.JsonHelper.DeserializeJsonToObject<Response>(rsp);
+                        var responseM = IXTATIX.Client.Common.BusinessDataBiz.DeserializeJsonToObject<Response>(rsp);
                         kVVlSB3IXn = responseM.data.tinycode;
                         m0Ul2OAjJI = responseM.data.json;
                         SxHlEtafXD = responseM.data.gnmwsukey;
@@ -178,19 +176,24 @@ namespace IXTATIX.Client
                         if (SxHlEtafXD == "/")
                         {
                             //远程申报消息查询
-                            this.WriteLog("【登录】 ", LogLevel.Info);
+                            this.LogMessage("【登录】 ", LogLevel.Info);
                             if (!doLoginPost())
                             {
-                                this.WriteLog("【登录返回异常】 ", LogLevel.Info);
-                                this.WriteLog("【返回失败】 " + rsp, LogLevel.Error);
+                                this.LogMessage("【登录返回异常】 ", LogLevel.Info);
+                                this.LogMessage("【返回失败】 " + rsp, LogLevel.Error);
                                 bh5lNHeqPO.Clear();
                                 Thread.Sleep(1000);
+                            }
+                            // 签到后仍要求签到：与网络异常同样计数，超过次数即结束本批
+                            else if (++Csbln43QwU > 5)
+                            {
+                                bh5lNHeqPO.Clear();
                             }
                         }
                         else
                         {
-                            PrintLogMemo("未获取到身份后台地址 ", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                            this.WriteLog("未获取到身份后台地址 ", LogLevel.Info);
+                            WriteLog("未获取到身份后台地址 ", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                            this.LogMessage("未获取到身份后台地址 ", LogLevel.Info);
                             MakeSuggestion.ShowErrorReporter("未获取到身份后台地址 ");
                             bh5lNHeqPO.Clear();
                             Thread.Sleep(1000);
@@ -204,19 +207,19 @@ namespace IXTATIX.Client
                 }
                 else
                 {
-                    if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                    if (string.IsNullOrEmpty(BgdNo))
                     {
-                        PrintLogMemo("正在批量消息下载任务["
+                        WriteLog("正在批量消息下载任务["
                             + map["ALKEYSJSWJG"]
                             + "纳税人识别号:"
                             + map["ALKEYNSRSBH"]
                             + "]", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR);
-                        this.WriteLog("正在批量消息下载任务[" + map["ALKEYSJSWJG"] + "纳税人识别号:" + map["ALKEYNSRSBH"] + "]", LogLevel.Info);
+                        this.LogMessage("正在批量消息下载任务[" + map["ALKEYSJSWJG"] + "纳税人识别号:" + map["ALKEYNSRSBH"] + "]", LogLevel.Info);
                     }
                     else
                     {
-                        PrintLogMemo("正在批量消息下载任务[" + qKMQlUYwcZ + "]", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR);
-                        this.WriteLog("正在批量消息下载任务[" + qKMQlUYwcZ + "]", LogLevel.Info);
+                        WriteLog("正在批量消息下载任务[" + BgdNo + "]", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR);
+                        this.LogMessage("正在批量消息下载任务[" + BgdNo + "]", LogLevel.Info);
                     }
 
                     Csbln43QwU = 0;
@@ -227,8 +230,7 @@ namespace IXTATIX.Client
                     var beginloc = rsp.IndexOf(locstr);
                     // The backend address is the text between the first two "/" in the response.
                     // For example, "a/xyz/b" gives beginloc 1 and endloc 5, so Substring(2, 3)
-                    // yields "xyz". If there is no second "/", nothing is requested and the
-                    // identity stays at the head of the queue.
+                    // yields "xyz". Without it the batch ends, as when the sign-in gives no address.
                     if (beginloc >= 0 && rsp.Length >= beginloc + 1)
                     {
                         //找结束位置
@@ -238,23 +240,25 @@ namespace IXTATIX.Client
                         {
                             //取到身份地址
                             var bgdurl = rsp.Substring(beginloc + 1, endloc - beginloc - 1);
+                            // 身份后台地址是主机名，后续请求都发往该主机
+                            var bgdhost = "https://" + bgdurl + "/";
 
-                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdurl, 180000, null, null);
+                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdhost, 180000, null, null);
                             using (res4)
                             {
-                                rsp = res4.GetResponseContent(Encoding.UTF8);
+                                rsp = res4.GetResponseString(Encoding.UTF8);
                             }
 
                             //消息初始化
-                            var res2 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=goInit", 180000, null, null);
+                            var res2 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=goInit", 180000, null, null);
                             using (res2)
                             {
-                                rsp = res2.GetResponseContent(Encoding.UTF8);
+                                rsp = res2.GetResponseString(Encoding.UTF8);
                             }
-                            var res3 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + Timestamp(DateTime.Now), 180000, null, null);
+                            var res3 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
                             using (res3)
                             {
-                                rsp = res3.GetResponseContent(Encoding.UTF8);
+                                rsp = res3.GetResponseString(Encoding.UTF8);
                                 string code = JsonConvert.DeserializeObject<Dictionary<string, object>>(rsp)["code"].ToString();
                                 // Codes 502 and 220 mean the CA session must be renewed.
                                 // treatSKeyExpired is called once and the query below still goes
@@ -262,12 +266,12 @@ namespace IXTATIX.Client
                                 if (code.Equals("502") || code.Equals("220"))//CA认证必须重新登录
                                 {
 
-                                    var SHXYDM = ConfigInfo.SHXYDM;
+                                    var SHXYDM = ConfigInfo.Code;
 
-                                    var res6 = HttpHelpers.CreateGetHttpResponse("kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + Timestamp(DateTime.Now), 180000, null, null);
+                                    var res6 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
                                     using (res6)
                                     {
-                                        rsp = res6.GetResponseContent(Encoding.UTF8);
+                                        rsp = res6.GetResponseString(Encoding.UTF8);
                                     }
 
                                 }
@@ -278,29 +282,29 @@ namespace IXTATIX.Client
                             HttpWebResponse res8;
                             // With no iccid, the identity is addressed by tax office plus taxpayer
                             // number. Otherwise the iccid alone is used, and cxlx is not sent.
-                            if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                            if (string.IsNullOrEmpty(BgdNo))
                             {
                                 res8 = HttpHelpers.CreateGetHttpResponse(
-                                    "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next() + "&swjgdm=" + map["ALKEYSJSWJG"]
+                                    bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next() + "&swjgdm=" + map["ALKEYSJSWJG"]
                                         + "&nsrsbh=" + map["ALKEYNSRSBH"]
                                         + "&ywlx=" + cardType
                                         + "&cxlx=" + "1"
-                                        + "&source=98996700-querySBInfo-" + Timestamp(DateTime.Now), 180000, null, null);
+                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
                                 using (res8)
                                 {
-                                    rsp = res8.GetResponseContent(Encoding.UTF8);
+                                    rsp = res8.GetResponseString(Encoding.UTF8);
                                 }
                             }
                             else
                             {
                                 res8 = HttpHelpers.CreateGetHttpResponse(
-                                    "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next()
-                                        + "&iccid=" + qKMQlUYwcZ
+                                    bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next()
+                                        + "&iccid=" + BgdNo
                                         + "&ywlx=" + cardType
-                                        + "&source=98996700-querySBInfo-" + Timestamp(DateTime.Now), 180000, null, null);
+                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
                                 using (res8)
                                 {
-                                    rsp = res8.GetResponseContent(Encoding.UTF8);
+                                    rsp = res8.GetResponseString(Encoding.UTF8);
                                 }
                             }
 
@@ -348,12 +352,12 @@ namespace IXTATIX.Client
                                 // are uploaded.
                                 mbblA1jotB.Add(sbxx);
 
-                                if (string.IsNullOrEmpty(qKMQlUYwcZ))
+                                if (string.IsNullOrEmpty(BgdNo))
                                 {
                                     // The entry is space-separated: subject id, tax office,
                                     // taxpayer number, today as yyyyMMdd, and then 1. The iccid
                                     // form puts the iccid in place of office and number.
-                                    MTllhKpEKn.Add(ConfigInfo.SSZTID + ' '
+                                    MTllhKpEKn.Add(ConfigInfo.QyId + ' '
                                         + map["ALKEYSJSWJG"] + ' '
                                         + map["ALKEYNSRSBH"] + ' '
                                         + DateTime.Now.ToString("yyyyMMdd")
@@ -361,8 +365,8 @@ namespace IXTATIX.Client
                                 }
                                 else
                                 {
-                                    MTllhKpEKn.Add(ConfigInfo.SSZTID + ' '
-                                        + qKMQlUYwcZ + ' '
+                                    MTllhKpEKn.Add(ConfigInfo.QyId + ' '
+                                        + BgdNo + ' '
                                         + DateTime.Now.ToString("yyyyMMdd")
                                         + " 1");
                                 }
@@ -381,13 +385,13 @@ namespace IXTATIX.Client
                                     // user to retry. The upload still runs with a success code.
                                     if (count == 0)
                                     {
-                                        this.WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
-                                        PrintLogMemo("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                        this.LogMessage("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
+                                        WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
                                     }
                                     else
                                     {
-                                        this.WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
-                                        PrintLogMemo("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                        this.LogMessage("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
+                                        WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
                                     }
 
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
@@ -404,8 +408,8 @@ namespace IXTATIX.Client
                                     // This reads bh5lNHeqPO[0] before the list is cleared below,
                                     // so the message names the identity that failed.
                                     string restext = "状态（提交失败）：身份信息（" + bh5lNHeqPO[0]["ALKEYSJSWJG"] + '-' + bh5lNHeqPO[0]["ALKEYNSRSBH"] + "），错误号（" + result + "）。";
-                                    this.WriteLog(restext, LogLevel.Info);
-                                    PrintLogMemo(restext, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                                    this.LogMessage(restext, LogLevel.Info);
+                                    WriteLog(restext, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
 
                                     Thread.Sleep(1000);
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteProgress.远程任务错误).ToString();
@@ -417,11 +421,11 @@ namespace IXTATIX.Client
                                     UploadBgdCxxt(new List<string>());
                                     bh5lNHeqPO.Clear();
                                 }
-                                else if (jobj.ToString().Contains("CENTERERROR"))
+                                else
                                 {
-                                    // CENTERERROR skips the identity without recording any result.
-                                    // If it was the last one, the results gathered so far are
-                                    // still counted and uploaded.
+                                    // CENTERERROR, or any other answer, skips the identity without
+                                    // recording any result. If it was the last one, the results
+                                    // gathered so far are still counted and uploaded.
                                     bh5lNHeqPO.RemoveAt(0);
 
                                     if (bh5lNHeqPO.Count <= 0)
@@ -431,13 +435,13 @@ namespace IXTATIX.Client
                                         IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(mbblA1jotB, ref count, ref errcount);
                                         if (count == 0)
                                         {
-                                            this.WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
-                                            PrintLogMemo("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                            this.LogMessage("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
+                                            WriteLog("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
                                         }
                                         else
                                         {
-                                            this.WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
-                                            PrintLogMemo("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
+                                            this.LogMessage("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Info);
+                                            WriteLog("下载消息成功[" + count + "]条，下载消息失败[" + errcount + "]条", LogLevel.Operate, TOAD_FrameworkInfomation.IMP_LEVEL_COLOR);
                                         }
 
                                         TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
@@ -448,24 +452,32 @@ namespace IXTATIX.Client
                                 }
                             }
                         }
+                        else
+                        {
+                            bh5lNHeqPO.Clear();
+                        }
+                    }
+                    else
+                    {
+                        bh5lNHeqPO.Clear();
                     }
                 }
 
             }
             catch (Exception ex)
             {
-                this.WriteLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
+                CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
                 // The counter allows warnings for values 0 through 5, so six network errors in a
                 // row. After that the queue is dropped and a network failure is reported.
                 if (Csbln43QwU <= 5)
                 {
-                    PrintLogMemo(TOAD_FrameworkInfomation.NET_EXCEPTION_TIP, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                    WriteLog(TOAD_FrameworkInfomation.NET_EXCEPTION_TIP, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                     Csbln43QwU = Csbln43QwU + 1;
                 }
                 else
                 {
-                    this.WriteLog("下载中断", LogLevel.Info);
-                    PrintLogMemo("下载中断", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
+                    this.LogMessage("下载中断", LogLevel.Info);
+                    WriteLog("下载中断", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                     bh5lNHeqPO.Clear();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteProgress.本地任务错误).ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.网络异常.ToString();
@@ -482,8 +494,8 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void UploadBgdCxxt(List<string> bgdNewXxt2)
         {
-            // Nothing in this method sets success to false, so the reset in finally runs on every
-            // exit, including the early returns.
+            // A failed upload leaves the flags of the operation set; every other exit, including
+            // the early returns, resets them in finally.
             bool success = true;
             try
             {
@@ -495,12 +507,15 @@ namespace IXTATIX.Client
                     // Manual jobs just upload.
                     if (TOAD_FrameworkInfomation.BGD_Up_Expand.COMMAND.Equals(TOAD_FrameworkInfomation.BgdInterfaceCommandAuto))
                     {
-                        IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "true");
-                        PushBGD(null, null);
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "true");
+                        if (success)
+                        {
+                            PushBGD(null, null);
+                        }
                     }
                     else
                     {
-                        IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "false");
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "false");
                     }
                     return;
                 }
@@ -515,11 +530,11 @@ namespace IXTATIX.Client
                         // remote download on the UI thread.
                         if (TOAD_FrameworkInfomation.BGD_Up_Expand.CODE == ((int)TOAD_RemoteDomain.设置消息车牌参数).ToString() || TOAD_FrameworkInfomation.BGD_Up_Expand.CODE == ((int)TOAD_RemoteDomain.设置车牌不匹配).ToString())
                         {
-                            Dispatcher.Invoke(new Action(RemoteStopAutoDownWork));
+                            Dispatcher.Invoke(new Action(StopAutoDown));
                         }
                         else
                         {
-                            Dispatcher.Invoke(new Action(RemoteDownWork));
+                            Dispatcher.Invoke(new Action(Auto_DownloadIn));
                         }
                         return;
                     }
@@ -589,11 +604,11 @@ namespace IXTATIX.Client
                 WaitImg = true;
 
                 //身份信息验证密码修改
-                ParticularCAIdentity(KakCheckCommond.EditKakPWD);
+                KakPWDCheck(KakCheckCommond.EditKakPWD);
             }
             catch (Exception es)
             {
-                this.WriteLog(MethodInfo.GetCurrentMethod().Name, es.ToString());
+                CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, es.ToString());
             }
         }
 

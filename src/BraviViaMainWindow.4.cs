@@ -10,36 +10,13 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using IXTATIX.Client.Common;
-using IXTATIX.Client.Common.R.Impl;
-using IXTATIX.Client.Common.R.Model.Request;
-using IXTATIX.Client.Common.R.Model.Request.Interface;
-using IXTATIX.Client.Common.R.Model.Response;
-using IXTATIX.ComInterfaceInvoker;
-using IXTATIX.Components.CA;
-using IXTATIX.Components.ModalWindows;
-using IXTATIX.DataInterfaceTool;
-using IXTATIX.DataModel;
-using IXTATIX.NSXTAudit;
-using IXTATIX.NSXTAudit.Service;
-using IXTATIX.NSXTAudit.Service.Req;
-using IXTATIX.NSXTAudit.Util.Common;
-using IXTATIX.Sys.enu;
-using IXTATIX.Sys.mst;
-using IXTATIX.Sys.tra;
-using IXTATIX.UICommand.Common;
-using IXTATIX.UITools.WebBrowser;
-using IXTATIX.BRAVIVIA.Entity;
-using IXTATIX.BRAVIVIA.Entity.Response;
 using MessageBox = System.Windows.MessageBox;
 
 using System.Windows.Forms;
-using CA_IXTATIX;
 using System.Windows.Threading;
 using IXTATIX.Client.Entity;
-using IXTATIX.Client.Entity.Req;
 using IXTATIX.Client.WebSocketService;
 using WebSocketSharp;
-using ShinyDriverKeyboardLibraryCS;
 
 namespace IXTATIX.Client
 {

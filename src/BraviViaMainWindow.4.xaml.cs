@@ -10,13 +10,10 @@ using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
-using AutoUpdate;
-using IXTATIX.Client.BGDataUploader;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.Log;
 using IXTATIX.Client.PopupWindow;
-using IXTATIX.Client.ServiceAgent;
 using IXTATIX.Client.WebSocketService;
 using System.Collections.Concurrent;
 
@@ -76,7 +73,7 @@ namespace IXTATIX.Client
                 }
                
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
         }
 
         private void btnOnlineService_Click(object sender, RoutedEventArgs e)
@@ -113,7 +110,7 @@ namespace IXTATIX.Client
 
                 NoAuthorityUser = Visibility.Visible;
 
-                ConfigInfo.userName = string.Empty;
+                ConfigInfo.UserName = string.Empty;
                 ConfigInfo.password = string.Empty;
                 ConfigInfo.userId = string.Empty;
                 ConfigInfo.realName = string.Empty;
@@ -121,7 +118,7 @@ namespace IXTATIX.Client
                 ConfigInfo.taxpayerId = string.Empty;
                 ConfigInfo.token = string.Empty;
                 ConfigInfo.serialNo = string.Empty;
-                ConfigInfo.authEndDate = string.Empty;
+                ConfigInfo.EndDate = string.Empty;
                 ConfigInfo.authCount = string.Empty;
                 TOAD_FrameworkInfomation.KakPWD = string.Empty;
 
@@ -129,7 +126,7 @@ namespace IXTATIX.Client
                 // to ConfigurationInfo before Save() writes them out. Without it, the saved
                 // configuration would keep the old user name, password and token.
                 ConfigurationInfo.CfgEntity = ConfigInfo;//赋值不要丢！
-                ConfigurationInfo.Save();
+                ConfigurationInfo.SaveConfiguration();
 
                 LoginUser = Visibility.Visible;
 
@@ -145,13 +142,13 @@ namespace IXTATIX.Client
                 }
 
                 LogDetailData = new ObservableCollection<DisPlayLogData>();
-                LogData = Logger.Current.ReadLog();
+                LogData = Logger.Writer.ReadLog();
 
-                // When JFLQ7BmAuH is null or empty, a placeholder entry is added to the log list
+                // When LogData is null or empty, a placeholder entry is added to the log list
                 // that was just reloaded.
-                if (JFLQ7BmAuH == null || JFLQ7BmAuH.Count == 0)
+                if (LogData == null || LogData.Count == 0)
                 {
-                    LogData.Add(new DisPlayLogData() { LogContent = "Has new log data" });
+                    LogData.Add(new DisPlayLogData() { DisPlayInfo = "Has new log data" });
                 }
 
                 // Logout blocks the calling thread here, polling every 5 seconds until
@@ -163,7 +160,7 @@ namespace IXTATIX.Client
                     Thread.Sleep(5000);
                 }
 
-                Wf7lPh98IX.Visible = false;
+                _notifyIcon.Visible = false;
 
                 //需要重新启动程序
                 var startInfo = new ProcessStartInfo();
@@ -173,7 +170,7 @@ namespace IXTATIX.Client
                 
                 Environment.Exit(0);
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
         }
 
         private void btnRefresh_Click(object sender, RoutedEventArgs e)
@@ -228,7 +225,7 @@ namespace IXTATIX.Client
 
                 e.Handled = true;
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
         }
 
         private void dealGMessage(SVMsgInfo item)
@@ -357,7 +354,7 @@ namespace IXTATIX.Client
                     }
                 }
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
 
            
         }
@@ -400,7 +397,7 @@ namespace IXTATIX.Client
 
 
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
         }
         #endregion
 
@@ -415,7 +412,7 @@ namespace IXTATIX.Client
                 // 服务器端一次性推送消息可能是多条
                 foreach (var item in message.Messages)
                 {
-                    if (item.UserName != ConfigurationInfo.CfgEntity.userName)
+                    if (item.UserName != ConfigurationInfo.CfgEntity.UserName)
                     {
                         continue;
                     }
@@ -464,7 +461,7 @@ namespace IXTATIX.Client
                             case MsgId.XTTS1004:    // 资源文件更新。
                                 {
                                     var postRes = BusinessDataBiz.NotifyMsgQuery(ConfigurationInfo.CfgEntity, MsgId.XTTS1004.ToString(), "BraviViaMainWindow");
-                                    updateEntryClient(postRes, item.BusinessId);
+                                    ShowNotifyMsg(postRes, item.BusinessId);
                                 }
                                 break;
                         }
@@ -472,7 +469,7 @@ namespace IXTATIX.Client
 
                 }
             }
-            catch (Exception ex) { Logger.Current.Write(ex.ToString()); }
+            catch (Exception ex) { Logger.Writer.Error(ex.ToString()); }
         }
     }
 }

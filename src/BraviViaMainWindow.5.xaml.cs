@@ -22,9 +22,8 @@ namespace IXTATIX.Client
     /// </summary>
     public partial class BraviViaMainWindow : MetroWindow, INotifyPropertyChanged
     {
-        public BraviViaMainWindow()
+        private void InitWindow()
         {
-            InitializeComponent();
             // The window starts minimized and off the taskbar, so it runs in the background until
             // the configuration decides otherwise.
             this.WindowState = WindowState.Minimized;
@@ -102,9 +101,9 @@ namespace IXTATIX.Client
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         ForegroundTextBlock.Foreground = Brushes.Black;
-                        // Only a result of 0 from CheckNeedUpdate means an update is available.
-                        // Every other value is treated as no update.
-                        UpdateType updateResult = (UpdateHelper.CheckNeedUpdate() == 0 ? UpdateType.NeedUpdate : UpdateType.NoUpdate);
+                        // CheckNeedUpdate returns 0 when the check ran (FlagIsUpdate then tells whether a
+                        // newer version exists) and a negative code when it failed.
+                        UpdateType updateResult = UpdateHelper.CheckNeedUpdate() != 0 ? UpdateType.Error : (TOAD_FrameworkInfomation.FlagIsUpdate ? UpdateType.NeedUpdate : UpdateType.NoUpdate);
                         switch (updateResult)
                         {
                             case UpdateType.NoUpdate:
@@ -157,10 +156,7 @@ namespace IXTATIX.Client
             // 显示最新一行日志
             if (LogList != null && LogList.Count > 0)
             {
-                // The text currently shown is saved on the newest entry before that entry's own
-                // text replaces it.
-                LogList.Last().DisPlayInfo = this.ForegroundTextBlock.Text;
-                this.ForegroundTextBlock.Text = LogList.Last().LogInfo;
+                this.ForegroundTextBlock.Text = LogList.Last().DisPlayInfo;
             }
         }
 
@@ -226,22 +222,5 @@ namespace IXTATIX.Client
         }
         #endregion
 
-        #region 属性变化通知
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>
-        /// 属性变化通知
-        /// </summary>
-        /// <param name="propertyName"></param>
-        public void NotifyPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-        #endregion
-
-        public delegate void WBReadCard();
     }
 }

@@ -60,18 +60,18 @@ namespace IXTATIX.Client {
         public BraviViaMainWindow() {
             InitializeComponent();
             // This is a static event, so the subscription keeps this window reachable for as long
-            // as RemindPopupWindow holds the handler.
-            RemindPopupWindow.ClosePopupRemind += new ClosePopupRemindHandler(OnClosePopupRemind);
+            // as RemindManager holds the handler.
+            RemindManager.Closed += new ClosePopupRemindHandler(OnClosePopupRemind);
             // DataContext is set to the window itself so bindings in the view read these
             // properties and listen to PropertyChanged.
             DataContext = this;
             InitWindow();
             SourceInitialized += new EventHandler(Window_SourceInitialized);
-            Closing += new CancelEventHandler(OnWindowClosing);
+            Closing += new CancelEventHandler(MainWindow_Closing);
             // The client is started before the Message handler is added, so a message that arrives
             // between the two calls has no handler from this window.
-            WebSocketClient.Instance.Start();
-            WebSocketClient.Instance.AddHandler(ActionType.Message, new WebSocketEventHandler(OnMessage));
+            MessageCenter.GetInstance().InitWebSocket();
+            MessageCenter.GetInstance().AddEventListener(ActionType.Message, new WebSocketEventHandler(OnMessage));
             // Setting this raises change notices for the three combined enable properties, so
             // bindings read them again.
             IsFunctionEnable = true;
@@ -99,8 +99,8 @@ namespace IXTATIX.Client {
                 || e.MsgInfo.MsgId == IXTATIX.Client.Common.MsgId.XTSV1003.ToString()) {
                 return;
             }
-            // Passing null sender and arguments means ExitMenu_Click must not read either of them.
-            ExitMenu_Click(null, null);
+            // Passing null sender and arguments means Close must not read either of them.
+            Close(null, null);
         }
 
         private void Window_SourceInitialized(object sender, System.EventArgs e) {
@@ -112,7 +112,7 @@ namespace IXTATIX.Client {
             } catch { }
             // The handle only exists once the source is initialized, which is why this hook is
             // added here and not in the constructor.
-            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(WndProc));
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(DockWndProc));
         }
         #region 登录属性
 
@@ -330,18 +330,6 @@ namespace IXTATIX.Client {
 
 
 
-        internal System.Windows.Controls.Grid mainGrid;
-        internal System.Windows.Controls.Image img;
-        internal System.Windows.Controls.Border bdFlyoutSize;
-        internal System.Windows.Controls.DataGrid lbxRecord;
-        internal System.Windows.Controls.TabItem AutoTab;
-        internal System.Windows.Controls.CheckBox ckbAutoDown;
-        internal System.Windows.Controls.TabItem manualTab;
-        internal System.Windows.Controls.RadioButton bgdxz;
-        internal System.Windows.Controls.RadioButton sjqj;
-        internal System.Windows.Controls.Border bdNoRow;
-        internal System.Windows.Controls.Button btnHelper;
-        internal System.Windows.Controls.Button btnMin;
         private bool _waitImg;
 
         public bool WaitImg
@@ -384,7 +372,15 @@ namespace IXTATIX.Client {
         /// A non-empty code gets a trailing dash to serve as a prefix, for example "X" becomes
         /// "X-"; an empty or null code gives an empty string.
         /// </summary>
-        public string HGDM => string.IsNullOrEmpty(TOAD_FrameworkInfomation.HGDM) ? string.Empty : $"{TOAD_FrameworkInfomation.HGDM}-";
+        public string HGDM
+        {
+            get => string.IsNullOrEmpty(TOAD_FrameworkInfomation.HGDM) ? string.Empty : $"{TOAD_FrameworkInfomation.HGDM}-";
+            set
+            {
+                ConfigurationInfo.CfgEntity.HGDM = value ?? string.Empty;
+                OnPropertyChanged("HGDM");
+            }
+        }
 
         private string _bgdNo = string.Empty;
 
@@ -478,7 +474,5 @@ namespace IXTATIX.Client {
         /// works with the same task manager.
         /// </summary>
         private IXTATIX.Client.WebSocketService.GTaskManager _taskManager = IXTATIX.Client.WebSocketService.GTaskManager.Instance;
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -22,7 +22,7 @@ namespace IXTATIX.Client
             this.Dispatcher.Invoke(new Action(delegate
             {
                 if (IsCheckSerial())
-                    this.CheckSerialInfo();
+                    this.CheckSerial_BraviVia();
                 WaitImg = false;
                 // The serial check runs first so that a failed serial stops here, before any login
                 // record is written and before the command thread starts.
@@ -82,7 +82,7 @@ namespace IXTATIX.Client
                 this.Dispatcher.Invoke(new Action(delegate
                 {
                     this.ShowMainWindow();
-                    var popup = new IXTATIX.Client.PopupWindow.PopupBGDDownloadWaring(string.Format("{0}需要更新.", Common.TOAD_FrameworkInfomation.BGD_Up_Expand.MSG));
+                    var popup = new IXTATIX.Client.PopupWindow.PopupBGDWaring(string.Format("{0}需要更新.", Common.TOAD_FrameworkInfomation.BGD_Up_Expand.MSG));
                     popup.Owner = this;
                     var ds = popup.ShowDialog();
                     this.Show();
@@ -140,75 +140,6 @@ namespace IXTATIX.Client
                 }
                 WaitImg = false;
                 this.KakPWDCheckCallback(command);
-            });
-        }
-
-        /// <summary>
-        /// KAK秘钥校验与修改
-        /// </summary>
-        /// <param name="command">为EditKakPWD时启用密钥修改功能</param>
-        public void KakPWDCheckCallback(KakCheckCommond command)
-        {
-            Task.Factory.StartNew(() =>
-            {
-                var ini = new Common.IniFile();
-
-                if (command == KakCheckCommond.Check)
-                {
-                    if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
-                    {
-                        this.Dispatcher.Invoke(new Action(delegate
-                        {
-                            // The nested Invoke runs on the UI thread, so it runs at once. The
-                            // dialog blocks this task until it is closed.
-                            this.Dispatcher.Invoke(new Action(delegate
-                            {
-                                new PopupRemind(string.Format("{0}\r\n[重试次数：{1}/{2}]", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg, ConfigInfo.CHANGE_KAK_REPEAT, ConfigInfo.CHANGE_KAK_LIMIT)).ShowDialog();
-                            }));
-                        }));
-                    }
-                    else
-                    {
-                        this.Dispatcher.Invoke(new Action(delegate
-                        {
-                            new PopupRemind(string.Format("{0}\r\n解锁按钮已失效", TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg)).ShowDialog();
-                        }));
-                    }
-
-                    this.EditVisibility = Visibility.Visible;
-                    this.SaveVisibility = Visibility.Collapsed;
-                    this.KakPWDEnable = false;
-                    // The stored password is read back from the ini file and decrypted, so the
-                    // in-memory value matches what is saved on disk.
-                    this.ConfigInfo.CHANGED_KAKPWD = FormatString.AESDecrypt(ini.ReadString("Config", "KAK_PWD_Changed", TOAD_FrameworkInfomation.IniFilePath));
-                    this.ShowUserInformation();
-                    this.RefreshAccountSelection();
-                    this.SetLoginState(false);
-                }
-                else if (command == KakCheckCommond.EditKakPWD)
-                {
-                    if (!TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode.Equals(200.ToString()))
-                    {
-                        this.ErrMsg_Kak_Visibility = Visibility.Visible;
-                        this.ErrMsg_Kak = TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg;
-                        // On a failed edit, the input and Save stay enabled so the user can retry.
-                        // The check code is left unchanged.
-                        TOAD_FrameworkInfomation.IsCheckState = false;
-                        this.SaveEnable = true;
-                        this.KakPWDEnable = true;
-                        return;
-                    }
-
-                    // The code and message are cleared after a successful edit, so a later check
-                    // cannot reuse the old "200".
-                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = string.Empty;
-                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
-                    this.ShowMainUserInformation();
-
-                    this.EditVisibility = Visibility.Visible;
-                    this.SaveVisibility = Visibility.Collapsed;
-                    this.KakPWDEnable = false;
-                }
             });
         }
 

@@ -263,10 +263,10 @@ namespace IXTATIX.Client
 
         public GTaskManager GTaskManager
         {
-            get { return TIyQPrT3Bw; }
+            get { return _taskManager; }
             // This setter raises no PropertyChanged, so bindings do not see a replaced
             // GTaskManager.
-            set { TIyQPrT3Bw = value; }
+            set { _taskManager = value; }
         }
 
         #endregion
@@ -312,10 +312,11 @@ namespace IXTATIX.Client
 
             // The icon stays visible in the tray until it is hidden or disposed. The menu's Show,
             // Hide and Close handlers run on the UI thread through the WinForms message loop.
-            Wf7lPh98IX = new NotifyIcon();
-            Wf7lPh98IX.MouseClick += new MouseEventHandler(nIcon_MouseClick);
-            Wf7lPh98IX.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
-            Wf7lPh98IX.Visible = true;
+            _notifyIcon = new NotifyIcon();
+            _notifyIcon.Icon = Properties.Resources.icon;
+            _notifyIcon.MouseClick += new MouseEventHandler(nIcon_MouseClick);
+            _notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
+            _notifyIcon.Visible = true;
         }
         /// <summary>
         /// 开机启动
@@ -372,6 +373,7 @@ namespace IXTATIX.Client
             }
             // Restoring a negative Left to 900x600 and centring it brings a window that was moved
             // off-screen (for example while hidden to the tray) back into view.
+            this.Show();
             this.Activate();
             //设置窗体的显示模式
             this.WindowState = System.Windows.WindowState.Normal;
@@ -440,7 +442,7 @@ namespace IXTATIX.Client
             catch (Exception ex)
             {
                 //错误捕获
-                TOAD_ErrorLog.WriteLog(GetType().ToString(), ex.ToString());
+                CommonUtil.WriteErrorLog(GetType().ToString(), ex.ToString());
             }
         }
         #endregion
@@ -476,21 +478,21 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.Serial_bravivia_flag = false;
 
                 //读取本地保存的注册信息
-                string serialCode = DESEncrypt.Decrypt(new IniFile().IniReadValue("CPXX", "CPUUID", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
+                string serialCode = BizFunction.DESDecrypst(new IniFile().IniReadValue("CPXX", "CPUUID", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
 
                 // Two queries run in order: a 200 on QUERY_TYPE_1 marks the product as registered.
                 // Otherwise a 200 on QUERY_TYPE_2 only records that the server answered. Either
                 // success stamps today's date, so IsCheckSerial returns false until the calendar
                 // day changes.
-                if (BusinessDataBiz.ClientQuerySerial(ConfigInfo.CsDate, ConfigInfo.IdGs, ConfigInfo.IdJsj, ConfigInfo.CpxxCode,
-                                                        serialCode, "QUERY_TYPE_1", "") == 200)
+                if (BusinessDataBiz.ClientQuerySerial(ConfigInfo.HGDM, ConfigInfo.Code, ConfigInfo.QYLX, ConfigInfo.CName,
+                                                        serialCode, "QUERY_TYPE_1", "").code == 200)
                 {
                     TOAD_FrameworkInfomation.Serial_bravivia_flag = true;
                     TOAD_FrameworkInfomation.Serial_no_flag = true;
                     TOAD_FrameworkInfomation.Serial_no_lasttime = DateTime.Now;
                 }
-                else if (BusinessDataBiz.ClientQuerySerial(ConfigInfo.CsDate, ConfigInfo.IdGs, ConfigInfo.IdJsj, ConfigInfo.CpxxCode,
-                                                        serialCode, "QUERY_TYPE_2", "QUERY_FLAG") == 200)
+                else if (BusinessDataBiz.ClientQuerySerial(ConfigInfo.HGDM, ConfigInfo.Code, ConfigInfo.QYLX, ConfigInfo.CName,
+                                                        serialCode, "QUERY_TYPE_2", "QUERY_FLAG").code == 200)
                 {
                     TOAD_FrameworkInfomation.Serial_bravivia_flag = false;
                     TOAD_FrameworkInfomation.Serial_no_flag = true;
@@ -498,7 +500,7 @@ namespace IXTATIX.Client
                 }
                 else
                 {
-                    TOAD_ErrorLog.WriteLog(this.GetType().ToString(), "注册出现问题或后台服务器故障.");
+                    CommonUtil.WriteErrorLog(this.GetType().ToString(), "注册出现问题或后台服务器故障.");
                     // Clearing Serial_no_flag makes IsCheckSerial return true on the next call, so
                     // a failed check is retried instead of waiting for the next day.
                     TOAD_FrameworkInfomation.Serial_no_flag = false;
@@ -508,7 +510,7 @@ namespace IXTATIX.Client
             {
                 // An exception leaves Serial_no_flag and Serial_no_lasttime as they were, so a
                 // previous successful check still suppresses retries for the rest of that day.
-                TOAD_ErrorLog.WriteLog(this.GetType().ToString(), ex.ToString());
+                CommonUtil.WriteErrorLog(this.GetType().ToString(), ex.ToString());
             }
         }
         #endregion

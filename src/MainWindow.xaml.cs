@@ -41,7 +41,7 @@ namespace IXTATIX.Client
                     {
                         // The before-hour timer is stopped before any check runs, so a long check
                         // cannot overlap a second firing of it.
-                        StopKak_Check_BeforeHour_Timer();
+                        StopBeforeHour();
                         KakAttentionBeforeHour();
 
                         if (IsKakCheckTime())
@@ -49,20 +49,20 @@ namespace IXTATIX.Client
                             // The scheduled timer acts only at the configured auto-check time,
                             // while the before-hour timer acts whenever the check window is open.
                             if (timer == TOAD_FrameworkInfomation.Kak_Check_AutoBefore_Timer
-                                && IsAutoCheckTime(DateTime.Now, ConfigInfo.Kak_Check_AutoBefore, ConfigInfo.Kak_Check_AutoBefore_Hour))
+                                && BusinessDataBiz.IsCheckKakState(DateTime.Now, ConfigInfo.DateIndex, ConfigInfo.TimeIndex))
                             {
-                                Kak_Check_Timer_Action();
+                                Kak_Check_Before();
                             }
                             else if (timer == TOAD_FrameworkInfomation.Kak_Check_BeforeHour_Timer)
                             {
-                                Kak_Check_Timer_Action();
+                                Kak_Check_Before();
                             }
                         }
                         else
                         {
                             // Outside the check window the before-hour timer action runs and
                             // automatic declaration is turned off.
-                            Kak_Check_BeforeHour_Timer_Action();
+                            BeforeHour_ResetTimer(false);
                             EnableAutoDeclareBefore(false);
                         }
                     }
@@ -70,7 +70,7 @@ namespace IXTATIX.Client
             }
             catch(Exception ex)
             { 
-                ShowErrorInApp(this.GetType().FullName, ex.ToString());
+                CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
             }
         }
 
@@ -229,7 +229,7 @@ namespace IXTATIX.Client
                     dic = new Dictionary<string, string>();
                     dic["bdate"] = _bTime;
 
-                    _eTime = string.Format("", startY, startM);
+                    _eTime = new DateTime(startY, startM, 1).ToString("yyyy-MM-dd");
                     int lastDay = DateTime.DaysInMonth(startY, startM);
                     DateTime monthEnd = DateTime.Parse(_eTime);
                     dic[""] = "";
@@ -250,7 +250,7 @@ namespace IXTATIX.Client
                         startY = startY + 1;
                         startM = 1;
                     }
-                    _bTime = string.Format("", startY, startM);
+                    _bTime = new DateTime(startY, startM, 1).ToString("yyyy-MM-dd");
                 }
 
                 //最后一个月，结束日期使用指定的结束日期
@@ -265,7 +265,7 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                ShowErrorInApp(this.GetType().FullName, ex.ToString());
+                CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
             }
 
         }
@@ -286,45 +286,45 @@ namespace IXTATIX.Client
 
                 // Only one download at a time; the busy flag and disabled tabs are set right after
                 // this check and must be cleared on every early return below.
-                if (IsDownloading() || !TabControlEnable)
+                if (TOAD_FrameworkInfomation.IsQuerying || !TabControlEnable)
                 {
-                    ShowMessage(this, "", MessageBoxButton.OK);
+                    PopupWindow.PopupMSGBox.Show(this, "", MessageBoxButton.OK);
                     return;
                 }
 
-                SetDownloading(true);
+                TOAD_FrameworkInfomation.IsQuerying = true;
                 TabControlEnable = false;
 
                 //日期检查
                 if (IsByDate && SDate > EDate)
                 {
                     ErrMsg_Date_Visibility = Visibility.Visible;
-                    ErrMsg_Date = "";
-                    SetDownloading(false);
+                    ErrMsg_Date = "起始日期不能大于结束日期请重新选择。";
+                    TOAD_FrameworkInfomation.IsQuerying = false;
                     TabControlEnable = true;
                     return;
                 }
 
                 //报关单号检查
-                if (IsByBgdNo && qKMQlUYwcZ.Trim().Length < 18)
+                if (IsByBgdNo && BgdNo.Trim().Length < 18)
                 {
                     ErrMsg_Date_Visibility = Visibility.Visible;
-                    ErrMsg_Date = "";
-                    SetDownloading(false);
+                    ErrMsg_Date = "报关单号必须为18位字母和数字！";
+                    TOAD_FrameworkInfomation.IsQuerying = false;
                     TabControlEnable = true;
                     return;
                 }
 
                 ErrMsg_Date_Visibility = Visibility.Collapsed;
-                WriteColorLog(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
-                WriteColorLog("", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                WriteLog(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
+                WriteLog("调用查询", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
 
                 // Without a configured user the request cannot proceed, so all busy state is
                 // cleared, including the progress indicator.
-                if (string.IsNullOrEmpty(ConfigInfo.KakUser))
+                if (string.IsNullOrEmpty(ConfigInfo.UserName))
                 {
-                    WriteColorLog("", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                    SetDownloading(false);
+                    WriteLog("", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    TOAD_FrameworkInfomation.IsQuerying = false;
                     TabControlEnable = true;
                     DownLoading = Visibility.Collapsed;
                     return;
@@ -332,30 +332,30 @@ namespace IXTATIX.Client
 
                 // A fresh request envelope with a new request id is built for every download.
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
-                TOAD_FrameworkInfomation.BGD_Up_Expand.request_id = GetRequestId();
+                TOAD_FrameworkInfomation.BGD_Up_Expand.request_id = Guid.NewGuid().ToString("N");
                 TOAD_FrameworkInfomation.BGD_Up_Expand.command = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
-                setExpand(TOAD_FrameworkInfomation.BGD_Up_Expand, "");
+                TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent("");
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
-                TOAD_FrameworkInfomation.KakPWD = new IniFile().ReadValue("", "", TOAD_FrameworkInfomation.IniFilePath).Trim();
+                TOAD_FrameworkInfomation.KakPWD = BizFunction.DecodeBase64(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath)).Trim();
 
                 // By number, the date fields are blanked and forced reload is requested; the
                 // passed dates are only placeholders.
                 if (IsByBgdNo)
                 {
-                    TOAD_FrameworkInfomation.BGD_Up_Expand.bdate = string.Empty;
-                    TOAD_FrameworkInfomation.BGD_Up_Expand.edate = string.Empty;
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.SDate = string.Empty;
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.EDate = string.Empty;
                     getPreLog(DateTime.Now, DateTime.Now, ActionCommand.LocalBGDDownload, true);
                 }
                 else
                 {
-                    TOAD_FrameworkInfomation.BGD_Up_Expand.bdate = SDate.ToString("");
-                    TOAD_FrameworkInfomation.BGD_Up_Expand.edate = EDate.ToString("");
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.SDate = SDate.ToString("yyyy-MM-dd");
+                    TOAD_FrameworkInfomation.BGD_Up_Expand.EDate = EDate.ToString("yyyy-MM-dd");
                     getPreLog(SDate, EDate, ActionCommand.LocalBGDDownload, false);
                 }
             }
             catch (Exception ex)
             {
-                ShowErrorInApp(this.GetType().FullName, ex.ToString());
+                CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
             }
         }
 
@@ -368,10 +368,10 @@ namespace IXTATIX.Client
         {
             try
             {
-                WriteLog("", LogLevel.Info, false);
+                LogMessage("开始请求登录信息", LogLevel.Info, false);
 
                 // Timeout is 180000 ms, three minutes.
-                HttpWebResponse readstatus = HttpHelpers.CreateGetHttpResponse("", 180000, null, null);
+                HttpWebResponse readstatus = HttpHelpers.CreateGetHttpResponse("http://fwkhdt.chinatax.gov.cn:7001/tyrz", 180000, null, null);
                 string _KAKPage;
                 using (readstatus)
                 {
@@ -381,10 +381,10 @@ namespace IXTATIX.Client
                 System.Windows.Forms.WebBrowser WBKak = new System.Windows.Forms.WebBrowser();
                 WBKak.ScriptErrorsSuppressed = true;
 
-                WBKak.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(WBKakRedisCompleted);
+                WBKak.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(ReadLoginInputs);
                 WBKak.Navigate("");
 
-                LoadCompletedDocumentText(WBKak, _KAKPage);
+                WBKak.DocumentText = _KAKPage;
 
                 try
                 {
@@ -392,12 +392,12 @@ namespace IXTATIX.Client
                     // never advances its ready state on this thread.
                     while (WBKak.ReadyState < WebBrowserReadyState.Complete || WBKak.IsBusy)
                     {
-                        DoEvents2();
+                        System.Windows.Forms.Application.DoEvents();
                     }
                 }
                 catch(Exception ex) 
                 {
-                    ShowErrorInApp(this.GetType().FullName, ex.ToString());
+                    CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
                 }
                 
 
@@ -407,19 +407,19 @@ namespace IXTATIX.Client
                     WBKak.Navigate("");
                     WBKak.Document.Write(_KAKPage);
 
-                    foreach (HtmlElement webElement in WBKak.Document.GetElementsByTagName(""))
+                    foreach (HtmlElement webElement in WBKak.Document.GetElementsByTagName("input"))
                     {
                         if (webElement.Id == "002")
                         {
-                            q7GlJp1WsF = webElement.GetAttribute("");
+                            q7GlJp1WsF = webElement.GetAttribute("value");
                         }
                         if (webElement.Id == "001")
                         {
-                            MfBltn3MjO = webElement.GetAttribute("");
+                            MfBltn3MjO = webElement.GetAttribute("value");
                         }
                         if (webElement.Id == "003")
                         {
-                            tngljbQWxd = webElement.GetAttribute("");
+                            tngljbQWxd = webElement.GetAttribute("value");
                         }
                     }
                 }
@@ -432,8 +432,8 @@ namespace IXTATIX.Client
             }
             catch (Exception ex)
             {
-                ShowErrorInApp(this.GetType().FullName, ex.ToString());
-                WriteColorLog("远程报关访问状态异常", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
+                WriteLog("远程报关访问状态异常", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 MakeSuggestion.ShowErrorReporter("远程报关访问状态异常");
 
                 // Any failure marks the remote state as failed and records the same message in

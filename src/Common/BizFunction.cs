@@ -596,6 +596,13 @@ namespace IXTATIX.Client.Common
         }
         #endregion
 
+        /// <summary>
+        /// 程序配置文件中的 BraviVia 服务配置
+        /// </summary>
+        public static SWFW_Constance ReadFlagInfo()
+        {
+            return CommonUtil.GetSWFWConfigInfo("BraviVia_", System.Reflection.Assembly.GetEntryAssembly().Location + ".config");
+        }
  
     }
 }

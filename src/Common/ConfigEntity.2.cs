@@ -153,6 +153,18 @@ namespace IXTATIX.Client.Common
         public string password { get; set; }
         #endregion
 
+        #region BraviVia 下载
+        /// <summary>
+        /// 每月从该日起开机即下载报关单
+        /// </summary>
+        public int BGD_Up_Auto_Day { get; set; }
+
+        /// <summary>
+        /// 报关单文件的保存目录
+        /// </summary>
+        public string SavePath { get; set; }
+        #endregion
+
         /// <summary>
         /// 以社会信用代码表示企业（主服务器通道的 code 取此值）
         /// </summary>

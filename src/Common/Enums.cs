@@ -131,4 +131,22 @@ namespace IXTATIX.Client.Common
         public const string FLODERNAMEDB = "DB";//数据库文件夹
         public const string TSSBTEMPFLODER = "TSSBTemp";//临时文件夹
     }
+
+    /// <summary>
+    /// 远程任务的错误码（与 TOAD_RemoteResult 的结果码不重）
+    /// </summary>
+    public enum TOAD_RemoteProgress
+    {
+        远程任务错误 = 308,
+        本地任务错误 = 309
+    }
+
+    /// <summary>
+    /// 服务器设置的错误码：收到时停止自动下载
+    /// </summary>
+    public enum TOAD_RemoteDomain
+    {
+        设置消息车牌参数 = 310,
+        设置车牌不匹配 = 311
+    }
 }
