@@ -125,8 +125,9 @@ namespace IXTATIX.Client
                 Write(TOAD_FrameworkInfomation.Log_Split, LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
                 Write("调用查询", LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
 
-                // Without a saved user name the query stops before any download state is created.
-                if (string.IsNullOrEmpty(ConfigInfo.UserName))
+                // Without a saved company (customs code in [UserSign]) the query stops before any
+                // download state is created.
+                if (string.IsNullOrEmpty(ConfigInfo.HGDM))
                 {
                     Write("", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     TOAD_FrameworkInfomation.IsQuerying = false;
