@@ -395,8 +395,11 @@ namespace IXTATIX.Client
                     ModifyBGDCheckCode();
                 }
 
-                // When the serial number flag is not set, the run ends with result code 0 and an
-                // empty success list so remote callers still get a result.
+                // The serial is checked first (as cmd_loginCompleted does); when the flag is still
+                // not set, the run ends with result code 0 and an empty success list so remote
+                // callers still get a result.
+                if (IsCheckSerial())
+                    CheckSerial_BraviVia();
                 if (!TOAD_FrameworkInfomation.Serial_no_flag)
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;

@@ -157,6 +157,10 @@ namespace IXTATIX.Client
 
                     if (E63l339NlS)
                     {
+                        // 签到的 tag 与 data 取自上面 CheckCkeyWin10 的应答（读卡时 asNlof4Jdj 已清空重填）
+                        var checkReply = JsonConvert.DeserializeObject<Dictionary<string, object>>(rsp);
+                        asNlof4Jdj["tag"] = checkReply["tag"].ToString();
+                        asNlof4Jdj["data"] = checkReply["data"].ToString();
                         //消息查询URL
                         var url_bgd = new Uri(url).GetLeftPart(UriPartial.Authority) + "/KJSWGrpSvlt?device=" + asNlof4Jdj["tag"].Replace("&", "?");
                         parameters.Clear();

@@ -49,6 +49,8 @@ namespace IXTATIX.Client
                 {
                     // 判断当前时间是否在配置文件配置的运行时间范围内
                     DateTime nowTime = DateTime.Now;
+                    // 运行时间到后只隐藏一次，之后用户仍可从托盘还原窗口
+                    bool startTimeHidden = false;
                     // The show or hide decision is queued to the Dispatcher rather than applied
                     // here, so it takes effect only after the constructor has finished.
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -77,9 +79,10 @@ namespace IXTATIX.Client
                         // System.Timers.Timer raises Elapsed on a pool thread, so all window
                         // access goes through the Dispatcher. The limit is measured from when the
                         // window was constructed. For example, with ServiceStartTime 3 and
-                        // construction at 10:00:00, every tick after 10:03:00 queues another Hide.
-                        if (nowTime.AddMinutes(item.ServiceStartTime) < DateTime.Now)
+                        // construction at 10:00:00, the first tick after 10:03:00 queues one Hide.
+                        if (!startTimeHidden && nowTime.AddMinutes(item.ServiceStartTime) < DateTime.Now)
                         {
+                            startTimeHidden = true;
                             this.Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 this.Hide();

@@ -111,13 +111,13 @@ namespace IXTATIX.Client
         /// 查询KAK状态并执行秘钥校验
         /// </summary>
         /// <param name="command">校验命令</param>
-        private void cmd_selKakState(KakCheckCommond command)
+        internal void cmd_selKakState(KakCheckCommond command)
         {
             Task.Factory.StartNew(() =>
             {
-                // cmd_login runs synchronously inside the task, so KAKState and CheckErrMsg are
-                // read only after it finishes.
-                this.cmd_login();
+                // cmd_login runs synchronously on the UI (STA) thread, which its WebBrowser needs,
+                // so KAKState and CheckErrMsg are read only after it finishes.
+                this.Dispatcher.Invoke(new Action(this.cmd_login));
                 if (string.IsNullOrEmpty(TOAD_FrameworkInfomation.CheckErrMsg))
                 {
                     // The code is the numeric value of KAKState, and the message is either the

@@ -3,7 +3,7 @@ using IXTATIX.Client.Common;
 namespace IXTATIX.Client
 {
     /// <summary>
-    /// 口岸卡检测：在 STA 线程上用口岸卡登录电子税务局，记下检测结果后回调窗口
+    /// 口岸卡检测：由窗口的 cmd_selKakState 用口岸卡登录电子税务局，记下检测结果后回调窗口
     /// </summary>
     public class FrameworkChecker
     {
@@ -13,12 +13,7 @@ namespace IXTATIX.Client
 
         public void CheckKakCallBack()
         {
-            WinForm.cmd_login();
-            bool success = TOAD_FrameworkInfomation.KAKState == TOAD_RemoteResult.成功;
-            TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = success ? 200.ToString() : ((int)TOAD_FrameworkInfomation.KAKState).ToString();
-            TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = success || string.IsNullOrEmpty(TOAD_FrameworkInfomation.CheckErrMsg)
-                ? TOAD_FrameworkInfomation.KAKState.ToString() : TOAD_FrameworkInfomation.CheckErrMsg;
-            WinForm.KakPWDCheckCallback(Commond);
+            WinForm.cmd_selKakState(Commond);
         }
     }
 

@@ -12,6 +12,8 @@ namespace IXTATIX.Client.UserInfo
         public UserInfoDetail()
         {
             InitializeComponent();
+            // 显示当前登录企业的配置
+            DataContext = IXTATIX.Client.Common.ConfigurationInfo.CfgEntity;
         }
     }
 }
