@@ -68,6 +68,8 @@ namespace IXTATIX.Client {
             InitWindow();
             SourceInitialized += new EventHandler(Window_SourceInitialized);
             Closing += new CancelEventHandler(MainWindow_Closing);
+            // 先载入配置：websocket 的连接令牌带配置中的企业（QyId）
+            LoadSettings();
             // The client is started before the Message handler is added, so a message that arrives
             // between the two calls has no handler from this window.
             MessageCenter.GetInstance().InitWebSocket();
@@ -75,7 +77,6 @@ namespace IXTATIX.Client {
             // Setting this raises change notices for the three combined enable properties, so
             // bindings read them again.
             IsFunctionEnable = true;
-            LoadSettings();
             // The search start defaults to the first day of the current month, while EDate keeps
             // its initial value of now.
             SDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
