@@ -3,9 +3,9 @@
 // is an outside company's and is not rebuilt: this part of the stand-in server serves the two APIs
 // the client names, at
 //   /param2/form/1/ali.intl.onetouch/{applyOssLoginToken|notifyFileImport}/<app key>
-// (the client's DEFAULT_APP_KEY placeholder, or [Keys] DEFAULT_APP_KEY), form-posted (URL-encoded).
-// Each call must carry _signature = upper-case hex HMAC-SHA1 (key: UTF-8 of the app secret, [Keys]
-// DEFAULT_SECRET_KEY, the client's placeholder YOUR_SECRET_KEY the default) of the UTF-8 text
+// (the client's DEFAULT_APP_KEY, fixed in its code), form-posted (URL-encoded).
+// Each call must carry _signature = upper-case hex HMAC-SHA1 (key: UTF-8 of the client's
+// DEFAULT_SECRET_KEY, fixed in its code) of the UTF-8 text
 // "form/1/<namespace>/<api>/<app key>" followed by name+value of every other parameter in ordinal
 // name order; a missing or wrong signature is refused with HTTP 401 and {error_code, error_message}.
 //   applyOssLoginToken -> {code "200", data {accessKeyId, accessKeySecret, securityToken, expiration}, success "true"}
@@ -25,25 +25,16 @@ namespace IXTATIX.StandIn
 {
     public sealed partial class StandInServer
     {
-        /// <summary>Namespace and version of the gateway APIs the client calls.</summary>
-        public const string GatewayNamespace = "ali.intl.onetouch";
-        public const int GatewayVersion = 1;
-
-        private string GatewayAppKey => Key("DEFAULT_APP_KEY", "YOUR_APP_KEY");
-        private string GatewaySecret => Key("DEFAULT_SECRET_KEY", "YOUR_SECRET_KEY");
+        // BgdUploadOSS.DEFAULT_APP_KEY and DEFAULT_SECRET_KEY.
+        private const string GatewayAppKey = "YOUR_APP_KEY";
+        private const string GatewaySecret = "YOUR_SECRET_KEY";
 
         partial void RegisterGatewayService()
         {
-            foreach (string appKey in new[] { "YOUR_APP_KEY", GatewayAppKey }.Distinct())
-            {
-                Route(GatewayPath("applyOssLoginToken", appKey), r => Gateway(r, ApplyOssLoginToken));
-                Route(GatewayPath("notifyFileImport", appKey), r => Gateway(r, NotifyFileImport));
-            }
+            // The namespace and version BgdUploadOSS names.
+            Route("/param2/form/1/ali.intl.onetouch/applyOssLoginToken/" + GatewayAppKey, r => Gateway(r, ApplyOssLoginToken));
+            Route("/param2/form/1/ali.intl.onetouch/notifyFileImport/" + GatewayAppKey, r => Gateway(r, NotifyFileImport));
         }
-
-        /// <summary>URL path of a gateway API for an app key.</summary>
-        public static string GatewayPath(string api, string appKey) =>
-            "/param2/form/" + GatewayVersion + "/" + GatewayNamespace + "/" + api + "/" + appKey;
 
         private Reply Gateway(Request r, Func<Dictionary<string, string>, JObject, JObject> api)
         {
@@ -99,7 +90,7 @@ namespace IXTATIX.StandIn
         }
 
         /// <summary>Upper-case hex HMAC-SHA1 over the base string and the parameters' name+value in ordinal name order.</summary>
-        public static string GatewaySign(string baseString, IDictionary<string, string> parameters, string secret)
+        private static string GatewaySign(string baseString, IDictionary<string, string> parameters, string secret)
         {
             var text = new StringBuilder(baseString);
             foreach (var name in parameters.Keys.OrderBy(k => k, StringComparer.Ordinal))

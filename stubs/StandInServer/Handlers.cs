@@ -17,14 +17,14 @@ namespace IXTATIX.StandIn
 {
     public sealed partial class StandInServer
     {
-        private string YzmKey => Key("DES_YZM_Key", "YOUR_DES_YZM_KEY");
+        // The client's DES_YZM_Key is fixed in its code (3DES accepts it); DES_SERIAL_Key comes from its ini.
+        private const string YzmKey = "YOUR_DES_YZM_KEY";
         private string SerialKey => Key("DES_SERIAL_Key", "YOUR_DES_SERIAL_KEY");
 
         private void RegisterHandlers()
         {
             Route(Prefix + "sendMessage", SendMessage);
             Route(Prefix + "validateMessage", ValidateMessage);
-            Route(Prefix + "jobSAURL", ValidateMessage);
             Route(Prefix + "generatorNo", GeneratorNo);
             Route(Prefix + "queryStatus", QueryStatus);
             Route(Prefix + "saveFeedBack", SaveFeedBack);
@@ -32,9 +32,8 @@ namespace IXTATIX.StandIn
             Route(Prefix + "ServicesCommonUrl", ServicesCommon);
             Route(Prefix + "QueryAndUpdatePzxxNoSignUrl", r => MessageChannel(RouteOf(r), Parse(r.Form("Data")) as JObject));
             Route(Prefix + "Hx", Hx);
-            Route(Prefix + "GetUrl", SignChannel);
             Route(Prefix + "Connection", SignChannel);
-            foreach (var name in new[] { "jobCZURL", "callJobTQURL", "jobGCClientTime" })
+            foreach (var name in new[] { "jobCZURL", "jobGCClientTime" })
                 Route(Prefix + name, RefuseSerial);
             Route(Prefix + "getSerialNo", RefuseSerialSoap);
         }
@@ -56,34 +55,21 @@ namespace IXTATIX.StandIn
             return Reply.Json(o);
         }
 
-        /// <summary>JSON as sent, else the 3DES-CBC wrapper of JSON under one of the keys; null otherwise.</summary>
-        private static JToken Open(string text, params string[] keys)
-        {
-            var t = Parse(text);
-            if (t != null || string.IsNullOrEmpty(text)) return t;
-            foreach (var key in keys)
-            {
-                try { t = Parse(DecodeCBCstr(text, key)); if (t != null) return t; }
-                catch (Exception) { }
-            }
-            return null;
-        }
-
-        /// <summary>A copy where each string holding (possibly wrapped) JSON is replaced by what it holds.</summary>
-        private static JToken Expand(JToken t, string[] keys, int depth = 0)
+        /// <summary>A copy where each string holding JSON is replaced by what it holds.</summary>
+        private static JToken Expand(JToken t, int depth = 0)
         {
             if (depth > 6) return t;
             switch (t)
             {
                 case JObject o:
                     var copy = new JObject();
-                    foreach (var p in o.Properties()) copy[p.Name] = Expand(p.Value, keys, depth + 1);
+                    foreach (var p in o.Properties()) copy[p.Name] = Expand(p.Value, depth + 1);
                     return copy;
                 case JArray a:
-                    return new JArray(a.Select(x => Expand(x, keys, depth + 1)));
+                    return new JArray(a.Select(x => Expand(x, depth + 1)));
                 case JValue v when v.Type == JTokenType.String:
-                    var inner = Open((string)v, keys);
-                    return inner is JContainer ? Expand(inner, keys, depth + 1) : v.DeepClone();
+                    var inner = Parse((string)v);
+                    return inner is JContainer ? Expand(inner, depth + 1) : v.DeepClone();
                 default:
                     return t?.DeepClone();
             }
@@ -116,8 +102,7 @@ namespace IXTATIX.StandIn
 
         private Reply SendMessage(Request r)
         {
-            var keys = new[] { YzmKey, SerialKey };
-            var sent = Expand(Open(r.Body, keys), keys);
+            var sent = Expand(Parse(r.Body));
             string phone = Find(sent, "phone");
             if (sent == null || phone == "")
             {
@@ -132,8 +117,7 @@ namespace IXTATIX.StandIn
 
         private Reply ValidateMessage(Request r)
         {
-            var keys = new[] { YzmKey, SerialKey };
-            var sent = Expand(Open(r.Body, keys), keys);
+            var sent = Expand(Parse(r.Body));
             string phone = Find(sent, "phone"), yzm = Find(sent, "yzm");
             bool match = false;
             if (phone != "" && yzm != "")
@@ -158,14 +142,8 @@ namespace IXTATIX.StandIn
                 return Answer(400, "ywlx 6 / ReportBgdSns with a token under DES_YZM_Key expected");
             }
             var numbers = p["body"] as JArray ?? new JArray();
-            var files = new List<KeyValuePair<string, byte[]>>();
-            try
-            {
-                foreach (JObject f in (p["body2"] as JArray ?? new JArray()).OfType<JObject>())
-                    files.Add(new KeyValuePair<string, byte[]>(Str(f, "bgdFileName"),
-                        Convert.FromBase64String(Str(f, "bytes").Replace("$23", "+").Replace(",.", "/"))));
-            }
-            catch (FormatException)
+            var files = Body2(p, b => b.Replace("$23", "+").Replace(",.", "/"));
+            if (files == null)
             {
                 Save(route, new JObject { ["error"] = "a file does not decode", ["protocol"] = p });
                 return Answer(400, "body2 file content is not Base64 ($23 for +, ,. for /)");
@@ -178,6 +156,17 @@ namespace IXTATIX.StandIn
             });
             foreach (var f in files) SaveAttachment(saved, f.Key, f.Value);
             return Answer(200, "received " + numbers.Count + " BGD numbers and " + files.Count + " files");
+        }
+
+        /// <summary>The files of body2 ({bgdFileName, bytes}), bytes Base64 after unescape; null when one does not decode.</summary>
+        private static List<KeyValuePair<string, byte[]>> Body2(JObject p, Func<string, string> unescape)
+        {
+            try
+            {
+                return (p["body2"] as JArray ?? new JArray()).OfType<JObject>()
+                    .Select(f => new KeyValuePair<string, byte[]>(Str(f, "bgdFileName"), Convert.FromBase64String(unescape(Str(f, "bytes"))))).ToList();
+            }
+            catch (FormatException) { return null; }
         }
 
         // ---- queryStatus: NoticeSerialBgdPath / AiUploadBgdNo {ywlx, method, param, body2}; InvnoBgdUpdate {Key, Tag, Data} ----
@@ -196,14 +185,8 @@ namespace IXTATIX.StandIn
                 Save(route, new JObject { ["error"] = "no ywlx or param that decrypts under DES_SERIAL_Key", ["data"] = r.Form("data") });
                 return Answer(400, "ywlx and param (3DES-CBC under DES_SERIAL_Key) expected");
             }
-            var files = new List<KeyValuePair<string, byte[]>>();
-            try
-            {
-                foreach (JObject f in (p["body2"] as JArray ?? new JArray()).OfType<JObject>())
-                    files.Add(new KeyValuePair<string, byte[]>(Str(f, "bgdFileName"),
-                        Convert.FromBase64String(Str(f, "bytes").Replace("_", "+").Replace("-", "/"))));
-            }
-            catch (FormatException)
+            var files = Body2(p, b => b.Replace("_", "+").Replace("-", "/"));
+            if (files == null)
             {
                 Save(route, new JObject { ["error"] = "a file does not decode", ["data"] = p });
                 return Answer(400, "body2 file content is not Base64 (_ for +, - for /)");
@@ -226,7 +209,7 @@ namespace IXTATIX.StandIn
         {
             JObject inner = null;
             try { inner = Parse(DecodeCBCstr(Str(outer, "Data"), SerialKey)) as JObject; } catch (Exception) { }
-            var saved = new JObject { ["Key"] = outer?["Key"], ["Tag"] = outer?["Tag"], ["Data"] = Expand(inner, new string[0]) };
+            var saved = new JObject { ["Key"] = outer?["Key"], ["Tag"] = outer?["Tag"], ["Data"] = Expand(inner) };
             if (inner == null)
             {
                 saved["error"] = "Data does not decrypt under DES_SERIAL_Key";
@@ -334,11 +317,10 @@ namespace IXTATIX.StandIn
                 Save(RouteOf(r), saved);
                 return Reply.Json(new JObject { ["code"] = method == "" || prm == "" ? -2 : -1, ["success"] = false, ["message"] = "unknown method or no params" });
             }
-            string Hex(int n) { lock (store) return string.Concat(Enumerable.Range(0, n).Select(_ => random.Next(16).ToString("x"))); }
             string folder = Str(readable, "FOLDER") != "" ? Str(readable, "FOLDER") : client;
             var credentials = new JObject
             {
-                ["accessKeyId"] = "STS." + Hex(16), ["accessKeySecret"] = Hex(32), ["securityToken"] = Hex(48),
+                ["accessKeyId"] = "STS." + RandomHex(8), ["accessKeySecret"] = RandomHex(16), ["securityToken"] = RandomHex(24),
                 ["expiration"] = DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 ["endPoint"] = "http://oss.local", ["bucketName"] = "standin-bgd", ["folderAddr"] = folder
             };
@@ -347,10 +329,7 @@ namespace IXTATIX.StandIn
             return Reply.Json(new JObject
             {
                 ["code"] = 0, ["success"] = true, ["message"] = "temporary access for " + folder, ["remainingErrorTimes"] = 0,
-                ["credentials"] = credentials,
-                ["OSSEndpoint"] = credentials["endPoint"], ["OSSAccessKeyId"] = credentials["accessKeyId"],
-                ["OSSAccessKeySecret"] = credentials["accessKeySecret"], ["OSSSecurityToken"] = credentials["securityToken"],
-                ["OSSBucketName"] = credentials["bucketName"]
+                ["credentials"] = credentials
             });
         }
 
@@ -358,41 +337,27 @@ namespace IXTATIX.StandIn
 
         private Reply Hx(Request r)
         {
-            string route = RouteOf(r), url = r.Form("url") ?? "";
-            var q = Parse(url) as JObject;
+            var q = Parse(r.Form("url") ?? "") as JObject;
+            string hx = Str(q, "hxpara"), secret = Str(q, "appSecret");
+            if (secret != "" && hx.EndsWith(secret)) hx = hx.Substring(0, hx.Length - secret.Length);
+            var p = Parse(hx.Replace('+', ' ')) as JObject;
+            Save(RouteOf(r), new JObject { ["query"] = p ?? (JToken)hx, ["appSecret"] = secret, ["token"] = q?["token"] });
+            string company = Str(p, "Nsrsbh") != "" ? Str(p, "Nsrsbh") : Str(p, "QPTdrbm");
+            Reply Fail(int code, string msg) => Reply.Json(new JObject { ["Code"] = code, ["code"] = code, ["msg"] = msg });
+            if (company == "") return Fail(400, "hxpara with Nsrsbh or QPTdrbm expected");
             JObject s;
-            string Company(JObject o) => Str(o, "Nsrsbh") != "" ? Str(o, "Nsrsbh") : Str(o, "QPTdrbm");
-            Reply Fail(int code, string msg) { var o = new JObject { ["Code"] = code, ["code"] = code, ["msg"] = msg }; return Reply.Json(o); }
-            if (q != null && q.GetValue("hxpara", StringComparison.OrdinalIgnoreCase) != null)
-            {
-                string hx = Str(q, "hxpara"), secret = Str(q, "appSecret");
-                if (secret != "" && hx.EndsWith(secret)) hx = hx.Substring(0, hx.Length - secret.Length);
-                var p = Parse(hx.Replace('+', ' ')) as JObject;
-                Save(route, new JObject { ["query"] = p ?? (JToken)hx, ["appSecret"] = secret, ["token"] = q["token"] });
-                if (p == null || Company(p) == "") return Fail(400, "hxpara with Nsrsbh or QPTdrbm expected");
-                // QyPzxxUpdate sends the query's form with the settings in hxpara beside the query's own keys:
-                // its non-null values are saved before the settings are answered.
-                bool update = p.Properties().Any(x => !new[] { "QPTdrbm", "Nsrsbh", "Nsrmc", "ExeVersionFile" }.Contains(x.Name));
-                lock (store)
-                {
-                    if (update && !companies.ContainsKey(Str(p, "Nsrsbh")) && !companies.ContainsKey(Str(p, "QPTdrbm"))) companies[Company(p)] = new JObject();
-                    s = companies.TryGetValue(Str(p, "Nsrsbh"), out var c) || companies.TryGetValue(Str(p, "QPTdrbm"), out c) ? c : null;
-                    if (update) s.Merge(new JObject(p.Properties().Where(x => x.Value.Type != JTokenType.Null)));
-                    s = (JObject)s?.DeepClone();
-                }
-                if (s == null) return Fail(404, "no settings for " + Company(p));
-                return Reply.Json(new JObject { ["Code"] = 200, ["code"] = 200, ["msg"] = "settings of " + Company(p), ["Result"] = s.ToString(Formatting.None) });
-            }
-            s = q;
-            Save(route, new JObject { ["update"] = s ?? (JToken)url });
-            if (s == null || Company(s) == "") return Fail(400, "a JSON object of settings with Nsrsbh or QPTdrbm expected");
+            // QyPzxxUpdate sends the query's form with the settings in hxpara beside the query's own keys:
+            // its non-null values are saved (for a company new to the server too) before the settings are answered.
+            bool update = p.Properties().Any(x => !new[] { "QPTdrbm", "Nsrsbh", "Nsrmc", "ExeVersionFile" }.Contains(x.Name));
             lock (store)
             {
-                if (!companies.TryGetValue(Company(s), out var c)) companies[Company(s)] = c = new JObject();
-                c.Merge(s);
-                s = (JObject)c.DeepClone();
+                if (!companies.TryGetValue(Str(p, "Nsrsbh"), out s) && !companies.TryGetValue(Str(p, "QPTdrbm"), out s) && update)
+                    companies[company] = s = new JObject();
+                if (update) s.Merge(new JObject(p.Properties().Where(x => x.Value.Type != JTokenType.Null)));
+                s = (JObject)s?.DeepClone();
             }
-            return Reply.Json(new JObject { ["Code"] = 200, ["code"] = 200, ["msg"] = "settings of " + Company(s) + " saved", ["Result"] = s.ToString(Formatting.None) });
+            if (s == null) return Fail(404, "no settings for " + company);
+            return Reply.Json(new JObject { ["Code"] = 200, ["code"] = 200, ["msg"] = "settings of " + company, ["Result"] = s.ToString(Formatting.None) });
         }
 
         // ---- signing data channel (Helper.Connection.GetUrl(), form 0000 = {datatype, gj, "1": string.Encrypt(json, Helper.Encrypt.GetKey())}):
@@ -403,14 +368,9 @@ namespace IXTATIX.StandIn
             string route = RouteOf(r);
             var outer = Parse(r.Form("0000")) as JObject;
             string gj = Str(outer, "gj"), enc = Str(outer, "1");
-            JObject inner = Str(outer, "datatype") == "1" ? null : Parse(enc) as JObject;
-            // The key and cipher of string.Encrypt are not in the client's files: every [Keys] value is tried, 3DES CBC then ECB.
-            foreach (var key in AllKeys().Concat(new[] { YzmKey, SerialKey }))
-            {
-                if (inner != null) break;
-                foreach (var decode in new Func<string, string, string>[] { DecodeCBCstr, DecodeECB })
-                    try { inner = inner ?? Parse(decode(enc, key)) as JObject; } catch (Exception) { }
-            }
+            JObject inner = null;
+            // datatype 1: field 1 is string.Encrypt, i.e. BizFunction.DESEncrypt (3DES-ECB) under [Keys] KEY.
+            try { inner = Parse(Str(outer, "datatype") == "1" ? DecodeECB(enc, Key("KEY", "YOUR_DES_KEY")) : enc) as JObject; } catch (Exception) { }
             Reply Ret(int code, string msg, JToken data = null)
             {
                 var o = new JObject { ["returncode"] = code, ["code"] = code, ["msg"] = msg };
@@ -418,7 +378,7 @@ namespace IXTATIX.StandIn
                 return Reply.Json(o);
             }
             Save(route, new JObject { ["gj"] = gj, ["datatype"] = Str(outer, "datatype"), ["data"] = inner ?? (JToken)enc });
-            if (inner == null) return Ret(400, "field 1 does not decrypt under a [Keys] value");
+            if (inner == null) return Ret(400, "field 1 does not decrypt under [Keys] KEY");
             string code = Str(inner, "code");
             lock (store)
             {
@@ -443,8 +403,8 @@ namespace IXTATIX.StandIn
             }
         }
 
-        // ---- serial/licence (ClientQuerySerial/CheckZcsq via jobCZURL, ClientChallenge via callJobTQURL, Serial_GetTime via
-        //      jobGCClientTime, the WCF GetSerialNoPortType): always refused, whatever is sent ----
+        // ---- serial/licence (ClientQuerySerial/CheckZcsq via jobCZURL, Serial_GetTime via jobGCClientTime,
+        //      the WCF GetSerialNoPortType): always refused, whatever is sent ----
 
         private Reply RefuseSerial(Request r)
         {

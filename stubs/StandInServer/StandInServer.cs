@@ -1,36 +1,17 @@
 // Stand-in for the company's servers. The real servers command other machines and are not rebuilt:
 // this is one small server on 127.0.0.1 that lets the client's code run against this machine.
-// This core file holds the listener (websocket-sharp's HttpServer: HTTP and the websocket /ws share
-// one port), the routing, the storage of what was received (the data folder and the in-memory
-// stores), the reading of the client's ini and the crypto helpers that mirror the client's.
-// The handlers are in Handlers.cs.
+// This file holds the listener (websocket-sharp's HttpServer: HTTP and the websocket /ws share one
+// port), the routing, what the server keeps, the reading of the client's ini and the ciphers that
+// mirror the client's; the handlers are in Handlers.cs, SoapService.cs and GatewayService.cs.
 //
-// Use from a test (in-process):
-//   var s = new StandInServer(iniPath, dataFolder);  // iniPath: the client's IXTATIX_BGD_ClientConfig.ini
-//   s.Start();                                       // picks a free port on 127.0.0.1
-//   s.ServerHost  -> "127.0.0.1:<Port>" for [ProServerURL] ServerHost;  s.Url("jobCZURL") -> a full URL
-//   s.SmsCode(phone), s.SeedMessage(obj), s.SeedCompany(nsrsbh, obj), s.SeedSignData(code, obj),
-//   s.PushTask(msg, ...), s.Files(route);  s.Stop();
-// Run alone: mono StandInServer.exe <port> <client-ini-path> <data-folder>   (port 0 = any free port)
+// In-process (the tests' ServerFixture): new StandInServer(iniPath, dataFolder).Start() picks a free
+// port; ServerHost is the value for the client's [ProServerURL] ServerHost.
+// Alone: mono StandInServer.exe <port> <client-ini-path> <data-folder>   (port 0 = any free port)
 //
 // Every request is kept in the data folder as <route>-<n>.json (route = last segment of the path,
 // n = 1, 2, ... per route) holding what was decoded from it; files it carried go in the folder
-// <route>-<n>/ beside it. The keys come from the client's ini, section [Keys], the client's
-// placeholders being the defaults; the ini is read again at each request.
-//
-// Plug-ins (SoapService.cs, GatewayService.cs): each is a part of this partial class that
-// implements one of the partial methods below and registers its paths in it, e.g.
-//   public sealed partial class StandInServer {
-//       partial void RegisterSoapService() { Route("/soap/path", HandleSoap); }
-//       Reply HandleSoap(Request r) { ... Save("soapRoute", payload); return Reply.Text(xml, "text/xml; charset=utf-8"); }
-//   }
-// Route(path, handler): exact path, case-insensitive, any HTTP method. Request: Method, Path, Query
-// (raw, without '?'), Body (UTF-8 text), Headers, QueryValue(name), Form(name) (the client's form
-// posts: values not URL-encoded, the body may start with the URL itself). Reply.Json(obj[, status]),
-// Reply.Text(body[, contentType[, status]]). Save(route, JToken) keeps a payload and returns its
-// file path; Key(member, placeholder) reads [Keys]; Setting(section, key, fallback) reads the ini;
-// EncodeCBCstr/DecodeCBCstr/DecodeECB/Md5Hex mirror the client's ciphers; Parse reads JSON (dates
-// kept as text).
+// <route>-<n>/ beside it. Keys come from the client's ini [Keys], the client's placeholders the
+// defaults; the ini is read again at each request.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -270,22 +251,6 @@ namespace IXTATIX.StandIn
         /// <summary>[Keys] member of the client's ini, the client's placeholder the default.</summary>
         public string Key(string member, string placeholder) => Setting("Keys", member, placeholder);
 
-        /// <summary>Every value in [Keys] (for ciphers whose key name the client does not show).</summary>
-        public List<string> AllKeys()
-        {
-            var keys = new List<string>();
-            string current = null;
-            if (iniPath != null && File.Exists(iniPath))
-                foreach (var raw in File.ReadAllLines(iniPath, Encoding.UTF8))
-                {
-                    string line = raw.Trim();
-                    if (line.StartsWith("[") && line.EndsWith("]")) current = line.Substring(1, line.Length - 2).Trim();
-                    else if (line.IndexOf('=') > 0 && string.Equals(current, "Keys", StringComparison.OrdinalIgnoreCase))
-                        keys.Add(line.Substring(line.IndexOf('=') + 1).Trim());
-                }
-            return keys;
-        }
-
         /// <summary>3DES-CBC, key = UTF-8 bytes of key, IV = its first 8 bytes, Base64 out (ExtendLogic.EncodeCBCstr).</summary>
         public static string EncodeCBCstr(string data, string key)
         {
@@ -357,7 +322,7 @@ namespace IXTATIX.StandIn
         public string QueryValue(string name) => Field("&" + Query, name);
 
         /// <summary>
-        /// A form field as the client posts it (BusinessDataBiz.HttpPost: "url&amp;k=v&amp;k=v", values not
+        /// A form field as the client posts it (BusinessDataBiz.HttpPost: "k=v&amp;k=v", values not
         /// URL-encoded): the value runs to the next "&amp;name=" or the end. Exact case first, then any case.
         /// </summary>
         public string Form(string name) => Field("&" + Body, name);

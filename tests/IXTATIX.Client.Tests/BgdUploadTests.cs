@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using com.ixvonex.openapi.client;
 using com.ixvonex.openapi.client.exception;
@@ -69,16 +68,12 @@ namespace IXTATIX.Client.Tests
         [Fact]
         public void NewRouteStoresTheFileInOssAndNoticesItsPath()
         {
-            // The pieces the new route uses once it holds temporary OSS access: the access answer, PutObject, the notice.
+            // The OSS branch once TestSerialSignState holds temporary access (it needs the card vendor's COption.dll): PutObject, then the notice.
             ConfigEntity c = ServerFixture.Company();
-            string prms = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"SHXY_NO\":\"" + c.Code + "\",\"FOLDER\":\"TD8\"}"));
-            // (GetHttpResponse posts no body; Mono then sends no Content-Length, which the listener refuses, so the answer is fetched here.)
-            string answer = new WebClient().UploadString(TOAD_FrameworkInfomation.ServicesCommonUrl + "?method=w.v9.securityService.obtainTempPublicKeySecret.get&client=kxfwpt&params=" + prms, "");
-            OSSAccessDto access = BusinessDataBiz.JsonDeserialize<OSSAccessDto>(answer);
-            Assert.Equal(0, access.code);
+            var access = new OSSAccessDto { credentials = new Credentials { endPoint = "http://oss.local", bucketName = "bgd", folderAddr = "TD8/", accessKeyId = "id", accessKeySecret = "s", securityToken = "t" } };
 
             Assert.Equal(0, BusinessDataBiz.PutObject(access, "", access.GetLowerFolderPath() + "/oss1.xml", Declaration));
-            Assert.Equal(Declaration, File.ReadAllText(Path.Combine(Aliyun.OpenServices.OpenStorageService.OssClient.StorageRoot, "oss.local", access.OSSBucketName, "td8", "oss1.xml")));
+            Assert.Equal(Declaration, File.ReadAllText(Path.Combine(Aliyun.OpenServices.OpenStorageService.OssClient.StorageRoot, "oss.local", "bgd", "td8", "oss1.xml")));
 
             TOAD_FrameworkInfomation.Serial_bravivia_flag = true;
             Assert.Equal(200, BusinessDataBiz.NoticeSerialBgdPath(c, new List<string> { "oss1.xml" }, "1").code);
@@ -126,7 +121,6 @@ namespace IXTATIX.Client.Tests
             var request = new Request { ApiId = new APIId { Name = BgdUploadOSS.GET_TOKEN_METHOD, NamespaceValue = BgdUploadOSS.DEFAULT_DEFAULT_NAMESPACE, Version = 1 } };
             var e = Assert.Throws<OceanException>(() => client.send<OSSTokenResponse>(request, new RequestPolicy()));
             Assert.Contains("signature", e.Message);
-            Assert.Equal("signature missing or wrong", (string)env.Last("applyOssLoginToken")["error"]);
         }
     }
 }

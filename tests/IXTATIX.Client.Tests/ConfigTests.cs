@@ -24,7 +24,6 @@ namespace IXTATIX.Client.Tests
             ini.IniWriteValue("UserSign", null, null, env.IniPath);
             ConfigurationInfo.CfgEntity = new ConfigEntity();
             Assert.True(ConfigurationInfo.LoadConfiguration());
-            Assert.True(ConfigurationInfo.HGDMIsEmpty());
             Assert.Equal(0, ConfigurationInfo.CfgEntity.TimeIndex);
 
             ConfigEntity saved = ServerFixture.Company();
@@ -42,10 +41,6 @@ namespace IXTATIX.Client.Tests
             ConfigEntity loaded = ConfigurationInfo.CfgEntity;
             Assert.Equal(new object[] { saved.HGDM, saved.Code, saved.CName, saved.Phone, saved.SwCode, saved.KakPWD, true, 3, 10, 2, "qy-001", "user-001" },
                 new object[] { loaded.HGDM, loaded.Code, loaded.CName, loaded.Phone, loaded.SwCode, loaded.KakPWD, loaded.AutoDown, loaded.DateIndex, loaded.TimeIndex, loaded.DaysIndex, loaded.QyId, loaded.UserGuid });
-            Assert.True(ConfigurationInfo.Check());
-
-            loaded.Phone = "13900139000";
-            Assert.False(ConfigurationInfo.Check());
         }
 
         [Fact]

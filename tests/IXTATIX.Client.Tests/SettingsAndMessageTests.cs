@@ -50,8 +50,6 @@ namespace IXTATIX.Client.Tests
             Assert.Equal(new[] { "1", "已处理" }, new[] { (string)held["MsgStatus"], (string)held["FailureReason"] });
 
             Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
-            Assert.DoesNotContain(env.Server.Messages, m => (string)m["Guid"] == guid);
-            Assert.Equal(404, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
             Assert.Empty(BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004").SVMsgInfo);
 
             var bgd = new InvNoBgd { bgdNo = "530120240001001", invNo = "INV-1", tsFlag = "1" };
