@@ -145,8 +145,7 @@ namespace IXTATIX.Client.Common
                 }
 
                 CfgEntity.KakPWD = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
-                // A fresh ini has none of these keys: an empty value reads as false / 0 (Convert.ToBoolean("") and
-                // Convert.ToInt32("") threw and ended the load before the company fields below were read).
+                // A fresh ini has none of these keys: an empty value reads as false / 0, and the load goes on.
                 CfgEntity.AutoDown = bool.TryParse(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "AutoDown", TOAD_FrameworkInfomation.IniFilePath)), out bool autoDown) && autoDown;
                 CfgEntity.DateIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 CfgEntity.TimeIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "TimeIndex", TOAD_FrameworkInfomation.IniFilePath)));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -98,14 +97,11 @@ namespace IXTATIX.Client.Common
         }
 
         /// <summary>
-        /// 按指定编码读出响应正文
+        /// 按指定编码读出响应正文（同 HttpHelpers.GetResponseString）
         /// </summary>
         public static string GetResponseStream(this HttpWebResponse response, Encoding encoding)
         {
-            using (StreamReader reader = new StreamReader(response.GetResponseStream(), encoding))
-            {
-                return reader.ReadToEnd();
-            }
+            return HttpHelpers.GetResponseString(response, encoding);
         }
     }
 }

@@ -234,8 +234,7 @@ namespace IXTATIX.Client.Common
             try
             {
                 OssObject obj = ossClient.GetObject(bucketName, key);
-                // Decoded as one text: decoding each 1 KB read alone broke a multi-byte character that
-                // straddled two reads, and the version list no longer parsed.
+                // Decoded as one text, so a multi-byte character that straddles two reads stays whole.
                 using (StreamReader reader = new StreamReader(obj.Content, System.Text.Encoding.Default))
                 {
                     return reader.ReadToEnd();
