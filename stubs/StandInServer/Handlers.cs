@@ -36,6 +36,8 @@ namespace IXTATIX.StandIn
             foreach (var name in new[] { "jobCZURL", "jobGCClientTime" })
                 Route(Prefix + name, RefuseSerial);
             Route(Prefix + "getSerialNo", RefuseSerialSoap);
+            // GetOnlineAreas (BraviVia login page): the areas whose online service is open; the stand-in knows none.
+            Route("/orginfo/orgonline", r => { Save("orgonline", new JObject { ["method"] = r.Method }); return Reply.Json(new JArray()); });
         }
 
         private static string RouteOf(Request r) => r.Path.Substring(r.Path.LastIndexOf('/') + 1);
