@@ -9,7 +9,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S10 update check and ranged download from the OSS update folder, S12 cloud backup upload.</summary>
+    /// <summary>S10 update check against the OSS update folder (its download: MainWindowJobTests), S12 cloud backup upload.</summary>
     [Collection("server")]
     public class CloudTests
     {
@@ -29,7 +29,7 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void UpdateIsFoundInTheVersionListAndDownloadedInRanges()
+        public void UpdateIsFoundInTheVersionList()
         {
             string bucket = TOAD_FrameworkInfomation.BucketName;
             TOAD_FrameworkInfomation.CurrSysVersionType = "RELEASE";
@@ -41,29 +41,10 @@ namespace IXTATIX.Client.Tests
                 Encoding.UTF8.GetBytes("<ROOT><SYSTEM_VARIABLE><RELEASE><Default><Ver>" + versions + "</Ver></Default></RELEASE></SYSTEM_VARIABLE></ROOT>"));
             Put("updates.example", bucket, "CKUpgradeClient/9.0.0.159/" + TOAD_FrameworkInfomation.GetXmlInfoFileName, Encoding.UTF8.GetBytes(
                 "<ROOT><SYSTEM_VARIABLE><RELEASE><Ver><RELEASE><版本>9.0.0.159</版本><UpdatedDetail>UpdatedDetail: 修正下载</UpdatedDetail></RELEASE></Ver></RELEASE></SYSTEM_VARIABLE></ROOT>"));
-            byte[] package = new byte[25000];
-            new Random(7).NextBytes(package);
-            Put("updates.example", bucket, "CKUpgradeClient/9.0.0.159/9.0.0.159", package);
-
             Assert.Equal(0, UpdateHelper.CheckNeedUpdate());
             Assert.True(TOAD_FrameworkInfomation.FlagIsUpdate);
             Assert.Equal(new[] { "9.0.0.159", "9.0.0.159", "修正下载" },
                 new[] { TOAD_FrameworkInfomation.NewSysVersion, TOAD_FrameworkInfomation.NewSysVerUrl, TOAD_FrameworkInfomation.UpdatedDetail });
-
-            // OnlineUpdate's download: 10240-byte ranges written in place.
-            string key = TOAD_FrameworkInfomation.NewSysVerFol + "/" + TOAD_FrameworkInfomation.NewSysVerUrl + "/" + TOAD_FrameworkInfomation.NewSysVerUrl;
-            long size = UpdateHelper.GetObjectSize(bucket, key);
-            string local = Path.Combine(env.Temp, "update.bin");
-            using (var file = new FileStream(local, FileMode.OpenOrCreate))
-            {
-                var buffered = new BufferedStream(file);
-                int parts = UpdateHelper.CalPartCount(size, 10240);
-                Assert.Equal(3, parts);
-                for (int i = 0; i < parts; i++)
-                    UpdateHelper.Download(buffered, 10240L * i, Math.Min(10240L * (i + 1), size) - 1, local, bucket, key);
-                buffered.Flush();
-            }
-            Assert.Equal(package, File.ReadAllBytes(local));
         }
 
         [Fact]
