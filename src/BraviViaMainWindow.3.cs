@@ -145,7 +145,7 @@ namespace IXTATIX.Client
                             this.KakPWDEnable = false;
                             // The stored password is read back from the ini file and decrypted, so the
                             // in-memory value matches what is saved on disk.
-                            this.ConfigInfo.KakPWD = BusinessDataBiz.AesDecrypt(ini.IniReadValue("Config", "KAK_PWD_Changed", TOAD_FrameworkInfomation.IniFilePath));
+                            this.ConfigInfo.CHANGED_KAKPWD = BusinessDataBiz.AesDecrypt(ini.IniReadValue("Config", "KAK_PWD_Changed", TOAD_FrameworkInfomation.IniFilePath));
                             this.ShowUserInformation();
                             this.RefreshAccountSelection();
                             this.SetLoginState(false);

@@ -163,6 +163,11 @@ namespace IXTATIX.Client.Common
         /// 报关单文件的保存目录
         /// </summary>
         public string SavePath { get; set; }
+
+        /// <summary>
+        /// 已修改、待口岸卡校验的口岸卡密码
+        /// </summary>
+        public string CHANGED_KAKPWD { get; set; }
         #endregion
 
         /// <summary>
