@@ -226,6 +226,8 @@ namespace IXTATIX.Client
         {
             ConfigurationInfo.LoadConfiguration();
             ConfigInfo = ConfigurationInfo.CfgEntity;
+            // 标题栏的海关代码取自刚载入的配置
+            OnPropertyChanged("HGDM");
             THREAD_ThreadWork.Window = this;
             if (ConfigInfo.AutoDown)
             {
@@ -311,7 +313,10 @@ namespace IXTATIX.Client
         }
 
         /// <summary>
-        /// 登录税局：打开登录页填写口岸卡密码并等待密保验证，通过后取页面的验证结果
+        /// 登录税局：打开登录页填写口岸卡密码并等待密保验证，通过后取页面的验证结果。
+        /// cmd_login（读卡 → doLoginPost）与 Login（ReadCard → DoLoginPost）是同一登录的旧写法与另一税局的写法，
+        /// 只置登录标志；队列下载所用的浏览器会话 BWWBOaPiyE 与 Cookie dZoBHvKSYg 只由 TryConnect 建立，
+        /// 故下载与抄报都经 cmd_login_new 到此
         /// </summary>
         private void DoLogin()
         {
@@ -324,6 +329,7 @@ namespace IXTATIX.Client
 
         /// <summary>
         /// 抄报：用口岸卡密码登录验证，结果记入 BGD_Up_PWD_CheckCode/CheckMsg 并显示，最后经 HnBGD_UP 复位状态
+        /// （结果码取口岸卡状态，成功为 0：抄报不上传，HnBGD_UP 只记日志）
         /// </summary>
         private void SubCheck()
         {
@@ -348,6 +354,8 @@ namespace IXTATIX.Client
             {
                 KakAction = KakType.None;
                 SetHandlingState(false);
+                SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, ((int)TOAD_FrameworkInfomation.KAKState).ToString());
+                SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg);
                 HnBGD_UP(new List<string>(), null);
             }
         }
@@ -483,6 +491,7 @@ namespace IXTATIX.Client
                     Expand expand = new Expand();
                     expand.CPCODE = owner.Cpcode;
                     expand.CODE = 200.ToString();
+                    expand.MSG = string.Empty;
                     expand.COMMAND = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
                     owner.HnBGD_UP(new List<string> { File.ReadAllText(uploadFile) }, expand);
                     uploaded = true;

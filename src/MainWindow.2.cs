@@ -236,6 +236,9 @@ namespace IXTATIX.Client
                         IXTATIX.Client.Common.TOAD_FrameworkInfomation.RemoteOperating = false;
                     }
                 }
+                // A result reported before the queue thread starts (serial check failed) also ends
+                // the scheduled download.
+                IsInFlag = false;
                 TabControlEnable = true;
                 DownLoading = System.Windows.Visibility.Collapsed;
             }

@@ -284,8 +284,8 @@ namespace IXTATIX.Client
                 this.TimerStop();
                 now = DateTime.Now;
                 file = new IniFile();
-                // The window starts KaiSyb + 1 days back. With KaiSyb = 3 and now on the 10th, it
-                // runs from the 6th to now.
+                // The window starts DaysIndex + 1 days back. With DaysIndex = 3 and now on the 10th,
+                // it runs from the 6th to now.
                 beginDate = now.AddDays((double)(-(this.ConfigInfo.DaysIndex + 1)));
                 endDate = now;
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();

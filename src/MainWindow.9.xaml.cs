@@ -46,9 +46,10 @@ namespace IXTATIX.Client
         {
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
-                // A left click toggles the window: any state other than Normal shows it, and
-                // Normal hides it.
-                if (this.WindowState != WindowState.Normal)
+                // A left click toggles the window: a hidden window (closing and the tray menu hide
+                // it without changing its state) or any state other than Normal shows it, and a
+                // shown Normal window hides it.
+                if (this.WindowState != WindowState.Normal || !this.IsVisible)
                 {
                     Show(null, null);
                 }

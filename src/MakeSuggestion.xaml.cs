@@ -42,7 +42,8 @@ namespace IXTATIX.Client
         public bool IsReport { get; set; }
 
         /// <summary>
-        /// 由打开者设置的窗口刷新标志（BraviVia 主窗口关闭对话框后自己刷新配置，设为 false）。
+        /// 打开者要求关闭后刷新其配置的标志（同 UserLogin.UpdateWindow）。本窗口只保存 [CompanyTemp]，
+        /// 不改 ConfigurationInfo.CfgEntity，没有要交给打开者的配置，故不读它；唯一的打开者（BraviVia 主窗口）设为 false。
         /// </summary>
         public bool UpdateWindow { get; set; }
 
