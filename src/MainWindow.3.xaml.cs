@@ -292,6 +292,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.BGD_Up_Expand.ClientId = TOAD_FrameworkInfomation.ClientId;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.IsAuto = TOAD_FrameworkInfomation.BgdInterfaceCommandAuto;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Remark = "";
+                SetExpandCpCode(TOAD_FrameworkInfomation.BGD_Up_Expand, ConfigInfo.HGDM);
                 TOAD_FrameworkInfomation.BGD_Up_Expand.StartDate = beginDate.ToString((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6336));
                 TOAD_FrameworkInfomation.BGD_Up_Expand.EndDate = endDate.ToString((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6336));
                 // When remote download is off, the result is code 300, auto download is turned off

@@ -140,6 +140,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Sequence = Guid.NewGuid().ToString("N");
                 TOAD_FrameworkInfomation.BGD_Up_Expand.FrmName = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Message = "";
+                SetExpandCpCode(TOAD_FrameworkInfomation.BGD_Up_Expand, ConfigInfo.HGDM);
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // The password is read from the INI file again on every search, so edits to the
                 // file take effect without a restart.
