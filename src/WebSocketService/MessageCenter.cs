@@ -287,14 +287,6 @@ namespace IXTATIX.Client.WebSocketService
             try
             {
                 rawDataString = rawDataString.Replace("&quot;", "\"").Replace("&lt;", "{").Replace("&gt;", "}");
-                // A JSON object is a command (command, key, md5List, ...) that the reply builders answer;
-                // a JSON array is a list of server messages.
-                if (rawDataString.TrimStart().StartsWith("{"))
-                {
-                    JsonConvert.PopulateObject(rawDataString, result);
-                    result.EnumActionType = (ActionType.Message);
-                    return result;
-                }
                 result.Messages = (List<SVMsgInfo>)(JsonConvert.DeserializeObject<List<SVMsgInfo>>(rawDataString));
                 result.EnumActionType = (ActionType.Message);
             }

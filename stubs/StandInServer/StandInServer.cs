@@ -209,11 +209,11 @@ namespace IXTATIX.StandIn
 
         /// <summary>
         /// Sends one task message (a list of SVMsgInfo-shaped objects, as MessageCenter.onMsgHandler reads
-        /// it, quotes written as &amp;quot;) to every client connected with a valid token. Returns how many got it.
+        /// it, quotes written as &amp;quot; and braces as &amp;lt; and &amp;gt;) to every client connected with a valid token. Returns how many got it.
         /// </summary>
         public int PushTask(params object[] items)
         {
-            string text = new JArray(items.Select(JToken.FromObject)).ToString(Formatting.None).Replace("\"", "&quot;");
+            string text = new JArray(items.Select(JToken.FromObject)).ToString(Formatting.None).Replace("\"", "&quot;").Replace("{", "&lt;").Replace("}", "&gt;");
             var host = http?.WebSocketServices["/ws"];
             int sent = 0;
             foreach (var id in wsClients.Keys)

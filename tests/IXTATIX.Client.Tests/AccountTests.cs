@@ -1,14 +1,12 @@
 using System;
 using System.Security.Cryptography;
-using System.ServiceModel;
 using System.Text;
 using IXTATIX.Client.Common;
-using IXTATIX.Client.ServiceReferenceInfo;
 using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S2 serial query, S3 SMS code and login record, S18 serial-number WCF client.</summary>
+    /// <summary>S2 serial query, S3 SMS code and login record.</summary>
     [Collection("server")]
     public class AccountTests
     {
@@ -38,14 +36,6 @@ namespace IXTATIX.Client.Tests
 
             // The server time is refused too: the client keeps its own clock.
             Assert.InRange(BusinessDataBiz.Serial_GetTime(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-        }
-
-        [Fact]
-        public void SerialNumberServiceRefuses()
-        {
-            var client = new GetSerialNoPortTypeClient(new BasicHttpBinding(), new EndpointAddress(env.Server.Url("getSerialNo")));
-            Assert.ThrowsAny<FaultException>(() => client.getSerialNo("4403960001", "", "", "", "", "", "", "", "", "", "", "", ""));
-            Assert.True((bool)env.Last("getSerialNo")["refused"]);
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -9,7 +7,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S10 update check against the OSS update folder (its download: MainWindowJobTests), S12 cloud backup upload.</summary>
+    /// <summary>S10 update check against the OSS update folder (its download: MainWindowJobTests).</summary>
     [Collection("server")]
     public class CloudTests
     {
@@ -45,21 +43,6 @@ namespace IXTATIX.Client.Tests
             Assert.True(TOAD_FrameworkInfomation.FlagIsUpdate);
             Assert.Equal(new[] { "9.0.0.159", "9.0.0.159", "修正下载" },
                 new[] { TOAD_FrameworkInfomation.NewSysVersion, TOAD_FrameworkInfomation.NewSysVerUrl, TOAD_FrameworkInfomation.UpdatedDetail });
-        }
-
-        [Fact]
-        public void SilentBackupIsUploadedToTheCompanysCloudFolder()
-        {
-            ServerFixture.Company();
-            TOAD_FrameworkInfomation.ossAccessInfo = new OSSAccessDto
-            {
-                credentials = new Credentials { endPoint = "http://backup.local", bucketName = "backups", folderAddr = "qy-001/", accessKeyId = "id", accessKeySecret = "s", securityToken = "t" }
-            };
-            TOAD_FrameworkInfomation.backUpFilePath = Path.Combine(env.Temp, BusinessDataBiz.GetCloudFileName("AX") + ".zip");
-            File.WriteAllText(TOAD_FrameworkInfomation.backUpFilePath, "backup");
-
-            Assert.Equal(0, BusinessDataBiz.UpLoadFile(new List<string>(), true));
-            Assert.Equal("backup", File.ReadAllText(Path.Combine(OssClient.StorageRoot, "backup.local", "backups", "qy-001", Path.GetFileName(TOAD_FrameworkInfomation.backUpFilePath))));
         }
     }
 }

@@ -34,7 +34,11 @@ namespace IXTATIX.Client.Tests
                 center.CheckStateNotify(m.Messages[0].MsgId, TOAD_RemoteResult.成功);
                 received.Set();
             };
+            // Another listener of the same type is taken off before the push: only it goes.
+            WebSocketEventHandler removed = m => got = null;
             Assert.True(center.AddEventListener(ActionType.Message, handler));
+            Assert.True(center.AddEventListener(ActionType.Message, removed));
+            Assert.True(center.RemoveEventListener(ActionType.Message, removed));
             try
             {
                 center.InitWebSocket();
@@ -42,6 +46,7 @@ namespace IXTATIX.Client.Tests
                 Assert.Equal("qy-001", (string)env.Last("wsconnect")["decoded"]["cpcode"]);
 
                 Assert.Equal(1, env.Server.PushTask(new { msgId = "XTSV1004", sbYm = "202403", msgTitle = "报关单<下载>完成" }));
+                // The server writes quotes and braces as entities; onMsgHandler turns them back.
                 Assert.True(received.Wait(10000));
                 SVMsgInfo task = got.Messages.Single();
                 Assert.Equal("[202403]报关单<下载>完成", new GTaskEntity(task).DisplayText);

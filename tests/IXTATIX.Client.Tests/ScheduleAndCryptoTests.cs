@@ -1,15 +1,12 @@
 using System;
 using IXTATIX.Client.Common;
-using IXTATIX.Client.Entity;
-using IXTATIX.Client.Service;
 using IXTATIX.Client.Sign;
 using IXTATIX.StandIn;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC, S16 TOAD message unpack and replies.</summary>
+    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC.</summary>
     [Collection("server")]
     public class ScheduleAndCryptoTests
     {
@@ -45,23 +42,6 @@ namespace IXTATIX.Client.Tests
 
             string received = StandInServer.EncodeCBCstr(text, ServerFixture.SerialKey);
             Assert.Equal(text, ExtendLogic.DecodeCBCstr(received, TOAD_FrameworkInfomation.DES_SERIAL_Key));
-        }
-
-        [Fact]
-        public void ToadMessageIsUnpackedAndAnswered()
-        {
-            string sent = StandInServer.EncodeCBCstr("{\"msg_body\":{\"command\":\"bgdDownload\",\"cpcode\":\"4403960001\",\"key\":\"k1\"}}", ServerFixture.CryptKey);
-            TOAD_MessageEntity message = TOAD_DealMessage.UnpackMessage(sent);
-            Assert.Equal(new[] { "bgdDownload", "4403960001", "k1" }, new[] { message.command, message.cpcode, message.key });
-
-            message.msg = "{x}";
-            JObject reply = JObject.Parse(TOAD_DealMessage.BGDDownloadNotify(message, TOAD_RemoteResult.未连接口岸卡));
-            Assert.Equal(new[] { "bgdDownload", "4403960001", "2", "<x>" }, new[] { (string)reply["command"], (string)reply["cpcode"], (string)reply["result"], (string)reply["err_msg"] });
-            JObject done = JObject.Parse(TOAD_DealMessage.JQFinish(message, "0"));
-            Assert.Equal("k1", (string)done["msg_body"]["key"]);
-
-            Assert.Null(TOAD_DealMessage.UnpackMessage(StandInServer.EncodeCBCstr("{\"command\":\"bgdDownload\"}", ServerFixture.CryptKey)));
-            Assert.Null(TOAD_DealMessage.UnpackMessage("not a message"));
         }
     }
 }

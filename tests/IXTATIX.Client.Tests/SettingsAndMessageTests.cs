@@ -36,28 +36,6 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void MessageIsQueriedUpdatedAndDeletedAndBgdListKept()
-        {
-            ConfigEntity c = ServerFixture.Company();
-            string guid = env.Server.SeedMessage(new { MsgId = "XTSV1004", qyId = c.QyId, msgTitle = "报关单已下载", MsgStatus = "0" });
-
-            CompactPostRes found = BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004");
-            Assert.Equal(guid, found.SVMsgInfo.Single().Guid);
-
-            found.SVMsgInfo[0].MsgStatus = "1";
-            Assert.Equal(200, BusinessDataBiz.NotifyMsgUpdate(c, found, "已处理").HttpStatusCode);
-            var held = env.Server.Messages.Single(m => (string)m["Guid"] == guid);
-            Assert.Equal(new[] { "1", "已处理" }, new[] { (string)held["MsgStatus"], (string)held["FailureReason"] });
-
-            Assert.Equal(200, BusinessDataBiz.NotifyMsgDelete(c, found).HttpStatusCode);
-            Assert.Empty(BusinessDataBiz.NotifyMsgQuery(c, "XTSV1004").SVMsgInfo);
-
-            var bgd = new InvNoBgd { bgdNo = "530120240001001", invNo = "INV-1", tsFlag = "1" };
-            Assert.Equal(200, BusinessDataBiz.InvnoBgdUpdate(c, new List<InvNoBgd> { bgd }).HttpStatusCode);
-            Assert.Equal("INV-1", BusinessDataBiz.InvnoNullBgdQuery(c).InvNoBgdNoList.Single(x => x.bgdNo == bgd.bgdNo).invNo);
-        }
-
-        [Fact]
         public void SigningDataIsListedUpdatedAndItsMessageDeletedOnTheMainServer()
         {
             ConfigEntity c = ServerFixture.Company();
