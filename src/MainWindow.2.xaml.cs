@@ -156,6 +156,8 @@ namespace IXTATIX.Client
         public MainWindow()
         {
             InitializeComponent();
+            // The help link's address comes from the ini, the XAML's address the default.
+            this.hyperlink0.NavigateUri = new Uri(TOAD_FrameworkInfomation.ReadIniSetting("ProServerURL", "HelpDocumentUrl", this.hyperlink0.NavigateUri.OriginalString));
             // The window is its own binding source, so every bound property must raise
             // PropertyChanged with the exact name used in XAML.
             this.DataContext = this;

@@ -285,7 +285,7 @@ namespace IXTATIX.Client
 
         private void Hyperlink_RequestNavigate(object sender, RoutedEventArgs e)
         {
-            Process.Start("http://203.0.113.37/HelpDocument/2_程序升级/新系统(2.0)升级说明书.doc");
+            Process.Start(TOAD_FrameworkInfomation.ReadIniSetting("ProServerURL", "UpdateHelpUrl", "http://203.0.113.37/HelpDocument/2_程序升级/新系统(2.0)升级说明书.doc"));
         }
 
         private void TitleBarBackground_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

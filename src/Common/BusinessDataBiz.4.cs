@@ -319,6 +319,8 @@ namespace IXTATIX.Client.Common
                             ConfigurationInfo.CfgEntity.ShcwModelHanding = (!string.IsNullOrEmpty(compactPostRes.Data.ShcwModelHanding) ? int.Parse(compactPostRes.Data.ShcwModelHanding) : 2);//申报出库2.0功能模块启用
                             ConfigurationInfo.CfgEntity.OpenKafkaCloudService = (!string.IsNullOrEmpty(compactPostRes.Data.OpenKafkaCloudService) ? int.Parse(compactPostRes.Data.OpenKafkaCloudService) : 0);
                             ConfigurationInfo.CfgEntity.KafkaBootstrapServers = (!string.IsNullOrEmpty(compactPostRes.Data.KafkaBootstrapServers) ? compactPostRes.Data.KafkaBootstrapServers : string.Empty);
+                            // isInit is "1" once the first sync is done (QyPzxxUpdate writes it).
+                            ConfigurationInfo.CfgEntity.IsInit = "1".Equals(compactPostRes.Data.isInit);
                         }
                     }
                 }

@@ -42,7 +42,7 @@ namespace IXTATIX.Client.Common
         public string Nsrmc { get { return CName; } }
 
         /// <summary>
-        /// 企业端配置修改的请求参数（与查询同格式：appSecret、token、hxpara）
+        /// 企业端配置修改的请求参数（与查询同格式：appSecret、token、hxpara）；hxpara 带查询的键和以 Pzxx 字段名表示的配置记录
         /// </summary>
         public string GetHxUrlQyPzxxQuery
         {
@@ -58,6 +58,24 @@ namespace IXTATIX.Client.Common
                 parameters.Add("QPTdrmc", QPTdrmc);
                 parameters.Add("EnterpriseURL", EnterpriseURL);
                 parameters.Add("CollateSnapshotDate", CollateSnapshotDate);
+                parameters.Add("qyId", QyId);
+                parameters.Add("nsrdjNo", NsrdjNo);
+                parameters.Add("shxyNo", Code);
+                parameters.Add("cpcode", HGDM);
+                parameters.Add("qyMc", CName);
+                parameters.Add("qyLx", QYLX);
+                parameters.Add("tel", Phone);
+                parameters.Add("invType", InvType.ToString());
+                parameters.Add("kakmm", KakPWD);
+                parameters.Add("dzyx", Mail);
+                parameters.Add("zhfwptmm", Zhfwptmm);
+                parameters.Add("hlgz", HlRule.ToString());
+                parameters.Add("fwqdsj", ServiceStartTime.ToString());
+                parameters.Add("skpmm", SkpPWD);
+                parameters.Add("isInit", IsInit ? "1" : "0");
+                parameters.Add("userName", UserName);
+                parameters.Add("lastDlbgdYm", LastDlbgdYm);
+                parameters.Add("xthxsb", Xthxsb ? "1" : "0");
                 string hxpara = (JsonConvert.SerializeObject(parameters) + "YOUR_APP_SECRET").Replace(" ", "+");
                 Dictionary<string, string> par = new Dictionary<string, string>();
                 par.Add("appSecret", "YOUR_APP_SECRET");

@@ -661,7 +661,7 @@ namespace IXTATIX.Client.UserInfo
             WebBrowser wb_cK = new WebBrowser();
             wb_cK.ScriptErrorsSuppressed = true;
             string rvDataType = "";
-            rvDataType = (AppDomain.CurrentDomain.BaseDirectory + "Ir375UsbTest").Replace("\\", "/");
+            rvDataType = (AppDomain.CurrentDomain.BaseDirectory + "Utils/WBCallbackFunction.html").Replace("\\", "/");
             wb_cK.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(wb_cK_DocumentCompleted);
             wb_cK.Navigate(rvDataType);
             try
@@ -679,7 +679,7 @@ namespace IXTATIX.Client.UserInfo
             dict.Clear();
             WebBrowser wb_cK = (WebBrowser)sender;
             wb_cK.ScriptErrorsSuppressed = true;
-            object JQDKdatas = wb_cK.Document.InvokeScript("READ_CARD_FUNCTION", new string[] { HID_RAND_CODE, yhm, this.ConfigInfo.KakPWD });
+            object JQDKdatas = wb_cK.Document.InvokeScript("readCard", new string[] { HID_RAND_CODE, yhm, this.ConfigInfo.KakPWD });
             if (JQDKdatas == null)
             {
                 TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
@@ -688,20 +688,20 @@ namespace IXTATIX.Client.UserInfo
                 return;
             }
 
-            if (JQDKdatas.ToString() == "READ_CARD_SUCCESS")
+            if (JQDKdatas.ToString() == "succ")
             {
-                dict["CARD_RESULT"] = JQDKdatas.ToString();
-                dict["CARD_INFO_1"] = wb_cK.Document.InvokeScript("GET_CARD_INFO_1").ToString();
-                dict["CARD_INFO_2"] = wb_cK.Document.InvokeScript("GET_CARD_INFO_2").ToString();
-                dict["CARD_INFO_3"] = result = wb_cK.Document.InvokeScript("GET_CARD_INFO_3").ToString();
+                dict["retDetail"] = JQDKdatas.ToString();
+                dict["certNo"] = wb_cK.Document.InvokeScript("getCertNo").ToString();
+                dict["certUrl"] = wb_cK.Document.InvokeScript("getCertUrl").ToString();
+                dict["signData"] = result = wb_cK.Document.InvokeScript("getSignData").ToString();
                 TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                 wb_cK.Dispose();
                 return;
             }
 
-            if (JQDKdatas.ToString().Contains("CARD_RESPONSE"))
+            if (JQDKdatas.ToString().Contains("0x"))
             {
-                if (JQDKdatas.ToString().Contains("CARD_NOT_CONNECTED") || JQDKdatas.ToString().Contains("没有插入口岸卡"))
+                if (JQDKdatas.ToString().Contains("0x10") || JQDKdatas.ToString().Contains("没有插入口岸卡"))
                 {
                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.未连接口岸卡;
                     TOAD_RemoteResult error = TOAD_RemoteResult.未连接口岸卡;
@@ -710,7 +710,7 @@ namespace IXTATIX.Client.UserInfo
                     return;
                 }
 
-                if (JQDKdatas.ToString().Contains("CARD_PASSWORD_ERROR"))
+                if (JQDKdatas.ToString().Contains("error"))
                 {
                     if (JQDKdatas.ToString().IndexOf("PASSWORD_RETRY_COUNT") > -1)
                     {

@@ -12,8 +12,6 @@ namespace IXTATIX.Client.UserInfo
         public UserInfoDetail()
         {
             InitializeComponent();
-            // 显示当前登录企业的配置
-            DataContext = IXTATIX.Client.Common.ConfigurationInfo.CfgEntity;
         }
     }
 }

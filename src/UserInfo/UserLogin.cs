@@ -375,6 +375,17 @@ namespace IXTATIX.Client.UserInfo
         }
 
         /// <summary>
+        /// 查询定时器随窗口结束，不再向所有者的配置写入空的 Code、CName
+        /// </summary>
+        void UserLogin_Closed(object sender, EventArgs e)
+        {
+            if (queryTimer != null)
+            {
+                queryTimer.Dispose();
+            }
+        }
+
+        /// <summary>
         /// 向服务器查询企业配置，取服务器登记的纳税人识别号和企业名称；查不到时二者为空。
         /// Title 为显示在不一致一栏下的提示。
         /// </summary>

@@ -32,7 +32,7 @@ namespace IXTATIX.Client.UserInfo
             TmSave.Elapsed += TmSaveElapsed;
             TmSave.Enabled = true;
             InitIE();
-            webBrowserShow.Navigate("http://2.28.0.54/zzfwdt/index.jsp");
+            webBrowserShow.Navigate(TOAD_FrameworkInfomation.ReadIniSetting("ProServerURL", "RegisterUrl", "http://2.28.0.54/zzfwdt/index.jsp"));
         }
 
 

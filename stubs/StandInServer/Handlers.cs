@@ -36,8 +36,8 @@ namespace IXTATIX.StandIn
             foreach (var name in new[] { "jobCZURL", "jobGCClientTime" })
                 Route(Prefix + name, RefuseSerial);
             Route(Prefix + "getSerialNo", RefuseSerialSoap);
-            // GetOnlineAreas (BraviVia login page): the areas whose online service is open; the stand-in knows none.
-            Route("/orginfo/orgonline", r => { Save("orgonline", new JObject { ["method"] = r.Method }); return Reply.Json(new JArray()); });
+            // GetOnlineAreas (BraviVia login page): the areas whose online service is open, as seeded (SeedArea).
+            Route("/orginfo/orgonline", r => { Save("orgonline", new JObject { ["method"] = r.Method }); lock (store) return Reply.Json(new JArray(areas)); });
         }
 
         private static string RouteOf(Request r) => r.Path.Substring(r.Path.LastIndexOf('/') + 1);
@@ -114,6 +114,8 @@ namespace IXTATIX.StandIn
             string code;
             lock (store) smsCodes[phone] = code = random.Next(0, 1000000).ToString("D6");
             Save(RouteOf(r), new JObject { ["phone"] = phone, ["code"] = code, ["request"] = sent });
+            // The real server texts the code to the phone; run alone, the stand-in shows it here.
+            Console.WriteLine("SMS to " + phone + ": " + code);
             return Answer(0, "code sent to " + phone);
         }
 

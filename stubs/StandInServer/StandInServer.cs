@@ -49,6 +49,7 @@ namespace IXTATIX.StandIn
         private readonly Dictionary<string, JObject> companies = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, List<JObject>> signData = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, JToken> invNoBgd = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> areas = new List<string>();
 
         public StandInServer(string iniPath, string dataFolder, int port = 0)
         {
@@ -193,6 +194,9 @@ namespace IXTATIX.StandIn
 
         /// <summary>Sets the settings (Pzxx fields) the server holds for a company, keyed by its Nsrsbh.</summary>
         public void SeedCompany(string nsrsbh, object settings) { lock (store) companies[nsrsbh] = JObject.FromObject(settings); }
+
+        /// <summary>Adds an area (tax office code, as ConfigEntity.SwCode) whose online service is open.</summary>
+        public void SeedArea(string swCode) { lock (store) areas.Add(swCode); }
 
         public JObject Company(string nsrsbh) { lock (store) return companies.TryGetValue(nsrsbh, out var c) ? (JObject)c.DeepClone() : null; }
 

@@ -24,21 +24,25 @@ namespace IXTATIX.Client.Tests
         public void SmsLogin_SendsValidatesConfirmsSavesAndRecordsLogin()
         {
             var config = new ConfigEntity { HGDM = "3100000001", Code = "91310000MA1FL0001X", CName = "测试贸易有限公司", QYLX = "1", Phone = "13800000001" };
-            server.SeedCompany(config.Code, new { shxyNo = config.Code, qyMc = config.CName });
+            // The company's record, as the client writes it (BraviViaUserLogin's save)
+            ConfigurationInfo.CfgEntity = config;
+            Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
 
-            // btnYZM_Click → SendMessageThread
-            Assert.True(BusinessDataBiz.SendMessage(config.Phone));
-            string code = server.SmsCode(config.Phone);
+            // btnYZM_Click → SendMessageThread; the user reads the code the stand-in "texts" on its console
+            var console = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(console);
+            try { Assert.True(BusinessDataBiz.SendMessage(config.Phone)); } finally { Console.SetOut(stdout); }
+            string code = console.ToString().Split(new[] { "SMS to " + config.Phone + ": " }, StringSplitOptions.None).Last().Trim();
             // LoginThread: a wrong code is refused, the sent one accepted
             Assert.False(BusinessDataBiz.ValidateMessage(config.Phone, "000000" == code ? "111111" : "000000", config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
             Assert.True(BusinessDataBiz.ValidateMessage(config.Phone, code, config.CName, config.HGDM, config.Code, config.QYLX, config.Khjlh));
-            // GetNsrsbhCName: the server confirms the company it knows, and no other
-            ConfigurationInfo.CfgEntity = config;
+            // GetNsrsbhCName: the server confirms the company whose record the client wrote, and no other
             Assert.NotEqual(200, BusinessDataBiz.QyPzxxQuery(new ConfigEntity { Code = "91310000MA1FL9999X", CName = config.CName }).Code);
             CompactPostRes company = BusinessDataBiz.QyPzxxQuery(config);
             Assert.Equal(200, company.Code);
-            Assert.Equal(config.Code, (string)company.Data.shxyNo);
-            Assert.Equal(config.CName, (string)company.Data.qyMc);
+            Assert.Equal(config.Code, company.Data.shxyNo);
+            Assert.Equal(config.CName, company.Data.qyMc);
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(config.HGDM, config.Code, config.CName, config.QYLX, config.Phone).code);
             Assert.Equal(config.HGDM, (string)fixture.Last("AddPopenidMapUrl")["hgdm"]);
@@ -52,13 +56,20 @@ namespace IXTATIX.Client.Tests
         [Fact]
         public void BraviViaLogin_UpdatesTheServerSettingsThenSaves()
         {
-            var config = new ConfigEntity { HGDM = "3100000002", Code = "91310000MA1FL0002X", CName = "乙公司", UserName = "op", SkpPWD = "123456", KakPWD = "12345678" };
+            var config = new ConfigEntity { HGDM = "3100000002", Code = "91310000MA1FL0002X", CName = "乙公司", SwCode = "13100000000", UserName = "op", SkpPWD = "123456", KakPWD = "12345678",
+                Mail = "op@example.com", Xthxsb = true, ServiceStartTime = 3, InvType = 2 };
             ConfigurationInfo.CfgEntity = config;
+            // Window_Loaded: the service-platform password is open where the area's online service is
+            server.SeedArea(config.SwCode);
+            Assert.Contains(config.SwCode, BusinessDataBiz.GetOnlineAreas());
             // Login_Click: QyPzxxUpdate must answer 200 before the settings are saved
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
-            Assert.Equal(config.Code, (string)fixture.Last("Hx")["query"]["Nsrsbh"]);
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(BizFunction.EncodeBase64(config.KakPWD), new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+            // The server's record holds what the dialog edited
+            Pzxx record = BusinessDataBiz.QyPzxxQuery(config).Data;
+            Assert.Equal(new[] { "op", "123456", "12345678", "op@example.com", "1", "3", "2" },
+                new[] { record.userName, record.skpmm, record.kakmm, record.dzyx, record.xthxsb, record.fwqdsj, record.invType });
         }
 
         [Fact]
@@ -90,6 +101,11 @@ namespace IXTATIX.Client.Tests
             Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(config, data, names, "1"));
             config.IsInit = true;
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
+
+            // The next registration's QyPzxxQuery reads it back, so KakPWDCheckCallback skips the first sync
+            ConfigurationInfo.CfgEntity = new ConfigEntity { Code = config.Code };
+            Assert.Equal(200, BusinessDataBiz.QyPzxxQuery(ConfigurationInfo.CfgEntity).Code);
+            Assert.True(ConfigurationInfo.CfgEntity.IsInit);
         }
 
         [Fact]
