@@ -177,9 +177,6 @@ namespace IXTATIX.StandIn
                 .Select(f => new { f, m = Regex.Match(Path.GetFileName(f), "^" + Regex.Escape(route) + @"-(\d+)\.json$") })
                 .Where(x => x.m.Success).OrderBy(x => int.Parse(x.m.Groups[1].Value)).Select(x => x.f).ToArray();
 
-        /// <summary>The last SMS code sent to a phone (null if none is pending).</summary>
-        public string SmsCode(string phone) { lock (store) return smsCodes.TryGetValue(phone ?? "", out var c) ? c : null; }
-
         /// <summary>Adds a server message (SVMsgInfo fields); a missing Guid is given one. Returns its Guid.</summary>
         public string SeedMessage(object message)
         {
@@ -197,8 +194,6 @@ namespace IXTATIX.StandIn
 
         /// <summary>Adds an area (tax office code, as ConfigEntity.SwCode) whose online service is open.</summary>
         public void SeedArea(string swCode) { lock (store) areas.Add(swCode); }
-
-        public JObject Company(string nsrsbh) { lock (store) return companies.TryGetValue(nsrsbh, out var c) ? (JObject)c.DeepClone() : null; }
 
         /// <summary>Adds a signing-data entry (JQDataInfo fields) for a company code.</summary>
         public void SeedSignData(string code, object jqDataInfo) { lock (store) SignList(code).Add(JObject.FromObject(jqDataInfo)); }

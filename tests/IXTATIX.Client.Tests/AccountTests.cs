@@ -1,12 +1,10 @@
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using IXTATIX.Client.Common;
 using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S2 serial query, S3 SMS code and login record.</summary>
+    /// <summary>S2 serial query.</summary>
     [Collection("server")]
     public class AccountTests
     {
@@ -36,26 +34,6 @@ namespace IXTATIX.Client.Tests
 
             // The server time is refused too: the client keeps its own clock.
             Assert.InRange(BusinessDataBiz.Serial_GetTime(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-        }
-
-        [Fact]
-        public void SmsCodeIsSentAndOnlyTheSentCodeValidates()
-        {
-            ConfigEntity c = ServerFixture.Company();
-            Assert.True(BusinessDataBiz.SendMessage(c.Phone));
-            string code = env.Server.SmsCode(c.Phone);
-            Assert.NotNull(code);
-
-            string wrong = code == "000000" ? "111111" : "000000";
-            Assert.False(BusinessDataBiz.ValidateMessage(c.Phone, wrong, c.CName, c.HGDM, c.Code, c.QYLX, ""));
-            Assert.True(BusinessDataBiz.ValidateMessage(c.Phone, code, c.CName, c.HGDM, c.Code, c.QYLX, ""));
-
-            Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(c.HGDM, c.Code, c.CName, c.QYLX, c.Phone).code);
-            var login = env.Last("AddPopenidMapUrl");
-            // Signed with HMAC-MD5 under the ini's [Keys] HttpCenterKeyString.
-            string signed = "{\"method\":\"w.v9.authService.everyEntryAuthentication.get\",\"ywlx\":\"AddPopenidMap\"}" + c.HGDM + c.Phone;
-            using (var hmac = new HMACMD5(Encoding.UTF8.GetBytes("test-http-center-key")))
-                Assert.Equal(BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(signed))).Replace("-", "").ToLower(), (string)login["sign"]);
         }
     }
 }

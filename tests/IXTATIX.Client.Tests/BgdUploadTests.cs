@@ -13,7 +13,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S4/S5 BGD numbers and files to the company server, S13 SOAP upload, S14 OSS through the gateway, S12 cloud backup.</summary>
+    /// <summary>S4/S5 BGD numbers and files to the company server (S5 inline: DialogJobTests.FirstSync), S13 SOAP upload, S14 OSS through the gateway.</summary>
     [Collection("server")]
     public class BgdUploadTests
     {
@@ -51,18 +51,6 @@ namespace IXTATIX.Client.Tests
             Assert.Equal(c.HGDM, (string)kept["token"]["hgdm"]);
             Assert.Equal("530120240001001", (string)kept["body"][0]["bgdNo"]);
             Assert.Equal(Declaration, Attachment("generatorNo", "bgd1.xml"));
-        }
-
-        [Fact]
-        public void NewRouteFallsBackToInlineUploadWithoutTheSigningDll()
-        {
-            // COption.dll (the card vendor's) is not on this machine: TestSerialSignState fails and the files go inline.
-            ConfigEntity c = ServerFixture.Company();
-            Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(c, new List<string> { Declaration }, new List<string> { "new1.xml" }, "1"));
-            JObject kept = env.Last("queryStatus");
-            Assert.Equal("updateYwBgdClpathForBravivia", (string)kept["ywlx"]);
-            Assert.Equal(c.NsrdjNo, (string)kept["param"]["shxyNo"]);
-            Assert.Equal(Declaration, Attachment("queryStatus", "new1.xml"));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using IXTATIX.Client.Common;
 using IXTATIX.StandIn;
 using Newtonsoft.Json.Linq;
@@ -45,12 +47,15 @@ namespace IXTATIX.Client.Tests
             Assert.Equal(config.CName, company.Data.qyMc);
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(config.HGDM, config.Code, config.CName, config.QYLX, config.Phone).code);
-            Assert.Equal(config.HGDM, (string)fixture.Last("AddPopenidMapUrl")["hgdm"]);
+            var login = fixture.Last("AddPopenidMapUrl");
+            Assert.Equal(config.HGDM, (string)login["hgdm"]);
+            // The login record is signed with HMAC-MD5 under the ini's [Keys] HttpCenterKeyString.
+            string signed = "{\"method\":\"w.v9.authService.everyEntryAuthentication.get\",\"ywlx\":\"AddPopenidMap\"}" + config.HGDM + config.Phone;
+            using (var hmac = new HMACMD5(Encoding.UTF8.GetBytes("test-http-center-key")))
+                Assert.Equal(BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(signed))).Replace("-", "").ToLower(), (string)login["sign"]);
 
-            // GetDayCountThread: the saved phone goes to the serial query, which the licence server refuses
-            string phone = BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY);
-            Assert.Equal(config.Phone, phone);
-            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(config.HGDM, config.Code, config.QYLX, config.CName, phone, "QUERY_ARG_1", "QUERY_ARG_2").code);
+            // GetDayCountThread: the saved phone is what the serial query sends (AccountTests: the licence server refuses it)
+            Assert.Equal(config.Phone, BizFunction.DESDecrypst(new IniFile().IniReadValue("UserSign", "Phone", TOAD_FrameworkInfomation.IniFilePath), TOAD_FrameworkInfomation.KEY));
         }
 
         [Fact]
@@ -73,7 +78,7 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void Registration_DecodesUserInfoIsRefusedTheSerialAndRecordsTheLogin()
+        public void Registration_DecodesUserInfoAndRecordsTheLogin()
         {
             // The registration page's #qylx holds the user info, 3DES-CBC under DES_YZM_Key.
             string page = StandInServer.EncodeCBCstr("{\"hgdm\":\"3100000003\",\"shxydm\":\"91310000MA1FL0003X\",\"qymc\":\"丙公司\",\"qylx\":\"2\",\"mobile\":\"13800000003\",\"userguid\":\"u3\",\"qyId\":\"q3\"}",
@@ -81,9 +86,7 @@ namespace IXTATIX.Client.Tests
             var user = Newtonsoft.Json.JsonConvert.DeserializeObject<UserInfoPostRes>(BizFunction.DecodeCBCstr(page, TOAD_FrameworkInfomation.DES_YZM_Key));
             Assert.Equal("丙公司", user.qymc);
 
-            // UploadUserinfo: the licence server refuses, so the BraviVia flag stays off and the login is recorded
-            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(user.hgdm, user.shxydm, user.qylx, user.qymc, user.mobile, "", "").code);
-            Assert.True(fixture.Last("jobCZURL")["refused"].Value<bool>());
+            // UploadUserinfo: after the serial query (refused, AccountTests) the company is saved and the login recorded
             ConfigurationInfo.CfgEntity = new ConfigEntity { HGDM = user.hgdm, Code = user.shxydm, CName = user.qymc, QYLX = user.qylx, Phone = user.mobile, QyId = user.qyId };
             Assert.True(ConfigurationInfo.SaveConfiguration());
             Assert.Equal(200, BusinessDataBiz.UplodeLoginInfo(user.hgdm, user.shxydm, user.qymc, user.qylx, user.mobile).code);
@@ -95,10 +98,15 @@ namespace IXTATIX.Client.Tests
         {
             var config = new ConfigEntity { HGDM = "3100000004", Code = "91310000MA1FL0004X", CName = "丁公司", QyId = "q4" };
             ConfigurationInfo.CfgEntity = config;
-            // doShowSyncData: SerialUploadBgdNoNew, then IsInit and QyPzxxUpdate
+            // doShowSyncData: SerialUploadBgdNoNew, then IsInit and QyPzxxUpdate. COption.dll (the card vendor's)
+            // is not on this machine: TestSerialSignState fails and the files go inline.
             var data = new System.Collections.Generic.List<string> { "<BGD><NO>310120240000000001</NO></BGD>" };
             var names = new System.Collections.Generic.List<string> { config.Code + @"\20240101\20240131\20240201000000.xml" };
             Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(config, data, names, "1"));
+            JObject kept = fixture.Last("queryStatus");
+            Assert.Equal("updateYwBgdClpathForBravivia", (string)kept["ywlx"]);
+            Assert.Equal(config.NsrdjNo, (string)kept["param"]["shxyNo"]);
+            Assert.Equal(data[0], File.ReadAllText(Path.Combine(server.Files("queryStatus").Last().Replace(".json", ""), "20240201000000.xml")));
             config.IsInit = true;
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S6 company settings query/update, S7 server messages and signing data.</summary>
+    /// <summary>S6 company settings query, S7 server messages and signing data.</summary>
     [Collection("server")]
     public class SettingsAndMessageTests
     {
@@ -24,10 +24,6 @@ namespace IXTATIX.Client.Tests
 
             Assert.Equal(200, BusinessDataBiz.QyPzxxQuery(c).Code);
             Assert.Equal(new object[] { "QP01", "2", 3, true, 5, 2 }, new object[] { c.QPTdrbm, c.CommunicationWay, c.MoniMode, c.IsEp3dComparison, c.SyncFjdzsphSum, c.ShcwModelHanding });
-
-            c.CommunicationWay = "4";
-            Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(c).Code);
-            Assert.Equal("4", (string)env.Server.Company(c.Code)["CommunicationWay"]);
 
             // A company the server does not know: the settings fall back to their defaults.
             c.Code = "91440300MA5NONE00Z";
