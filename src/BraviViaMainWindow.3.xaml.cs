@@ -47,6 +47,8 @@ namespace IXTATIX.Client
                 mbblA1jotB = new List<string>();
                 //主体类型集合
                 MTllhKpEKn = new List<string>();
+                //本批的连续网络错误从零计数
+                Csbln43QwU = 0;
 
                 #region 远程申报消息查询提交
                 // With more than one identity, the remote download notice is switched off up
@@ -226,7 +228,6 @@ namespace IXTATIX.Client
                         this.LogMessage("正在批量消息下载任务[" + BgdNo + "]", LogLevel.Info);
                     }
 
-                    Csbln43QwU = 0;
                     //循环块并将块与块之间的字符串组装成URL
                     var locstr = "/";
 
@@ -291,6 +292,8 @@ namespace IXTATIX.Client
                                 res8 = HttpHelpers.CreateGetHttpResponse(
                                     bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next() + "&swjgdm=" + map["ALKEYSJSWJG"]
                                         + "&nsrsbh=" + map["ALKEYNSRSBH"]
+                                        + "&bdate=" + map["bdate"]
+                                        + "&edate=" + map["edate"]
                                         + "&ywlx=" + cardType
                                         + "&cxlx=" + "1"
                                         + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
@@ -335,6 +338,8 @@ namespace IXTATIX.Client
                             }
 
                             E63l339NlS = true;
+                            //应答正常：连续网络错误计数清零
+                            IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref Csbln43QwU, true);
 
                             JObject jobj = null;
                             //CA证书等为WorksInfo类型需处理
@@ -359,13 +364,10 @@ namespace IXTATIX.Client
                                 if (string.IsNullOrEmpty(BgdNo))
                                 {
                                     // The entry is space-separated: subject id, tax office,
-                                    // taxpayer number, today as yyyyMMdd, and then 1. The iccid
-                                    // form puts the iccid in place of office and number.
-                                    MTllhKpEKn.Add(ConfigInfo.QyId + ' '
-                                        + map["ALKEYSJSWJG"] + ' '
-                                        + map["ALKEYNSRSBH"] + ' '
-                                        + DateTime.Now.ToString("yyyyMMdd")
-                                        + " 1");
+                                    // taxpayer number, the end of the row's date range as
+                                    // yyyyMMdd, and then 1. The iccid form puts the iccid in
+                                    // place of office and number, with today's date.
+                                    MTllhKpEKn.Add(IXTATIX.Client.Common.BusinessDataBiz.GetBgdFileName(ConfigInfo.QyId, map));
                                 }
                                 else
                                 {
@@ -471,12 +473,11 @@ namespace IXTATIX.Client
             catch (Exception ex)
             {
                 CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
-                // The counter allows warnings for values 0 through 5, so six network errors in a
-                // row. After that the queue is dropped and a network failure is reported.
-                if (Csbln43QwU <= 5)
+                // The counter is cleared only by a good reply, so six network errors in a row are
+                // retried. The next one drops the queue and reports a network failure.
+                if (IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref Csbln43QwU, false))
                 {
                     WriteLog(TOAD_FrameworkInfomation.NET_EXCEPTION_TIP, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                    Csbln43QwU = Csbln43QwU + 1;
                 }
                 else
                 {

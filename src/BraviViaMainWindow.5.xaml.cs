@@ -42,7 +42,8 @@ namespace IXTATIX.Client
                 {
                     IXTATIX.Client.Log.Logger.Writer.Error("代码：" + item.Code);
                     IXTATIX.Client.Log.Logger.Writer.Error("请检查配置项的值！");
-                    PopupMSGBox.Show(this, "请检查配置项的值！", MessageBoxButton.OK);
+                    // 窗口尚未显示，不能作为提示框的 Owner
+                    PopupMSGBox.Show("请检查配置项的值！", MessageBoxButton.OK);
                     TOAD_FrameworkInfomation.RemoteOperating = false;
                 }
                 else

@@ -131,6 +131,27 @@ namespace IXTATIX.Client.Common
             }
             return false;
         }
+
+        /// <summary>
+        /// 远程下载的报关单文件名：主体 税务机关 纳税人识别号 日期 1；日期取该行下载区间的结束日，按月分段的各行不重名
+        /// </summary>
+        public static string GetBgdFileName(string qyId, Dictionary<string, string> row)
+        {
+            return qyId + ' ' + row["ALKEYSJSWJG"] + ' ' + row["ALKEYNSRSBH"] + ' ' + row["edate"].Replace("-", "") + " 1";
+        }
+
+        /// <summary>
+        /// 远程下载的连续网络错误计数：正常应答后清零；出错时计数，连续六次出错仍重试，再出错返回 false（放弃本批）
+        /// </summary>
+        public static bool CountNetError(ref int errors, bool replied)
+        {
+            if (replied)
+            {
+                errors = 0;
+                return true;
+            }
+            return errors++ <= 5;
+        }
         /// <summary>
         /// 上传报关单附件
         /// </summary>

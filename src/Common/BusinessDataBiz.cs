@@ -267,8 +267,13 @@ namespace IXTATIX.Client.Common
 
         public static DateTime GetNextAutoDownTime(DateTime checkDate, int dateIndex, int timeIndex)
         {
-            // timeIndex is one based, so timeIndex 9 gives 08:00; timeIndex 0 or above 24 makes
-            // the constructor throw.
+            // timeIndex is one based, so timeIndex 9 gives 08:00; timeIndex above 24 makes the
+            // constructor throw.
+            // 未设置下载时间（timeIndex 0，如新的 ini）：没有下次下载时间
+            if (timeIndex <= 0)
+            {
+                return DateTime.MaxValue;
+            }
             DateTime checkTime = new DateTime(checkDate.Year, checkDate.Month, checkDate.Day, timeIndex - 1, 0, 0);
             if (dateIndex == 0)
             {

@@ -150,6 +150,8 @@ namespace IXTATIX.Client.Common
                 CfgEntity.DateIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 CfgEntity.TimeIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "TimeIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 CfgEntity.DaysIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DaysIndex", TOAD_FrameworkInfomation.IniFilePath)));
+                // 每月从该日起开机即下载；未配置时没有这一天
+                CfgEntity.BGD_Up_Auto_Day = int.TryParse(ini.IniReadValue("UserSign", "BGD_Up_Auto_Day", TOAD_FrameworkInfomation.IniFilePath), out int upAutoDay) ? upAutoDay : int.MaxValue;
                 CfgEntity.QYLX = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYLX", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.UserGuid = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "GUID", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.QyId = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYGUID", TOAD_FrameworkInfomation.IniFilePath));
@@ -181,6 +183,11 @@ namespace IXTATIX.Client.Common
                     CfgEntity.SwCode = BizFunction.DESDecrypst(CfgEntity.SwCode, TOAD_FrameworkInfomation.KEY);
 
                 ReadDownloadSettings(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "Download", TOAD_FrameworkInfomation.IniFilePath)));
+
+                // 登录用户：用户名、密码、令牌（重启后仍为已登录）
+                CfgEntity.UserName = GetConfigValue("UserSign", "UserName");
+                CfgEntity.password = GetConfigValue("UserSign", "Password");
+                CfgEntity.token = GetConfigValue("UserSign", "Token");
             }
             catch (Exception ex)
             {
@@ -367,6 +374,11 @@ namespace IXTATIX.Client.Common
                         ini.IniWriteValue("UserSign", "KAKL", BizFunction.DESEncrypt(hash.Substring(5, 10), TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
                     }
                 }
+
+                // 登录用户：用户名、密码、令牌（退出登录时写回空值）
+                SetConfigValue("UserSign", "UserName", CfgEntity.UserName);
+                SetConfigValue("UserSign", "Password", CfgEntity.password);
+                SetConfigValue("UserSign", "Token", CfgEntity.token);
 
                 Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.WebSocketService;
 
@@ -18,6 +19,11 @@ namespace IXTATIX.Client.Common
             if (result.code != 200 || result.SVMsgInfo == null)
             {
                 return;
+            }
+            // 服务器上已没有的消息（已处理、已删除）移出任务列表
+            foreach (GTaskEntity task in window.GTaskManager.GTaskCollection.Where(t => !result.SVMsgInfo.Any(m => m.Guid == t.Token.Guid)).ToList())
+            {
+                window.GTaskManager.Remove(task);
             }
             foreach (SVMsgInfo msg in result.SVMsgInfo)
             {

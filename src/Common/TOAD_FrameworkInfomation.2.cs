@@ -167,9 +167,12 @@ namespace IXTATIX.Client.Common
         public static string ClientId = string.Empty;
 
         /// <summary>
-        /// 本机口岸卡适配服务地址
+        /// 口岸卡适配服务所在计算机：[KAK] ComputerIP，默认本机 127.0.0.1
         /// </summary>
-        public static string ComputerIP = "127.0.0.1";
+        public static string ComputerIP
+        {
+            get { return ReadIniSetting("KAK", "ComputerIP", "127.0.0.1"); }
+        }
 
         /// <summary>
         /// 系统代码（配置文件区段名）

@@ -43,10 +43,9 @@ namespace IXTATIX.Client.WebSocketService
             {
                 lock (syncRoot)
                 {
-                    string displayText = string.IsNullOrEmpty(entity.DisplayText) ? string.Empty : entity.DisplayText;
-                    // Null and empty display text are treated as the same key, so an entry with
-                    // null text replaces one with empty text.
-                    var existing = taskCollection.FirstOrDefault(t => displayText.Equals(string.IsNullOrEmpty(t.DisplayText) ? string.Empty : t.DisplayText));
+                    // The message's Guid is the key: a refreshed copy of the same message
+                    // replaces its row, while other messages with the same text keep their own.
+                    var existing = taskCollection.FirstOrDefault(t => t.Token.Guid == entity.Token.Guid);
                     if (existing != null)
                     {
                         int index = taskCollection.IndexOf(existing);

@@ -104,6 +104,57 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
+        public void FreshStartNeitherThrowsNorDownloadsAtOnce()
+        {
+            // A new ini: no [UserSign] schedule (TimeIndex 0) and no BGD_Up_Auto_Day.
+            new IniFile().IniWriteValue("UserSign", null, null, TOAD_FrameworkInfomation.IniFilePath);
+            ConfigurationInfo.CfgEntity = new ConfigEntity();
+            Assert.True(ConfigurationInfo.LoadConfiguration());
+            ConfigEntity c = ConfigurationInfo.CfgEntity;
+            DateTime now = DateTime.Now;
+            // Auto_DownloadIn (from Window_Loaded's ChangeAutoInterval): no download hour, so the timer is armed
+            // at its longest interval, whose ticks only reload the settings.
+            Assert.True((BusinessDataBiz.GetNextAutoDownTime(now, c.DateIndex, c.TimeIndex) - now).TotalMilliseconds > TOAD_FrameworkInfomation.Timer_Interval_Max);
+            // Window_Loaded: with no configured day the start does not switch to an immediate download.
+            Assert.False(now.Day >= c.BGD_Up_Auto_Day);
+
+            new IniFile().IniWriteValue("UserSign", "BGD_Up_Auto_Day", "1", TOAD_FrameworkInfomation.IniFilePath);
+            Assert.True(ConfigurationInfo.LoadConfiguration());
+            Assert.True(now.Day >= ConfigurationInfo.CfgEntity.BGD_Up_Auto_Day);
+        }
+
+        [Fact]
+        public void DownloadOfSeveralMonthsUploadsOneFilePerMonth()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            // Force_PreLog's month rows, each with getRes's identity; cmd_downloadReportsByXml names each reply by its row.
+            var rows = new[] { "2024-01-31", "2024-02-29" }.Select(end => new Dictionary<string, string>
+            {
+                { "KAKLX", "2" }, { "ALKEYSJSWJG", c.SwCode }, { "ALKEYNSRSBH", c.Code }, { "bdate", end.Substring(0, 8) + "01" }, { "edate", end }
+            });
+            var names = rows.Select(row => BusinessDataBiz.GetBgdFileName(c.QyId, row)).ToList();
+            var data = new List<string> { Declaration, Declaration.Replace("0002", "0003") };
+            // UploadBgdCxxt (manual): every month's file arrives under its own name.
+            Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(c, data, names, "false"));
+            string kept = env.Server.Files("queryStatus").Last().Replace(".json", "");
+            Assert.Equal(data, names.Select(name => File.ReadAllText(Path.Combine(kept, name))));
+        }
+
+        [Fact]
+        public void RemoteLoopDropsTheQueueAfterSixNetworkErrorsInARow()
+        {
+            // cmd_downloadReportsByXml's catch counts each failure; only a good querySBInfo reply clears the count.
+            int errors = 0;
+            for (int i = 0; i < 3; i++)
+                Assert.True(BusinessDataBiz.CountNetError(ref errors, false));
+            BusinessDataBiz.CountNetError(ref errors, true);
+            for (int i = 0; i < 6; i++)
+                Assert.True(BusinessDataBiz.CountNetError(ref errors, false));
+            // The seventh failure in a row drops the queue instead of retrying the same identity.
+            Assert.False(BusinessDataBiz.CountNetError(ref errors, false));
+        }
+
+        [Fact]
         public void SerialCheckIsRefusedSoTheDownloadStops()
         {
             ConfigEntity c = ServerFixture.Company();
