@@ -151,7 +151,8 @@ namespace IXTATIX.Client.Common
                 CfgEntity.TimeIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "TimeIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 CfgEntity.DaysIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DaysIndex", TOAD_FrameworkInfomation.IniFilePath)));
                 // 每月从该日起开机即下载；未配置时没有这一天
-                CfgEntity.BGD_Up_Auto_Day = int.TryParse(ini.IniReadValue("UserSign", "BGD_Up_Auto_Day", TOAD_FrameworkInfomation.IniFilePath), out int upAutoDay) ? upAutoDay : int.MaxValue;
+                string upAutoDay = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "BGD_Up_Auto_Day", TOAD_FrameworkInfomation.IniFilePath));
+                CfgEntity.BGD_Up_Auto_Day = upAutoDay == "" ? int.MaxValue : BizFunction.ToInt(upAutoDay);
                 CfgEntity.QYLX = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYLX", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.UserGuid = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "GUID", TOAD_FrameworkInfomation.IniFilePath));
                 CfgEntity.QyId = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "QYGUID", TOAD_FrameworkInfomation.IniFilePath));

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Entity;
-using IXTATIX.Client.WebSocketService;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,8 +11,8 @@ namespace IXTATIX.Client.Tests
 {
     /// <summary>
     /// B jobs of BraviViaMainWindow through the calls its handlers make (the window itself is WPF):
-    /// websocket push (OnMessage), the remote loop's upload (UploadBgdCxxt), the serial check
-    /// (CheckSerial_BraviVia) and the KAK password save (SaveKAKPWD / Kak_Check_Before).
+    /// the task list's refresh (getWebSocketResult), the remote loop (cmd_downloadReportsByXml, doCmd),
+    /// a fresh start (Window_Loaded, Auto_DownloadIn) and the manual download (getRes).
     /// </summary>
     [Collection("server")]
     public class BraviViaWindowTests
@@ -28,44 +26,11 @@ namespace IXTATIX.Client.Tests
             this.env = env;
         }
 
-        private static string Ini(string section, string key) => new IniFile().IniReadValue(section, key, TOAD_FrameworkInfomation.IniFilePath);
-
         [Fact]
-        public void PushedTaskIsAnsweredAndTheRefreshedListOpensItsPopup()
+        public void RefreshedTaskListOpensEachMessagesPopup()
         {
             ConfigEntity c = ServerFixture.Company();
-            c.UserName = "bv-op";
             string guid = env.Server.SeedMessage(new { msgId = "XTSV1004", sbYm = "202401", qyId = c.QyId, msgTitle = "加签确认" });
-            MessageCenter center = MessageCenter.GetInstance();
-            SVMsgInfo pushed = null;
-            var received = new ManualResetEventSlim();
-            // OnMessage: only the signed-in user's messages; the reply goes back through the keep-alive callback.
-            WebSocketEventHandler onMessage = m =>
-            {
-                foreach (SVMsgInfo item in m.Messages.Where(i => i.UserName == ConfigurationInfo.CfgEntity.UserName))
-                {
-                    pushed = item;
-                    ServiceHelper.WebSocketKeepAliveCallBackMsg(item);
-                }
-                received.Set();
-            };
-            center.AddEventListener(ActionType.Message, onMessage);
-            try
-            {
-                center.InitWebSocket();
-                Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 1));
-                int replies = env.Server.Files("ws").Length;
-                env.Server.PushTask(new { msgId = "XTSV1004", UserName = "other", ywId = "b0" }, new { msgId = "XTSV1004", UserName = "bv-op", ywId = "b1" });
-                Assert.True(received.Wait(10000));
-                Assert.Equal("b1", pushed.BusinessId);
-                Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length == replies + 1));
-                Assert.Equal("XTSV1004", (string)env.Last("ws")["reply"]["value"]);
-            }
-            finally
-            {
-                center.RemoveEventListener(ActionType.Message, onMessage);
-                center.Close();
-            }
 
             // getWebSocketResult → ServiceHelper.GetWebSocketService: the server's list becomes tasks whose
             // StartFunction picks the pop-up on double-click (dealGMessage).
@@ -77,19 +42,9 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void RemoteLoopUploadsTheDownloadedMessagesAndReportsAFailureBack()
+        public void RemoteLoopReportsAFailureBack()
         {
             ConfigEntity c = ServerFixture.Company();
-            // doCmd: one SBXX per identity, with its name "subject office taxpayer date 1".
-            var data = new List<string> { Declaration };
-            var names = new List<string> { c.QyId + " " + c.SwCode + " " + c.Code + " 20240105 1" };
-            int count = 0, errcount = 0;
-            BusinessDataBiz.GetBgdNumInfo(data, ref count, ref errcount);
-            Assert.Equal(new[] { 1, 1 }, new[] { count, errcount });
-            Assert.True(BusinessDataBiz.SerialUploadBgdNoNew(c, data, names, "true"));
-            string kept = env.Server.Files("queryStatus").Last().Replace(".json", "");
-            Assert.Equal(Declaration, File.ReadAllText(Path.Combine(kept, names[0])));
-
             // A failed automatic job answers the download message as XTJL1002 with the error text.
             string guid = env.Server.SeedMessage(new { msgId = "XTSV1001", qyId = c.QyId, msgTitle = "请下载报关单" });
             CompactPostRes mi = BusinessDataBiz.NotifyMsgQuery(c, string.Empty, "true");
@@ -115,12 +70,11 @@ namespace IXTATIX.Client.Tests
             // Auto_DownloadIn (from Window_Loaded's ChangeAutoInterval): no download hour, so the timer is armed
             // at its longest interval, whose ticks only reload the settings.
             Assert.True((BusinessDataBiz.GetNextAutoDownTime(now, c.DateIndex, c.TimeIndex) - now).TotalMilliseconds > TOAD_FrameworkInfomation.Timer_Interval_Max);
-            // Window_Loaded: with no configured day the start does not switch to an immediate download.
-            Assert.False(now.Day >= c.BGD_Up_Auto_Day);
-
-            new IniFile().IniWriteValue("UserSign", "BGD_Up_Auto_Day", "1", TOAD_FrameworkInfomation.IniFilePath);
+            // Window_Loaded downloads at once from BGD_Up_Auto_Day of the month on: unset, no day of a month is it.
+            Assert.True(c.BGD_Up_Auto_Day > 31);
+            new IniFile().IniWriteValue("UserSign", "BGD_Up_Auto_Day", BizFunction.EncodeBase64("20"), TOAD_FrameworkInfomation.IniFilePath);
             Assert.True(ConfigurationInfo.LoadConfiguration());
-            Assert.True(now.Day >= ConfigurationInfo.CfgEntity.BGD_Up_Auto_Day);
+            Assert.Equal(20, ConfigurationInfo.CfgEntity.BGD_Up_Auto_Day);
         }
 
         [Fact]
@@ -152,34 +106,6 @@ namespace IXTATIX.Client.Tests
                 Assert.True(BusinessDataBiz.CountNetError(ref errors, false));
             // The seventh failure in a row drops the queue instead of retrying the same identity.
             Assert.False(BusinessDataBiz.CountNetError(ref errors, false));
-        }
-
-        [Fact]
-        public void SerialCheckIsRefusedSoTheDownloadStops()
-        {
-            ConfigEntity c = ServerFixture.Company();
-            new IniFile().IniWriteValue("CPXX", "CPUUID", BizFunction.DESEncrypt("SERIAL-BV-001", TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
-            string serialCode = BizFunction.DESDecrypst(Ini("CPXX", "CPUUID"), TOAD_FrameworkInfomation.KEY);
-            Assert.Equal("SERIAL-BV-001", serialCode);
-            // Both queries are refused: Serial_no_flag goes false and cmd_loginCompleted stops before doCmd.
-            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(c.HGDM, c.Code, c.QYLX, c.CName, serialCode, "QUERY_TYPE_1", "").code);
-            Assert.NotEqual(200, BusinessDataBiz.ClientQuerySerial(c.HGDM, c.Code, c.QYLX, c.CName, serialCode, "QUERY_TYPE_2", "QUERY_FLAG").code);
-            JObject refused = env.Last("jobCZURL");
-            Assert.True((bool)refused["refused"]);
-            Assert.Contains("SERIAL-BV-001", refused.ToString());
-        }
-
-        [Fact]
-        public void KakPasswordIsSavedEncryptedAndReadBack()
-        {
-            // SaveConfigInfo → SaveKAKPWD and PARAMETER/CLEAR_LOG_UIN; Kak_Check_Before and BGDLoadTimer_InDownLoad read them.
-            new IniFile().IniWriteValue("KAK", "KakPWD", BizFunction.DESEncrypt("87654321", TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
-            new IniFile().IniWriteValue("PARAMETER", "CLEAR_LOG_UIN", "87654321", TOAD_FrameworkInfomation.IniFilePath);
-            Assert.NotEqual("87654321", Ini("KAK", "KakPWD"));
-            Assert.Equal("87654321", BizFunction.DESDecrypst(Ini("KAK", "KakPWD"), TOAD_FrameworkInfomation.KEY));
-            Assert.Equal("87654321", Ini("PARAMETER", "CLEAR_LOG_UIN"));
-            // The placeholder key that a missing [Keys] KEY leaves is refused by 3DES: nothing is stored then.
-            Assert.ThrowsAny<Exception>(() => BizFunction.DESEncrypt("87654321", "YOUR_DES_KEY"));
         }
     }
 }

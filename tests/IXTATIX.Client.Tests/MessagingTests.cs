@@ -31,7 +31,8 @@ namespace IXTATIX.Client.Tests
             WebSocketEventHandler handler = m =>
             {
                 got = m;
-                center.CheckStateNotify(m.Messages[0].MsgId, TOAD_RemoteResult.成功);
+                // BraviViaMainWindow.OnMessage answers each message through the keep-alive callback.
+                ServiceHelper.WebSocketKeepAliveCallBackMsg(m.Messages[0]);
                 received.Set();
             };
             // Another listener of the same type is taken off before the push: only it goes.
