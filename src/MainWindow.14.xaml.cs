@@ -489,12 +489,13 @@ namespace IXTATIX.Client
                 else
                 {
                     Expand expand = new Expand();
-                    expand.CPCODE = owner.Cpcode;
+                    expand.CPCODE = owner.ConfigInfo.HGDM;
                     expand.CODE = 200.ToString();
                     expand.MSG = string.Empty;
                     expand.COMMAND = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
-                    owner.HnBGD_UP(new List<string> { File.ReadAllText(uploadFile) }, expand);
-                    uploaded = true;
+                    // 报文以自己的记录行（税号、文件名、时间）上传，结果取关务系统的回复
+                    string row = owner.ConfigInfo.Nsrsbh + "," + Path.GetFileName(uploadFile) + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功";
+                    uploaded = owner.HnBGD_UP(new List<string> { File.ReadAllText(uploadFile) }, expand, new List<string> { row });
                 }
             }
 

@@ -37,9 +37,12 @@ namespace IXTATIX.Client
         /// </summary>
         /// <param name="strImportPath">报关单导入文件路径</param>
         /// <param name="expand">当传入为NULL的时候，取BGD_Up_Expand</param>
-        private void HnBGD_UP(List<string> strImportPath, IXTATIX.Client.Service.Expand expand = null)
+        /// <param name="bgdFileName">报关单对应的记录行，为NULL的时候取本次下载的记录行</param>
+        /// <returns>关务系统已录入报关单</returns>
+        private bool HnBGD_UP(List<string> strImportPath, IXTATIX.Client.Service.Expand expand = null, List<string> bgdFileName = null)
         {
             int importCount = 0;
+            bool uploaded = false;
 
             string COMMAND = string.Empty;
 
@@ -68,7 +71,7 @@ namespace IXTATIX.Client
                 if (CODE.Equals(200.ToString()))
                 {
                     //写服务器，标记文件已导入
-                    BusinessDataBiz.SerialUploadBgdNo((expand ?? TOAD_FrameworkInfomation.BGD_Up_Expand).CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, ep5BmtWObL);
+                    BusinessDataBiz.SerialUploadBgdNo((expand ?? TOAD_FrameworkInfomation.BGD_Up_Expand).CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, bgdFileName ?? ep5BmtWObL);
                     List<String> strFileBgdNoList = new List<string>();
                     foreach (String strPath in strImportPath)
                     {
@@ -99,7 +102,7 @@ namespace IXTATIX.Client
                     Write(string.Format("代理客户端MainWindow-自动升级组件开关：{0},{1}请求：{2}-该请求是否远程操作：{3}", IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsCheckState.ToString(), MSG, COMMAND, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsRemoteOperate.ToString()), LogLevel.Warn, false);
                     // Returning here still runs the finally block, so the state flags are reset on
                     // this path too.
-                    return;
+                    return uploaded;
                 }
 
                 Write("正在启动报关单上传关务系统", LogLevel.Info, false);
@@ -133,6 +136,7 @@ namespace IXTATIX.Client
                         // shows SERR_MSG instead.
                         if ("2000".Equals(jsonObject["BINPUTFLAG"].ToString()))
                         {
+                            uploaded = true;
                             //批量报关单-前置：批量上传进度条
                             if (!IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsCheckState)
                             {
@@ -242,6 +246,7 @@ namespace IXTATIX.Client
                 TabControlEnable = true;
                 DownLoading = System.Windows.Visibility.Collapsed;
             }
+            return uploaded;
         }
 
         #endregion

@@ -210,8 +210,8 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 TOAD_FrameworkInfomation.IsQuerying = false;
                 SetRemoteOperating(false);
-                // The scheduled download that set IsInFlag has ended (also when the login failed
-                // and no result was reported), so the next tick and the restart check may run.
+                // The scheduled download that set IsInFlag has ended, whatever its outcome, so the
+                // next tick and the restart check may run.
                 IsInFlag = false;
                 TabControlEnable = true;
                 DownLoading = Visibility.Collapsed;

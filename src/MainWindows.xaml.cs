@@ -24,7 +24,8 @@ namespace IXTATIX.Client {
             try {
                 S5rBZu4Pmg = "";
                 // jXsBs4yqL5 is checked again after cmd_login_new. When the login still fails, the
-                // whole queue is dropped and the method returns without calling HnBGD_UP.
+                // whole queue is dropped and the failure goes to HnBGD_UP, which also arms the next
+                // scheduled download.
                 if ((jXsBs4yqL5 == false)) {
                     cmd_login_new();
                     // NeedTONotifyRemoteBGDDownload is cleared after every login attempt, whether
@@ -33,7 +34,10 @@ namespace IXTATIX.Client {
                     if ((jXsBs4yqL5 == false)) {
                         Write((string)("登录失败！"), IXTATIX.Client.Common.LogLevel.Info, false);
                         AxrBUCfRYR.Clear();
+                        SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
+                        SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "登录失败");
                         Thread.Sleep(1000);
+                        HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                         return;
                     }
                 }
@@ -63,6 +67,7 @@ namespace IXTATIX.Client {
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
                         MakeSuggestion.ShowErrorReporter("获取登录信息异常");
                         AxrBUCfRYR.Clear();
+                        HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                         return;
                     }
                 }
@@ -98,6 +103,7 @@ namespace IXTATIX.Client {
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
                                 MakeSuggestion.ShowErrorReporter("获取登录信息异常");
                                 AxrBUCfRYR.Clear();
+                                HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 return;
                             }
                             System.Windows.Forms.Application.DoEvents();
@@ -182,8 +188,8 @@ namespace IXTATIX.Client {
                                         , new object[0]);
                         int reloginCount = 0;
                         // Polls for at most about 14 seconds: seven waits of 2000 ms, and the
-                        // seventh wait (reloginCount 7 > 6) gives up. The field is cleared at 147
-                        // first, so a value left over from an earlier run cannot end this wait
+                        // seventh wait (reloginCount 7 > 6) gives up. The field is cleared above, before
+                        // the reload, so a value left over from an earlier run cannot end this wait
                         // early.
                         while (String.IsNullOrEmpty(BWWBOaPiyE.sginText)) {
                             reloginCount++;
@@ -295,8 +301,8 @@ namespace IXTATIX.Client {
                             // is stored as the result detail.
                             if ((home.ToString().Contains("msg") == true)) {
                                 string msg = home["msg"].ToString();
-                                // AxrBUCfRYR[0] is read before the queue is cleared at 245.
-                                // Clearing it earlier would make this index throw.
+                                // AxrBUCfRYR[0] is read before the queue is cleared after
+                                // HnBGD_UP below. Clearing it earlier would make this index throw.
                                 string UploadFault = ("code:" + AxrBUCfRYR[0]["RQ"] + ",data=" + AxrBUCfRYR[0]["RQ1"] + ",msg=" + msg + ";\r\n");
                                 Write(UploadFault, IXTATIX.Client.Common.LogLevel.Info, false);
                                 Write(UploadFault, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Aliyun.OpenServices.OpenStorageService;
 using ICSharpCode.SharpZipLib.Zip;
@@ -14,8 +16,9 @@ using Xunit;
 namespace IXTATIX.Client.Tests
 {
     /// <summary>
-    /// A1 start, M4 scheduled download, M7 upload after the queue download, D7 online update, D9 suggestion
-    /// and error report: the calls their handlers make that touch no WPF type, in the handlers' order.
+    /// A1 start, M4 scheduled download, M7 upload after the queue download, M9 manual file upload, D7 online
+    /// update, D9 suggestion and error report: the calls their handlers make that touch no WPF type, in the
+    /// handlers' order.
     /// </summary>
     [Collection("server")]
     public class MainWindowJobTests
@@ -86,6 +89,40 @@ namespace IXTATIX.Client.Tests
             Assert.Equal(new DateTime(2024, 3, 1, 10, 30, 0), now.AddDays(-(loaded.DaysIndex + 1)));
             // The button with no hour set runs once on a download day.
             Assert.True(BusinessDataBiz.IsStartDownBgd(now, loaded.DateIndex));
+        }
+
+        [Fact]
+        public void ManualFileIsPostedUnderItsOwnRowAndAnUnreachableSoapServiceFailsTheUpload()
+        {
+            // MyUpload.Test2 without OSS: the file's text, the company's HGDM and a row of its own (tax number, file name, time).
+            ConfigEntity c = ServerFixture.Company();
+            string file = Path.Combine(env.Temp, "manual.xml");
+            File.WriteAllText(file, Declaration);
+            List<string> data = new List<string> { File.ReadAllText(file) };
+            string row = c.Nsrsbh + "," + Path.GetFileName(file) + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功";
+            Expand expand = new Expand { CPCODE = c.HGDM, CODE = "200", MSG = "", COMMAND = TOAD_FrameworkInfomation.BgdInterfaceCommandSd };
+
+            // HnBGD_UP: with the last download's rows (none) nothing reaches the company server; with its own row the file does.
+            Assert.NotEqual(200, BusinessDataBiz.SerialUploadBgdNo(expand.CPCODE, c.Code, c.Phone, c.UserGuid, BusinessDataBiz.GetBgdNoList(data), data, new List<string>()).code);
+            Assert.Equal(200, BusinessDataBiz.SerialUploadBgdNo(expand.CPCODE, c.Code, c.Phone, c.UserGuid, BusinessDataBiz.GetBgdNoList(data), data, new List<string> { row }).code);
+            Assert.Equal(Declaration, File.ReadAllText(Path.Combine(env.Server.Files("generatorNo").Last().Replace(".json", ""), row)));
+
+            // The SOAP service unreachable: BGD_UP throws, HnBGD_UP answers false and dealTask shows 报文上传失败.
+            expand.FILE = data.Select(p => Convert.ToBase64String(Encoding.UTF8.GetBytes(p))).ToList();
+            IniFile ini = new IniFile();
+            string servicePath = ini.IniReadValue("YCSB", "SERVICE_PATH", TOAD_FrameworkInfomation.IniFilePath);
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            ini.IniWriteValue("YCSB", "SERVICE_PATH", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/way/ycsb", TOAD_FrameworkInfomation.IniFilePath);
+            closed.Stop();
+            try
+            {
+                Assert.ThrowsAny<WebException>(() => new BgdUpWebService().BGD_UP(expand));
+            }
+            finally
+            {
+                ini.IniWriteValue("YCSB", "SERVICE_PATH", servicePath, TOAD_FrameworkInfomation.IniFilePath);
+            }
         }
 
         [Fact]
