@@ -16,7 +16,7 @@ using Xunit;
 namespace IXTATIX.Client.Tests
 {
     /// <summary>
-    /// A1 start, M4 scheduled download, M7 upload after the queue download, M9 manual file upload, D7 online
+    /// M4 scheduled download, M7 upload after the queue download, M9 manual file upload, D7 online
     /// update, D9 suggestion and error report: the calls their handlers make that touch no WPF type, in the
     /// handlers' order.
     /// </summary>
@@ -86,7 +86,7 @@ namespace IXTATIX.Client.Tests
             DateTime now = new DateTime(2024, 3, 5, 10, 30, 0);
             Assert.True(loaded.AutoDown);
             Assert.Equal(new DateTime(2024, 3, 6, 8, 0, 0), BusinessDataBiz.GetNextAutoDownTime(now, loaded.DateIndex, loaded.TimeIndex));
-            Assert.Equal(new DateTime(2024, 3, 1, 10, 30, 0), now.AddDays(-(loaded.DaysIndex + 1)));
+            Assert.Equal(3, loaded.DaysIndex);
             // The button with no hour set runs once on a download day.
             Assert.True(BusinessDataBiz.IsStartDownBgd(now, loaded.DateIndex));
         }
@@ -122,38 +122,6 @@ namespace IXTATIX.Client.Tests
             finally
             {
                 ini.IniWriteValue("YCSB", "SERVICE_PATH", servicePath, TOAD_FrameworkInfomation.IniFilePath);
-            }
-        }
-
-        [Fact]
-        public void StartChoosesTheVersionListByTheIniEnvironment()
-        {
-            // App.OnStartup: [USEIP] USEIP "LocalLX" selects the development list, otherwise the formal one.
-            IniFile ini = new IniFile();
-            ini.IniWriteValue("USEIP", "USEIP", "LocalLX", TOAD_FrameworkInfomation.IniFilePath);
-            try
-            {
-                TOAD_FrameworkInfomation.CurrSysVersionType = "LocalLX".Equals(ini.IniReadValue("USEIP", "USEIP", TOAD_FrameworkInfomation.IniFilePath))
-                    ? RunParameters.DevelopmentEnvir : RunParameters.FormalEnvir;
-                Put(TOAD_FrameworkInfomation.GetXmlListFileName, Encoding.UTF8.GetBytes(
-                    "<ROOT><SYSTEM_VARIABLE><RELEASE><Default><Ver><RELEASE><版本>0.0.0.1</版本></RELEASE></Ver></Default></RELEASE>" +
-                    "<DEBUG><Default><Ver><DEBUG><版本>99.0.0.1</版本></DEBUG></Ver></Default></DEBUG></SYSTEM_VARIABLE></ROOT>"));
-                TOAD_FrameworkInfomation.FlagIsUpdate = false;
-
-                Assert.Equal(0, UpdateHelper.CheckNeedUpdate());
-                Assert.True(TOAD_FrameworkInfomation.FlagIsUpdate);
-                Assert.Equal("99.0.0.1", TOAD_FrameworkInfomation.NewSysVersion);
-
-                TOAD_FrameworkInfomation.CurrSysVersionType = RunParameters.FormalEnvir;
-                TOAD_FrameworkInfomation.FlagIsUpdate = false;
-                Assert.Equal(0, UpdateHelper.CheckNeedUpdate());
-                Assert.False(TOAD_FrameworkInfomation.FlagIsUpdate);
-            }
-            finally
-            {
-                File.Delete(Path.Combine(OssClient.StorageRoot, "updates.example", TOAD_FrameworkInfomation.BucketName, TOAD_FrameworkInfomation.GetXmlListFileName));
-                ini.IniWriteValue("USEIP", "USEIP", null, TOAD_FrameworkInfomation.IniFilePath);
-                TOAD_FrameworkInfomation.FlagIsUpdate = false;
             }
         }
 

@@ -17,7 +17,7 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
-        public void SettingsAreQueriedIntoTheConfigAndUpdatedOnTheServer()
+        public void SettingsAreQueriedIntoTheConfigAndFallBackForAnUnknownCompany()
         {
             ConfigEntity c = ServerFixture.Company();
             env.Server.SeedCompany(c.Code, new { Nsrsbh = c.Code, QPTdrbm = "QP01", CommunicationWay = "2", MoniMode = "3", IsEp3dComparison = "1", MaxFjShGs = "5" });
