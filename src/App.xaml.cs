@@ -359,7 +359,7 @@ namespace IXTATIX.Client
                 Process process = processes[i];
                 if (process.Id != current.Id)
                 {
-                    if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == process.MainModule.FileName)
+                    if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", @"\") == GetProcessFileName(process))
                     {
                         return process;
                     }
@@ -367,6 +367,36 @@ namespace IXTATIX.Client
 
             }
             return null;
+        }
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern IntPtr OpenProcess(int dwDesiredAccess, bool bInheritHandle, int dwProcessId);
+        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern bool QueryFullProcessImageName(IntPtr hProcess, int dwFlags, System.Text.StringBuilder lpExeName, ref int lpdwSize);
+        [DllImport("kernel32.dll")]
+        private static extern bool CloseHandle(IntPtr hObject);
+
+        /// <summary>
+        /// 获得进程的可执行文件路径；只要查询权限（PROCESS_QUERY_LIMITED_INFORMATION），
+        /// 以管理员身份运行的实例也能读到（MainModule 对其抛出拒绝访问）
+        /// </summary>
+        private static string GetProcessFileName(Process process)
+        {
+            IntPtr handle = OpenProcess(0x1000, false, process.Id);
+            if (handle == IntPtr.Zero)
+            {
+                return null;
+            }
+            try
+            {
+                System.Text.StringBuilder fileName = new System.Text.StringBuilder(1024);
+                int size = fileName.Capacity;
+                return QueryFullProcessImageName(handle, 0, fileName, ref size) ? fileName.ToString() : null;
+            }
+            finally
+            {
+                CloseHandle(handle);
+            }
         }
 
         /// <summary>
