@@ -424,9 +424,9 @@ namespace IXTATIX.Client
                     string fileName = Path.GetFileName(theEntry.Name);
                     if (directoryName != "")  //为目录,则创建文件夹
                     {
-                        if (!Directory.Exists(fileDir + @"\" + directoryName))
+                        rootDir = fileDir + @"\" + directoryName;
+                        if (!Directory.Exists(rootDir))
                         {
-                            rootDir = fileDir + @"\" + directoryName;
                             Directory.CreateDirectory(rootDir);
                         }
                     }

@@ -339,7 +339,7 @@ namespace IXTATIX.Client
                 this.Write((string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6416), Common.LogLevel.Operate, TOAD_FrameworkInfomation.NOR_LEVEL_COLOR, false);
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // IsInFlag and the disabled tabs mark this download as running. The catch clears
-                // IsInFlag if starting the download throws.
+                // both if starting the download throws.
                 IsInFlag = true;
                 this.TabControlEnable = false;
                 // The password is read from the ini file again here, since the check above did not
@@ -351,7 +351,11 @@ namespace IXTATIX.Client
             {
                 WriteErrorLog(GetLogWriter(), exception.ToString());
                 // Clears the busy state so later timer ticks and the restart check are not left
-                // waiting forever.
+                // waiting forever. The tabs are enabled again only if this run had locked them.
+                if (IsInFlag)
+                {
+                    this.TabControlEnable = true;
+                }
                 IsInFlag = false;
                 this.DownLoading = Visibility.Collapsed;
             }

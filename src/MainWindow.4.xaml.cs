@@ -164,6 +164,9 @@ namespace IXTATIX.Client
             catch (Exception ex)
             {
                 CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString());
+                TOAD_FrameworkInfomation.IsQuerying = false;
+                TabControlEnable = true;
+                this.DownLoading = Visibility.Collapsed;
             }
         }
         /// <summary>

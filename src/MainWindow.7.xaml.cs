@@ -58,7 +58,7 @@ namespace IXTATIX.Client
 
 		public bool DoLoginPost()
 		{
-			string posturl = "http://tax.jsgs.gov.cn/kjapp/login.do?requestMethod=button&method=myapp";
+			string posturl = "https://tax.jsgs.gov.cn/kjapp/login.do?requestMethod=button&method=myapp";
 			Dictionary<string, string> _dictPostForm = new Dictionary<string, string>();
 			_dictPostForm.Add("corpzzjgdmma", tknBzS0fvk);
 			_dictPostForm.Add("backurlType", "");

@@ -235,7 +235,7 @@ namespace IXTATIX.Client
                 // AppendChild on a node that is already in the document moves it, so the seal
                 // image becomes a direct child of the body.
                 BWWBOaPiyE.Document.Body.AppendChild(code_image);
-                BWWBOaPiyE.Document.InvokeScript("HDSEC_APP.checkSeal();");
+                ((mshtml.IHTMLWindow2)BWWBOaPiyE.Document.Window.DomWindow).execScript("HDSEC_APP.checkSeal();", "JavaScript");
             }
             catch (Exception ee)
             {

@@ -517,15 +517,15 @@ namespace IXTATIX.Client
 		{
 			// A negative Left is treated as the window being off screen. The size is reset and the
 			// window is centred in the work area. For example, a 1920x1040 work area and 642x452
-			// actual size give Left 639 and Top 294.
+			// size give Left 639 and Top 294.
 			if (base.Left < 0.0)
 			{
 				this.Width = 642.0;
 				this.Height = 452.0;
-				// ActualWidth and ActualHeight are used here rather than the Width and Height just
-				// assigned.
-				this.Left = SystemParameters.WorkArea.Width / 2.0 - this.ActualWidth / 2.0;
-				this.Top = SystemParameters.WorkArea.Height / 2.0 - this.ActualHeight / 2.0;
+				// The Width and Height just assigned are used: ActualWidth and ActualHeight still
+				// hold the old layout size.
+				this.Left = SystemParameters.WorkArea.Width / 2.0 - this.Width / 2.0;
+				this.Top = SystemParameters.WorkArea.Height / 2.0 - this.Height / 2.0;
 			}
 			this.Show();
 			this.WindowState = WindowState.Normal;

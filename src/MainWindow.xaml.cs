@@ -356,6 +356,9 @@ namespace IXTATIX.Client
             catch (Exception ex)
             {
                 CommonUtil.WriteErrorLog(this.GetType().FullName, ex.ToString());
+                TOAD_FrameworkInfomation.IsQuerying = false;
+                TabControlEnable = true;
+                DownLoading = Visibility.Collapsed;
             }
         }
 

@@ -320,7 +320,7 @@ namespace IXTATIX.Client
             string result2 = String.Empty;
             WebBrowser wBrowser;
 
-            actionUrl = "http://caiji.hzecigp.cn/sso/cpicUnitLogon.action";
+            actionUrl = "https://caiji.hzecigp.cn/sso/cpicUnitLogon.action";
             dic = new Dictionary<string, string>();
             dic.Add("NAME", certInfo);
             dic.Add("loginType", "");
@@ -580,7 +580,7 @@ namespace IXTATIX.Client
                     if (IsLoginSuccess == true)
                     {
                         constErrorNo = 0;
-                        string certUrl = "http://caiji.hzecigp.cn/deecc/report/cpicbgdPage/login.action" + cardInfoDic["certUrl"].Replace("/", "\\");
+                        string certUrl = "https://caiji.hzecigp.cn/deecc/report/cpicbgdPage/login.action" + cardInfoDic["certUrl"].Replace("/", "\\");
                         dic.Clear();
                         dic.Add("certNo", cardInfoDic["certNo"].Replace("/", ""));
                         HttpWebResponse response0 = HttpHelpers.CreatePostHttpResponseNoUrlEncode(certUrl, dic, 180000, null, null, System.Text.Encoding.UTF8);
@@ -622,7 +622,6 @@ namespace IXTATIX.Client
                 else
                 {
                     Msg = string.Format("正在查询远端【{0}--{1}】的报关信息", map["KSSB"], map["PD"]);
-                    constErrorNo = 0;
                     int beginIndex = res.IndexOf("\"");
                     if (beginIndex >= 0 && res.Length >= beginIndex + 1)
                     {
@@ -703,9 +702,11 @@ namespace IXTATIX.Client
                                 }
                                 this._mapList.RemoveAt(0);
                                 IsLoginSuccess = false;
+                                endSyncWithFailure();
                                 return;
                             }
                             IsLoginSuccess = true;
+                            constErrorNo = 0;
                             if (jObject.ToString().Contains("Data"))
                             {
                                 string url = jObject["Data"].ToString();
@@ -755,7 +756,19 @@ namespace IXTATIX.Client
 
                                 }
                             }
+                            else
+                            {
+                                endSyncWithFailure();
+                            }
                         }
+                        else
+                        {
+                            endSyncWithFailure();
+                        }
+                    }
+                    else
+                    {
+                        endSyncWithFailure();
                     }
                 }
                 return;
@@ -780,6 +793,17 @@ namespace IXTATIX.Client
                 }
             }
 
+        }
+
+        /// <summary>
+        /// 远端应答无法识别时结束同步，不再请求余下区间，并提示同步失败
+        /// </summary>
+        private void endSyncWithFailure()
+        {
+            TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = 0.ToString();
+            TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.失败.ToString();
+            doShowSyncData(new List<string>());
+            _mapList.Clear();
         }
 
         private void doShowSyncData(List<string> dayFilesList)
