@@ -53,9 +53,9 @@ namespace IXTATIX.Client.Sign
                 des.Mode = CipherMode.CBC;
                 des.Padding = PaddingMode.PKCS7;
                 CryptoStream decStream = new CryptoStream(memStream, des.CreateDecryptor(key, iv), CryptoStreamMode.Read);
-                byte[] resultByteData = new byte[data.Length];
-                decStream.Read(resultByteData, 0, resultByteData.Length);
-                return resultByteData;
+                MemoryStream resultStream = new MemoryStream();
+                decStream.CopyTo(resultStream);
+                return resultStream.ToArray();
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace IXTATIX.Client.Sign
         }
 
         /// <summary>
-        /// 3DES-CBC 解密 EncodeCBCstr 的结果；Des3DecodeCBC 按密文长度返回，末尾补的 0 字节在此去掉
+        /// 3DES-CBC 解密 EncodeCBCstr 的结果
         /// </summary>
         public static string DecodeCBCstr(string data, string key)
         {
@@ -86,12 +86,7 @@ namespace IXTATIX.Client.Sign
             {
                 return string.Empty;
             }
-            int length = plain.Length;
-            while (length > 0 && plain[length - 1] == 0)
-            {
-                length--;
-            }
-            return Encoding.UTF8.GetString(plain, 0, length);
+            return Encoding.UTF8.GetString(plain);
         }
 
         /// <summary>

@@ -42,6 +42,11 @@ namespace IXTATIX.Client.Tests
 
             string received = StandInServer.EncodeCBCstr(text, ServerFixture.SerialKey);
             Assert.Equal(text, ExtendLogic.DecodeCBCstr(received, TOAD_FrameworkInfomation.DES_SERIAL_Key));
+
+            // The byte pair under both gives back exactly the bytes encrypted, no padding left over.
+            byte[] key = System.Text.Encoding.UTF8.GetBytes(TOAD_FrameworkInfomation.DES_YZM_Key);
+            byte[] plain = System.Text.Encoding.UTF8.GetBytes(text);
+            Assert.Equal(plain, ExtendLogic.Des3DecodeCBC(key, new byte[8], ExtendLogic.Des3EncodeCBC(key, new byte[8], plain)));
         }
     }
 }
