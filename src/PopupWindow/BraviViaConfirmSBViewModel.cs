@@ -120,7 +120,15 @@ namespace IXTATIX.Client.PopupWindow
                     string reasonText = (string) reason.Reason;
                     System.Threading.Thread t = new System.Threading.Thread(() =>
                     {
-                        RejectSubmit(reasonText, args);
+                        try
+                        {
+                            RejectSubmit(reasonText, args);
+                        }
+                        catch (Exception ex)
+                        {
+                            this.IsBusy = false;
+                            Logger.Writer.Error(ex.ToString());
+                        }
                     });
 
                     t.SetApartmentState(System.Threading.ApartmentState.STA);
@@ -265,8 +273,8 @@ namespace IXTATIX.Client.PopupWindow
                 }), new object[0]);
             }
 
-            // There is no try here, so if the update throws, this line is skipped and IsBusy stays
-            // true.
+            // If the update throws, this line is skipped; the thread in DoCancelCommand logs the
+            // exception and clears IsBusy.
             this.IsBusy = false;
         }
 

@@ -96,44 +96,53 @@ namespace IXTATIX.Client.PopupWindow
                 // 启动线程处理申报
                 Thread threadProc = new Thread(() =>
                 {
-                    // 线程默认是在多线程单元(MTA)
-                    // WPF Application对象需要启动单线程单元(STA)
-                    // System.Threading.ApartmentState 枚举包含MTA、STA和 Unknown
-
-                    string errMsg;
-
-                    // 清除错误信息
-                    this.ErrMsg = string.Empty;
-                    this.ErrMsgVisibility = Visibility.Hidden;
-
-                    // 文件校验
-                    errMsg = string.Empty;
-                    // CheckSKPInfo reports problems only through errMsg; an empty string means the
-                    // local signing data passed and signing may go on.
-                    BusinessDataBiz.CheckSKPInfo(ref errMsg);
-
-                    // 返回校验结果
-                    if (!string.IsNullOrEmpty(errMsg))
+                    try
                     {
-                        // ErrMsg is shown through the dispatcher so the bound view updates on the
-                        // UI thread before the busy lock is released.
-                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        // 线程默认是在多线程单元(MTA)
+                        // WPF Application对象需要启动单线程单元(STA)
+                        // System.Threading.ApartmentState 枚举包含MTA、STA和 Unknown
+
+                        string errMsg;
+
+                        // 清除错误信息
+                        this.ErrMsg = string.Empty;
+                        this.ErrMsgVisibility = Visibility.Hidden;
+
+                        // 文件校验
+                        errMsg = string.Empty;
+                        // CheckSKPInfo reports problems only through errMsg; an empty string means the
+                        // local signing data passed and signing may go on.
+                        BusinessDataBiz.CheckSKPInfo(ref errMsg);
+
+                        // 返回校验结果
+                        if (!string.IsNullOrEmpty(errMsg))
                         {
-                            this.ErrMsg = errMsg;
-                            this.ErrMsgVisibility = Visibility.Visible;
-                        }), new object[0]);
+                            // ErrMsg is shown through the dispatcher so the bound view updates on the
+                            // UI thread before the busy lock is released.
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                            {
+                                this.ErrMsg = errMsg;
+                                this.ErrMsgVisibility = Visibility.Visible;
+                            }), new object[0]);
+
+                            // 忙碌解锁
+                            this.IsBusy = false;
+                            return;
+                        }
+
+                        // 加签处理
+                        this.BraviViaConfirmSign(args);
 
                         // 忙碌解锁
                         this.IsBusy = false;
-                        return;
                     }
+                    catch (Exception exc)
+                    {
+                        // 忙碌解锁
+                        this.IsBusy = false;
 
-                    // 加签处理
-                    this.BraviViaConfirmSign(args);
-
-                    // 忙碌解锁
-                    this.IsBusy = false;
-
+                        Logger.Writer.Error(exc.ToString());
+                    }
                 });
                 // 在启动该线程前，通过SetApartmentState将线程模型设置为单线程单元(STA)
                 threadProc.SetApartmentState(ApartmentState.STA);
@@ -181,51 +190,60 @@ namespace IXTATIX.Client.PopupWindow
                 // 启动线程处理申报
                 Thread threadProc = new Thread(() =>
                 {
-                    // 确认信息提示丢失
-                    this.SVMsgInfo.msgId = MsgId.XTJL1005.ToString();
-                    this.CompactPost.SVMsgInfo.Clear();
-                    this.CompactPost.SVMsgInfo.Add(this.SVMsgInfo);
-                    var doRes = BusinessDataBiz.NotifyMsgUpdate(ConfigurationInfo.CfgEntity
-                        , this.CompactPost, reason, string.Empty);
-
-                    // 返回结果
-                    if (doRes.code == 200)
+                    try
                     {
-                        // The local notice is deleted only after the server accepted the update
-                        // with code 200, so a failed update leaves it to be shown again.
-                        BusinessDataBiz.NotifyMsgDelete(ConfigurationInfo.CfgEntity, this.CompactPost);
+                        // 确认信息提示丢失
+                        this.SVMsgInfo.msgId = MsgId.XTJL1005.ToString();
+                        this.CompactPost.SVMsgInfo.Clear();
+                        this.CompactPost.SVMsgInfo.Add(this.SVMsgInfo);
+                        var doRes = BusinessDataBiz.NotifyMsgUpdate(ConfigurationInfo.CfgEntity
+                            , this.CompactPost, reason, string.Empty);
 
-                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        // 返回结果
+                        if (doRes.code == 200)
                         {
-                            // 消息显示
-                            PopupMSGBox.Show("确认信息已处理。");
+                            // The local notice is deleted only after the server accepted the update
+                            // with code 200, so a failed update leaves it to be shown again.
+                            BusinessDataBiz.NotifyMsgDelete(ConfigurationInfo.CfgEntity, this.CompactPost);
 
-                            // 关闭画面
-                            ((dynamic)args).DialogResult = true;
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                            {
+                                // 消息显示
+                                PopupMSGBox.Show("确认信息已处理。");
 
-                        }), new object[0]);
+                                // 关闭画面
+                                ((dynamic)args).DialogResult = true;
+
+                            }), new object[0]);
+                        }
+                        else
+                        {
+                            // On failure the notice list is queried again so the dialog shows the
+                            // server's current state rather than the rejected message.
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                            {
+                                // 再次刷新查询
+                                this.LoadSignInfo(args);
+
+                                // 忙碌解锁
+                                this.IsBusy = false;
+
+                                // 消息显示
+                                PopupMSGBox.Show(string.Format("确认信息处理失败：{0}", doRes.code.ToString()));
+
+                            }), new object[0]);
+                        }
+
+                        // 忙碌解锁
+                        this.IsBusy = false;
                     }
-                    else
+                    catch (Exception exc)
                     {
-                        // On failure the notice list is queried again so the dialog shows the
-                        // server's current state rather than the rejected message.
-                        Application.Current.Dispatcher.Invoke(new Action(() =>
-                        {
-                            // 再次刷新查询
-                            this.LoadSignInfo(args);
+                        // 忙碌解锁
+                        this.IsBusy = false;
 
-                            // 忙碌解锁
-                            this.IsBusy = false;
-
-                            // 消息显示
-                            PopupMSGBox.Show(string.Format("确认信息处理失败：{0}", doRes.code.ToString()));
-
-                        }), new object[0]);
+                        Logger.Writer.Error(exc.ToString());
                     }
-
-                    // 忙碌解锁
-                    this.IsBusy = false;
-
                 });
                 // 在启动该线程前，通过SetApartmentState将线程模型设置为单线程单元(STA)
                 threadProc.SetApartmentState(ApartmentState.STA);

@@ -48,6 +48,10 @@ namespace IXTATIX.Client.PopupWindow
         /// <param name="token">将要显示的提醒消息参数。</param>
         private bool ShowRemind(SVMsgInfo token)
         {
+            // Checks and registration run on the UI thread, as Remove does, so they never
+            // interleave and no thread holds the lock while it waits on the UI thread.
+            if (!Application.Current.Dispatcher.CheckAccess())
+                return (bool)Application.Current.Dispatcher.Invoke(new Func<bool>(() => ShowRemind(token)));
             /*
              * 已有提醒时，处理逻辑如下：
              * 1.同类型的提醒只显示一次，已经存在时忽略这次提醒（不弹窗）；
@@ -55,8 +59,6 @@ namespace IXTATIX.Client.PopupWindow
              */
             if (_remindList.ContainsKey(token.msgId))
             {
-                // Checks run outside the lock, so two calls racing for the same msgId can both
-                // pass; the later Add on the dispatcher then throws on the duplicate key.
                 return false;
             }
             else if (token.msgId == MsgId.XTSV1001.ToString()
@@ -78,8 +80,7 @@ namespace IXTATIX.Client.PopupWindow
                 return false;
             }
 
-            // Dispatcher.Invoke blocks until the UI thread runs the delegate; calling this from
-            // the UI thread runs it inline, re-entering the lock on the same thread.
+            // This runs on the UI thread, so Dispatcher.Invoke runs the delegate inline.
             lock (_syncObj)
             {
                 return (bool)Application.Current.Dispatcher.Invoke(new Func<bool>(() =>

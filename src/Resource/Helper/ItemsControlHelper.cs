@@ -317,7 +317,7 @@ namespace IXTATIX.Client.Resource.Helper
                 {
                     // The ends are skipped here because they are numbered outside the loop: the
                     // first is set before it and the last after it, as one more than the highest
-                    // middle number.
+                    // middle number (a single visible container is both, and keeps 1).
                     if (null != item && Visibility.Visible == item.Visibility && item != firstItem && item != lastItem)
                     {
                         index++;
@@ -326,8 +326,11 @@ namespace IXTATIX.Client.Resource.Helper
                         item.SetValue(ItemIndexProperty, index.ToString());
                     }
                 }
-                index++;
-                lastItem.SetValue(ItemIndexProperty, index.ToString());
+                if (lastItem != firstItem)
+                {
+                    index++;
+                    lastItem.SetValue(ItemIndexProperty, index.ToString());
+                }
             }
         }
     }
