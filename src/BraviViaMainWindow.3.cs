@@ -278,6 +278,10 @@ namespace IXTATIX.Client
             catch (Exception ex)
             {
                 LogHelper.LogTextWritterDebug.Error(ex.ToString());
+                // The check did not start (e.g. the saved password could not be read), so the
+                // checking flag and the tab control are released here.
+                TOAD_FrameworkInfomation.IsKakChecking = false;
+                TabControlEnable = true;
             }
         }
         #endregion
@@ -536,11 +540,10 @@ namespace IXTATIX.Client
 
                     if (directoryName != "")
                     {
-                        if (!Directory.Exists(fileDir + "\\" + directoryName))
+                        // Each entry's folder comes from its own path, whether or not it exists yet.
+                        rootDir = fileDir + "\\" + directoryName;
+                        if (!Directory.Exists(rootDir))
                         {
-                            // rootDir carries over between entries and is only updated here when
-                            // the folder is new.
-                            rootDir = fileDir + "\\" + directoryName;
                             Directory.CreateDirectory(rootDir);
                         }
                     }
@@ -556,15 +559,13 @@ namespace IXTATIX.Client
                     }
 
 
-                    // For a single-level folder, rootDir is set again even if the folder already
-                    // existed and the branch above did not run.
+                    // For a single-level folder, rootDir is set again to the same folder.
                     if (directoryName == fileExt)
                     {
                         rootDir = fileDir + "\\" + fileExt;
                     }
 
-                    // The target path is checked again because rootDir can differ from the entry's
-                    // own path.
+                    // The target path is checked again before the file is written.
                     if (fileName != String.Empty && IsInsideFolder(fileDir, rootDir + "\\" + fileName))
                     {
                         FileStream streamWriter = File.Create(rootDir + "\\" + fileName);

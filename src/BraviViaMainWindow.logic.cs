@@ -66,9 +66,9 @@ namespace IXTATIX.Client
         private bool downloadBGD()
         {
             bool continueLogin = true;
-            // START_TIME and END_TIME are compared as yyyyMMdd strings, for example 20240105. Only
-            // a start or end day equal to today matches; a day strictly between them does not.
-            if (Common.TOAD_FrameworkInfomation.BGD_Up_Expand.START_TIME.Equals(DateTime.Now.Date.ToString("yyyyMMdd")) || Common.TOAD_FrameworkInfomation.BGD_Up_Expand.END_TIME.Equals(DateTime.Now.Date.ToString("yyyyMMdd")))
+            // START_TIME and END_TIME are compared as yyyyMMdd strings, for example 20240105. Any
+            // day from the start day to the end day, both included, matches.
+            if (string.CompareOrdinal(Common.TOAD_FrameworkInfomation.BGD_Up_Expand.START_TIME, DateTime.Now.Date.ToString("yyyyMMdd")) <= 0 && string.CompareOrdinal(DateTime.Now.Date.ToString("yyyyMMdd"), Common.TOAD_FrameworkInfomation.BGD_Up_Expand.END_TIME) <= 0)
             {
                 this.Dispatcher.Invoke(new Action(delegate
                 {

@@ -418,8 +418,11 @@ namespace IXTATIX.Client
 
                         // Each entry adds a blank separator line, then the timestamp, the level
                         // and the message on their own lines. Only the level and the message take
-                        // the colour. The clearTextBuffer argument is not used here, so the block
-                        // keeps growing.
+                        // the colour. clearTextBuffer empties the block first.
+                        if (clearTextBuffer)
+                        {
+                            OutputTextBlock.Inlines.Clear();
+                        }
                         OutputTextBlock.Inlines.Add(new System.Windows.Documents.LineBreak()); 
                         Run run1 = new Run(nowTime.ToString());
                         OutputTextBlock.Inlines.Add(run1);

@@ -208,8 +208,11 @@ namespace IXTATIX.Client.UserInfo
                     uploadThread.Start();
                 }
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                // 出错时记录，页面再次加载时重新读取注册信息
+                Log.Logger.Writer.Error(ex.ToString());
+                IsFinish = false;
             }
         }
 
