@@ -62,6 +62,14 @@ namespace IXTATIX.Client.WebSocketService
         {
             try
             {
+                // 再次初始化（如 ChangeKeyToConnect）时先关闭旧连接：去掉其重连与消息处理，释放旧的重连计时器
+                if (this.webSocket != null)
+                {
+                    this.webSocket.OnClose -= WebSocketClose;
+                    this.webSocket.OnMessage -= OnMessage;
+                    timer.Dispose();
+                    this.webSocket.Close();
+                }
                 this.notify = new Notifier(new Action<NotificationMessage>(onNotifier));                
 
                 string url;
@@ -101,7 +109,7 @@ namespace IXTATIX.Client.WebSocketService
         /// </summary>
         public void ChangeKeyToConnect()
         {
-            if (!this.temp_key.Equals(ConfigurationInfo.HGDM.ToString()))
+            if (!this.temp_key.Equals(ConfigurationInfo.HGDM ?? string.Empty))
             {
                 InitWebSocket();
             }
@@ -312,7 +320,9 @@ namespace IXTATIX.Client.WebSocketService
                     {
                         stringBuilder.Append((object)"\"");
                     }
-                    stringBuilder.Append(keyValuePair.Value);
+                    // 文本值中的引号、反斜杠等按JSON转义；以 { 或 [ 开头的值是已拼好的JSON，原样写入
+                    stringBuilder.Append(keyValuePair.Value.StartsWith((string)"{") || keyValuePair.Value.StartsWith((string)"[")
+                        ? keyValuePair.Value : System.Web.HttpUtility.JavaScriptStringEncode(keyValuePair.Value));
                     if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"["))
                     {
                         stringBuilder.Append((object)"\"");

@@ -16,13 +16,16 @@ namespace IXTATIX.Client.WebSocketService
         /// Cleared by Close so that later Notify calls no longer enqueue.
         /// </summary>
         volatile bool _goon;
+        /// <summary>
+        /// Signalled while no chain runs; Close waits on it.
+        /// </summary>
         ManualResetEvent _waitone;
         Queue<NotificationMessage> _que;
         object _syncroot;
         Action<NotificationMessage> _msgcall;
         /// <summary>
-        /// True while a chain of background handler calls is running. Notify starts a new chain
-        /// only when this is false.
+        /// True while a chain of background handler calls is running. It is set and cleared under
+        /// _syncroot, and a new chain starts only when it is false.
         /// </summary>
         volatile bool _invoking;
         #endregion
@@ -54,14 +57,14 @@ namespace IXTATIX.Client.WebSocketService
         public Notifier(Action<NotificationMessage> msgAction = null)
         {
             _goon = true;
-            _waitone = new ManualResetEvent(false);
+            _waitone = new ManualResetEvent(true);
             _que = new Queue<NotificationMessage>();
             // The queue's own SyncRoot is the single lock for every queue access.
             _syncroot = ((ICollection)_que).SyncRoot;
             _msgcall = msgAction;
 
-            // With an empty queue this only clears _invoking, leaving the notifier idle until the
-            // first Notify.
+            // With an empty queue this does nothing, leaving the notifier idle until the first
+            // Notify.
             InvokeAction();
         }
 
@@ -74,23 +77,38 @@ namespace IXTATIX.Client.WebSocketService
         /// </summary>
         public void InvokeAction()
         {
-            _invoking = true;
             NotificationMessage message = null;
-            message = DequeueMessage();
-            if (message == null)
+            lock (_syncroot)
             {
-                _invoking = false;
-                return;
-            }
-            if (_msgcall != null)
-            {
-                // The next message is dequeued only in the completion callback, so the handler
-                // runs on one message at a time, in arrival order.
-                _msgcall.BeginInvoke(message, m =>
+                // A running chain takes up the queue itself: a second one is never started.
+                if (_invoking)
                 {
-                    InvokeAction();
-                }, null);
+                    return;
+                }
+                message = DequeueMessage();
+                if (message == null || _msgcall == null)
+                {
+                    return;
+                }
+                _invoking = true;
+                _waitone.Reset();
             }
+            // The next message is dequeued only in the completion callback, so the handler
+            // runs on one message at a time, in arrival order.
+            _msgcall.BeginInvoke(message, m =>
+            {
+                lock (_syncroot)
+                {
+                    // The chain ends under the lock Notify enqueues under, so no message is left behind.
+                    _invoking = false;
+                    if (_que.Count == 0)
+                    {
+                        _waitone.Set();
+                        return;
+                    }
+                }
+                InvokeAction();
+            }, null);
         }
 
         private NotificationMessage DequeueMessage()
@@ -111,7 +129,8 @@ namespace IXTATIX.Client.WebSocketService
         public void Close()
         {
             _goon = false;
-            // Blocks the caller until _waitone is signalled, then releases the event.
+            // Blocks the caller until the running chain has handled the queued messages, then
+            // releases the event.
             _waitone.WaitOne();
             _waitone.Close();
         }
@@ -129,8 +148,8 @@ namespace IXTATIX.Client.WebSocketService
                     _que.Enqueue(message);
                 }
             }
-            // Checked outside the lock. The enqueue above happens first, so a running chain can
-            // still pick the message up.
+            // Checked outside the lock. The enqueue above happens first, so a running chain, which
+            // ends only under the lock with an empty queue, still picks the message up.
             if (!_invoking)
             {
                 InvokeAction();

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.Log;
@@ -62,6 +65,62 @@ namespace IXTATIX.Client.Tests
                 center.Close();
             }
             Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 0));
+        }
+
+        [Fact]
+        public void ChangedCompanyReconnectsOnOneSocketWhichSendsQuotedTextIntact()
+        {
+            ConfigEntity c = ServerFixture.Company();
+            MessageCenter center = MessageCenter.GetInstance();
+            try
+            {
+                center.InitWebSocket();
+                Assert.True(ServerFixture.WaitFor(() => center.IsAlive && env.Server.ConnectedClients == 1));
+                // The same company keeps its open socket.
+                center.ChangeKeyToConnect();
+                Assert.True(center.IsAlive);
+                c.HGDM = "4403960002";
+                center.ChangeKeyToConnect();
+                // The first socket is closed before the second connects: the server holds one client.
+                Assert.True(ServerFixture.WaitFor(() => center.IsAlive && env.Server.ConnectedClients == 1));
+
+                int replies = env.Server.Files("ws").Length;
+                const string msg = "报关单\"530120240001\"已下载";
+                Assert.True(center.BGDDownloadNotify(new NotificationMessage { command = "bgd_download", msg = msg }, TOAD_RemoteResult.成功));
+                Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length > replies));
+                Assert.Equal(msg, (string)env.Last("ws")["reply"]["msg"]);
+            }
+            finally
+            {
+                center.Close();
+                ServerFixture.Company();
+            }
+            Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 0));
+        }
+
+        [Fact]
+        public void NotifierHandlesOneMessageAtATimeAndCloseWaitsForTheQueue()
+        {
+            var order = new List<string>();
+            var release = new ManualResetEventSlim();
+            var secondStarted = new ManualResetEventSlim();
+            Action<NotificationMessage> handler = m =>
+            {
+                lock (order) order.Add(m.Summary);
+                if (m.Summary == "1") release.Wait(10000);
+                else secondStarted.Set();
+            };
+            Type type = typeof(MessageCenter).Assembly.GetType("IXTATIX.Client.WebSocketService.Notifier");
+            object notifier = Activator.CreateInstance(type, handler);
+            foreach (string summary in new[] { "1", "2" })
+                type.GetMethod("Notify").Invoke(notifier, new object[] { new NotificationMessage { Summary = summary } });
+            // RemoteOperating = false calls InvokeAction while "1" is being handled: "2" still waits for it.
+            type.GetMethod("InvokeAction").Invoke(notifier, null);
+            Assert.False(secondStarted.Wait(500));
+            release.Set();
+            Assert.True(Task.Run(() => ((IDisposable)notifier).Dispose()).Wait(10000));
+            Assert.True(secondStarted.IsSet);
+            Assert.Equal(new[] { "1", "2" }, order);
         }
 
         [Fact]
