@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using com.ixvonex.openapi.client;
+using com.ixvonex.openapi.client.entity;
 using com.ixvonex.openapi.client.exception;
 using com.ixvonex.openapi.client.policy;
+using com.ixvonex.openapi.client.serialize;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Service;
 using Newtonsoft.Json.Linq;
@@ -109,6 +113,28 @@ namespace IXTATIX.Client.Tests
             var request = new Request { ApiId = new APIId { Name = BgdUploadOSS.GET_TOKEN_METHOD, NamespaceValue = BgdUploadOSS.DEFAULT_DEFAULT_NAMESPACE, Version = 1 } };
             var e = Assert.Throws<OceanException>(() => client.send<OSSTokenResponse>(request, new RequestPolicy()));
             Assert.Contains("signature", e.Message);
+        }
+
+        public class FileImport
+        {
+            public string id;
+            public string GetId() => id;
+        }
+
+        [Fact]
+        public void FormFieldsFindTheirGettersUnderATurkishCulture()
+        {
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                Dictionary<string, object> fields = SerializerProvider.getInstance().getSerializer(Constants.CONTENT_TYPE_FORM).serialize(new FileImport { id = "EPORT_530120240001" });
+                Assert.Equal("EPORT_530120240001", fields["id"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = before;
+            }
         }
     }
 }

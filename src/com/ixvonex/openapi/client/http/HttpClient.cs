@@ -75,11 +75,10 @@ namespace com.ixvonex.openapi.client.http
                 webRequest.ContentType = "application/x-www-form-urlencoded";
                 webRequest.UserAgent = "Open Source .NET API Library, version 6.0.0";
 
-                WebResponse response = webRequest.GetResponse() as HttpWebResponse;
+                using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                 Stream receiveStream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
+                using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
                 string returnStr = streamReader.ReadToEnd();
-                response.Close();
                 return returnStr;
             }
             else
@@ -106,16 +105,15 @@ namespace com.ixvonex.openapi.client.http
 
                 try
                 {
-                    WebResponse response = webRequest.GetResponse() as HttpWebResponse;
+                    using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                     Stream receiveStream = response.GetResponseStream();
-                    StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
+                    using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
                     string returnStr = streamReader.ReadToEnd();
-                    response.Close();
                     return returnStr;
                 }
                 catch (WebException e)
                 {
-                    HttpWebResponse httpResponse = e.Response as HttpWebResponse;
+                    using HttpWebResponse httpResponse = e.Response as HttpWebResponse;
                     // With no HTTP response, for example after a connection or DNS failure, the
                     // original WebException is rethrown with its stack intact.
                     if (httpResponse == null)
@@ -128,7 +126,6 @@ namespace com.ixvonex.openapi.client.http
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
                     Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    httpResponse.Close();
                     throw exception;
                 }
             }
@@ -164,13 +161,12 @@ namespace com.ixvonex.openapi.client.http
                 webRequest.ContentType = "application/x-www-form-urlencoded";
                 webRequest.UserAgent = "Open Source .NET API Library, version 6.0.0";
 
-                WebResponse response = webRequest.GetResponse() as HttpWebResponse;
+                using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                 Stream receiveStream = response.GetResponseStream();
 
                 SerializerProvider serializerProvider = SerializerProvider.getInstance();
                 DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
                 ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
-                response.Close();
 
                 // The deserialized wrapper's Result is cast to T. If the payload type does not
                 // match T, this throws InvalidCastException.
@@ -200,19 +196,18 @@ namespace com.ixvonex.openapi.client.http
 
                 try
                 {
-                    WebResponse response = webRequest.GetResponse() as HttpWebResponse;
+                    using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                     Stream receiveStream = response.GetResponseStream();
 
                     SerializerProvider serializerProvider = SerializerProvider.getInstance();
                     DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
                     ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
-                    response.Close();
 
                     return (T)(tmpResponseWrapper.Result);
                 }
                 catch (WebException e)
                 {
-                    HttpWebResponse httpResponse = e.Response as HttpWebResponse;
+                    using HttpWebResponse httpResponse = e.Response as HttpWebResponse;
                     if (httpResponse == null)
                     {
                         throw;
@@ -222,7 +217,6 @@ namespace com.ixvonex.openapi.client.http
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
                     Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    httpResponse.Close();
                     throw exception;
                 }
             }

@@ -33,10 +33,9 @@ namespace com.ixvonex.openapi.client.serialize
                 Type ft = field.FieldType;
                 String fieldName = field.Name;
                 String pfn = fieldName.Substring(0, 1);
-                // Only the first letter is upper-cased, using the current thread culture, so the
-                // getter for field "apiId" must be named "GetApiId"; a culture with special casing
-                // rules can produce a different name.
-                String cfn = pfn.ToUpper(Thread.CurrentThread.CurrentCulture) + fieldName.Substring(1);
+                // Only the first letter is upper-cased, with the invariant culture, so the getter for
+                // field "apiId" must be named "GetApiId" whatever the thread's culture.
+                String cfn = pfn.ToUpper(CultureInfo.InvariantCulture) + fieldName.Substring(1);
                 // Fields whose capitalised name equals Field_getIsEndpointpublic are never sent as
                 // form fields.
                 if (!Constants.Field_getIsEndpointpublic.Equals(cfn)) {

@@ -6,21 +6,22 @@ namespace com.ixvonex.openapi.client.serialize
 {
     public class SerializerProvider
     {
-        private static SerializerProvider singleton;
+        private static volatile SerializerProvider singleton;
         private static Object _lock = new Object();
 
         public static SerializerProvider getInstance()
         {
-            // Double-checked locking; the instance is filled before it becomes visible to other
-            // threads only because initial runs inside the lock.
+            // Double-checked locking; the instance is filled by initial before it is published, so a
+            // thread that sees it outside the lock finds its dictionaries complete.
             if (singleton == null)
             {
                 lock (_lock)
                 {
                     if (singleton == null)
                     {
-                        singleton = new SerializerProvider();
-                        singleton.initial();
+                        SerializerProvider provider = new SerializerProvider();
+                        provider.initial();
+                        singleton = provider;
                     }
                 }
             }
