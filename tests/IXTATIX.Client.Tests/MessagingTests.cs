@@ -49,13 +49,14 @@ namespace IXTATIX.Client.Tests
                 Assert.True(ServerFixture.WaitFor(() => env.Server.ConnectedClients == 1));
                 Assert.Equal("qy-001", (string)env.Last("wsconnect")["decoded"]["cpcode"]);
 
+                int replies = env.Server.Files("ws").Length;
                 Assert.Equal(1, env.Server.PushTask(new { msgId = "XTSV1004", sbYm = "202403", msgTitle = "报关单<下载>完成" }));
                 // The server writes quotes and braces as entities; onMsgHandler turns them back.
                 Assert.True(received.Wait(10000));
                 SVMsgInfo task = got.Messages.Single();
                 Assert.Equal("[202403]报关单<下载>完成", new GTaskEntity(task).DisplayText);
 
-                Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length > 0));
+                Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length > replies));
                 JToken reply = env.Last("ws")["reply"];
                 Assert.Equal(new[] { "XTSV1004", "4403960001", "0" }, new[] { (string)reply["value"], (string)reply["rescode"], (string)reply["result"] });
             }
