@@ -144,7 +144,20 @@ namespace IXTATIX.Client.Common
                     Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
                 }
 
-                CfgEntity.KakPWD = BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+                CfgEntity.KakPWD = ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath);
+
+                if (!string.IsNullOrEmpty(CfgEntity.KakPWD))
+                {
+                    try
+                    {
+                        CfgEntity.KakPWD = BizFunction.DESDecrypst(CfgEntity.KakPWD, TOAD_FrameworkInfomation.KEY);
+                    }
+                    catch (Exception)
+                    {
+                        // 解不开的是旧版本只按Base64保存的口岸卡密码：照旧读出，下次保存时改为加密保存
+                        CfgEntity.KakPWD = BizFunction.DecodeBase64(CfgEntity.KakPWD);
+                    }
+                }
                 // A fresh ini has none of these keys: an empty value reads as false / 0, and the load goes on.
                 CfgEntity.AutoDown = bool.TryParse(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "AutoDown", TOAD_FrameworkInfomation.IniFilePath)), out bool autoDown) && autoDown;
                 CfgEntity.DateIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
@@ -332,7 +345,10 @@ namespace IXTATIX.Client.Common
                     else
                         ini.IniWriteValue("UserSign", "HGDM", BizFunction.DESEncrypt(CfgEntity.HGDM, TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
 
-                    ini.IniWriteValue("UserSign", "KakPWD", BizFunction.EncodeBase64(CfgEntity.KakPWD), TOAD_FrameworkInfomation.IniFilePath);
+                    if (string.IsNullOrEmpty(CfgEntity.KakPWD))
+                        ini.IniWriteValue("UserSign", "KakPWD", string.Empty, TOAD_FrameworkInfomation.IniFilePath);
+                    else
+                        ini.IniWriteValue("UserSign", "KakPWD", BizFunction.DESEncrypt(CfgEntity.KakPWD, TOAD_FrameworkInfomation.KEY), TOAD_FrameworkInfomation.IniFilePath);
 
                     if (string.IsNullOrEmpty(CfgEntity.Code))
                     {

@@ -30,10 +30,11 @@ namespace IXTATIX.Client.Tests
             saved.KakPWD = "卡密码88"; saved.AutoDown = true; saved.DateIndex = 3; saved.TimeIndex = 10; saved.DaysIndex = 2;
             Assert.True(ConfigurationInfo.SaveConfiguration());
 
-            // DES fields are 3DES-ECB under [Keys] KEY, the others Base64; none is kept in clear.
+            // DES fields (the card password too) are 3DES-ECB under [Keys] KEY, the others Base64; none is kept in clear.
             Assert.Equal(saved.HGDM, StandInServer.DecodeECB(Raw("UserSign", "HGDM"), ServerFixture.Key));
             Assert.Equal(saved.CName, StandInServer.DecodeECB(Raw("UserSign", "CName"), ServerFixture.Key));
-            Assert.Equal("5Y2h5a+G56CBODg=", Raw("UserSign", "KakPWD"));
+            Assert.NotEqual("5Y2h5a+G56CBODg=", Raw("UserSign", "KakPWD"));
+            Assert.Equal(saved.KakPWD, StandInServer.DecodeECB(Raw("UserSign", "KakPWD"), ServerFixture.Key));
             Assert.Equal("VHJ1ZQ==", Raw("UserSign", "AutoDown"));
 
             ConfigurationInfo.CfgEntity = new ConfigEntity();
@@ -41,6 +42,12 @@ namespace IXTATIX.Client.Tests
             ConfigEntity loaded = ConfigurationInfo.CfgEntity;
             Assert.Equal(new object[] { saved.HGDM, saved.Code, saved.CName, saved.Phone, saved.SwCode, saved.KakPWD, true, 3, 10, 2, "qy-001", "user-001" },
                 new object[] { loaded.HGDM, loaded.Code, loaded.CName, loaded.Phone, loaded.SwCode, loaded.KakPWD, loaded.AutoDown, loaded.DateIndex, loaded.TimeIndex, loaded.DaysIndex, loaded.QyId, loaded.UserGuid });
+
+            // A card password an earlier version kept only Base64-encoded still loads, with the settings after it.
+            ini.IniWriteValue("UserSign", "KakPWD", "5Y2h5a+G56CBODg=", env.IniPath);
+            ConfigurationInfo.CfgEntity = new ConfigEntity();
+            Assert.True(ConfigurationInfo.LoadConfiguration());
+            Assert.Equal(new object[] { "卡密码88", 10 }, new object[] { ConfigurationInfo.CfgEntity.KakPWD, ConfigurationInfo.CfgEntity.TimeIndex });
         }
 
         [Fact]

@@ -70,7 +70,7 @@ namespace IXTATIX.Client.Tests
             // Login_Click: QyPzxxUpdate must answer 200 before the settings are saved
             Assert.Equal(200, BusinessDataBiz.QyPzxxUpdate(config).code);
             Assert.True(ConfigurationInfo.SaveConfiguration());
-            Assert.Equal(BizFunction.EncodeBase64(config.KakPWD), new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+            Assert.Equal(config.KakPWD, StandInServer.DecodeECB(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath), ServerFixture.Key));
             // The server's record holds what the dialog edited
             Pzxx record = BusinessDataBiz.QyPzxxQuery(config).Data;
             Assert.Equal(new[] { "op", "123456", "12345678", "op@example.com", "1", "3", "2" },
