@@ -147,7 +147,7 @@ namespace IXTATIX.Client.Common {
                 if (parameters != null && parameters.Count > 0)
                 {
                     StringBuilder buffer = new StringBuilder();
-                    buffer.Append("&").Append(string.Join("&", parameters.Select(x => x.Key + "=" + x.Value).ToArray()));
+                    buffer.Append("&").Append(string.Join("&", parameters.Select(x => x.Key + "=" + urlEncode(x.Value, Encoding.UTF8)).ToArray()));
 
                     // The body is the fields alone; the URL is where the request goes, not a field.
                     byte[] data = Encoding.UTF8.GetBytes(buffer.ToString().TrimStart('&'));

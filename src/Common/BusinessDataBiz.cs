@@ -156,10 +156,10 @@ namespace IXTATIX.Client.Common
                                     }
                                     else
                                     {
-                                        // Removes the line's parent element, then its container
-                                        // once no "mx" children remain.
-                                        node2.ParentNode.ParentNode.RemoveChild(node2.ParentNode);
-                                        if (node.ParentNode.ParentNode.SelectNodes("mx").Count == 0)
+                                        // Removes the line itself, then its group once no
+                                        // lines (fphx) remain in it.
+                                        node2.ParentNode.RemoveChild(node2);
+                                        if (node.ParentNode.ParentNode.SelectNodes("fphx").Count == 0)
                                         {
                                             node.ParentNode.ParentNode.ParentNode.RemoveChild(node.ParentNode.ParentNode);
                                         }

@@ -42,7 +42,7 @@ namespace IXTATIX.Client.Service
                 requestPolicy.HttpMethod = "POST";
                 requestPolicy.NeedAuthorization = false;
                 requestPolicy.RequestSendTimestamp = false;
-                requestPolicy.UseHttps = false;
+                requestPolicy.UseHttps = true;
                 requestPolicy.UseSignture = true;
                 requestPolicy.AccessPrivateApi = false;
 
@@ -77,7 +77,7 @@ namespace IXTATIX.Client.Service
                 requestPolicy.HttpMethod = "POST";
                 requestPolicy.NeedAuthorization = false;
                 requestPolicy.RequestSendTimestamp = false;
-                requestPolicy.UseHttps = false;
+                requestPolicy.UseHttps = true;
                 requestPolicy.UseSignture = true;
                 requestPolicy.AccessPrivateApi = false;
 

@@ -1,5 +1,5 @@
-// Stand-in for the open-API gateway that BgdUploadOSS calls through SyncAPIClient/HttpClient (the
-// client's [ProServerURL] DEFAULT_BASEURL = "127.0.0.1:<port>" points it here). The real gateway
+// Stand-in for the open-API gateway that BgdUploadOSS calls through SyncAPIClient/HttpClient over https
+// (the client's [ProServerURL] DEFAULT_BASEURL = SecureHost, "127.0.0.1:<TLS port>", points it here). The real gateway
 // is an outside company's and is not rebuilt: this part of the stand-in server serves the two APIs
 // the client names, at
 //   /param2/form/1/ali.intl.onetouch/{applyOssLoginToken|notifyFileImport}/<app key>

@@ -268,7 +268,7 @@ namespace IXTATIX.StandIn
 
         private Reply SaveFeedBack(Request r)
         {
-            string route = RouteOf(r), datastr = r.Form("datastr") ?? "";
+            string route = RouteOf(r), datastr = r.RawForm("datastr") ?? "";
             JObject d = null;
             string logText = null;
             try
@@ -277,7 +277,7 @@ namespace IXTATIX.StandIn
                 if (d != null) logText = Encoding.UTF8.GetString(Convert.FromBase64String(Str(d, "logText")));
             }
             catch (Exception) { }
-            var saved = new JObject { ["currentFolder"] = r.Form("currentFolder"), ["skssqq"] = r.Form("skssqq"), ["text"] = r.Form("text") };
+            var saved = new JObject { ["currentFolder"] = r.RawForm("currentFolder"), ["skssqq"] = r.RawForm("skssqq"), ["text"] = r.RawForm("text") };
             if (d == null || logText == null || Str(d, "logName") == "")
             {
                 saved["error"] = "datastr does not decrypt under DES_YZM_Key to {logName, logText, ...}";

@@ -1,7 +1,8 @@
 // Stand-in for the company's servers. The real servers command other machines and are not rebuilt:
 // this is one small server on 127.0.0.1 that lets the client's code run against this machine.
 // This file holds the listener (websocket-sharp's HttpServer: HTTP and the websocket /ws share one
-// port), the routing, what the server keeps, the reading of the client's ini and the ciphers that
+// port; a second, TLS one on its own port, SecurePort, serves the same routes for the open-API gateway,
+// which the client calls over https only, with a self-signed certificate made at each start), the routing, what the server keeps, the reading of the client's ini and the ciphers that
 // mirror the client's; the handlers are in Handlers.cs, SoapService.cs and GatewayService.cs.
 //
 // In-process (the tests' ServerFixture): new StandInServer(iniPath, dataFolder).Start() picks a free
@@ -20,12 +21,22 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using WebSocketSharp.Server;
 
 namespace IXTATIX.StandIn
@@ -41,7 +52,7 @@ namespace IXTATIX.StandIn
         private readonly ConcurrentDictionary<string, string> wsClients = new ConcurrentDictionary<string, string>();
         private readonly object store = new object();
         private readonly Random random = new Random();
-        private HttpServer http;
+        private HttpServer http, https;
 
         // What the server keeps between requests (guarded by store).
         private readonly Dictionary<string, string> smsCodes = new Dictionary<string, string>();
@@ -69,6 +80,11 @@ namespace IXTATIX.StandIn
         public int Port { get; private set; }
         /// <summary>"127.0.0.1:port", the value for the client's [ProServerURL] ServerHost.</summary>
         public string ServerHost => "127.0.0.1:" + Port;
+        /// <summary>The TLS listener's port and "127.0.0.1:port", the value for the client's [ProServerURL] DEFAULT_BASEURL.</summary>
+        public int SecurePort { get; private set; }
+        public string SecureHost => "127.0.0.1:" + SecurePort;
+        /// <summary>The TLS listener's self-signed certificate (subject and IP name 127.0.0.1), made at Start.</summary>
+        public X509Certificate2 Certificate { get; private set; }
         /// <summary>Full URL of a company-host route, e.g. Url("jobCZURL").</summary>
         public string Url(string name) => "http://" + ServerHost + Prefix + name;
 
@@ -83,7 +99,7 @@ namespace IXTATIX.StandIn
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (o, e) => { e.Cancel = true; stop.Set(); };
             server.Start();
-            Console.WriteLine("stand-in server on http://" + server.ServerHost + " (websocket ws://" + server.ServerHost + "/ws), data in " + server.DataFolder);
+            Console.WriteLine("stand-in server on http://" + server.ServerHost + " (websocket ws://" + server.ServerHost + "/ws; gateway https://" + server.SecureHost + "), data in " + server.DataFolder);
             stop.WaitOne();
             server.Stop();
         }
@@ -91,12 +107,7 @@ namespace IXTATIX.StandIn
         public void Start()
         {
             if (Port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+                Port = FreePort();
             http = new HttpServer(IPAddress.Loopback, Port);
             http.Log.Output = (data, file) => { };
             EventHandler<HttpRequestEventArgs> dispatch = (o, e) => Dispatch(e);
@@ -106,12 +117,57 @@ namespace IXTATIX.StandIn
             http.OnDelete += dispatch;
             http.AddWebSocketService<TaskSocket>("/ws", s => s.Server = this);
             http.Start();
+
+            SecurePort = FreePort();
+            Certificate = SelfSignedCertificate("127.0.0.1");
+            https = new HttpServer(IPAddress.Loopback, SecurePort, true);
+            https.Log.Output = (data, file) => { };
+            https.SslConfiguration.ServerCertificate = Certificate;
+            https.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+            https.OnPost += dispatch;
+            https.Start();
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>An RSA certificate for the host (subject CN and IP address name), signed by its own key.</summary>
+        private static X509Certificate2 SelfSignedCertificate(string host)
+        {
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            AsymmetricCipherKeyPair pair = keys.GenerateKeyPair();
+            var name = new X509Name("CN=" + host);
+            var gen = new X509V3CertificateGenerator();
+            gen.SetSerialNumber(BigInteger.ValueOf(DateTime.UtcNow.Ticks));
+            gen.SetIssuerDN(name);
+            gen.SetSubjectDN(name);
+            gen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            gen.SetNotAfter(DateTime.UtcNow.AddYears(1));
+            gen.SetPublicKey(pair.Public);
+            gen.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(new GeneralName(GeneralName.IPAddress, host)));
+            var cert = gen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", pair.Private));
+            var store = new Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("stand-in", new AsymmetricKeyEntry(pair.Private), new[] { new X509CertificateEntry(cert) });
+            using (var pfx = new MemoryStream())
+            {
+                store.Save(pfx, "stand-in".ToCharArray(), new SecureRandom());
+                return new X509Certificate2(pfx.ToArray(), "stand-in", X509KeyStorageFlags.Exportable);
+            }
         }
 
         public void Stop()
         {
             http?.Stop();
             http = null;
+            https?.Stop();
+            https = null;
             wsClients.Clear();
         }
 
@@ -318,13 +374,23 @@ namespace IXTATIX.StandIn
         public NameValueCollection Headers { get; }
 
         /// <summary>A query-string value as sent (percent-escapes decoded, '+' kept).</summary>
-        public string QueryValue(string name) => Field("&" + Query, name);
+        public string QueryValue(string name)
+        {
+            string value = Field("&" + Query, name);
+            return value != null && Regex.IsMatch(value, "%[0-9A-Fa-f]{2}") ? Uri.UnescapeDataString(value) : value;
+        }
 
         /// <summary>
-        /// A form field as the client posts it (BusinessDataBiz.HttpPost: "k=v&amp;k=v", values not
-        /// URL-encoded): the value runs to the next "&amp;name=" or the end. Exact case first, then any case.
+        /// A field of a URL-encoded form (BusinessDataBiz.HttpPost: "k=v&amp;k=v", each value URL-encoded),
+        /// decoded as a server decodes it: '+' is a space.
         /// </summary>
-        public string Form(string name) => Field("&" + Body, name);
+        public string Form(string name) => WebUtility.UrlDecode(RawForm(name));
+
+        /// <summary>
+        /// A form field posted without encoding (HttpHelpers.CreatePostHttpResponseNoUrlEncode): the value
+        /// runs to the next "&amp;name=" or the end. Exact case first, then any case.
+        /// </summary>
+        public string RawForm(string name) => Field("&" + Body, name);
 
         private static string Field(string text, string name)
         {
@@ -333,8 +399,7 @@ namespace IXTATIX.StandIn
             if (!m.Success) return null;
             int start = m.Index + m.Length;
             var next = Regex.Match(text.Substring(start), "&[A-Za-z0-9_]+=");
-            string value = next.Success ? text.Substring(start, next.Index) : text.Substring(start);
-            return Regex.IsMatch(value, "%[0-9A-Fa-f]{2}") ? Uri.UnescapeDataString(value) : value;
+            return next.Success ? text.Substring(start, next.Index) : text.Substring(start);
         }
     }
 

@@ -43,6 +43,9 @@ namespace IXTATIX.Client.Tests
             Assert.All(numbers, n => Assert.Equal("20240102", n.ljDate));
             // One malformed document discards the whole list.
             Assert.Empty(BusinessDataBiz.GetBgdNoList(new List<string> { Declaration, "<data><fpdm>" }));
+            // With no room for new lines, line 12 goes and the line already uploaded stays.
+            Assert.Equal(new[] { Declaration.Replace("<fphx>12</fphx>", "") },
+                BusinessDataBiz.GetUploadBgdNoList(new List<string> { Declaration }, new List<string> { "530120240001001" }, 0));
 
             CompactPostRes res = BusinessDataBiz.SerialUploadBgdNo(c.HGDM, c.Code, c.Phone, c.UserGuid, numbers,
                 new List<string> { Declaration }, new List<string> { "bgd1.xml" });
@@ -107,7 +110,7 @@ namespace IXTATIX.Client.Tests
         {
             var client = new SyncAPIClient(BgdUploadOSS.DEFAULT_APP_KEY, "not-the-secret", BgdUploadOSS.DEFAULT_BASEURL);
             var request = new Request { ApiId = new APIId { Name = BgdUploadOSS.GET_TOKEN_METHOD, NamespaceValue = BgdUploadOSS.DEFAULT_DEFAULT_NAMESPACE, Version = 1 } };
-            var e = Assert.Throws<OceanException>(() => client.send<OSSTokenResponse>(request, new RequestPolicy()));
+            var e = Assert.Throws<OceanException>(() => client.send<OSSTokenResponse>(request, new RequestPolicy { UseHttps = true }));
             Assert.Contains("signature", e.Message);
         }
     }

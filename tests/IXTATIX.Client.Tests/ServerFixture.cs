@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Threading;
 using Aliyun.OpenServices.OpenStorageService;
 using IXTATIX.Client.Common;
@@ -31,11 +33,15 @@ namespace IXTATIX.Client.Tests
             Server.Start();
             string host = Server.ServerHost;
             File.WriteAllText(IniPath, string.Join("\n",
-                "[ProServerURL]", "ServerHost=" + host, "jobCZURL=" + Server.Url("jobCZURL"), "DEFAULT_BASEURL=" + host,
+                "[ProServerURL]", "ServerHost=" + host, "jobCZURL=" + Server.Url("jobCZURL"), "DEFAULT_BASEURL=" + Server.SecureHost,
                 "[YCSB]", "SERVICE_PATH=http://" + host + StandInServer.SoapPath,
                 "[Keys]", "KEY=" + Key, "Crypt_Key=" + CryptKey, "DES_SERIAL_Key=" + SerialKey, "CbcKey=" + CbcKey,
                 "HttpCenterKeyString=test-http-center-key", ""));
             OssClient.StorageRoot = Path.Combine(Temp, "oss");
+            // The gateway is called over https only: this process trusts the stand-in's own certificate, and no other one more.
+            string standIn = Server.Certificate.GetCertHashString();
+            ServicePointManager.ServerCertificateValidationCallback = (o, cert, chain, errors) =>
+                errors == SslPolicyErrors.None || cert != null && cert.GetCertHashString() == standIn;
         }
 
         public StandInServer Server { get; }
