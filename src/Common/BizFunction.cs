@@ -201,14 +201,15 @@ namespace IXTATIX.Client.Common
 
                 foreach (KeyValuePair<string, string> pair in dicList)
                 {
-                    res.Append("\"");
+                    res.Append("<");
                     res.Append(pair.Key);       // PassData
                     res.Append(">");
 
+                    // 纯文本值放入CDATA，已是CDATA或<body>的值原样放入
                     if (!(pair.Value.StartsWith("<![CDATA[")
                         || pair.Value.StartsWith("<body>")))
                     {
-                        res.Append("\"");
+                        res.Append("<![CDATA[");
                     }
 
                     res.Append(pair.Value);
@@ -216,9 +217,12 @@ namespace IXTATIX.Client.Common
                     if (!(pair.Value.StartsWith("<![CDATA[")
                         || pair.Value.StartsWith("<body>")))
                     {
-                        res.Append("\"");
+                        res.Append("]]>");
                     }
 
+                    res.Append("</");
+                    res.Append(pair.Key);
+                    res.Append(">");
                     res.Append(" ");
                 }
 
@@ -300,9 +304,9 @@ namespace IXTATIX.Client.Common
                 des.Padding = PaddingMode.PKCS7;
                 CryptoStream decStream = new CryptoStream(ms, des.CreateDecryptor(key, iv), CryptoStreamMode.Read);
 
-                byte[] result = new byte[data.Length];
-                decStream.Read(result, 0, result.Length);
-                return result;
+                MemoryStream result = new MemoryStream();
+                decStream.CopyTo(result);
+                return result.ToArray();
             }
             catch (Exception ex)
             {

@@ -132,7 +132,7 @@ namespace IXTATIX.Client.Common
             long start = 0;
             long end = 0;
             // 10 MiB per part, that is 10485760 bytes.
-            int partSize = 1 * 1024 * 1024 * 10;
+            long partSize = 1 * 1024 * 1024 * 10;
             try
             {
                 ossClient = new OssClient(dto.OSSEndpoint, dto.OSSAccessKeyId, dto.OSSAccessKeySecret, dto.OSSSecurityToken);
@@ -142,8 +142,10 @@ namespace IXTATIX.Client.Common
                     // The object size comes from its metadata, and the part count and ranges are
                     // all derived from it.
                     totalSize = ossClient.GetObjectMetadata(dto.OSSBucketName, fileKey).ContentLength;
+                    // 本地已有的文件截为对象的长度，不留旧文件多出的尾部
+                    fileStream.SetLength(totalSize);
                     // A zero-length object gives zero parts, so the loop never runs and only the
-                    // opened or created local file remains.
+                    // opened or created local file remains, emptied.
                     pathCount = GetFileParCount(totalSize, partSize);
 
                     for (var i = 0; i < pathCount; i++)

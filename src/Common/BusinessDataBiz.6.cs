@@ -382,7 +382,7 @@ namespace IXTATIX.Client.Common
                                 serials.Add(ConfigurationInfo.CfgEntity.QYLX);
                             }
                         }
-                        else //代办云上传有关信息
+                        else if (ConfigurationInfo.CfgEntity.IsCloudBack == "1") //代办云上传有关信息（未开启自动云备份时没有上传，不报失败）
                         {
                             TOAD_FrameworkInfomation.cloudWeb = "上传失败！";
                             accounts = null;

@@ -241,7 +241,7 @@ namespace IXTATIX.Client.Common
             {
                 ct = DateTime.Now;
 
-                dtNow = ct.ToString("yyyyMMddhhmmssffff");
+                dtNow = ct.ToString("yyyyMMddHHmmssffff");
             }
 
             return string.Format(fileNameFormat, fileHeader, ConfigurationInfo.CfgEntity.TaxOrgCode, dtNow, versionNo);

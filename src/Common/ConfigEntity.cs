@@ -88,7 +88,7 @@ namespace IXTATIX.Client.Common
             get { return _AutoDown; }
             set
             {
-                if (value.ToString().Equals(_AutoDown)==false)
+                if (value.Equals(_AutoDown)==false)
                 { 
                     _HGDMIsDirty = true;
                     _AutoDown = value;
@@ -102,7 +102,7 @@ namespace IXTATIX.Client.Common
         {
             get { return _DateIndex; }
             set { 
-                if (value.ToString().Equals(_DateIndex) == false)
+                if (value.Equals(_DateIndex) == false)
                 {
                     _HGDMIsDirty = true;
                     _DateIndex = value;
@@ -116,7 +116,7 @@ namespace IXTATIX.Client.Common
         {
             get { return _TimeIndex; }
             set {  
-                if (value.ToString().Equals(_TimeIndex) == false)
+                if (value.Equals(_TimeIndex) == false)
                 {
                     _HGDMIsDirty = true;
                     _TimeIndex = value;
@@ -130,7 +130,7 @@ namespace IXTATIX.Client.Common
         {
             get { return _DaysIndex; }
             set { 
-                if (value.ToString().Equals(_DaysIndex) == false)
+                if (value.Equals(_DaysIndex) == false)
                 {
                     _HGDMIsDirty = true;
                     _DaysIndex = value;
@@ -337,8 +337,8 @@ namespace IXTATIX.Client.Common
 
         /// <summary>
         /// Also drives the date selection: DateIndex becomes value + 7 (ServiceStartTime 1 gives
-        /// DateIndex 8). This runs through the DateIndex setter, so it sets _HGDMIsDirty and raises
-        /// "DateIndex" before "ServiceStartTime" is raised.
+        /// DateIndex 8). This runs through the DateIndex setter, so a DateIndex that changes sets
+        /// _HGDMIsDirty and raises "DateIndex" before "ServiceStartTime" is raised.
         /// </summary>
         public int ServiceStartTime
         {

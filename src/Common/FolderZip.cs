@@ -289,9 +289,9 @@ namespace IXTATIX.Client.Common
 
 					if (directoryName != "")
 					{
-						if (!Directory.Exists(fileDir + "\\" + directoryName))
+						text = fileDir + "\\" + directoryName;
+						if (!Directory.Exists(text))
 						{
-							text = fileDir + "\\" + directoryName;
 							Directory.CreateDirectory(text);
 						}
 					}

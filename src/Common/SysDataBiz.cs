@@ -73,9 +73,9 @@ namespace IXTATIX.Client.Common
         /// <summary>
         /// Business logic initialisation runs first. Only then is the updater repointed from
         /// DBSourcePath to DBDestPath. If it throws, the updater keeps the source path and
-        /// checkflag keeps its previous value, because the exception is swallowed.
+        /// checkflag keeps its previous value; the error is logged and false returned.
         /// </summary>
-        public static void InitFrameworkInfomation()
+        public static bool InitFrameworkInfomation()
         {
 
             try
@@ -105,9 +105,10 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-
-
+                IXTATIX.Client.Log.Logger.Writer.Error("初始化框架信息失败：" + ex.ToString());
+                return false;
             }
+            return true;
         }
 
 

@@ -120,8 +120,9 @@ namespace IXTATIX.Client.Common
                             return 0;
                         }
 
-                        string strNewVersion = TOAD_FrameworkInfomation.DsSysVar.Tables[TOAD_FrameworkInfomation.CurrSysVersionType].AsEnumerable().Select(p => p.Field<string>("版本")).Max();
-                        string strVer = TOAD_FrameworkInfomation.DsSysVar.Tables[TOAD_FrameworkInfomation.CurrSysVersionType].AsEnumerable().Select(p => p.Field<string>("版本")).First();
+                        // 按版本号比较取最新版本（字符串比较时 9.0.9 会大于 9.0.10），下载也取这一版本
+                        string strNewVersion = TOAD_FrameworkInfomation.DsSysVar.Tables[TOAD_FrameworkInfomation.CurrSysVersionType].AsEnumerable().Select(p => p.Field<string>("版本")).OrderBy(v => new Version(v)).Last();
+                        string strVer = strNewVersion;
                         Version currVersion = new Version(TOAD_FrameworkInfomation.CurrSysVersion);
                         Version newVersion = new Version(strNewVersion);
                         if (currVersion < newVersion)
@@ -234,10 +235,12 @@ namespace IXTATIX.Client.Common
             try
             {
                 OssObject obj = ossClient.GetObject(bucketName, key);
-                // Decoded as one text, so a multi-byte character that straddles two reads stays whole.
-                using (StreamReader reader = new StreamReader(obj.Content, System.Text.Encoding.Default))
+                // Decoded as one text in the XML's own encoding (its BOM or declaration, else UTF-8),
+                // so a multi-byte character that straddles two reads stays whole whatever the system code page.
+                using (XmlTextReader reader = new XmlTextReader(obj.Content) { XmlResolver = null })
                 {
-                    return reader.ReadToEnd();
+                    reader.MoveToContent();
+                    return reader.ReadOuterXml();
                 }
             }
             catch

@@ -26,6 +26,10 @@ namespace IXTATIX.Client.Common
             // the name the upload carries.
             string sendFileName = "IXTATIX_" + dka_code + DateTime.Now.ToString("yyyyMMdd") + "_TSSBLOG";//当天的日志文件名
             string logText = GetLastFileName(Logger.Writer.File);//读取日志文件内容
+            if (logText == null)
+            {
+                return false;
+            }
             // Only the upload name changes. Date plus seconds go before the suffix, e.g.
             // IXTATIX_<code>_<yyyyMMdd><yyyyMMddss>_TSSBLOG.
             sendFileName = sendFileName.Replace("_TSSBLOG", DateTime.Now.ToString("yyyyMMddss") + "_TSSBLOG");//上传文件名
@@ -36,13 +40,13 @@ namespace IXTATIX.Client.Common
         /// 读取日志文件内容
         /// </summary>
         /// <param name="strDirectory">日志文件的路径</param>
-        /// <returns>日志文件内容</returns>
+        /// <returns>日志文件内容，文件不存在时为 null</returns>
         private string GetLastFileName(string strDirectory)
         {
-            // A missing file is only logged. The read below still runs and throws.
             if (false == File.Exists(strDirectory))
             {
                 Logger.Writer.Error("日志文件路径不存在。");
+                return null;
             }
             return File.ReadAllText(strDirectory);
         }

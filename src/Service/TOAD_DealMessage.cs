@@ -120,19 +120,11 @@ namespace IXTATIX.Client.Service
                     sb.Append("\"");
                     sb.Append(key.Key);
                     sb.Append("\":");
-                    // A value that starts with "{" or "[" is written raw and taken to be nested
-                    // JSON, such as an inner map built by this method. Any other value is wrapped
-                    // in quotes but not escaped, so a quote or backslash in it yields invalid
-                    // JSON. A null value throws here.
-                    if (!key.Value.StartsWith("{") && !key.Value.StartsWith("["))
-                    {
-                        sb.Append("\"");
-                    }
-                    sb.Append(key.Value);
-                    if (!key.Value.StartsWith("{") && !key.Value.StartsWith("["))
-                    {
-                        sb.Append("\"");
-                    }
+                    // A value that is whole JSON starting with "{" or "[" is written raw as nested
+                    // JSON, such as an inner map built by this method. Any other value is written
+                    // as a JSON string, quoted and escaped. A null value throws here.
+                    bool nested = (key.Value.StartsWith("{") || key.Value.StartsWith("[")) && IsJson(key.Value);
+                    sb.Append(nested ? key.Value : JsonConvert.ToString(key.Value));
                     sb.Append(",");
                 }
                 // Every value is followed by a comma; this drops the last one. It only runs when
@@ -141,6 +133,21 @@ namespace IXTATIX.Client.Service
                 sb.Append("}");
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// 是否为完整的 JSON 对象或数组
+        /// </summary>
+        private static bool IsJson(string value)
+        {
+            try
+            {
+                return JToken.Parse(value) is JContainer;
+            }
+            catch (JsonReaderException)
+            {
+                return false;
+            }
         }
 
 

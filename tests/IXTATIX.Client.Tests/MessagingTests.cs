@@ -4,13 +4,14 @@ using System.Threading;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Entity;
 using IXTATIX.Client.Log;
+using IXTATIX.Client.Service;
 using IXTATIX.Client.WebSocketService;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S15 websocket message centre, S11 feedback with the day's log, S17 logging to file.</summary>
+    /// <summary>S15 websocket message centre and its replies, S11 feedback with the day's log, S17 logging to file.</summary>
     [Collection("server")]
     public class MessagingTests
     {
@@ -65,6 +66,15 @@ namespace IXTATIX.Client.Tests
         }
 
         [Fact]
+        public void RemoteRepliesAreJsonWhateverTheTextHolds()
+        {
+            var message = new TOAD_MessageEntity { command = "XTSV1004", cpcode = "4403960001", msg = "报关单 \"5301\" 未找到: C:\\BGD" };
+            Assert.Equal(message.msg, (string)JObject.Parse(TOAD_DealMessage.BGDDownloadNotify(message, TOAD_RemoteResult.失败))["err_msg"]);
+            var company = new EnterpriseInfoEntity { EnterpriseName = "[深圳]测试贸易", SocialCreditCode = "91440300MA5TEST01X", AreaCode = "14403000000", AreaName = "深圳" };
+            Assert.Equal("[深圳]测试贸易", (string)JObject.Parse(TOAD_DealMessage.CreateSKPDataJson(company, "", "0"))["msg_body"]["skp_jbxx_nsrmc"]);
+        }
+
+        [Fact]
         public void DaysLogIsUploadedWithTheSuggestion()
         {
             ServerFixture.Company();
@@ -76,6 +86,12 @@ namespace IXTATIX.Client.Tests
             Assert.Equal("意见：请改进", (string)kept["text"]);
             Assert.StartsWith("IXTATIX_4403960001_", (string)kept["datastr"]["logName"]);
             Assert.Contains("上传日志测试行", (string)kept["datastr"]["logText"]);
+
+            // No log file for the day (nor its folder): the upload answers false.
+            string before = Logger.Writer.File;
+            Logger.Writer.File = Path.Combine(env.Temp, "no-log", "day.log");
+            try { Assert.False(new UploadLogFileService().UploadLogFile(ConfigurationInfo.CfgEntity, "意见：请改进", "2")); }
+            finally { Logger.Writer.File = before; }
         }
 
         [Fact]

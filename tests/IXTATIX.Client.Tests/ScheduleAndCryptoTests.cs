@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Sign;
 using IXTATIX.StandIn;
@@ -6,7 +9,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC.</summary>
+    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC, the XML message packet.</summary>
     [Collection("server")]
     public class ScheduleAndCryptoTests
     {
@@ -42,6 +45,18 @@ namespace IXTATIX.Client.Tests
 
             string received = StandInServer.EncodeCBCstr(text, ServerFixture.SerialKey);
             Assert.Equal(text, ExtendLogic.DecodeCBCstr(received, TOAD_FrameworkInfomation.DES_SERIAL_Key));
+
+            // BizFunction's byte form gives back exactly the plain bytes, without the padding's length.
+            byte[] key = Encoding.UTF8.GetBytes(ServerFixture.CbcKey), iv = new byte[8], plain = Encoding.UTF8.GetBytes("报关单号5301");
+            Assert.Equal(plain, BizFunction.Des3DecodeCBC(key, iv, BizFunction.Des3EncodeCBC(key, iv, plain)));
+        }
+
+        [Fact]
+        public void MessagePacketIsXmlWithOneElementPerEntry()
+        {
+            var body = new XmlDocument();
+            body.LoadXml(BizFunction.ConstructMsgPacket(new Dictionary<string, string> { { "HGDM", "4403960001" }, { "CName", "测试<贸易>" } }));
+            Assert.Equal(new[] { "4403960001", "测试<贸易>" }, new[] { body.DocumentElement["HGDM"].InnerText, body.DocumentElement["CName"].InnerText });
         }
     }
 }
