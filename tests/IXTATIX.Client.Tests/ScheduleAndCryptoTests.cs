@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
 using IXTATIX.Client.Common;
 using IXTATIX.Client.Sign;
 using IXTATIX.StandIn;
@@ -6,7 +9,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC.</summary>
+    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC, the XML message packet.</summary>
     [Collection("server")]
     public class ScheduleAndCryptoTests
     {
@@ -43,10 +46,19 @@ namespace IXTATIX.Client.Tests
             string received = StandInServer.EncodeCBCstr(text, ServerFixture.SerialKey);
             Assert.Equal(text, ExtendLogic.DecodeCBCstr(received, TOAD_FrameworkInfomation.DES_SERIAL_Key));
 
-            // The byte pair under both gives back exactly the bytes encrypted, no padding left over.
-            byte[] key = System.Text.Encoding.UTF8.GetBytes(TOAD_FrameworkInfomation.DES_YZM_Key);
-            byte[] plain = System.Text.Encoding.UTF8.GetBytes(text);
+            // The byte pairs under both, ExtendLogic's and BizFunction's, give back exactly the bytes
+            // encrypted, no padding left over.
+            byte[] key = Encoding.UTF8.GetBytes(TOAD_FrameworkInfomation.DES_YZM_Key), plain = Encoding.UTF8.GetBytes(text);
             Assert.Equal(plain, ExtendLogic.Des3DecodeCBC(key, new byte[8], ExtendLogic.Des3EncodeCBC(key, new byte[8], plain)));
+            Assert.Equal(plain, BizFunction.Des3DecodeCBC(key, new byte[8], BizFunction.Des3EncodeCBC(key, new byte[8], plain)));
+        }
+
+        [Fact]
+        public void MessagePacketIsXmlWithOneElementPerEntry()
+        {
+            var body = new XmlDocument();
+            body.LoadXml(BizFunction.ConstructMsgPacket(new Dictionary<string, string> { { "HGDM", "4403960001" }, { "CName", "测试<贸易>" } }));
+            Assert.Equal(new[] { "4403960001", "测试<贸易>" }, new[] { body.DocumentElement["HGDM"].InnerText, body.DocumentElement["CName"].InnerText });
         }
     }
 }
