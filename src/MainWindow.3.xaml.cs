@@ -344,7 +344,7 @@ namespace IXTATIX.Client
                 this.TabControlEnable = false;
                 // The password is read from the ini file again here, since the check above did not
                 // keep it.
-                TOAD_FrameworkInfomation.KakPWD = DecodeBase64((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = Common.ConfigurationInfo.DecodeKakPWD((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
                 this.DownloadBGD(beginDate, endDate, Common.ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception exception)

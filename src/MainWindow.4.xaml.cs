@@ -144,7 +144,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // The password is read from the INI file again on every search, so edits to the
                 // file take effect without a restart.
-                TOAD_FrameworkInfomation.KakPWD = DecodeBase64(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = ConfigurationInfo.DecodeKakPWD(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
 
                 if (IsByBgdNo)
                 {

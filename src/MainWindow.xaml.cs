@@ -336,7 +336,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.BGD_Up_Expand.command = TOAD_FrameworkInfomation.BgdInterfaceCommandSd;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SetContent("");
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
-                TOAD_FrameworkInfomation.KakPWD = BizFunction.DecodeBase64(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath)).Trim();
+                TOAD_FrameworkInfomation.KakPWD = ConfigurationInfo.DecodeKakPWD(new IniFile().IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath)).Trim();
 
                 // By number, the date fields are blanked and forced reload is requested; the
                 // passed dates are only placeholders.

@@ -185,6 +185,21 @@ namespace IXTATIX.Client.Common
         } 
         #endregion
  
+        /// <summary>
+        /// 是否为完整的 JSON 对象或数组
+        /// </summary>
+        public static bool IsJson(string value)
+        {
+            try
+            {
+                return Newtonsoft.Json.Linq.JToken.Parse(value) is Newtonsoft.Json.Linq.JContainer;
+            }
+            catch (Newtonsoft.Json.JsonReaderException)
+            {
+                return false;
+            }
+        }
+
         #region 拼接Xml格式  
 
         /// <summary>

@@ -144,20 +144,7 @@ namespace IXTATIX.Client.Common
                     Logger.Writer.File = TOAD_FrameworkInfomation.LogPath + (string.IsNullOrEmpty(CfgEntity.HGDM) ? "" : CfgEntity.HGDM + "_") + DateTime.Now.ToString("yyyyMMdd") + ".log";
                 }
 
-                CfgEntity.KakPWD = ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath);
-
-                if (!string.IsNullOrEmpty(CfgEntity.KakPWD))
-                {
-                    try
-                    {
-                        CfgEntity.KakPWD = BizFunction.DESDecrypst(CfgEntity.KakPWD, TOAD_FrameworkInfomation.KEY);
-                    }
-                    catch (Exception)
-                    {
-                        // 解不开的是旧版本只按Base64保存的口岸卡密码：照旧读出，下次保存时改为加密保存
-                        CfgEntity.KakPWD = BizFunction.DecodeBase64(CfgEntity.KakPWD);
-                    }
-                }
+                CfgEntity.KakPWD = DecodeKakPWD(ini.IniReadValue("UserSign", "KakPWD", TOAD_FrameworkInfomation.IniFilePath));
                 // A fresh ini has none of these keys: an empty value reads as false / 0, and the load goes on.
                 CfgEntity.AutoDown = bool.TryParse(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "AutoDown", TOAD_FrameworkInfomation.IniFilePath)), out bool autoDown) && autoDown;
                 CfgEntity.DateIndex = BizFunction.ToInt(BizFunction.DecodeBase64(ini.IniReadValue("UserSign", "DateIndex", TOAD_FrameworkInfomation.IniFilePath)));
@@ -327,6 +314,23 @@ namespace IXTATIX.Client.Common
         #endregion 载入/保存配置信息方法
 
         #region 操作配置信息方法,如判断ini文件的值,保存配置信息到ini文件,从ini文件载入配置信息等
+
+        /// <summary>
+        /// 读出 [UserSign] KakPWD 的值：口岸卡密码按 KEY 加密保存；解不开的是旧版本只按Base64保存的值，照旧读出，下次保存时改为加密保存
+        /// </summary>
+        public static string DecodeKakPWD(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return value;
+            try
+            {
+                return BizFunction.DESDecrypst(value, TOAD_FrameworkInfomation.KEY);
+            }
+            catch (Exception)
+            {
+                return BizFunction.DecodeBase64(value);
+            }
+        }
 
         /// <summary>
         /// 保存配置信息

@@ -121,10 +121,18 @@ namespace IXTATIX.Client.Service
                     sb.Append(key.Key);
                     sb.Append("\":");
                     // A value that is whole JSON starting with "{" or "[" is written raw as nested
-                    // JSON, such as an inner map built by this method. Any other value is written
-                    // as a JSON string, quoted and escaped. A null value throws here.
-                    bool nested = (key.Value.StartsWith("{") || key.Value.StartsWith("[")) && IsJson(key.Value);
-                    sb.Append(nested ? key.Value : JsonConvert.ToString(key.Value));
+                    // JSON, such as an inner map built by this method. Any other value is wrapped
+                    // in quotes and escaped as a JSON string. A null value throws here.
+                    bool nested = (key.Value.StartsWith("{") || key.Value.StartsWith("[")) && BizFunction.IsJson(key.Value);
+                    if (!nested)
+                    {
+                        sb.Append("\"");
+                    }
+                    sb.Append(nested ? key.Value : System.Web.HttpUtility.JavaScriptStringEncode(key.Value));
+                    if (!nested)
+                    {
+                        sb.Append("\"");
+                    }
                     sb.Append(",");
                 }
                 // Every value is followed by a comma; this drops the last one. It only runs when
@@ -133,21 +141,6 @@ namespace IXTATIX.Client.Service
                 sb.Append("}");
             }
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// 是否为完整的 JSON 对象或数组
-        /// </summary>
-        private static bool IsJson(string value)
-        {
-            try
-            {
-                return JToken.Parse(value) is JContainer;
-            }
-            catch (JsonReaderException)
-            {
-                return false;
-            }
         }
 
 

@@ -316,14 +316,14 @@ namespace IXTATIX.Client.WebSocketService
                     stringBuilder.Append((object)"\"");
                     stringBuilder.Append((object)keyValuePair.Key);
                     stringBuilder.Append((object)"\":");
-                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"["))
+                    // 以 { 或 [ 开头且是完整JSON的值是已拼好的JSON，原样写入；其余文本加引号，其中的引号、反斜杠等按JSON转义
+                    bool nested = (keyValuePair.Value.StartsWith((string)"{") || keyValuePair.Value.StartsWith((string)"[")) && BizFunction.IsJson(keyValuePair.Value);
+                    if (!nested)
                     {
                         stringBuilder.Append((object)"\"");
                     }
-                    // 文本值中的引号、反斜杠等按JSON转义；以 { 或 [ 开头的值是已拼好的JSON，原样写入
-                    stringBuilder.Append(keyValuePair.Value.StartsWith((string)"{") || keyValuePair.Value.StartsWith((string)"[")
-                        ? keyValuePair.Value : System.Web.HttpUtility.JavaScriptStringEncode(keyValuePair.Value));
-                    if (!keyValuePair.Value.StartsWith((string)"{") && !keyValuePair.Value.StartsWith((string)"["))
+                    stringBuilder.Append(nested ? keyValuePair.Value : System.Web.HttpUtility.JavaScriptStringEncode(keyValuePair.Value));
+                    if (!nested)
                     {
                         stringBuilder.Append((object)"\"");
                     }

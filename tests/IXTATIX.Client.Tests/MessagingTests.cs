@@ -87,7 +87,7 @@ namespace IXTATIX.Client.Tests
                 Assert.True(ServerFixture.WaitFor(() => center.IsAlive && env.Server.ConnectedClients == 1));
 
                 int replies = env.Server.Files("ws").Length;
-                const string msg = "报关单\"530120240001\"已下载";
+                const string msg = "[202403]报关单\"530120240001\"已下载";
                 Assert.True(center.BGDDownloadNotify(new NotificationMessage { command = "bgd_download", msg = msg }, TOAD_RemoteResult.成功));
                 Assert.True(ServerFixture.WaitFor(() => env.Server.Files("ws").Length > replies));
                 Assert.Equal(msg, (string)env.Last("ws")["reply"]["msg"]);
