@@ -21,7 +21,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 
 			private string fileName;
 
-			private jFWlfvgY75eVEOje6ny command;
+			private UpdateCommand command;
 
 			private long firstPosition;
 
@@ -35,7 +35,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			/// </summary>
 			public ZipUpdate(string fileName, ZipEntry entry)
 			{
-				command = jFWlfvgY75eVEOje6ny.Add;
+				command = UpdateCommand.Add;
 				this.entry = entry;
 				this.fileName = fileName;
 				// All three positions start at -1, which no real stream offset can be, so they
@@ -52,7 +52,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			[Obsolete]
 			public ZipUpdate(string fileName, string entryName, CompressionMethod compressionMethod)
 			{
-				command = jFWlfvgY75eVEOje6ny.Add;
+				command = UpdateCommand.Add;
 				entry = new ZipEntry(entryName);
 				entry.CompressionMethod = compressionMethod;
 				this.fileName = fileName;
@@ -73,7 +73,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			[Obsolete]
 			public ZipUpdate(IStaticDataSource dataSource, string entryName, CompressionMethod compressionMethod)
 			{
-				command = jFWlfvgY75eVEOje6ny.Add;
+				command = UpdateCommand.Add;
 				entry = new ZipEntry(entryName);
 				entry.CompressionMethod = compressionMethod;
 				this.dataSource = dataSource;
@@ -87,7 +87,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			/// </summary>
 			public ZipUpdate(IStaticDataSource dataSource, ZipEntry entry)
 			{
-				command = jFWlfvgY75eVEOje6ny.Add;
+				command = UpdateCommand.Add;
 				this.dataSource = dataSource;
 				this.entry = entry;
 				firstPosition = -1L;
@@ -120,8 +120,8 @@ namespace ICSharpCode.SharpZipLib.Zip
 				{
 					// Copy and Modify share rank 0 and every other command gets rank 1, so the
 					// subtraction is always -1, 0 or 1.
-					int firstRank = (first.Command == jFWlfvgY75eVEOje6ny.Copy || first.Command == jFWlfvgY75eVEOje6ny.Modify) ? 0 : 1;
-					int secondRank = (second.Command == jFWlfvgY75eVEOje6ny.Copy || second.Command == jFWlfvgY75eVEOje6ny.Modify) ? 0 : 1;
+					int firstRank = (first.Command == UpdateCommand.Copy || first.Command == UpdateCommand.Modify) ? 0 : 1;
+					int secondRank = (second.Command == UpdateCommand.Copy || second.Command == UpdateCommand.Modify) ? 0 : 1;
 					result = firstRank - secondRank;
 					if (result == 0)
 					{

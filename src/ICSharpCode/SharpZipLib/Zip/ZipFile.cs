@@ -471,13 +471,13 @@ namespace ICSharpCode.SharpZipLib.Zip
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetUpdateValue(object a)
         {
-            return ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).is3hGdqNZ8();
+            return ((ZipFile.ZipUpdate)a).is3hGdqNZ8();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ApplyUpdateValue(object a, long b)
         {
-            ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).DDahMQ0vLU(b);
+            ((ZipFile.ZipUpdate)a).DDahMQ0vLU(b);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -563,7 +563,7 @@ namespace ICSharpCode.SharpZipLib.Zip
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetUpdateObject(object a)
         {
-            return ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).SNphd7ritp();
+            return ((ZipFile.ZipUpdate)a).SNphd7ritp();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -580,9 +580,9 @@ namespace ICSharpCode.SharpZipLib.Zip
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static ZipFile.jFWlfvgY75eVEOje6ny GetUpdateCommand(object a)
+        private static ZipFile.UpdateCommand GetUpdateCommand(object a)
         {
-            return ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).Command;
+            return ((ZipFile.ZipUpdate)a).Command;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -633,13 +633,13 @@ namespace ICSharpCode.SharpZipLib.Zip
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ApplyUpdateValue2(object a, long b)
         {
-            ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).Udjhf6Z6Pv(b);
+            ((ZipFile.ZipUpdate)a).Udjhf6Z6Pv(b);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ApplyUpdateValue3(object a, long b)
         {
-            ((ZipFile.nB6IwFgCTf2O0mLZvmt)a).dPKhhja1Hg(b);
+            ((ZipFile.ZipUpdate)a).dPKhhja1Hg(b);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

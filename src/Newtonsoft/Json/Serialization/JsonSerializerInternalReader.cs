@@ -159,7 +159,7 @@ namespace Newtonsoft.Json.Serialization
             public CreateListClosure()
             {
                 InitializeRuntime();
-                bWrZOOSFN3Hejql2VtXa(this);
+                InitializeInstance(this);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -167,20 +167,20 @@ namespace Newtonsoft.Json.Serialization
             {
                 if (id != null && isTemporaryListReference)
                 {
-                    throw internalReader.NWl95qolYRr(reader, StringUtils.FormatWith((string)GetString(123094), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
+                    throw internalReader.CreateSerializationException(reader, StringUtils.FormatWith((string)GetString(123094), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
                 }
 
                 if (MethodsDiffer(GetOnSerializing(contract), null) && isTemporaryListReference)
                 {
-                    throw internalReader.NWl95qolYRr(reader, StringUtils.FormatWith((string)GetString(123212), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
+                    throw internalReader.CreateSerializationException(reader, StringUtils.FormatWith((string)GetString(123212), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
                 }
 
                 if (MethodsDiffer(GetOnError(contract), null) && isTemporaryListReference)
                 {
-                    throw internalReader.NWl95qolYRr(reader, StringUtils.FormatWith((string)GetString(123336), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
+                    throw internalReader.CreateSerializationException(reader, StringUtils.FormatWith((string)GetString(123336), (IFormatProvider)GetInvariantCulture(), GetUnderlyingType(contract)));
                 }
 
-                internalReader.f4E9gr9a6Jg((IWrappedCollection)CreateWrapper(contract, list), reader, id, contract);
+                internalReader.PopulateList((IWrappedCollection)CreateWrapper(contract, list), reader, id, contract);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
