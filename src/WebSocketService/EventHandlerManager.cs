@@ -32,9 +32,9 @@ namespace IXTATIX.Client.WebSocketService
         {
             // Handlers are copied first, so a handler that adds or removes handlers during the
             // broadcast does not break the loop.
-            var disElements = new List<WebSocketEventHandler>();
-            disElements.AddRange(Handlers);
-            foreach(var item in disElements)
+            var snapshot = new List<WebSocketEventHandler>();
+            snapshot.AddRange(Handlers);
+            foreach(var item in snapshot)
             {
 
                 // An exception thrown by one handler stops delivery to the handlers after it.

@@ -50,7 +50,7 @@ namespace IXTATIX.StandIn
         }
 
         // Answer of the {Key, Tag, Data} channel: the client reads code, Code and HttpStatusCode.
-        private static Reply Answer3(int code, string msg, JToken data = null)
+        private static Reply MessageAnswer(int code, string msg, JToken data = null)
         {
             var o = new JObject { ["code"] = code, ["Code"] = code, ["HttpStatusCode"] = code, ["msg"] = msg };
             if (data != null) o["Data"] = data.ToString(Formatting.None);
@@ -219,7 +219,7 @@ namespace IXTATIX.StandIn
                 saved["error"] = "Data does not decrypt under DES_SERIAL_Key";
                 saved["Data"] = outer?["Data"];
                 Save(route, saved);
-                return Answer3(400, "Data (3DES-CBC under DES_SERIAL_Key) expected");
+                return MessageAnswer(400, "Data (3DES-CBC under DES_SERIAL_Key) expected");
             }
             Reply reply;
             lock (store)
@@ -232,33 +232,33 @@ namespace IXTATIX.StandIn
                     if (m != null)
                         foreach (var p in data.Properties().Where(x => x.Name != "Guid")) Set(m, p.Name, p.Value);
                     saved["updated"] = m?.DeepClone();
-                    reply = data == null ? Answer3(400, "MsgDatas.MsgData expected")
-                        : m == null ? Answer3(404, "no message " + guid) : Answer3(200, "message " + guid + " updated", new JArray(m));
+                    reply = data == null ? MessageAnswer(400, "MsgDatas.MsgData expected")
+                        : m == null ? MessageAnswer(404, "no message " + guid) : MessageAnswer(200, "message " + guid + " updated", new JArray(m));
                 }
                 else if (inner.GetValue("MsgInfo", StringComparison.OrdinalIgnoreCase) != null)
                 {
                     string guid = Str(inner, "MsgInfo");
                     int removed = messages.RemoveAll(x => guid != "" && Str(x, "Guid") == guid);
-                    reply = removed > 0 ? Answer3(200, "message " + guid + " deleted") : Answer3(404, "no message " + guid);
+                    reply = removed > 0 ? MessageAnswer(200, "message " + guid + " deleted") : MessageAnswer(404, "no message " + guid);
                 }
                 else if (inner.GetValue("InvNoBgdList", StringComparison.OrdinalIgnoreCase) != null)
                 {
                     invNoBgd[Str(inner, "QyId")] = inner.GetValue("InvNoBgdList", StringComparison.OrdinalIgnoreCase).DeepClone();
-                    reply = Answer3(200, "list of " + Str(inner, "QyId") + " saved");
+                    reply = MessageAnswer(200, "list of " + Str(inner, "QyId") + " saved");
                 }
                 else if (inner.GetValue("MsgId", StringComparison.OrdinalIgnoreCase) != null)
                 {
                     string msgId = Str(inner, "MsgId"), qyId = Str(inner, "QyId");
                     var found = messages.Where(x => (msgId == "" || Str(x, "MsgId") == msgId)
                         && (qyId == "" || Str(x, "qyId") == "" || Str(x, "qyId") == qyId)).ToList();
-                    reply = Answer3(200, found.Count + " messages", new JArray(found));
+                    reply = MessageAnswer(200, found.Count + " messages", new JArray(found));
                 }
                 else if (Str(inner, "QyId") != "")
                 {
-                    reply = Answer3(200, "list of " + Str(inner, "QyId"),
+                    reply = MessageAnswer(200, "list of " + Str(inner, "QyId"),
                         invNoBgd.TryGetValue(Str(inner, "QyId"), out var list) ? list : new JArray());
                 }
-                else reply = Answer3(400, "unknown request");
+                else reply = MessageAnswer(400, "unknown request");
             }
             Save(route, saved);
             return reply;

@@ -60,7 +60,7 @@ namespace com.ixvonex.openapi.client.http
             if (RequestPolicy.HTTP_METHOD_GET.Equals(requestPolicy.HttpMethod))
             {
                 // 构建URL
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
 
                 url = this.buildUrl(requestPolicy, request);
                 url = url + RequestPolicy.URL_QM + paramStr;
@@ -83,7 +83,7 @@ namespace com.ixvonex.openapi.client.http
             }
             else
             {
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 byte[] paramBytes = Encoding.UTF8.GetBytes(paramStr);
 
                 url = this.buildUrl(requestPolicy, request);
@@ -149,7 +149,7 @@ namespace com.ixvonex.openapi.client.http
             this.packageSign(baseString.ToString(), allParams, requestPolicy, this.clientPolicy);
             if (RequestPolicy.HTTP_METHOD_GET.Equals(requestPolicy.HttpMethod))
             {
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 String url = this.buildUrl(requestPolicy, request);
                 url = url + RequestPolicy.URL_QM + paramStr;
 
@@ -176,7 +176,7 @@ namespace com.ixvonex.openapi.client.http
             {
                 // Same order as above: the parameters are already signed, and the body is built
                 // from them afterwards.
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 byte[] paramBytes = Encoding.UTF8.GetBytes(paramStr);
 
                 String url = this.buildUrl(requestPolicy, request);
@@ -308,7 +308,7 @@ namespace com.ixvonex.openapi.client.http
          * @return 返回相应的URL QueryString字符串
          */
 
-        private String packageSign(Dictionary<String, Object> sortedMap)
+        private String buildQueryString(Dictionary<String, Object> sortedMap)
         {
             StringBuilder strBuilder = new StringBuilder();
             // Parameters come out in the dictionary's enumeration order. Only values are UTF-8
