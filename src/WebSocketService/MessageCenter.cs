@@ -50,7 +50,7 @@ namespace IXTATIX.Client.WebSocketService
         private MessageCenter()
         {
             this.eHandlers = new Dictionary<Enum, IEventHandlerManger>();
-            this.m_KeyValue = (string)"电子税务局出口退税管理功能";
+            this.m_KeyValue = "电子税务局出口退税管理功能";
             this.temp_key = string.Empty;
             timeOut = 600;
         }
@@ -97,11 +97,11 @@ namespace IXTATIX.Client.WebSocketService
         private static string CalculateConnectionToken()
         {
             WebSocketConnectionToken webSocketConnectionToken = new WebSocketConnectionToken();
-            webSocketConnectionToken.CPCode = (string)(ConfigurationInfo.CfgEntity.QyId);
-            webSocketConnectionToken.Time = DateTime.Now.ToString((string)"yyyyMMddHHmmss");            
+            webSocketConnectionToken.CPCode = ConfigurationInfo.CfgEntity.QyId;
+            webSocketConnectionToken.Time = DateTime.Now.ToString("yyyyMMddHHmmss");            
             webSocketConnectionToken.Key = BizFunction.StringToMD5Hash(webSocketConnectionToken.CPCode + webSocketConnectionToken.Time, 0);
-            webSocketConnectionToken.From = (string)"connection";
-            return (string)(BizFunction.EncodeBase64(JsonConvert.SerializeObject(webSocketConnectionToken)));            
+            webSocketConnectionToken.From = "connection";
+            return BizFunction.EncodeBase64(JsonConvert.SerializeObject(webSocketConnectionToken));            
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace IXTATIX.Client.WebSocketService
             //消息提示用户，已连接到服务器
             Notifier notifier = this.notify;
             NotificationMessage notificationMessage = new NotificationMessage();
-            notificationMessage.Summary=((string)"重新连接成功！");            
+            notificationMessage.Summary=("重新连接成功！");            
             notificationMessage.EnumActionType = (ActionType.Open);
             notifier.Notify(notificationMessage);
         }
@@ -227,7 +227,7 @@ namespace IXTATIX.Client.WebSocketService
                 }
                 if (!flag)
                 {
-                    Logger.Writer.Error((string)"SendMessage Error");
+                    Logger.Writer.Error("SendMessage Error");
                 }
             }
             catch (System.InvalidOperationException)
@@ -295,7 +295,7 @@ namespace IXTATIX.Client.WebSocketService
             try
             {
                 rawDataString = rawDataString.Replace("&quot;", "\"").Replace("&lt;", "{").Replace("&gt;", "}");
-                result.Messages = (List<SVMsgInfo>)(JsonConvert.DeserializeObject<List<SVMsgInfo>>(rawDataString));
+                result.Messages = JsonConvert.DeserializeObject<List<SVMsgInfo>>(rawDataString);
                 result.EnumActionType = (ActionType.Message);
             }
             catch (Exception ex)
@@ -310,27 +310,27 @@ namespace IXTATIX.Client.WebSocketService
             StringBuilder stringBuilder = new StringBuilder();
             if (keyParams != null && keyParams.Count > 0)
             {
-                stringBuilder.Append((object)"{");
+                stringBuilder.Append("{");
                 foreach (KeyValuePair<string, string> keyValuePair in keyParams)
                 {
-                    stringBuilder.Append((object)"\"");
-                    stringBuilder.Append((object)keyValuePair.Key);
-                    stringBuilder.Append((object)"\":");
+                    stringBuilder.Append("\"");
+                    stringBuilder.Append(keyValuePair.Key);
+                    stringBuilder.Append("\":");
                     // 以 { 或 [ 开头且是完整JSON的值是已拼好的JSON，原样写入；其余文本加引号，其中的引号、反斜杠等按JSON转义
-                    bool nested = (keyValuePair.Value.StartsWith((string)"{") || keyValuePair.Value.StartsWith((string)"[")) && BizFunction.IsJson(keyValuePair.Value);
+                    bool nested = (keyValuePair.Value.StartsWith("{") || keyValuePair.Value.StartsWith("[")) && BizFunction.IsJson(keyValuePair.Value);
                     if (!nested)
                     {
-                        stringBuilder.Append((object)"\"");
+                        stringBuilder.Append("\"");
                     }
                     stringBuilder.Append(nested ? keyValuePair.Value : System.Web.HttpUtility.JavaScriptStringEncode(keyValuePair.Value));
                     if (!nested)
                     {
-                        stringBuilder.Append((object)"\"");
+                        stringBuilder.Append("\"");
                     }
-                    stringBuilder.Append((object)",");
+                    stringBuilder.Append(",");
                 }
                 --stringBuilder.Length;
-                stringBuilder.Append((object)"}");
+                stringBuilder.Append("}");
             }
             return stringBuilder.ToString();
         }
@@ -342,10 +342,10 @@ namespace IXTATIX.Client.WebSocketService
         public void ClientBusy(NotificationMessage message)
         {
             Dictionary<string, string> keyParams = new Dictionary<string, string>();
-            keyParams.Add((string)"value", (string)(message.command));
-            keyParams.Add((string)"rescode", ConfigurationInfo.HGDM.ToString());
-            keyParams.Add((string)"result", ((int)302).ToString());
-            keyParams.Add((string)"msg", string.Empty);
+            keyParams.Add("value", message.command);
+            keyParams.Add("rescode", ConfigurationInfo.HGDM.ToString());
+            keyParams.Add("result", 302.ToString());
+            keyParams.Add("msg", string.Empty);
             this.SendMessage(this.FormatParams(keyParams));
         }
 
@@ -355,14 +355,14 @@ namespace IXTATIX.Client.WebSocketService
             try
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary.Add((string)"rescode", ConfigurationInfo.HGDM.ToString());
-                dictionary.Add((string)"key", (string)(message.key));
-                dictionary.Add((string)"md5", this.FormatParams(message.md5List));
+                dictionary.Add("rescode", ConfigurationInfo.HGDM.ToString());
+                dictionary.Add("key", message.key);
+                dictionary.Add("md5", this.FormatParams(message.md5List));
                 Dictionary<string, string> keyParams = new Dictionary<string, string>();
-                keyParams.Add((string)"value", (string)(message.command));
-                keyParams.Add((string)"result", ((int)result).ToString());
-                keyParams.Add((string)"msg", (string)(message.msg as string ?? string.Empty));
-                keyParams.Add((string)"key", this.FormatParams(dictionary));
+                keyParams.Add("value", message.command);
+                keyParams.Add("result", ((int)result).ToString());
+                keyParams.Add("msg", message.msg ?? string.Empty);
+                keyParams.Add("key", this.FormatParams(dictionary));
                 return this.SendMessage(this.FormatParams(keyParams));
             }
             catch
@@ -376,10 +376,10 @@ namespace IXTATIX.Client.WebSocketService
             try
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary.Add((string)"value", (string)(message.command));
-                dictionary.Add((string)"rescode", ConfigurationInfo.HGDM.ToString());
-                dictionary.Add((string)"result", ((int)result).ToString());
-                dictionary.Add((string)"msg", (string)(message.msg as string ?? string.Empty));
+                dictionary.Add("value", message.command);
+                dictionary.Add("rescode", ConfigurationInfo.HGDM.ToString());
+                dictionary.Add("result", ((int)result).ToString());
+                dictionary.Add("msg", message.msg ?? string.Empty);
                 return this.SendMessage(this.FormatParams(dictionary));
             }
             catch
@@ -393,9 +393,9 @@ namespace IXTATIX.Client.WebSocketService
             try
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary.Add((string)"value", command);
-                dictionary.Add((string)"rescode", ConfigurationInfo.HGDM.ToString());
-                dictionary.Add((string)"result", ((int)result).ToString());
+                dictionary.Add("value", command);
+                dictionary.Add("rescode", ConfigurationInfo.HGDM.ToString());
+                dictionary.Add("result", ((int)result).ToString());
                 return this.SendMessage(this.FormatParams(dictionary));
             }
             catch
@@ -405,14 +405,14 @@ namespace IXTATIX.Client.WebSocketService
         }
         private Dictionary<string, string> GetConnectionParams()
         {
-            string str = DateTime.Now.ToString((string)"yyyyMMddHHmmss");
+            string str = DateTime.Now.ToString("yyyyMMddHHmmss");
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            dictionary.Add((string)"rescode", ConfigurationInfo.HGDM.ToString());
-            dictionary.Add((string)"time", str);
-            dictionary.Add((string)"key", BizFunction.StringToMD5Hash(ConfigurationInfo.HGDM.ToString() + str, 0).ToLower());
-            dictionary.Add((string)"cmd", (string)("connection"));
+            dictionary.Add("rescode", ConfigurationInfo.HGDM.ToString());
+            dictionary.Add("time", str);
+            dictionary.Add("key", BizFunction.StringToMD5Hash(ConfigurationInfo.HGDM.ToString() + str, 0).ToLower());
+            dictionary.Add("cmd", "connection");
             string macByNetworkInterface = BizFunction.GetMacByNetworkInterface();
-            dictionary.Add((string)"macaddress", macByNetworkInterface == null || macByNetworkInterface == string.Empty ? ConfigurationInfo.Guid : macByNetworkInterface);
+            dictionary.Add("macaddress", macByNetworkInterface == null || macByNetworkInterface == string.Empty ? ConfigurationInfo.Guid : macByNetworkInterface);
             return dictionary;
         }
 

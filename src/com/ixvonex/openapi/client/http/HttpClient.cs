@@ -166,7 +166,7 @@ namespace com.ixvonex.openapi.client.http
 
                 SerializerProvider serializerProvider = SerializerProvider.getInstance();
                 DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
-                ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                ResponseWrapper tmpResponseWrapper = inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
 
                 // The deserialized wrapper's Result is cast to T. If the payload type does not
                 // match T, this throws InvalidCastException.
@@ -201,7 +201,7 @@ namespace com.ixvonex.openapi.client.http
 
                     SerializerProvider serializerProvider = SerializerProvider.getInstance();
                     DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
-                    ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                    ResponseWrapper tmpResponseWrapper = inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
 
                     return (T)(tmpResponseWrapper.Result);
                 }
