@@ -344,7 +344,7 @@ namespace IXTATIX.Client.WebSocketService
             Dictionary<string, string> keyParams = new Dictionary<string, string>();
             keyParams.Add("value", message.command);
             keyParams.Add("rescode", ConfigurationInfo.HGDM.ToString());
-            keyParams.Add("result", 302.ToString());
+            keyParams.Add("result", ((int)TOAD_RemoteResult.客户端繁忙).ToString());
             keyParams.Add("msg", string.Empty);
             this.SendMessage(this.FormatParams(keyParams));
         }
