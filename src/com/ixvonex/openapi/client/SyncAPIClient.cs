@@ -54,8 +54,7 @@ namespace com.ixvonex.openapi.client
         public T send<T>(Request request, RequestPolicy policy)
         {
             com.ixvonex.openapi.client.http.HttpClient client = new com.ixvonex.openapi.client.http.HttpClient(clientPolicy);
-            T res = client.request<T>(request, policy);
-            return res;
+            return client.request<T>(request, policy);
         }
 
         /// <param name="request">request entity</param>
@@ -64,8 +63,7 @@ namespace com.ixvonex.openapi.client
         public String send(Request request, RequestPolicy policy)
         {
             com.ixvonex.openapi.client.http.HttpClient client = new com.ixvonex.openapi.client.http.HttpClient(clientPolicy);
-            String res = client.request(request, policy);
-            return res;
+            return client.request(request, policy);
 
         }
 
@@ -86,9 +84,7 @@ namespace com.ixvonex.openapi.client
             // The access token is attached per call and is not kept by this client.
             request.AccessToken = accessToken;
             //请求api,返回类型为接口定义中的返回seespanBean
-            Res  res = client.request<Res>(request, policy);
-
-            return res;
+            return client.request<Res>(request, policy);
         }
 
     }

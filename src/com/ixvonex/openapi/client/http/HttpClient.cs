@@ -78,8 +78,7 @@ namespace com.ixvonex.openapi.client.http
                 using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                 Stream receiveStream = response.GetResponseStream();
                 using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
-                string returnStr = streamReader.ReadToEnd();
-                return returnStr;
+                return streamReader.ReadToEnd();
             }
             else
             {
@@ -108,8 +107,7 @@ namespace com.ixvonex.openapi.client.http
                     using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                     Stream receiveStream = response.GetResponseStream();
                     using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
-                    string returnStr = streamReader.ReadToEnd();
-                    return returnStr;
+                    return streamReader.ReadToEnd();
                 }
                 catch (WebException e)
                 {
@@ -125,8 +123,7 @@ namespace com.ixvonex.openapi.client.http
                     // status handed to it is always 500.
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
-                    Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    throw exception;
+                    throw deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
                 }
             }
         }
@@ -216,8 +213,7 @@ namespace com.ixvonex.openapi.client.http
                     // response, rethrow; otherwise build an exception from the error body.
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
-                    Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    throw exception;
+                    throw deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
                 }
             }
         }

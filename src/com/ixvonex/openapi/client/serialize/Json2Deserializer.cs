@@ -54,8 +54,7 @@ namespace com.ixvonex.openapi.client.serialize
             errMsg = ee.getError_message();
             // The exception text is the gateway's error message alone; the code is kept only in
             // error_code.
-            String message = errMsg;
-            OceanException ex = new OceanException(message);
+            OceanException ex = new OceanException(errMsg);
             ex.setError_code(errCode);
             ex.setError_message(errMsg);
             return ex;

@@ -16,8 +16,7 @@ namespace com.ixvonex.openapi.client.serialize
         }
 
         public Dictionary<string, Object> serialize(Object serializer){
-            Dictionary<string, Object> dict = fieldsToJson(serializer);
-            return dict;
+            return fieldsToJson(serializer);
         }
 
         private Dictionary<string, Object> fieldsToJson(Object obj)  {
@@ -87,8 +86,7 @@ namespace com.ixvonex.openapi.client.serialize
                                 byte[] jsonBytes = new byte[dms.Length];
                                 dms.Position = 0;
                                 dms.Read(jsonBytes, 0, (int)dms.Length);
-                                String dms_str = Encoding.UTF8.GetString(jsonBytes);
-                                value = dms_str;
+                                value = Encoding.UTF8.GetString(jsonBytes);
                             }
                             // Keys keep the original field name, not the capitalised one.
                             dict.Add(fieldName, value);
