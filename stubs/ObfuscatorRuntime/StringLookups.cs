@@ -40,7 +40,7 @@ namespace cH8IXcwQY4Peh2qpAn
 
 namespace IXTATIX.Client.Profile
 {
-    // The program's numbered text table (Config.GetString(2896), BraviViaConfirmSBViewModel.cs:73-74): its
+    // The program's numbered text table (Config.GetString(2896) in BraviViaConfirmSBViewModel): its
     // texts are not in the tree, so like the lookups above it answers the marker, never a text.
     public static class Config
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S2 serial query.</summary>
+    /// <summary>Serial query.</summary>
     [Collection("server")]
     public class AccountTests
     {

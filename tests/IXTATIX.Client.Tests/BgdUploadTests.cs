@@ -17,7 +17,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S4/S5 BGD numbers and files to the company server (S5 inline: DialogJobTests.FirstSync), S13 SOAP upload, S14 OSS through the gateway.</summary>
+    /// <summary>BGD numbers and files to the company server (files sent inline: DialogJobTests.FirstSync), SOAP upload, OSS through the gateway.</summary>
     [Collection("server")]
     public class BgdUploadTests
     {

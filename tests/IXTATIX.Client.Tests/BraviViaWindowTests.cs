@@ -10,7 +10,7 @@ using Xunit;
 namespace IXTATIX.Client.Tests
 {
     /// <summary>
-    /// B jobs of BraviViaMainWindow through the calls its handlers make (the window itself is WPF):
+    /// Jobs of BraviViaMainWindow through the calls its handlers make (the window itself is WPF):
     /// the task list's refresh (getWebSocketResult), the remote loop (cmd_downloadReportsByXml, doCmd),
     /// a fresh start (Window_Loaded, Auto_DownloadIn) and the manual download (getRes).
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S10 update check against the OSS update folder (its download: MainWindowJobTests), a file download from the cloud folder.</summary>
+    /// <summary>Update check against the OSS update folder (its download: MainWindowJobTests), a file download from the cloud folder.</summary>
     [Collection("server")]
     public class CloudTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S1: ConfigurationInfo load/save of [UserSign] and [CompanyTemp] through IniFile.</summary>
+    /// <summary>ConfigurationInfo load/save of [UserSign] and [CompanyTemp] through IniFile.</summary>
     [Collection("server")]
     public class ConfigTests
     {

@@ -16,8 +16,8 @@ using Xunit;
 namespace IXTATIX.Client.Tests
 {
     /// <summary>
-    /// M4 scheduled download, M7 upload after the queue download, M9 manual file upload, D7 online
-    /// update, D9 suggestion and error report: the calls their handlers make that touch no WPF type, in the
+    /// Scheduled download, upload after the queue download, manual file upload, online
+    /// update, suggestion and error report: the calls their handlers make that touch no WPF type, in the
     /// handlers' order.
     /// </summary>
     [Collection("server")]

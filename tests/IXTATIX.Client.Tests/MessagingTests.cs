@@ -14,7 +14,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S15 websocket message centre and its replies, S11 feedback with the day's log, S17 logging to file.</summary>
+    /// <summary>Websocket message centre and its replies, feedback with the day's log, logging to file.</summary>
     [Collection("server")]
     public class MessagingTests
     {

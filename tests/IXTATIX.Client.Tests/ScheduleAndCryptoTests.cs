@@ -9,7 +9,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S8 auto-download and card-check times, S9 3DES-CBC, the XML message packet.</summary>
+    /// <summary>Auto-download and card-check times, 3DES-CBC, the XML message packet.</summary>
     [Collection("server")]
     public class ScheduleAndCryptoTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace IXTATIX.Client.Tests
 {
-    /// <summary>S6 company settings query, S7 server messages and signing data.</summary>
+    /// <summary>Company settings query, server messages and signing data.</summary>
     [Collection("server")]
     public class SettingsAndMessageTests
     {
