@@ -119,11 +119,10 @@ namespace IXTATIX.Client.WebSocketService
         {
             timer.Stop();
             //消息提示用户，已连接到服务器
-            Notifier notifier = this.notify;
             NotificationMessage notificationMessage = new NotificationMessage();
             notificationMessage.Summary=("重新连接成功！");            
             notificationMessage.EnumActionType = (ActionType.Open);
-            notifier.Notify(notificationMessage);
+            this.notify.Notify(notificationMessage);
         }
 
         /// <summary>
@@ -143,14 +142,13 @@ namespace IXTATIX.Client.WebSocketService
 
         private void WebSocketError(object sender, ErrorEventArgs e)
         {
-            Notifier notifier = this.notify;
             NotificationMessage notificationMessage = new NotificationMessage();
             notificationMessage.Summary=("WebSocketError");
             notificationMessage.Body = e.Message;
             notificationMessage.Icon=("/TOAD_PlugIns_DZSWJ;component/WebSocketService/images/avatar.jpg");
             notificationMessage.Command = (e.Message);
             notificationMessage.EnumActionType = (ActionType.Error);
-            notifier.Notify(notificationMessage);
+            this.notify.Notify(notificationMessage);
         }
 
         //定时为检测服务器连接情况
@@ -165,13 +163,12 @@ namespace IXTATIX.Client.WebSocketService
             if (IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsBlackList)
                 return;
 
-            Notifier notifier = this.notify;
             NotificationMessage notificationMessage = new NotificationMessage();
             notificationMessage.Summary=("WebSocketClose");
             notificationMessage.Body = e.Reason;
             notificationMessage.Command = ("WebSocketClose");
             notificationMessage.EnumActionType = (ActionType.Close);
-            notifier.Notify(notificationMessage);
+            this.notify.Notify(notificationMessage);
 
             System.Threading.Thread.Sleep(2000);
 
