@@ -60,7 +60,7 @@ namespace com.ixvonex.openapi.client.http
             if (RequestPolicy.HTTP_METHOD_GET.Equals(requestPolicy.HttpMethod))
             {
                 // 构建URL
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
 
                 url = this.buildUrl(requestPolicy, request);
                 url = url + RequestPolicy.URL_QM + paramStr;
@@ -78,12 +78,11 @@ namespace com.ixvonex.openapi.client.http
                 using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                 Stream receiveStream = response.GetResponseStream();
                 using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
-                string returnStr = streamReader.ReadToEnd();
-                return returnStr;
+                return streamReader.ReadToEnd();
             }
             else
             {
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 byte[] paramBytes = Encoding.UTF8.GetBytes(paramStr);
 
                 url = this.buildUrl(requestPolicy, request);
@@ -108,8 +107,7 @@ namespace com.ixvonex.openapi.client.http
                     using WebResponse response = webRequest.GetResponse() as HttpWebResponse;
                     Stream receiveStream = response.GetResponseStream();
                     using StreamReader streamReader = new StreamReader(receiveStream, Encoding.UTF8);
-                    string returnStr = streamReader.ReadToEnd();
-                    return returnStr;
+                    return streamReader.ReadToEnd();
                 }
                 catch (WebException e)
                 {
@@ -125,8 +123,7 @@ namespace com.ixvonex.openapi.client.http
                     // status handed to it is always 500.
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
-                    Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    throw exception;
+                    throw deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
                 }
             }
         }
@@ -149,7 +146,7 @@ namespace com.ixvonex.openapi.client.http
             this.packageSign(baseString.ToString(), allParams, requestPolicy, this.clientPolicy);
             if (RequestPolicy.HTTP_METHOD_GET.Equals(requestPolicy.HttpMethod))
             {
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 String url = this.buildUrl(requestPolicy, request);
                 url = url + RequestPolicy.URL_QM + paramStr;
 
@@ -166,7 +163,7 @@ namespace com.ixvonex.openapi.client.http
 
                 SerializerProvider serializerProvider = SerializerProvider.getInstance();
                 DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
-                ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                ResponseWrapper tmpResponseWrapper = inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
 
                 // The deserialized wrapper's Result is cast to T. If the payload type does not
                 // match T, this throws InvalidCastException.
@@ -176,7 +173,7 @@ namespace com.ixvonex.openapi.client.http
             {
                 // Same order as above: the parameters are already signed, and the body is built
                 // from them afterwards.
-                String paramStr = this.packageSign(allParams);
+                String paramStr = this.buildQueryString(allParams);
                 byte[] paramBytes = Encoding.UTF8.GetBytes(paramStr);
 
                 String url = this.buildUrl(requestPolicy, request);
@@ -201,7 +198,7 @@ namespace com.ixvonex.openapi.client.http
 
                     SerializerProvider serializerProvider = SerializerProvider.getInstance();
                     DeSerializer inSerializer = serializerProvider.getDeSerializer(requestPolicy.ResponseProtocol);
-                    ResponseWrapper tmpResponseWrapper = (ResponseWrapper)inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
+                    ResponseWrapper tmpResponseWrapper = inSerializer.deSerialize(receiveStream, typeof(T), Encoding.UTF8.EncodingName);
 
                     return (T)(tmpResponseWrapper.Result);
                 }
@@ -216,8 +213,7 @@ namespace com.ixvonex.openapi.client.http
                     // response, rethrow; otherwise build an exception from the error body.
                     Stream stream = httpResponse.GetResponseStream();
                     DeSerializer deSerializer = SerializerProvider.getInstance().getDeSerializer(requestPolicy.ResponseProtocol);
-                    Exception exception = deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
-                    throw exception;
+                    throw deSerializer.buildException(stream, 500, Encoding.UTF8.EncodingName);
                 }
             }
         }
@@ -308,7 +304,7 @@ namespace com.ixvonex.openapi.client.http
          * @return 返回相应的URL QueryString字符串
          */
 
-        private String packageSign(Dictionary<String, Object> sortedMap)
+        private String buildQueryString(Dictionary<String, Object> sortedMap)
         {
             StringBuilder strBuilder = new StringBuilder();
             // Parameters come out in the dictionary's enumeration order. Only values are UTF-8
