@@ -99,7 +99,7 @@ namespace IXTATIX.Client
         private ObservableCollection<DisPlayLogData> logDetailData;
         private bool isBusy;
         private bool isFirstLoad = true;
-        private ConfigEntity sL4KAUZtea = new ConfigEntity();
+        private ConfigEntity configInfo = new ConfigEntity();
         private Visibility panel1Visibility;
         private Visibility panel2Visibility = Visibility.Collapsed;
         private Visibility panel3Visibility = Visibility.Collapsed;

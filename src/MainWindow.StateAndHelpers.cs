@@ -21,34 +21,34 @@ namespace IXTATIX.Client
     public partial class MainWindow : MetroWindow, INotifyPropertyChanged
     {
         #region 属性的字段
-        private bool iymKbaxwvL;
-        private bool VkjKvZyWNB = true;
-        private Visibility HDAKhFDuk9 = Visibility.Visible;
-        private Visibility WxNKe4Rnw6 = Visibility.Collapsed;
-        private Visibility wo7KRGD1Vw = Visibility.Collapsed;
-        private Visibility paPKfCpEOK = Visibility.Collapsed;
-        private Visibility uduKIa2kKG = Visibility.Collapsed;
-        private string ylMKT4ITSw;
-        private string HKPKMACb2p;
-        private string Jk6KNSbUCU;
-        private Visibility iCRK3vcZlx;
-        private Visibility Uf3KnpFsvt;
-        private Visibility xeJKE7xswd;
-        private Visibility pHCKS6mYgE;
-        private Brush dLcK2c9i4I;
-        private bool FEdKmgpNb1 = true;
-        private string TJSKtUTu56;
-        private string VqbKJaDtkQ;
-        private Visibility WTwKjcnMaK = Visibility.Collapsed;
-        private bool h9dKo2aSuT = true;
-        private bool AZGKOjPlI5;
-        private Visibility ShPKXbJmHR = Visibility.Collapsed;
-        private Visibility xSxK1tIspU = Visibility.Collapsed;
-        private string pBuKHN3C1Y;
-        private Brush y9OKZRYrih = Brushes.Black;
-        private string m7oKaNf9sk;
-        private bool bK1K4nAKoq;
-        private string hgSKVkKGGf;
+        private bool isByBgdNo;
+        private bool isByDate = true;
+        private Visibility editVisibility = Visibility.Visible;
+        private Visibility saveVisibility = Visibility.Collapsed;
+        private Visibility errMsgDateVisibility = Visibility.Collapsed;
+        private Visibility errMsgKakVisibility = Visibility.Collapsed;
+        private Visibility errMsgKakAutoVisibility = Visibility.Collapsed;
+        private string errMsgDate;
+        private string errMsgKak;
+        private string autoDownHeader;
+        private Visibility noAuthorityUser;
+        private Visibility authorityUser;
+        private Visibility loginUser;
+        private Visibility logoutUser;
+        private Brush rightColour;
+        private bool tabControlEnable = true;
+        private string authorityEndDate;
+        private string authorityCount;
+        private Visibility waitingState = Visibility.Collapsed;
+        private bool saveEnable = true;
+        private bool kakPWDEnable;
+        private Visibility downLoading = Visibility.Collapsed;
+        private Visibility firstBgdlogDisplay = Visibility.Collapsed;
+        private string progressInfoText;
+        private Brush progressInfoBrush = Brushes.Black;
+        private string xmlFilePath;
+        private bool isHandling;
+        private string waiting;
         #endregion
 
         #region 下载与登录的状态

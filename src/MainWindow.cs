@@ -33,11 +33,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.iymKbaxwvL;
+				return this.isByBgdNo;
 			}
 			set
 			{
-				this.iymKbaxwvL = value;
+				this.isByBgdNo = value;
 				this.OnPropertyChanged("IsByBgdNo");
 			}
 		}
@@ -46,11 +46,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.VkjKvZyWNB;
+				return this.isByDate;
 			}
 			set
 			{
-				this.VkjKvZyWNB = value;
+				this.isByDate = value;
 				this.OnPropertyChanged("IsByDate");
 			}
 		}
@@ -59,11 +59,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.sL4KAUZtea;
+				return this.configInfo;
 			}
 			set
 			{
-				this.sL4KAUZtea = value;
+				this.configInfo = value;
 				this.OnPropertyChanged("ConfigInfo");
 			}
 		}
@@ -72,11 +72,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.HDAKhFDuk9;
+				return this.editVisibility;
 			}
 			set
 			{
-				this.HDAKhFDuk9 = value;
+				this.editVisibility = value;
 				this.OnPropertyChanged("EditVisibility");
 			}
 		}
@@ -85,11 +85,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.WxNKe4Rnw6;
+				return this.saveVisibility;
 			}
 			set
 			{
-				this.WxNKe4Rnw6 = value;
+				this.saveVisibility = value;
 				this.OnPropertyChanged("SaveVisibility");
 			}
 		}
@@ -98,11 +98,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.wo7KRGD1Vw;
+				return this.errMsgDateVisibility;
 			}
 			set
 			{
-				this.wo7KRGD1Vw = value;
+				this.errMsgDateVisibility = value;
 				this.OnPropertyChanged("ErrMsg_Date_Visibility");
 			}
 		}
@@ -111,11 +111,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.paPKfCpEOK;
+				return this.errMsgKakVisibility;
 			}
 			set
 			{
-				this.paPKfCpEOK = value;
+				this.errMsgKakVisibility = value;
 				this.OnPropertyChanged("ErrMsg_Kak_Visibility");
 			}
 		}
@@ -124,11 +124,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.uduKIa2kKG;
+				return this.errMsgKakAutoVisibility;
 			}
 			set
 			{
-				this.uduKIa2kKG = value;
+				this.errMsgKakAutoVisibility = value;
 				this.OnPropertyChanged("ErrMsg_Kak_Auto_Visibility");
 			}
 		}
@@ -137,11 +137,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.ylMKT4ITSw;
+				return this.errMsgDate;
 			}
 			set
 			{
-				this.ylMKT4ITSw = value;
+				this.errMsgDate = value;
 				this.OnPropertyChanged("ErrMsg_Date");
 			}
 		}
@@ -150,11 +150,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.HKPKMACb2p;
+				return this.errMsgKak;
 			}
 			set
 			{
-				this.HKPKMACb2p = value;
+				this.errMsgKak = value;
 				this.OnPropertyChanged("ErrMsg_Kak");
 			}
 		}
@@ -163,11 +163,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.Jk6KNSbUCU;
+				return this.autoDownHeader;
 			}
 			set
 			{
-				this.Jk6KNSbUCU = value;
+				this.autoDownHeader = value;
 				this.OnPropertyChanged("AutoDownHeader");
 			}
 		}
@@ -176,11 +176,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.iCRK3vcZlx;
+				return this.noAuthorityUser;
 			}
 			set
 			{
-				this.iCRK3vcZlx = value;
+				this.noAuthorityUser = value;
 				// NoAuthorityUser and AuthorityUser both write RightColour, in opposite senses.
 				// Whichever setter runs last decides the colour, so they should be set in
 				// agreement. Values other than Collapsed or Visible, such as Hidden, leave the
@@ -201,11 +201,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.Uf3KnpFsvt;
+				return this.authorityUser;
 			}
 			set
 			{
-				this.Uf3KnpFsvt = value;
+				this.authorityUser = value;
 				// Collapsed here means red, the reverse of NoAuthorityUser.
 				if (value == Visibility.Collapsed)
 				{
@@ -223,11 +223,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.xeJKE7xswd;
+				return this.loginUser;
 			}
 			set
 			{
-				this.xeJKE7xswd = value;
+				this.loginUser = value;
 				this.OnPropertyChanged("LoginUser");
 			}
 		}
@@ -236,11 +236,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.pHCKS6mYgE;
+				return this.logoutUser;
 			}
 			set
 			{
-				this.pHCKS6mYgE = value;
+				this.logoutUser = value;
 				this.OnPropertyChanged("LogoutUser");
 			}
 		}
@@ -249,11 +249,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.dLcK2c9i4I;
+				return this.rightColour;
 			}
 			set
 			{
-				this.dLcK2c9i4I = value;
+				this.rightColour = value;
 				this.OnPropertyChanged("RightColour");
 			}
 		}
@@ -262,11 +262,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.FEdKmgpNb1;
+				return this.tabControlEnable;
 			}
 			set
 			{
-				this.FEdKmgpNb1 = value;
+				this.tabControlEnable = value;
 				// Dispatcher.Invoke is synchronous, so RefreshTabControl finishes before listeners
 				// are notified. From a worker thread the setter blocks until the UI thread runs
 				// it; on the UI thread it runs inline.
@@ -279,11 +279,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.TJSKtUTu56;
+				return this.authorityEndDate;
 			}
 			set
 			{
-				this.TJSKtUTu56 = value;
+				this.authorityEndDate = value;
 				this.OnPropertyChanged("AuthorityEndDate");
 			}
 		}
@@ -292,11 +292,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.VqbKJaDtkQ;
+				return this.authorityCount;
 			}
 			set
 			{
-				this.VqbKJaDtkQ = value;
+				this.authorityCount = value;
 				this.OnPropertyChanged("AuthorityCount");
 			}
 		}
@@ -305,11 +305,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.WTwKjcnMaK;
+				return this.waitingState;
 			}
 			set
 			{
-				this.WTwKjcnMaK = value;
+				this.waitingState = value;
 				this.OnPropertyChanged("WaitingState");
 			}
 		}
@@ -318,11 +318,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.h9dKo2aSuT;
+				return this.saveEnable;
 			}
 			set
 			{
-				this.h9dKo2aSuT = value;
+				this.saveEnable = value;
 				this.OnPropertyChanged("SaveEnable");
 			}
 		}
@@ -331,11 +331,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.AZGKOjPlI5;
+				return this.kakPWDEnable;
 			}
 			set
 			{
-				this.AZGKOjPlI5 = value;
+				this.kakPWDEnable = value;
 				this.OnPropertyChanged("KakPWDEnable");
 			}
 		}
@@ -344,11 +344,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.ShPKXbJmHR;
+				return this.downLoading;
 			}
 			set
 			{
-				this.ShPKXbJmHR = value;
+				this.downLoading = value;
 				this.OnPropertyChanged("DownLoading");
 			}
 		}
@@ -357,11 +357,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.xSxK1tIspU;
+				return this.firstBgdlogDisplay;
 			}
 			set
 			{
-				this.xSxK1tIspU = value;
+				this.firstBgdlogDisplay = value;
 				this.OnPropertyChanged("FirstBgdlogDisplay");
 			}
 		}
@@ -370,11 +370,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.pBuKHN3C1Y;
+				return this.progressInfoText;
 			}
 			set
 			{
-				this.pBuKHN3C1Y = value;
+				this.progressInfoText = value;
 				this.OnPropertyChanged("ProgressInfoText");
 			}
 		}
@@ -383,17 +383,17 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.y9OKZRYrih;
+				return this.progressInfoBrush;
 			}
 			set
 			{
 				// Brushes are compared by reference, so assigning the same instance raises no
 				// notification. An equal but distinct brush still notifies.
-				if (value == this.y9OKZRYrih)
+				if (value == this.progressInfoBrush)
 				{
 					return;
 				}
-				this.y9OKZRYrih = value;
+				this.progressInfoBrush = value;
 				this.OnPropertyChanged("ProgressInfoBrush");
 			}
 		}
@@ -402,11 +402,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.m7oKaNf9sk;
+				return this.xmlFilePath;
 			}
 			set
 			{
-				this.m7oKaNf9sk = value;
+				this.xmlFilePath = value;
 				this.OnPropertyChanged("XmlFilePath");
 			}
 		}
@@ -415,11 +415,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.bK1K4nAKoq;
+				return this.isHandling;
 			}
 			set
 			{
-				this.bK1K4nAKoq = value;
+				this.isHandling = value;
 				this.OnPropertyChanged("IsHandling");
 			}
 		}
@@ -428,11 +428,11 @@ namespace IXTATIX.Client
 		{
 			get
 			{
-				return this.hgSKVkKGGf;
+				return this.waiting;
 			}
 			set
 			{
-				this.hgSKVkKGGf = value;
+				this.waiting = value;
 				this.OnPropertyChanged("Waiting");
 			}
 		}
