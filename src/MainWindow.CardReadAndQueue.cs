@@ -14,12 +14,12 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void webBrowser_KAK_DocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
         {
-            ClearDictionary(S9rKKE8mtf);
+            ClearDictionary(cardInfo);
             System.Windows.Forms.WebBrowser webBrowser_KAK = (System.Windows.Forms.WebBrowser)sender;
             SetScriptErrorsSuppressed(webBrowser_KAK, true);
 
             #region 口岸卡远程请求处理
-            object kakResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), "setVal", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });//传参
+            object kakResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), "setVal", new string[] { loginSig, nodeSessionId, TOAD_FrameworkInfomation.KakPWD });//传参
 
             // A null result ends the handler here. The branches below call kakResult.ToString()
             // and would throw on null.
@@ -42,14 +42,14 @@ namespace IXTATIX.Client
             if (StringEquals(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3244)))
             {
                 #region 提取口岸卡信息
-                // The card fields are stored before the key request. They stay in S9rKKE8mtf even
+                // The card fields are stored before the key request. They stay in cardInfo even
                 // when that request fails.
-                S9rKKE8mtf["ns0:SPKAD1_CCAA_SYRQ"] = kakResult.ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_DTHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_STHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
+                cardInfo["ns0:SPKAD1_CCAA_SYRQ"] = kakResult.ToString();
+                cardInfo["unknow field:CCAA_SYRQ_DTHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
+                cardInfo["unknow field:CCAA_SYRQ_STHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
                 string userId;
-                S9rKKE8mtf["USERID"] = userId = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
-                this.MIiK9d7wIB = userId;
+                cardInfo["USERID"] = userId = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
+                this.cardUserId = userId;
                 #endregion
 
                 object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
@@ -81,10 +81,10 @@ namespace IXTATIX.Client
                 else
                 {
                     // This is the only path that keeps keyResult, sets KAKState to success and
-                    // sets jXsBs4yqL5 to true.
-                    Ng9KcuYEIQ = keyResult.ToString();
+                    // sets isTaxLoggedIn to true.
+                    maxDownloadedBgdNo = keyResult.ToString();
                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-                    jXsBs4yqL5 = true;
+                    isTaxLoggedIn = true;
                     DisposeObject(webBrowser_KAK);
                 }
             }
@@ -146,25 +146,25 @@ namespace IXTATIX.Client
             {
                 DateTime oldtime = DateTime.Now;
 
-                gelB2gIql4 = new List<string>();
-                ep5BmtWObL = new List<string>();
+                downloadedBgds = new List<string>();
+                downloadRecords = new List<string>();
                 // With more than one queued request the flag is set and remote download
                 // notification is turned off. With exactly one request the flag is cleared and the
                 // notification setting is left as it was.
-                if (GetListCount(AxrBUCfRYR) > 1)
+                if (GetListCount(downloadQueue) > 1)
                 {
-                    BDgBtbmahU = true;
+                    hasMultipleRequests = true;
                     TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
                 }
                 else
                 {
-                    BDgBtbmahU = false;
+                    hasMultipleRequests = false;
                 }
 
                 // The queue count is rechecked on every pass, and the first entry is always the
                 // one handled. An exception inside the body breaks out of the loop, so the
                 // remaining entries are not attempted in this call.
-                while (GetListCount(AxrBUCfRYR) > 0)
+                while (GetListCount(downloadQueue) > 0)
                 {
                     // 防止第一次上传报关单的之间与第二次上传报关单之间间隔时间过短导致上传失败
                     if ((oldtime.Minute * 60 + oldtime.Second + 3) < (DateTime.Now.Minute * 60 + DateTime.Now.Second))
@@ -174,7 +174,7 @@ namespace IXTATIX.Client
 
                     try
                     {
-                        Dictionary<string, string> apiPara = AxrBUCfRYR[0];
+                        Dictionary<string, string> apiPara = downloadQueue[0];
                         // Only entries whose API_CODE matches the upload code are processed. Any
                         // other entry clears the whole queue.
                         if (StringEquals(apiPara["API_CODE"], "1010-BGD-UPLOAD"))
@@ -185,7 +185,7 @@ namespace IXTATIX.Client
                         }
                         else
                         {
-                            ClearRows(AxrBUCfRYR);
+                            ClearRows(downloadQueue);
                         }
                     }
                     catch (Exception ex)
@@ -203,7 +203,7 @@ namespace IXTATIX.Client
             {
                 // This runs on every exit, including the break and the outer catch. The queue call
                 // and the UI reset below therefore happen whether or not the requests succeeded.
-                ClearRows(AxrBUCfRYR);
+                ClearRows(downloadQueue);
 
                 // These lines restore the remote-operation flag, the tab control and the download
                 // indicator, so the window is usable again after any outcome.

@@ -42,11 +42,11 @@ namespace IXTATIX.Client
             parameters = new Dictionary<String, String>();
             parameters.Add("CkKak", tknBzS0fvk);
             parameters.Add("hidCsKaPbh", "");
-            parameters.Add("hidCaInfo", MIiK9d7wIB);
-            parameters.Add("NCode", JFxKBpTSNS);
+            parameters.Add("hidCaInfo", cardUserId);
+            parameters.Add("NCode", jSessionId);
             parameters.Add("Pwd", enrK72L5bo);
-            parameters.Add("Ca_RetNum", CPeKlsGopJ);
-            parameters.Add("NCode_", SsuKQ0txqP);
+            parameters.Add("Ca_RetNum", loginSig);
+            parameters.Add("NCode_", nodeSessionId);
             parameters.Add("keydata", "");
             parameters.Add("IdKak", TOAD_FrameworkInfomation.KakPWD);
             parameters.Add("ThirdCompanyCode", "YOUR_THIRD_COMPANY_CODE");

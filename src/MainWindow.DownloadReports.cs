@@ -22,18 +22,18 @@ namespace IXTATIX.Client {
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void cmd_downloadReportsByXml_New(ref System.Collections.Generic.Dictionary<string, string> map, int cardType) {
             try {
-                S5rBZu4Pmg = "";
-                // jXsBs4yqL5 is checked again after cmd_login_new. When the login still fails, the
+                custName = "";
+                // isTaxLoggedIn is checked again after cmd_login_new. When the login still fails, the
                 // whole queue is dropped and the failure goes to HnBGD_UP, which also arms the next
                 // scheduled download.
-                if ((jXsBs4yqL5 == false)) {
+                if ((isTaxLoggedIn == false)) {
                     cmd_login_new();
                     // NeedTONotifyRemoteBGDDownload is cleared after every login attempt, whether
                     // or not it succeeds.
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
-                    if ((jXsBs4yqL5 == false)) {
+                    if ((isTaxLoggedIn == false)) {
                         Write((string)("登录失败！"), IXTATIX.Client.Common.LogLevel.Info, false);
-                        AxrBUCfRYR.Clear();
+                        downloadQueue.Clear();
                         SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "登录失败");
                         Thread.Sleep(1000);
@@ -43,22 +43,22 @@ namespace IXTATIX.Client {
                 }
                 // The first response is read only for 客户名 (custName) and swh. It is closed in the
                 // finally block even when parsing fails and the method returns.
-                System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(DBuB1CSvX4, "", dZoBHvKSYg, System.Text.Encoding.Default, 2);
+                System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(DBuB1CSvX4, "", sessionCookie, System.Text.Encoding.Default, 2);
                 try {
                     string html = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rsp, System.Text.Encoding.Default);
                     Newtonsoft.Json.Linq.JObject home = null;
                     try {
                         home = ((Newtonsoft.Json.Linq.JObject)(JsonConvert.DeserializeObject(html)));
                         if ((IXTATIX.Client.Common.TOAD_FrameworkInfomation.IsReportCustomRequest == true)) {
-                            // S5rBZu4Pmg was reset to empty at the top of the method. It takes
+                            // custName was reset to empty at the top of the method. It takes
                             // custName only when IsReportCustomRequest is set, and it is then sent
                             // with every query below.
-                            S5rBZu4Pmg = home["custName"].ToString();
+                            custName = home["custName"].ToString();
                         }
                         // A reply without swh makes the indexer return null, and ToString then
                         // throws. That lands in the catch below, which clears the queue and
                         // reports 获取登录信息异常.
-                        P11BaDvBxR = home["swh"].ToString();
+                        swh = home["swh"].ToString();
                     }
                     catch (System.Exception e) {
                         Write("获取登录信息异常", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
@@ -66,7 +66,7 @@ namespace IXTATIX.Client {
                         SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
                         MakeSuggestion.ShowErrorReporter("获取登录信息异常");
-                        AxrBUCfRYR.Clear();
+                        downloadQueue.Clear();
                         HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                         return;
                     }
@@ -78,10 +78,10 @@ namespace IXTATIX.Client {
                 }
                 try {
                     int count = 0;
-                    // Ng9KcuYEIQ is filled only once and then reused on later calls. Only the
+                    // maxDownloadedBgdNo is filled only once and then reused on later calls. Only the
                     // first call, or a call after it has been emptied, pays for the browser reload
                     // and the wait.
-                    if (String.IsNullOrEmpty(Ng9KcuYEIQ)) {
+                    if (String.IsNullOrEmpty(maxDownloadedBgdNo)) {
                         System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                                             reloadBgdBrowser();
                                         })
@@ -89,10 +89,10 @@ namespace IXTATIX.Client {
                         // Polls for at most about 28 seconds: seven waits of 4000 ms, and the
                         // seventh wait (count 7 > 6) gives up. DoEvents keeps queued messages
                         // moving while this thread is blocked. The loop waits on
-                        // BWWBOaPiyE.cenoText, which is expected to be filled once
+                        // taxBrowser.cenoText, which is expected to be filled once
                         // reloadBgdBrowser runs on the dispatcher.
                         for (
-                        ; String.IsNullOrEmpty(BWWBOaPiyE.cenoText); 
+                        ; String.IsNullOrEmpty(taxBrowser.cenoText); 
                         ) {
                             count++;
                             Thread.Sleep(4000);
@@ -102,13 +102,13 @@ namespace IXTATIX.Client {
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "获取登录信息异常");
                                 MakeSuggestion.ShowErrorReporter("获取登录信息异常");
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                                 HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 return;
                             }
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        Ng9KcuYEIQ = BWWBOaPiyE.cenoText;
+                        maxDownloadedBgdNo = taxBrowser.cenoText;
                     }
 
                     // When BgdNoToDownload is empty, map must hold the range RQ and RQ1 even for the XmlId
@@ -142,11 +142,11 @@ namespace IXTATIX.Client {
                     data.BgdT = "1";
                     // XzMaxBgdH carries the value taken from the browser page above. It is
                     // non-empty here unless that page gave an empty value on an earlier call.
-                    data.XzMaxBgdH = Ng9KcuYEIQ;
+                    data.XzMaxBgdH = maxDownloadedBgdNo;
                     string postData = data.serializeToJSON();
                     Newtonsoft.Json.Linq.JObject home;
                     string bgdNoSig;
-                    System.Net.HttpWebResponse rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, null, null, System.Text.Encoding.Default, 2);
+                    System.Net.HttpWebResponse rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, null, null, System.Text.Encoding.Default, 2);
                     try {
                         Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                     }
@@ -168,7 +168,7 @@ namespace IXTATIX.Client {
                         IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, e.ToString());
                         // Only the head entry is removed here, not the whole queue, so entries
                         // after it still remain for later calls.
-                        AxrBUCfRYR.RemoveAt(0);
+                        downloadQueue.RemoveAt(0);
                         SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                         Thread.Sleep(1000);
@@ -181,7 +181,7 @@ namespace IXTATIX.Client {
                     // the same query data, and the query is sent again with the text it produces.
                     // Every later branch then reads the second reply, not the first.
                     if ((home["success"].ToString().Equals("false") == true)) {
-                        BWWBOaPiyE.sginText = string.Empty;
+                        taxBrowser.sginText = string.Empty;
                         System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                                             reloadBgdBrowserSign(data);
                                         })
@@ -191,15 +191,15 @@ namespace IXTATIX.Client {
                         // seventh wait (reloginCount 7 > 6) gives up. The field is cleared above, before
                         // the reload, so a value left over from an earlier run cannot end this wait
                         // early.
-                        while (String.IsNullOrEmpty(BWWBOaPiyE.sginText)) {
+                        while (String.IsNullOrEmpty(taxBrowser.sginText)) {
                             reloginCount++;
                             Thread.Sleep(2000);
                             if ((reloginCount > 6)) {
-                                jXsBs4yqL5 = false;
+                                isTaxLoggedIn = false;
                                 IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, "重新登录失败 !");
                                 Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
                                 Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                                 Thread.Sleep(1000);
@@ -208,9 +208,9 @@ namespace IXTATIX.Client {
                             }
                         }
                         // The second request sends the same postData as the first, adding the text
-                        // from BWWBOaPiyE.sginText and "1". The response replaces Result, and home
+                        // from taxBrowser.sginText and "1". The response replaces Result, and home
                         // is parsed again from it below.
-                        rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, BWWBOaPiyE.sginText, "1", System.Text.Encoding.Default, 2);
+                        rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, taxBrowser.sginText, "1", System.Text.Encoding.Default, 2);
                         try {
                             Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                         }
@@ -226,7 +226,7 @@ namespace IXTATIX.Client {
                             Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
                             Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                             IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, e.ToString());
-                            AxrBUCfRYR.RemoveAt(0);
+                            downloadQueue.RemoveAt(0);
                             SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
                             SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                             Thread.Sleep(1000);
@@ -245,10 +245,10 @@ namespace IXTATIX.Client {
                             string bgdNo1List = home["bgdNo1List"].ToString();
                             // The received bgdNo1List is decrypted through the card's DataDecrypt with KakPWD.
                             // Its result is checked for the "<error>" marker before anything is
-                            // added to gelB2gIql4.
+                            // added to downloadedBgds.
                             bgdNoSig = IXTATIX.Client.Common.BusinessDataBiz.DataDecrypt(IXTATIX.Client.Common.TOAD_FrameworkInfomation.KakPWD, bgdNo1List);
                             if ((bgdNoSig.Contains("<error>") == true)) {
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                                 Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
                                 Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, string.Concat(IXTATIX.Client.Common.ErrorCode.ER011.ToString(), "：", CommonString.解密报关单号为空 + bgdNoSig));
@@ -259,30 +259,30 @@ namespace IXTATIX.Client {
                                 HnBGD_UP(new System.Collections.Generic.List<string>(), null);
                                 return;
                             }
-                            gelB2gIql4.Add(bgdNoSig);
+                            downloadedBgds.Add(bgdNoSig);
                             if (String.IsNullOrEmpty(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload)) {
-                                // Each row in ep5BmtWObL is one comma-separated line: tax number,
+                                // Each row in downloadRecords is one comma-separated line: tax number,
                                 // the declaration identifiers, a timestamp in yyyyMMddHHmmss form,
                                 // and the fixed text 成功. When BgdNoToDownload is set, that single
                                 // value takes the place of the RQ and RQ1 pair.
-                                ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + map["RQ"] + "," + map["RQ1"] + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
+                                downloadRecords.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + map["RQ"] + "," + map["RQ1"] + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
                             }
                             else {
-                                ep5BmtWObL.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
+                                downloadRecords.Add(IXTATIX.Client.Common.ConfigurationInfo.CfgEntity.Nsrsbh + "," + IXTATIX.Client.Common.TOAD_FrameworkInfomation.BgdNoToDownload + "," + DateTime.Now.ToString("yyyyMMddHHmmss") + ",成功");
                             }
-                            // AxrBUCfRYR acts as a queue with its head at index 0, and each call
+                            // downloadQueue acts as a queue with its head at index 0, and each call
                             // consumes one entry. The summary, the status 200 and HnBGD_UP
                             // run only when the last entry has been taken. Earlier calls return
                             // without reporting anything.
-                            AxrBUCfRYR.RemoveAt(0);
-                            if ((AxrBUCfRYR.Count <= 0)) {
+                            downloadQueue.RemoveAt(0);
+                            if ((downloadQueue.Count <= 0)) {
                                 int successCount = 0;
                                 int failCount = 0;
                                 // successCount and failCount are worked out from the collected
-                                // list gelB2gIql4. With no successes, the log shows 没有查询到数据
+                                // list downloadedBgds. With no successes, the log shows 没有查询到数据
                                 // instead of the counts, but the status written is still 200 with
                                 // 成功.
-                                IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
+                                IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(downloadedBgds, ref successCount, ref failCount);
                                 if ((successCount == 0)) {
                                     Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
                                     Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
@@ -293,7 +293,7 @@ namespace IXTATIX.Client {
                                 }
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                HnBGD_UP(gelB2gIql4, null);
+                                HnBGD_UP(downloadedBgds, null);
                             }
                         }
                         else {
@@ -301,23 +301,23 @@ namespace IXTATIX.Client {
                             // is stored as the result detail.
                             if ((home.ToString().Contains("msg") == true)) {
                                 string msg = home["msg"].ToString();
-                                // AxrBUCfRYR[0] is read before the queue is cleared after
+                                // downloadQueue[0] is read before the queue is cleared after
                                 // HnBGD_UP below. Clearing it earlier would make this index throw.
-                                string UploadFault = ("code:" + AxrBUCfRYR[0]["RQ"] + ",data=" + AxrBUCfRYR[0]["RQ1"] + ",msg=" + msg + ";\r\n");
+                                string UploadFault = ("code:" + downloadQueue[0]["RQ"] + ",data=" + downloadQueue[0]["RQ1"] + ",msg=" + msg + ";\r\n");
                                 Write(UploadFault, IXTATIX.Client.Common.LogLevel.Info, false);
                                 Write(UploadFault, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 Thread.Sleep(1000);
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, UploadFault);
                                 HnBGD_UP(new System.Collections.Generic.List<string>(), null);
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                             }
                             else if ((home.ToString().Contains("success") == true)) {
-                                AxrBUCfRYR.RemoveAt(0);
-                                if ((AxrBUCfRYR.Count <= 0)) {
+                                downloadQueue.RemoveAt(0);
+                                if ((downloadQueue.Count <= 0)) {
                                     int successCount = 0;
                                     int failCount = 0;
-                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
+                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(downloadedBgds, ref successCount, ref failCount);
                                     if ((successCount == 0)) {
                                         Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
                                         Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
@@ -328,14 +328,14 @@ namespace IXTATIX.Client {
                                     }
                                     SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
                                     SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                    HnBGD_UP(gelB2gIql4, null);
+                                    HnBGD_UP(downloadedBgds, null);
                                 }
                             }
                             else {
                                 // The raw reply is written to the log before the queue is dropped
                                 // and status 0 with 失败 is reported.
                                 IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, home.ToString());
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                                 Write("获取报关单列表异常。", IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.失败.ToString());
@@ -345,11 +345,11 @@ namespace IXTATIX.Client {
                     }
                     else {
                         if ((home["success"].ToString().Equals("false") == true) && !((home["msg"] != null) && (home["msg"].ToString().Contains("客户名称包含特殊字符") == true))) {
-                            AxrBUCfRYR.RemoveAt(0);
-                            if ((AxrBUCfRYR.Count <= 0)) {
+                            downloadQueue.RemoveAt(0);
+                            if ((downloadQueue.Count <= 0)) {
                                 int successCount = 0;
                                 int failCount = 0;
-                                IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
+                                IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(downloadedBgds, ref successCount, ref failCount);
                                 if ((successCount == 0)) {
                                     Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
                                     Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
@@ -360,7 +360,7 @@ namespace IXTATIX.Client {
                                 }
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                HnBGD_UP(gelB2gIql4, null);
+                                HnBGD_UP(downloadedBgds, null);
                             }
                         }
                         else {
@@ -376,17 +376,17 @@ namespace IXTATIX.Client {
                                 SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 310.ToString());
                                 SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, msg);
                                 HnBGD_UP(new System.Collections.Generic.List<string>(), null);
-                                AxrBUCfRYR.Clear();
+                                downloadQueue.Clear();
                             }
                             else {
                                 // Any other reply is counted as handled: the head entry is dropped
-                                // and processing moves on, so only the list in gelB2gIql4 shows
+                                // and processing moves on, so only the list in downloadedBgds shows
                                 // whether it produced data.
-                                AxrBUCfRYR.RemoveAt(0);
-                                if ((AxrBUCfRYR.Count <= 0)) {
+                                downloadQueue.RemoveAt(0);
+                                if ((downloadQueue.Count <= 0)) {
                                     int successCount = 0;
                                     int failCount = 0;
-                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(gelB2gIql4, ref successCount, ref failCount);
+                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(downloadedBgds, ref successCount, ref failCount);
                                     if ((successCount == 0)) {
                                         Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Info, false);
                                         Write(CommonString.没有查询到数据, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.IMP_LEVEL_COLOR, false);
@@ -397,7 +397,7 @@ namespace IXTATIX.Client {
                                     }
                                     SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 200.ToString());
                                     SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.成功.ToString());
-                                    HnBGD_UP(gelB2gIql4, null);
+                                    HnBGD_UP(downloadedBgds, null);
                                 }
                             }
                         }
@@ -405,19 +405,19 @@ namespace IXTATIX.Client {
                 }
                 catch (System.Exception ee) {
                     IXTATIX.Client.Common.CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, (ee.ToString()));
-                    // noUBqx1IB9 is never reset in this method, so it counts caught failures
+                    // downloadFailCount is never reset in this method, so it counts caught failures
                     // across calls. The first six failures (0 through 5) only log and leave the
-                    // queue untouched so the same entry can be tried again. After that, jXsBs4yqL5
+                    // queue untouched so the same entry can be tried again. After that, isTaxLoggedIn
                     // is cleared, so the next call logs in again, and the whole queue is dropped.
-                    if ((noUBqx1IB9 <= 5)) {
+                    if ((downloadFailCount <= 5)) {
                         Write(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                        noUBqx1IB9++;
+                        downloadFailCount++;
                     }
                     else {
-                        jXsBs4yqL5 = false;
+                        isTaxLoggedIn = false;
                         Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
                         Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                        AxrBUCfRYR.Clear();
+                        downloadQueue.Clear();
                         SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                         Thread.Sleep(1000);
@@ -432,15 +432,15 @@ namespace IXTATIX.Client {
                 // from the first request and from the sign-in step, which have no handler of their
                 // own. Here the else branch simply ends the method, because nothing follows the
                 // handler.
-                if ((noUBqx1IB9 <= 5)) {
+                if ((downloadFailCount <= 5)) {
                     Write(CommonString.下载报关单列表登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                    noUBqx1IB9++;
+                    downloadFailCount++;
                 }
                 else {
-                    jXsBs4yqL5 = false;
+                    isTaxLoggedIn = false;
                     Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Info, false);
                     Write(CommonString.重新登录, IXTATIX.Client.Common.LogLevel.Operate, IXTATIX.Client.Common.TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                    AxrBUCfRYR.Clear();
+                    downloadQueue.Clear();
                     SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 301.ToString());
                     SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, IXTATIX.Client.Common.TOAD_RemoteResult.网络异常.ToString());
                     Thread.Sleep(1000);

@@ -24,7 +24,7 @@ namespace IXTATIX.Client
 
         private bool IsBackDoor = true;
         private MainButton selectedButton;
-        private System.Windows.Forms.NotifyIcon BokB3bV36B = null;
+        private System.Windows.Forms.NotifyIcon notifyIcon = null;
         private string ExePath = string.Empty;
         private string appFullName = string.Empty;
         private System.Timers.Timer t;
@@ -226,7 +226,7 @@ namespace IXTATIX.Client
             }
             // The hook can only be attached once SourceInitialized has given the window a native
             // handle, which is why it is done here and not in the constructor.
-            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(HwndMessagePInvoke3));
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(WindowMessageHook));
         }
 
         public bool PWDUp

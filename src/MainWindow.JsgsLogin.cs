@@ -34,13 +34,13 @@ namespace IXTATIX.Client
 					string regExpHidden = "name=\"{0}\" type=\"hidden\" value=\"[\\s]*?(?<{0}>\\S*?)[\\s]*?\" />";
 					Regex regexuuID = new Regex(string.Format(regExpHidden, "uuid"));
 					Match matchuUID = regexuuID.Match(Html1);
-					SsuKQ0txqP = matchuUID.Groups["uuid"].ToString();
+					nodeSessionId = matchuUID.Groups["uuid"].ToString();
 					Regex regexuAccountID = new Regex(string.Format(regExpHidden, "accountId"));
 					Match matchuAccountID = regexuAccountID.Match(Html1);
-					JFxKBpTSNS = matchuAccountID.Groups["accountId"].ToString();
+					jSessionId = matchuAccountID.Groups["accountId"].ToString();
 					Regex regexuApptokenValue = new Regex(string.Format(regExpHidden, "apptoken"));
 					Match matchuApptokenValue = regexuApptokenValue.Match(Html1);
-					CPeKlsGopJ = matchuApptokenValue.Groups["apptoken"].ToString();
+					loginSig = matchuApptokenValue.Groups["apptoken"].ToString();
 				}
 				catch (Exception regexEx)
 				{
@@ -62,11 +62,11 @@ namespace IXTATIX.Client
 			Dictionary<string, string> _dictPostForm = new Dictionary<string, string>();
 			_dictPostForm.Add("corpzzjgdmma", tknBzS0fvk);
 			_dictPostForm.Add("backurlType", "");
-			_dictPostForm.Add("corppwdma", MIiK9d7wIB);
-			_dictPostForm.Add("accountId", JFxKBpTSNS);
+			_dictPostForm.Add("corppwdma", cardUserId);
+			_dictPostForm.Add("accountId", jSessionId);
 			_dictPostForm.Add("taxctrlCodema", enrK72L5bo);
-			_dictPostForm.Add("apptoken", CPeKlsGopJ);
-			_dictPostForm.Add("uuid", SsuKQ0txqP);
+			_dictPostForm.Add("apptoken", loginSig);
+			_dictPostForm.Add("uuid", nodeSessionId);
 			_dictPostForm.Add("taxctrlCode", "");
 			_dictPostForm.Add("encryptsyjgdm", TOAD_FrameworkInfomation.KakPWD);
 			_dictPostForm.Add("loginType", "0");
@@ -155,11 +155,11 @@ namespace IXTATIX.Client
 
         private void OnReadCardDocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
 		{
-			S9rKKE8mtf.Clear();
+			cardInfo.Clear();
 			WebBrowser c = (WebBrowser)sender;
 			c.ScriptErrorsSuppressed = true;
 
-			var UUID = c.Document.InvokeScript("getAQInfo", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });
+			var UUID = c.Document.InvokeScript("getAQInfo", new string[] { loginSig, nodeSessionId, TOAD_FrameworkInfomation.KakPWD });
 			if (UUID == null)
 			{
 				Logger.Writer.Error(ErrorCode.ER006 + "页面错误");
@@ -205,10 +205,10 @@ namespace IXTATIX.Client
 				return;
 			}
 
-			S9rKKE8mtf["cUUID"] = UUID.ToString();
-			S9rKKE8mtf["cApptoken"] = c.Document.InvokeScript("getNewestAppToken").ToString();
-			S9rKKE8mtf["cSessionId"] = c.Document.InvokeScript("getNewestSsoSessionId").ToString();
-			MIiK9d7wIB = S9rKKE8mtf["cAccountId"] = c.Document.InvokeScript("getAccountId").ToString();
+			cardInfo["cUUID"] = UUID.ToString();
+			cardInfo["cApptoken"] = c.Document.InvokeScript("getNewestAppToken").ToString();
+			cardInfo["cSessionId"] = c.Document.InvokeScript("getNewestSsoSessionId").ToString();
+			cardUserId = cardInfo["cAccountId"] = c.Document.InvokeScript("getAccountId").ToString();
 
 			var result = c.Document.InvokeScript("taxctrlCode", new string[] { TOAD_FrameworkInfomation.KakPWD, "" });
 			if (result == null)
@@ -231,9 +231,9 @@ namespace IXTATIX.Client
 				return;
 			}
 
-			Ng9KcuYEIQ = result.ToString();
+			maxDownloadedBgdNo = result.ToString();
 			TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-			jXsBs4yqL5 = true;
+			isTaxLoggedIn = true;
 			c.Dispose();
 		}
 		#endregion

@@ -99,8 +99,8 @@ namespace IXTATIX.Client
                 // closes the window.
                 if (flag == true)
                 {
-                    // Wt1QmTH0aw runs on a pool thread so the UI thread is not blocked.
-                    Task.Factory.StartNew(new Action(this.window.Wt1QmTH0aw));
+                    // CheckToolServer runs on a pool thread so the UI thread is not blocked.
+                    Task.Factory.StartNew(new Action(this.window.CheckToolServer));
                 }
                 else
                 {
@@ -151,23 +151,23 @@ namespace IXTATIX.Client
                     dictionary["serial_no"] = "已验证";
                     dictionary["RQ"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     dictionary["RQ1"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    this.window.AxrBUCfRYR.Add(dictionary);
+                    this.window.downloadQueue.Add(dictionary);
                 }
                 else
                 {
                     TOAD_FrameworkInfomation.BgdNoToDownload = string.Empty;
                     this.window.InitData(this.startDate, this.endDate);
                 }
-                // jXsBs4yqL5 is reset before the new thread starts, so doCmd begins from that
+                // isTaxLoggedIn is reset before the new thread starts, so doCmd begins from that
                 // state.
-                this.window.jXsBs4yqL5 = false;
-                this.window.fPWBkZt3c6 = new Thread(new ThreadStart(this.window.doCmd));
+                this.window.isTaxLoggedIn = false;
+                this.window.downloadThread = new Thread(new ThreadStart(this.window.doCmd));
                 // Because the thread is a background thread, it does not keep the process alive
                 // after the window closes.
-                this.window.fPWBkZt3c6.IsBackground = true;
+                this.window.downloadThread.IsBackground = true;
                 // The apartment state must be set before Start(). Setting it afterwards throws.
-                this.window.fPWBkZt3c6.SetApartmentState(ApartmentState.STA);
-                this.window.fPWBkZt3c6.Start();
+                this.window.downloadThread.SetApartmentState(ApartmentState.STA);
+                this.window.downloadThread.Start();
             }
         }
 

@@ -178,15 +178,15 @@ namespace IXTATIX.Client
             LogDetailData = new ObservableCollection<DisPlayLogData>();
             // Old chunks are cleared on the UI thread before the worker fills the list again, so
             // results from a previous query are not mixed in.
-            AxrBUCfRYR.Clear();
+            downloadQueue.Clear();
             System.Threading.ThreadStart ts = delegate
             {
                 InitData(begin, end);
                 // The fail list is a new list built from the current chunks, so later changes to
-                // AxrBUCfRYR do not change it.
-                THREAD_ThreadWork.QueryFailList = new List<Dictionary<string, string>>(AxrBUCfRYR);
+                // downloadQueue do not change it.
+                THREAD_ThreadWork.QueryFailList = new List<Dictionary<string, string>>(downloadQueue);
                 Logger.Writer.Warn(" 111");
-                THREAD_ThreadWork.nCurrentRecordQuery = AxrBUCfRYR.Count;
+                THREAD_ThreadWork.nCurrentRecordQuery = downloadQueue.Count;
                 Logger.Writer.Warn(" 2222");
                 THREAD_ThreadWork.totalcountGDan = Decimal.Parse(THREAD_ThreadWork.nCurrentRecordQuery.ToString());
                 Logger.Writer.Warn(" 333");
@@ -194,8 +194,8 @@ namespace IXTATIX.Client
                 Logger.Writer.Warn(" 4444");
                 // Only the first chunk is passed here. If InitData logged an error and added
                 // nothing, the raw begin and end dates are used instead.
-                THREAD_ThreadWork.DownloadBGD(THREAD_ThreadWork.nCurrentRecordQuery > 0 ? AxrBUCfRYR[0]["RQ"] : begin.ToString("yyyy-MM-dd"),
-                    THREAD_ThreadWork.nCurrentRecordQuery > 0 ? AxrBUCfRYR[0]["RQ1"] : end.ToString("yyyy-MM-dd"),
+                THREAD_ThreadWork.DownloadBGD(THREAD_ThreadWork.nCurrentRecordQuery > 0 ? downloadQueue[0]["RQ"] : begin.ToString("yyyy-MM-dd"),
+                    THREAD_ThreadWork.nCurrentRecordQuery > 0 ? downloadQueue[0]["RQ1"] : end.ToString("yyyy-MM-dd"),
                     cmd, otherCond);
                 Logger.Writer.Warn(" 555");
             };
@@ -227,7 +227,7 @@ namespace IXTATIX.Client
                     dic["API_CODE"] = "1010-BGD-UPLOAD";
                     dic["RQ"] = beginTime.ToString("yyyy-MM-dd");
                     dic["RQ1"] = endTime.ToString("yyyy-MM-dd");
-                    AxrBUCfRYR.Add(dic);
+                    downloadQueue.Add(dic);
                 }
                 else
                 {
@@ -242,7 +242,7 @@ namespace IXTATIX.Client
                         dic["API_CODE"] = "1010-BGD-UPLOAD";
                         DateTime b_Begindate = new DateTime(beginYear, beginMonth, 1);
                         dic["RQ1"] = b_Begindate.AddDays(day - 1).ToString("yyyy-MM-dd");
-                        AxrBUCfRYR.Add(dic);
+                        downloadQueue.Add(dic);
 
                         montCount--;
                         beginMonth++;
@@ -263,7 +263,7 @@ namespace IXTATIX.Client
                         dic["API_CODE"] = "1010-BGD-UPLOAD";
                         dic["RQ"] = CurrMon_Begin;
                         dic["RQ1"] = endTime.ToString("yyyy-MM-dd");
-                        AxrBUCfRYR.Add(dic);
+                        downloadQueue.Add(dic);
                     }
                 }
                 
@@ -307,9 +307,9 @@ namespace IXTATIX.Client
                 {
                     string pattern = "value=\"(.+?)\"";
 
-                    CPeKlsGopJ = new Regex(pattern + "logSig").Match(html).Groups[1].Value;
-                    SsuKQ0txqP = new Regex(pattern + "nodeSessionId").Match(html).Groups[1].Value;
-                    JFxKBpTSNS = new Regex(pattern + "jSessionID").Match(html).Groups[1].Value;
+                    loginSig = new Regex(pattern + "logSig").Match(html).Groups[1].Value;
+                    nodeSessionId = new Regex(pattern + "nodeSessionId").Match(html).Groups[1].Value;
+                    jSessionId = new Regex(pattern + "jSessionID").Match(html).Groups[1].Value;
                 }
                 catch (Exception ex)
                 {
@@ -348,13 +348,13 @@ namespace IXTATIX.Client
                     switch (item.Id)
                     {
                         case "logSig":
-                            CPeKlsGopJ = item.GetAttribute("value");
+                            loginSig = item.GetAttribute("value");
                             break;
                         case "nodeSessionId":
-                            SsuKQ0txqP = item.GetAttribute("value");
+                            nodeSessionId = item.GetAttribute("value");
                             break;
                         case "jSessionID":
-                            JFxKBpTSNS = item.GetAttribute("value");
+                            jSessionId = item.GetAttribute("value");
                             break;
                     }
                 }

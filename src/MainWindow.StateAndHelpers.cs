@@ -55,63 +55,63 @@ namespace IXTATIX.Client
         /// <summary>
         /// 下载队列：每行一个查询（API_CODE、区间 RQ 与 RQ1），队首在 0
         /// </summary>
-        private List<Dictionary<string, string>> AxrBUCfRYR = new List<Dictionary<string, string>>();
+        private List<Dictionary<string, string>> downloadQueue = new List<Dictionary<string, string>>();
         /// <summary>
         /// 本次下载到的报关单（解密后的 XML）与对应的记录行
         /// </summary>
-        private List<string> gelB2gIql4 = new List<string>();
-        private List<string> ep5BmtWObL = new List<string>();
+        private List<string> downloadedBgds = new List<string>();
+        private List<string> downloadRecords = new List<string>();
         /// <summary>
         /// 已登录税局（口岸卡验证通过）
         /// </summary>
-        private bool jXsBs4yqL5;
+        private bool isTaxLoggedIn;
         /// <summary>
         /// 队列中有多条下载请求
         /// </summary>
-        private bool BDgBtbmahU;
+        private bool hasMultipleRequests;
         /// <summary>
         /// 下载失败的次数（超过 5 次后重新登录）
         /// </summary>
-        private int noUBqx1IB9;
+        private int downloadFailCount;
         /// <summary>
         /// 读卡得到的口岸卡信息
         /// </summary>
-        private Dictionary<string, string> S9rKKE8mtf = new Dictionary<string, string>();
+        private Dictionary<string, string> cardInfo = new Dictionary<string, string>();
         /// <summary>
         /// 登录页的会话参数与读卡结果
         /// </summary>
-        private string CPeKlsGopJ;
-        private string SsuKQ0txqP;
-        private string JFxKBpTSNS;
-        private string MIiK9d7wIB;
+        private string loginSig;
+        private string nodeSessionId;
+        private string jSessionId;
+        private string cardUserId;
         private string tknBzS0fvk;
         private string enrK72L5bo;
         /// <summary>
         /// 页面返回的已下载最大报关单号
         /// </summary>
-        private string Ng9KcuYEIQ;
+        private string maxDownloadedBgdNo;
         /// <summary>
         /// 登录信息中的客户名与税务号
         /// </summary>
-        private string S5rBZu4Pmg;
-        private string P11BaDvBxR;
+        private string custName;
+        private string swh;
         /// <summary>
         /// 登录后浏览器会话的 Cookie
         /// </summary>
-        private string dZoBHvKSYg;
+        private string sessionCookie;
         /// <summary>
         /// 登录税局用的浏览器
         /// </summary>
-        private WindowWebBrowser BWWBOaPiyE;
+        private WindowWebBrowser taxBrowser;
         /// <summary>
         /// 队列下载线程、夜间重启定时器
         /// </summary>
-        private Thread fPWBkZt3c6;
-        private System.Timers.Timer dnoBSnUxRD;
+        private Thread downloadThread;
+        private System.Timers.Timer restartTimer;
         /// <summary>
         /// 修改前的口岸卡密码（取消时恢复）
         /// </summary>
-        private string mtUBJ8J9i4;
+        private string savedKakPWD;
         /// <summary>
         /// 定时下载正在进行
         /// </summary>
@@ -125,7 +125,7 @@ namespace IXTATIX.Client
         /// </summary>
         private int RecordNum
         {
-            get { return ep5BmtWObL.Count; }
+            get { return downloadRecords.Count; }
         }
         private object channelParam;
         private bool Konghu;
@@ -275,7 +275,7 @@ namespace IXTATIX.Client
         /// </summary>
         internal void StartWork(bool addRecord, DateTime startDate, DateTime endDate)
         {
-            ClearRows(AxrBUCfRYR);
+            ClearRows(downloadQueue);
             WorkStartContext context = new WorkStartContext();
             context.window = this;
             context.addRecord = addRecord;
@@ -287,7 +287,7 @@ namespace IXTATIX.Client
         /// <summary>
         /// 检查本机口岸卡适配服务（ToolServer）；连不上时提示到服务器下载最新版本，选择重试则再检查
         /// </summary>
-        private void Wt1QmTH0aw()
+        private void CheckToolServer()
         {
             try
             {
@@ -315,13 +315,13 @@ namespace IXTATIX.Client
         /// <summary>
         /// 登录税局：打开登录页填写口岸卡密码并等待密保验证，通过后取页面的验证结果。
         /// cmd_login（读卡 → doLoginPost）与 Login（ReadCard → DoLoginPost）是同一登录的旧写法与另一税局的写法，
-        /// 只置登录标志；队列下载所用的浏览器会话 BWWBOaPiyE 与 Cookie dZoBHvKSYg 只由 TryConnect 建立，
+        /// 只置登录标志；队列下载所用的浏览器会话 taxBrowser 与 Cookie sessionCookie 只由 TryConnect 建立，
         /// 故下载与抄报都经 cmd_login_new 到此
         /// </summary>
         private void DoLogin()
         {
             TryConnect();
-            if (jXsBs4yqL5)
+            if (isTaxLoggedIn)
             {
                 GetResultFromTax();
             }
@@ -336,11 +336,11 @@ namespace IXTATIX.Client
             try
             {
                 KakAuthentication();
-                TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = jXsBs4yqL5 ? "200" : "0";
-                TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = jXsBs4yqL5 ? "验证成功" : TOAD_FrameworkInfomation.CheckErrMsg;
+                TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = isTaxLoggedIn ? "200" : "0";
+                TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = isTaxLoggedIn ? "验证成功" : TOAD_FrameworkInfomation.CheckErrMsg;
                 // 验证失败后须修改密码才能再次抄报
-                TOAD_FrameworkInfomation.KakPWD_Agin = !jXsBs4yqL5;
-                if (!jXsBs4yqL5)
+                TOAD_FrameworkInfomation.KakPWD_Agin = !isTaxLoggedIn;
+                if (!isTaxLoggedIn)
                 {
                     ErrMsg_Kak = TOAD_FrameworkInfomation.CheckErrMsg;
                     ErrMsg_Kak_Visibility = Visibility.Visible;
@@ -403,8 +403,8 @@ namespace IXTATIX.Client
         /// </summary>
         private void reloadBgdBrowser()
         {
-            BWWBOaPiyE.cenoText = string.Empty;
-            BWWBOaPiyE.Navigate(BWWBOaPiyE.Url);
+            taxBrowser.cenoText = string.Empty;
+            taxBrowser.Navigate(taxBrowser.Url);
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace IXTATIX.Client
         /// </summary>
         private void reloadBgdBrowserSign(ModelDataXML data)
         {
-            BWWBOaPiyE.Navigate(BWWBOaPiyE.Url.GetLeftPart(UriPartial.Path) + "?data=" + HttpUtility.UrlEncode(data.serializeToJSON()));
+            taxBrowser.Navigate(taxBrowser.Url.GetLeftPart(UriPartial.Path) + "?data=" + HttpUtility.UrlEncode(data.serializeToJSON()));
         }
 
         /// <summary>

@@ -81,41 +81,41 @@ namespace IXTATIX.Client
                 begin = DateTime.Now;
 
                 alertText = "";
-                BWWBOaPiyE = new WindowWebBrowser();
-                BWWBOaPiyE.Navigate(i9UBXylIe9);
+                taxBrowser = new WindowWebBrowser();
+                taxBrowser.Navigate(i9UBXylIe9);
                 // Both handlers are attached after Navigate is called. They only run on later
                 // pumps through DoEvents, so the first navigation is still handled.
-                BWWBOaPiyE.Navigated += BWWBOaPiyE.webBrowser1_Navigated;
-                BWWBOaPiyE.Navigated += BWWBOaPiyE.webBrowser1_Navigated2;
+                taxBrowser.Navigated += taxBrowser.webBrowser1_Navigated;
+                taxBrowser.Navigated += taxBrowser.webBrowser1_Navigated2;
 
-                BWWBOaPiyE.Visible = true;
-                BWWBOaPiyE.Show();
+                taxBrowser.Visible = true;
+                taxBrowser.Show();
 
 
                 // Busy-wait on the UI thread. DoEvents lets the browser control process its
                 // messages so ReadyState and IsBusy can change; without it this loop would never
                 // end. The loop has no time limit.
-                while (BWWBOaPiyE.ReadyState != WebBrowserReadyState.Complete || BWWBOaPiyE.IsBusy)
+                while (taxBrowser.ReadyState != WebBrowserReadyState.Complete || taxBrowser.IsBusy)
                 {
                     System.Windows.Forms.Application.DoEvents();
                     continue;
                 }
 
-                if (BWWBOaPiyE.ReadyState == WebBrowserReadyState.Complete)
+                if (taxBrowser.ReadyState == WebBrowserReadyState.Complete)
                 {
                     // If the first load already lands on the verification address, the password
                     // step is skipped and the result is read straight away.
-                    if (BWWBOaPiyE.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") || BWWBOaPiyE.Url.ToString().Contains("hdsecMail"))
+                    if (taxBrowser.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") || taxBrowser.Url.ToString().Contains("hdsecMail"))
                     {
-                        dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
+                        sessionCookie = KAKService.getKak(i9UBXylIe9);
                         Write("已处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-                        jXsBs4yqL5 = true;
+                        isTaxLoggedIn = true;
                     }
                     else
                     {
                         //输入密码
-                        HtmlDocument doc = BWWBOaPiyE.Document;
+                        HtmlDocument doc = taxBrowser.Document;
                         // Assumes the page has an element with id "passwdCut"; if it is missing,
                         // the null reference goes to the outer catch.
                         doc.GetElementById("passwdCut").SetAttribute("value", TOAD_FrameworkInfomation.KakPWD);
@@ -135,14 +135,14 @@ namespace IXTATIX.Client
                         // to an address containing the hdsecApp path or "hdsecMail"; either
                         // address counts as passed verification, and every other exit from this
                         // loop is a failure.
-                        while (BWWBOaPiyE.ReadyState != WebBrowserReadyState.Complete || BWWBOaPiyE.IsBusy || !BWWBOaPiyE.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") &&!BWWBOaPiyE.Url.ToString().Contains("hdsecMail"))
+                        while (taxBrowser.ReadyState != WebBrowserReadyState.Complete || taxBrowser.IsBusy || !taxBrowser.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") &&!taxBrowser.Url.ToString().Contains("hdsecMail"))
                         {
                             try
                             {
                                 // A non-empty AlertText here means the portal showed a message
                                 // after the password was submitted. That message is recorded as
                                 // the error and the method stops with a failed state.
-                                alertText = BWWBOaPiyE.AlertText;
+                                alertText = taxBrowser.AlertText;
                                 if (!IsEmpty(alertText))
                                 {
                                     Write(alertText, Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
@@ -192,10 +192,10 @@ namespace IXTATIX.Client
                         }
 
                         //密保完成
-                        dZoBHvKSYg = KAKService.getKak(i9UBXylIe9);
+                        sessionCookie = KAKService.getKak(i9UBXylIe9);
                         Write("正在处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-                        jXsBs4yqL5 = true;
+                        isTaxLoggedIn = true;
                     }
 
                 }
@@ -226,7 +226,7 @@ namespace IXTATIX.Client
         {
             try
             {
-                HtmlElement code_image = BWWBOaPiyE.Document.GetElementById("HDSEC_SEAL_PIC");
+                HtmlElement code_image = taxBrowser.Document.GetElementById("HDSEC_SEAL_PIC");
 
                 // Sets the width to 0 and then to 36 before the image is moved under the body and
                 // the page's checkSeal script is called.
@@ -234,8 +234,8 @@ namespace IXTATIX.Client
                 code_image.SetAttribute("width", "36");
                 // AppendChild on a node that is already in the document moves it, so the seal
                 // image becomes a direct child of the body.
-                BWWBOaPiyE.Document.Body.AppendChild(code_image);
-                ((mshtml.IHTMLWindow2)BWWBOaPiyE.Document.Window.DomWindow).execScript("HDSEC_APP.checkSeal();", "JavaScript");
+                taxBrowser.Document.Body.AppendChild(code_image);
+                ((mshtml.IHTMLWindow2)taxBrowser.Document.Window.DomWindow).execScript("HDSEC_APP.checkSeal();", "JavaScript");
             }
             catch (Exception ee)
             {
@@ -245,7 +245,7 @@ namespace IXTATIX.Client
                 TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证过程中发生异常,请按F12截图上报";
                 MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
-                ClearRows(AxrBUCfRYR);
+                ClearRows(downloadQueue);
             }
 
         }
@@ -256,12 +256,12 @@ namespace IXTATIX.Client
         /// </summary>
         private void KakAuthentication()
         {
-            // jXsBs4yqL5 is read right after this call, so whether verification counts as passed
+            // isTaxLoggedIn is read right after this call, so whether verification counts as passed
             // depends on what cmd_login_new leaves it set to.
             cmd_login_new();
             IXTATIX.Client.Common.TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
 
-            if (jXsBs4yqL5)
+            if (isTaxLoggedIn)
             {
                 ShowInfoMessage("验证成功");
                 WaitImg = false;

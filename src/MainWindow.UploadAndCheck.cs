@@ -71,7 +71,7 @@ namespace IXTATIX.Client
                 if (CODE.Equals(200.ToString()))
                 {
                     //写服务器，标记文件已导入
-                    BusinessDataBiz.SerialUploadBgdNo((expand ?? TOAD_FrameworkInfomation.BGD_Up_Expand).CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, bgdFileName ?? ep5BmtWObL);
+                    BusinessDataBiz.SerialUploadBgdNo((expand ?? TOAD_FrameworkInfomation.BGD_Up_Expand).CPCODE, ConfigurationInfo.CfgEntity.Code, ConfigInfo.Phone, ConfigInfo.UserGuid, BusinessDataBiz.GetBgdNoList(strImportPath), strImportPath, bgdFileName ?? downloadRecords);
                     List<String> strFileBgdNoList = new List<string>();
                     foreach (String strPath in strImportPath)
                     {

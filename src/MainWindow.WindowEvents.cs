@@ -96,7 +96,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             this.ErrMsg_Date_Visibility = Visibility.Collapsed;
             // Keeps the current password so that Cancel can put it back.
-            this.mtUBJ8J9i4 = this.ConfigInfo.KakPWD;
+            this.savedKakPWD = this.ConfigInfo.KakPWD;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,7 +108,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Visibility = Visibility.Collapsed;
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             // Restores the value saved when editing began and drops any unsaved edit.
-            this.ConfigInfo.KakPWD = this.mtUBJ8J9i4;
+            this.ConfigInfo.KakPWD = this.savedKakPWD;
             this.PWDUp = false;
         }
 
@@ -154,7 +154,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Close(object sender, EventArgs e)
         {
-            this.BokB3bV36B.Visible = false;
+            this.notifyIcon.Visible = false;
             // Exits the process directly with code 0, without going through window closing, which
             // is always cancelled.
             Environment.Exit(0);
@@ -190,7 +190,7 @@ namespace IXTATIX.Client
                     this.FirstBgdlogDisplay = Visibility.Collapsed;
                 }
                 // Queued behind the loading work on the dispatcher rather than run inline.
-                this.Dispatcher.BeginInvoke(new Action(this.Wt1QmTH0aw));
+                this.Dispatcher.BeginInvoke(new Action(this.CheckToolServer));
                 // Arms the nightly 02:30 restart check.
                 this.StartRestartTimer();
             }
@@ -218,7 +218,7 @@ namespace IXTATIX.Client
                 {
                     System.Threading.Thread.Sleep(0x1388);
                 }
-                this.BokB3bV36B.Visible = false;
+                this.notifyIcon.Visible = false;
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = Assembly.GetExecutingAssembly().Location;
                 // The new instance is started from this same assembly before this one exits with
@@ -244,25 +244,25 @@ namespace IXTATIX.Client
             {
                 nextTime = nextTime.AddDays(1.0);
             }
-            this.dnoBSnUxRD = new Timer();
+            this.restartTimer = new Timer();
             // The interval is measured from a fresh DateTime.Now, so the time spent building
             // nextTime is not counted.
-            this.dnoBSnUxRD.Interval = (nextTime - DateTime.Now).TotalMilliseconds;
-            this.dnoBSnUxRD.Elapsed += new ElapsedEventHandler(this.RestartTimer_Elapsed);
-            this.dnoBSnUxRD.Enabled = true;
+            this.restartTimer.Interval = (nextTime - DateTime.Now).TotalMilliseconds;
+            this.restartTimer.Elapsed += new ElapsedEventHandler(this.RestartTimer_Elapsed);
+            this.restartTimer.Enabled = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopRestartTimer()
         {
             // Nothing to stop on the first call, before any timer has been created.
-            if (this.dnoBSnUxRD == null)
+            if (this.restartTimer == null)
             {
                 return;
             }
-            this.dnoBSnUxRD.Enabled = false;
-            this.dnoBSnUxRD.Close();
-            this.dnoBSnUxRD.Dispose();
+            this.restartTimer.Enabled = false;
+            this.restartTimer.Close();
+            this.restartTimer.Dispose();
         }
         #endregion
 

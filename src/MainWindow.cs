@@ -437,7 +437,7 @@ namespace IXTATIX.Client
 			}
 		}
 
-		private IntPtr HwndMessagePInvoke3(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+		private IntPtr WindowMessageHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
 		{
 			// The window hook shows the main window only for message 170. It always returns zero
 			// and never sets handled, so every message, 170 included, still reaches the other
@@ -454,10 +454,10 @@ namespace IXTATIX.Client
 		{
 			// Menu order is maximise, minimise, exit. Double-clicking the icon is handled
 			// separately by notifyIcon_MouseClick.
-			this.BokB3bV36B = new System.Windows.Forms.NotifyIcon();
-			this.BokB3bV36B.Icon = GetAppIcon();
-			this.BokB3bV36B.Visible = true;
-			this.BokB3bV36B.Text = this.Title;
+			this.notifyIcon = new System.Windows.Forms.NotifyIcon();
+			this.notifyIcon.Icon = GetAppIcon();
+			this.notifyIcon.Visible = true;
+			this.notifyIcon.Text = this.Title;
 			System.Windows.Forms.MenuItem menuItem = new System.Windows.Forms.MenuItem("退出");
 			menuItem.Click += this.Close;
 			System.Windows.Forms.MenuItem menuItem2 = new System.Windows.Forms.MenuItem("最大化窗口");
@@ -470,8 +470,8 @@ namespace IXTATIX.Client
 				menuItem3,
 				menuItem
 			};
-			this.BokB3bV36B.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
-			this.BokB3bV36B.MouseDoubleClick += this.notifyIcon_MouseClick;
+			this.notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
+			this.notifyIcon.MouseDoubleClick += this.notifyIcon_MouseClick;
 		}
 
 		private bool CreateShortcut()
