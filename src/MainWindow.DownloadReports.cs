@@ -43,7 +43,7 @@ namespace IXTATIX.Client {
                 }
                 // The first response is read only for 客户名 (custName) and swh. It is closed in the
                 // finally block even when parsing fails and the method returns.
-                System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(DBuB1CSvX4, "", sessionCookie, System.Text.Encoding.Default, 2);
+                System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(LoginInfoUrl, "", sessionCookie, System.Text.Encoding.Default, 2);
                 try {
                     string html = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rsp, System.Text.Encoding.Default);
                     Newtonsoft.Json.Linq.JObject home = null;

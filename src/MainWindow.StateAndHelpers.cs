@@ -134,14 +134,14 @@ namespace IXTATIX.Client
         private ConnectStatus connectStatus;
 
         /// <summary>
-        /// 税局登录页、登录信息接口的地址：[ProServerURL] 下同名键
+        /// 税局登录页、登录信息接口的地址：[ProServerURL] 下的 i9UBXylIe9、DBuB1CSvX4 键
         /// </summary>
-        private string i9UBXylIe9
+        private string TaxLoginPageUrl
         {
             get { return TOAD_FrameworkInfomation.ServerUrl("i9UBXylIe9"); }
         }
 
-        private string DBuB1CSvX4
+        private string LoginInfoUrl
         {
             get { return TOAD_FrameworkInfomation.ServerUrl("DBuB1CSvX4"); }
         }
@@ -200,14 +200,14 @@ namespace IXTATIX.Client
         /// <summary>
         /// 向界面排队显示提示文字
         /// </summary>
-        private sealed class BHg4USpo4bwEi285A5
+        private sealed class ShowTipContext
         {
-            public MainWindow VC3FVVHJvu;
-            public string asTFki9iC4;
+            public MainWindow window;
+            public string text;
 
-            internal void YqCF4MBJ0c()
+            internal void Show()
             {
-                VC3FVVHJvu.ShowTip(asTFki9iC4);
+                window.ShowTip(text);
             }
         }
 

@@ -82,7 +82,7 @@ namespace IXTATIX.Client
 
                 alertText = "";
                 taxBrowser = new WindowWebBrowser();
-                taxBrowser.Navigate(i9UBXylIe9);
+                taxBrowser.Navigate(TaxLoginPageUrl);
                 // Both handlers are attached after Navigate is called. They only run on later
                 // pumps through DoEvents, so the first navigation is still handled.
                 taxBrowser.Navigated += taxBrowser.webBrowser1_Navigated;
@@ -107,7 +107,7 @@ namespace IXTATIX.Client
                     // step is skipped and the result is read straight away.
                     if (taxBrowser.Url.ToString().Contains("https://kdp.tax.sd.cn/hdsecApp/") || taxBrowser.Url.ToString().Contains("hdsecMail"))
                     {
-                        sessionCookie = KAKService.getKak(i9UBXylIe9);
+                        sessionCookie = KAKService.getKak(TaxLoginPageUrl);
                         Write("已处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                         isTaxLoggedIn = true;
@@ -192,7 +192,7 @@ namespace IXTATIX.Client
                         }
 
                         //密保完成
-                        sessionCookie = KAKService.getKak(i9UBXylIe9);
+                        sessionCookie = KAKService.getKak(TaxLoginPageUrl);
                         Write("正在处理页面中的密保信息", Common.LogLevel.Info);
                         TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
                         isTaxLoggedIn = true;

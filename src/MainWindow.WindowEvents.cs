@@ -22,12 +22,12 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DispatchText(string text)
         {
-            BHg4USpo4bwEi285A5 closure = new BHg4USpo4bwEi285A5();
-            closure.VC3FVVHJvu = this;
-            closure.asTFki9iC4 = text;
+            ShowTipContext closure = new ShowTipContext();
+            closure.window = this;
+            closure.text = text;
             // The text is queued onto the window's dispatcher without waiting, so the caller
             // returns before it is shown.
-            this.Dispatcher.BeginInvoke(new Action(closure.YqCF4MBJ0c), new object[0]);
+            this.Dispatcher.BeginInvoke(new Action(closure.Show), new object[0]);
         }
 
         #region 检查程序
