@@ -25,12 +25,12 @@ namespace IXTATIX.Client
             // and would throw on null.
             if (kakResult == null)
             {
-                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER002.ToString(), eVv5vHWhh285mfQDS8r(9546)));
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                 SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                 SleepFor(1000);
                 HnBGD_UP(new List<string>(), null);
                 return;
@@ -52,29 +52,29 @@ namespace IXTATIX.Client
                 this.cardUserId = userId;
                 #endregion
 
-                object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
+                object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, eVv5vHWhh285mfQDS8r(9576) });
                 // Each failure branch logs the error, writes "0" and a message under
                 // BGD_Up_Expand, shows the error reporter, waits 1000, then calls HnBGD_UP with
                 // an empty list.
                 if (keyResult == null)
                 {
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER009.ToString(), eVv5vHWhh285mfQDS8r(9590)));
                     SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                     SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                    MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                    MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                     SleepFor(1000);
                     HnBGD_UP(new List<string>(), null);
                 }
                 else if (StringContains(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9618)))
                 {
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER010.ToString(), eVv5vHWhh285mfQDS8r(9444), ConcatTwo(eVv5vHWhh285mfQDS8r(9626), ReplaceString(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9664), ""))));
                     SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                     SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                    MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                    MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                     SleepFor(1000);
                     HnBGD_UP(new List<string>(), null);
                 }
@@ -92,8 +92,8 @@ namespace IXTATIX.Client
                 && (StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9674)) || StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9696))))
             {
                 //未连接口岸卡
-                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
-                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 // Here "304" is written instead of "0", and no error reporter is shown for a card
                 // that is not connected.
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "304");
@@ -105,7 +105,7 @@ namespace IXTATIX.Client
                 && StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3428)))
             {
                 //口岸卡密码错误
-                string checkErrMsg = (string)ReplaceString(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
+                string checkErrMsg = ReplaceString(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
 
                 // The message is also kept in CheckErrMsg so other code can read it after this
                 // handler returns.
@@ -124,12 +124,12 @@ namespace IXTATIX.Client
             }
             else
             {
-                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
                 CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER003.ToString(), eVv5vHWhh285mfQDS8r(9444), kakResult.ToString()));
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                 SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                 SleepFor(1000);
                 HnBGD_UP(new List<string>(), null);
             }
@@ -141,7 +141,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void doCmd()
         {
-            Write((string)eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
+            Write(eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
             try
             {
                 DateTime oldtime = DateTime.Now;

@@ -32,7 +32,7 @@ namespace IXTATIX.Client {
                     // or not it succeeds.
                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
                     if ((isTaxLoggedIn == false)) {
-                        Write((string)("登录失败！"), IXTATIX.Client.Common.LogLevel.Info, false);
+                        Write("登录失败！", IXTATIX.Client.Common.LogLevel.Info, false);
                         downloadQueue.Clear();
                         SetExpandCode(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, 0.ToString());
                         SetExpandMessage(IXTATIX.Client.Common.TOAD_FrameworkInfomation.BGD_Up_Expand, "登录失败");
@@ -43,7 +43,7 @@ namespace IXTATIX.Client {
                 }
                 // The first response is read only for 客户名 (custName) and swh. It is closed in the
                 // finally block even when parsing fails and the method returns.
-                System.Net.HttpWebResponse rsp = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(LoginInfoUrl, "", sessionCookie, System.Text.Encoding.Default, 2);
+                System.Net.HttpWebResponse rsp = IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(LoginInfoUrl, "", sessionCookie, System.Text.Encoding.Default, 2);
                 try {
                     string html = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rsp, System.Text.Encoding.Default);
                     Newtonsoft.Json.Linq.JObject home = null;
@@ -146,7 +146,7 @@ namespace IXTATIX.Client {
                     string postData = data.serializeToJSON();
                     Newtonsoft.Json.Linq.JObject home;
                     string bgdNoSig;
-                    System.Net.HttpWebResponse rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, null, null, System.Text.Encoding.Default, 2);
+                    System.Net.HttpWebResponse rspToken = IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, null, null, System.Text.Encoding.Default, 2);
                     try {
                         Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                     }
@@ -210,7 +210,7 @@ namespace IXTATIX.Client {
                         // The second request sends the same postData as the first, adding the text
                         // from taxBrowser.sginText and "1". The response replaces Result, and home
                         // is parsed again from it below.
-                        rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, taxBrowser.sginText, "1", System.Text.Encoding.Default, 2);
+                        rspToken = IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, sessionCookie, custName, taxBrowser.sginText, "1", System.Text.Encoding.Default, 2);
                         try {
                             Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                         }

@@ -122,7 +122,7 @@ namespace IXTATIX.Client
         {
             OnlineService service = new OnlineService();
             // With an owner set, the dialog stays above this window while it is open.
-            service.Owner = (Window)this;
+            service.Owner = this;
             service.ShowDialog();
         }
 
@@ -286,7 +286,7 @@ namespace IXTATIX.Client
                 file = new IniFile();
                 // The window starts DaysIndex + 1 days back. With DaysIndex = 3 and now on the 10th,
                 // it runs from the 6th to now.
-                beginDate = now.AddDays((double)(-(this.ConfigInfo.DaysIndex + 1)));
+                beginDate = now.AddDays(-(this.ConfigInfo.DaysIndex + 1));
                 endDate = now;
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.ClientId = TOAD_FrameworkInfomation.ClientId;
@@ -314,7 +314,7 @@ namespace IXTATIX.Client
                 }
                 // An empty decrypted port card password gives code 307. The same shutdown of auto
                 // download follows as in the branch above.
-                if (string.IsNullOrEmpty(DecodeBase64((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
+                if (string.IsNullOrEmpty(DecodeBase64(ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
@@ -344,7 +344,7 @@ namespace IXTATIX.Client
                 this.TabControlEnable = false;
                 // The password is read from the ini file again here, since the check above did not
                 // keep it.
-                TOAD_FrameworkInfomation.KakPWD = Common.ConfigurationInfo.DecodeKakPWD((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = Common.ConfigurationInfo.DecodeKakPWD(ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
                 this.DownloadBGD(beginDate, endDate, Common.ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception exception)

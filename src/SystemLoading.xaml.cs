@@ -182,7 +182,7 @@ namespace IXTATIX.Client
                     endDate = string.Format("{0}-{1:d2}-01", year, monthStart);
                     days = DateTime.DaysInMonth(year, monthStart);
                     map["CODE"] = TOAD_Response_Code.返回成功码.ToString();
-                    endDate = DateTime.Parse(endDate).AddDays((double)(days - 1)).ToString(format);
+                    endDate = DateTime.Parse(endDate).AddDays(days - 1).ToString(format);
                     map["PD"] = endDate;
                     _mapList.Add(map);
                     monthStart++;
@@ -515,7 +515,7 @@ namespace IXTATIX.Client
                 NoDownLoadFiles = new List<string>();
                 while (_mapList.Count > 0)
                 {
-                    if ((double)(oldDateTime.Minute * 60 + oldDateTime.Second + 3) < (DateTime.Now.Minute * 60 + DateTime.Now.Second))
+                    if ((oldDateTime.Minute * 60 + oldDateTime.Second + 3) < (DateTime.Now.Minute * 60 + DateTime.Now.Second))
                     {
                         oldDateTime = DateTime.Now;
                     }
