@@ -183,19 +183,10 @@ namespace IXTATIX.Client
             // local time.
             startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
 
-            {
+            toNow = time - startTime;
 
-                toNow = time - startTime;
-                {
-
-                    {
-
-                        // There are 10000 ticks in a millisecond, so 1.5 s (15,000,000 ticks)
-                        // gives "1500".
-                        return "" + (toNow.Ticks / 10000);
-                    }
-                }
-            }
+            // There are 10000 ticks in a millisecond, so 1.5 s (15,000,000 ticks) gives "1500".
+            return "" + (toNow.Ticks / 10000);
         }
 
         public void readCard()
@@ -206,12 +197,8 @@ namespace IXTATIX.Client
 
             Write("构造parameters:", LogLevel.Info, false);
 
-            {
-
-                System.Windows.Forms.WebBrowser _wb_v4aM = new System.Windows.Forms.WebBrowser();
-                _wb_v4aM.ScriptErrorsSuppressed = true;
-                webBrowser = _wb_v4aM;
-            }
+            webBrowser = new System.Windows.Forms.WebBrowser();
+            webBrowser.ScriptErrorsSuppressed = true;
 
             url = (AppDomain.CurrentDomain.BaseDirectory + "/nfp/CJBCAIS.exe").Replace("{oldValue}", "{newValue}");
 

@@ -37,27 +37,22 @@ namespace IXTATIX.Client
             {
                 if (!this.isDetail && this.level == LogLevel.Info)
                 {
-                    bool flag = this.window.LogDetailData.Count > 0;
-                    if (flag)
+                    if (this.window.LogDetailData.Count > 0)
                     {
                         // The newest entry sits at index 0. Its "<br/>" is removed before a new
                         // entry is inserted above it, so only the top entry keeps the marker.
                         this.window.LogDetailData.First<DisPlayLogData>().DisPlayInfo = this.window.LogDetailData.First<DisPlayLogData>().DisPlayInfo.Replace("<br/>", "");
                     }
-                    ObservableCollection<DisPlayLogData> logDetailData = this.window.LogDetailData;
-                    int index = 0;
-                    DisPlayLogData item = new DisPlayLogData
+                    // Inserting at index 0 keeps the list newest-first.
+                    this.window.LogDetailData.Insert(0, new DisPlayLogData
                     {
                         DisPlayColour = this.colour,
                         DisPlayInfo = string.Format("{0}:{1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), this.message)
-                    };
-                    // Inserting at index 0 keeps the list newest-first.
-                    logDetailData.Insert(index, item);
+                    });
                 }
                 else if (this.level == LogLevel.Operate)
                 {
-                    bool flag2 = this.window.LogData.Count > 0;
-                    if (flag2)
+                    if (this.window.LogData.Count > 0)
                     {
                         this.window.LogData.First<DisPlayLogData>().DisPlayInfo = this.window.LogData.First<DisPlayLogData>().DisPlayInfo.Replace("<br/>", "");
                     }
@@ -68,8 +63,7 @@ namespace IXTATIX.Client
                     });
                     // The first-run placeholder is shown only while logData is null or empty.
                     // This check runs on every Operate entry.
-                    bool flag3 = this.window.logData == null || this.window.logData.Count == 0;
-                    if (flag3)
+                    if (this.window.logData == null || this.window.logData.Count == 0)
                     {
                         this.window.FirstBgdlogDisplay = Visibility.Visible;
                     }
@@ -94,10 +88,9 @@ namespace IXTATIX.Client
                 // TrimEnd('/') prevents a double slash when serverUrl already ends with one.
                 PopupPortWaring popup = new PopupPortWaring("请下载最新版本至" + this.serverUrl.TrimEnd('/') + "/download/ToolServer.exe运行");
                 popup.Owner = this.window;
-                bool? flag = popup.ShowDialog();
                 // ShowDialog returns bool?, so a closed dialog (null) counts the same as false and
                 // closes the window.
-                if (flag == true)
+                if (popup.ShowDialog() == true)
                 {
                     // CheckToolServer runs on a pool thread so the UI thread is not blocked.
                     Task.Factory.StartNew(new Action(this.window.CheckToolServer));

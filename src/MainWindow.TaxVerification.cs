@@ -146,9 +146,7 @@ namespace IXTATIX.Client
                                 if (!IsEmpty(alertText))
                                 {
                                     Write(alertText, Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                                    Expand alertExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
-                                    int alertTmp = 0;
-                                    alertExpand.VERSION = alertTmp.ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = alertText;
                                     TOAD_FrameworkInfomation.CheckErrMsg = alertText;
                                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
@@ -161,9 +159,7 @@ namespace IXTATIX.Client
                                 if (useTime.Minutes == 2)
                                 {
                                     Write("验证超时，请重新验证", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                                    Expand timeoutExpand = TOAD_FrameworkInfomation.BGD_Up_Expand;
-                                    int timeoutTmp = 0;
-                                    timeoutExpand.VERSION = timeoutTmp.ToString();
+                                    TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证超时";
                                     TOAD_FrameworkInfomation.CheckErrMsg = "验证超时";
                                     IXTATIX.Client.Common.TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.失败;
@@ -178,9 +174,7 @@ namespace IXTATIX.Client
                             {
                                 Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                                 Logger.Writer.Error(ee.ToString());
-                                Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
-                                int tmp = 0;
-                                expand.VERSION = tmp.ToString();
+                                TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
 
                                 TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "本次验证出错!";
 
@@ -206,9 +200,7 @@ namespace IXTATIX.Client
                 Logger.Writer.Error(ERR_CodeHandler.GetErrorInfo(IXTATIX.Client.Common.ErrorCode.ER001.ToString(), string.Concat(this.GetType()).Split('.')[this.GetType().ToString().Split('.').Length - 1], ee.ToString()));
                 Write("验证过程中发生异常,请按F12截图上报", Common.LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                 MakeSuggestion.ShowErrorReporter("验证过程中发生异常,请按F12截图上报");
-                Expand expand = TOAD_FrameworkInfomation.BGD_Up_Expand;
-                int tmp = 0;
-                expand.VERSION = tmp.ToString();
+                TOAD_FrameworkInfomation.BGD_Up_Expand.VERSION = 0.ToString();
 
                 TOAD_FrameworkInfomation.BGD_Up_Expand.CWXX = "验证过程中发生异常,请按F12截图上报";
                 TOAD_FrameworkInfomation.CheckErrMsg = "验证过程中发生异常,请按F12截图上报";

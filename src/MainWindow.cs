@@ -442,8 +442,7 @@ namespace IXTATIX.Client
 			// The window hook shows the main window only for message 170. It always returns zero
 			// and never sets handled, so every message, 170 included, still reaches the other
 			// handlers.
-			bool flag = msg == 170;
-			if (flag)
+			if (msg == 170)
 			{
 				this.ShowMainWindow();
 			}
