@@ -25,7 +25,7 @@ namespace IXTATIX.Client
     public partial class App : Application
     {
         // 启动完成后是否显示主窗口
-        bool flag = false;
+        bool showMainWindow = false;
 
         private bool _contentLoaded;
 
@@ -68,7 +68,7 @@ namespace IXTATIX.Client
 
             if (!e.Args.Contains(BuildParamart.Debug))
             {
-                flag = true;
+                showMainWindow = true;
             }
 
             try
@@ -105,7 +105,7 @@ namespace IXTATIX.Client
             string updateSysAppPath = AppDomain.CurrentDomain.BaseDirectory + @"\" + TOAD_FrameworkInfomation.UpdateSysAppName;
             if (File.Exists(updateSysAppPath))
             {
-                flag = true;
+                showMainWindow = true;
                 File.Delete(updateSysAppPath);
             }
 
@@ -200,7 +200,7 @@ namespace IXTATIX.Client
                 win.Show();
             }
 
-            if (flag)
+            if (showMainWindow)
             {
                 w.ShowMainWindow();
             }
