@@ -873,8 +873,7 @@ namespace IXTATIX.Client
 
         void prepareSyncRange()
         {
-            var now1 = DateTime.Now;
-            var end = now1;
+            var end = DateTime.Now;
             var beginDate = new DateTime();
 
             DateTime now = DateTime.Now;
