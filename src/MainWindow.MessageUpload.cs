@@ -138,7 +138,7 @@ namespace IXTATIX.Client
                 IsProgressEnabled = true;
                 // The network check runs before validation, and on failure it resets the progress
                 // and connection state itself.
-                if (getAllAeroSpace())
+                if (IsNetworkUnavailable())
                 {
                     MessageBox.Show(this, "您的网络环境异常，请重启一下，如若还有问题，请咨询技术人员", "提示", MessageBoxButton.OK);
                     IsProgressEnabled = false;   
@@ -154,12 +154,12 @@ namespace IXTATIX.Client
                         + System.IO.Path.GetFileNameWithoutExtension(XmlFilePath)
                         + ""
                         + System.IO.Path.GetExtension(XmlFilePath));
-                    push_back_info(XmlFilePath, myUpload.uploadFile, true);
+                    CopyUploadFile(XmlFilePath, myUpload.uploadFile, true);
                     Konghu = true;
                     myUpload.isUploading = true;
                     // The upload runs on the thread pool, and dealTask runs after it whether it
                     // succeeds or faults.
-                    Task.Factory.StartNew(new Action(myUpload.Test2)).ContinueWith(new Action<Task>(myUpload.dealTask));
+                    Task.Factory.StartNew(new Action(myUpload.Upload)).ContinueWith(new Action<Task>(myUpload.dealTask));
                 }
                 else
                 {

@@ -381,7 +381,7 @@ namespace IXTATIX.Client
         /// <summary>
         /// 登录进行中时锁定各功能
         /// </summary>
-        private void login_B(bool isLogin)
+        private void SetLoggingIn(bool isLogin)
         {
             IsFunctionEnable = !isLogin;
         }
@@ -418,7 +418,7 @@ namespace IXTATIX.Client
         /// <summary>
         /// 网络不可用时为 true
         /// </summary>
-        private bool getAllAeroSpace()
+        private bool IsNetworkUnavailable()
         {
             return !System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
         }
@@ -426,7 +426,7 @@ namespace IXTATIX.Client
         /// <summary>
         /// 把报文复制为上传用的文件（与原文件同名时不复制）
         /// </summary>
-        private void push_back_info(string sourceFile, string uploadFile, bool overwrite)
+        private void CopyUploadFile(string sourceFile, string uploadFile, bool overwrite)
         {
             if (!string.Equals(Path.GetFullPath(sourceFile), Path.GetFullPath(uploadFile), StringComparison.OrdinalIgnoreCase))
             {
@@ -470,7 +470,7 @@ namespace IXTATIX.Client
             public bool isUploading;
             private bool uploaded;
 
-            public void Test2()
+            public void Upload()
             {
                 if (TOAD_FrameworkInfomation.UploadOSS)
                 {

@@ -257,7 +257,7 @@ namespace IXTATIX.Client
             {
                 ShowInfoMessage("验证成功");
                 WaitImg = false;
-                login_B(false);
+                SetLoggingIn(false);
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.NavgationAlert = false;
                 // Both branches end by clearing the wait state, which also clears the waiting
                 // text.
@@ -282,7 +282,7 @@ namespace IXTATIX.Client
 
                 MakeSuggestion.ShowErrorReporter("网络异常，请检查网络环境。");
                 WaitImg = false;
-                login_B(false);
+                SetLoggingIn(false);
                 IXTATIX.Client.Common.TOAD_FrameworkInfomation.NavgationAlert = false;
                 SetWaitState(WaitState.None);
             }

@@ -94,7 +94,7 @@ namespace IXTATIX.Client.Tests
         [Fact]
         public void ManualFileIsPostedUnderItsOwnRowAndAnUnreachableSoapServiceFailsTheUpload()
         {
-            // MyUpload.Test2 without OSS: the file's text, the company's HGDM and a row of its own (tax number, file name, time).
+            // MyUpload.Upload without OSS: the file's text, the company's HGDM and a row of its own (tax number, file name, time).
             ConfigEntity c = ServerFixture.Company();
             string file = Path.Combine(env.Temp, "manual.xml");
             File.WriteAllText(file, Declaration);
