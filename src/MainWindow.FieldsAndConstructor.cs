@@ -126,7 +126,7 @@ namespace IXTATIX.Client
         private string displayText7;
         private bool optionEnabled4;
         private string displayText8;
-        private PropertyChangedEventHandler cc;
+        private PropertyChangedEventHandler propertyChanged;
 
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "ChangeWindowMessageFilter", SetLastError = true)]
         private static extern bool ChangeWindowMessageFilter(uint message, int flags);

@@ -29,19 +29,19 @@ namespace IXTATIX.Client
     {
         /// <summary>
         /// Subscription uses a compare-and-swap loop instead of a lock: if another thread changed
-        /// cc between the read and the swap, the loop retries with the newer delegate, so no
-        /// concurrent add is lost.
+        /// propertyChanged between the read and the swap, the loop retries with the newer
+        /// delegate, so no concurrent add is lost.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged
         {
             add
             {
-                PropertyChangedEventHandler current = cc;
+                PropertyChangedEventHandler current = propertyChanged;
                 PropertyChangedEventHandler previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref cc, (PropertyChangedEventHandler)Delegate.Combine(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref propertyChanged, (PropertyChangedEventHandler)Delegate.Combine(previous, value), previous);
                 }
                 while (current != previous);
             }
@@ -49,12 +49,12 @@ namespace IXTATIX.Client
             // overwritten.
             remove
             {
-                PropertyChangedEventHandler current = cc;
+                PropertyChangedEventHandler current = propertyChanged;
                 PropertyChangedEventHandler previous;
                 do
                 {
                     previous = current;
-                    current = Interlocked.CompareExchange(ref cc, (PropertyChangedEventHandler)Delegate.Remove(previous, value), previous);
+                    current = Interlocked.CompareExchange(ref propertyChanged, (PropertyChangedEventHandler)Delegate.Remove(previous, value), previous);
                 }
                 while (current != previous);
             }
@@ -62,9 +62,9 @@ namespace IXTATIX.Client
 
         protected void OnPropertyChanged(string propertyName)
         {
-            if (cc != null)
+            if (propertyChanged != null)
             {
-                cc(this, new PropertyChangedEventArgs(propertyName));
+                propertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
