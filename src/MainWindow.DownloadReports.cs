@@ -8,7 +8,7 @@ namespace IXTATIX.Client {
     
     
     /// <summary>
-    /// MainWindows
+    /// MainWindow：按队列下载报关单
     /// </summary>
     public partial class MainWindow : MahApps.Metro.Controls.MetroWindow, System.ComponentModel.INotifyPropertyChanged, System.Windows.Markup.IComponentConnector {
         
