@@ -42,11 +42,11 @@ namespace IXTATIX.Client
             parameters = new Dictionary<String, String>();
             parameters.Add("CkKak", tknBzS0fvk);
             parameters.Add("hidCsKaPbh", "");
-            parameters.Add("hidCaInfo", MIiK9d7wIB);
-            parameters.Add("NCode", JFxKBpTSNS);
+            parameters.Add("hidCaInfo", cardUserId);
+            parameters.Add("NCode", jSessionId);
             parameters.Add("Pwd", enrK72L5bo);
-            parameters.Add("Ca_RetNum", CPeKlsGopJ);
-            parameters.Add("NCode_", SsuKQ0txqP);
+            parameters.Add("Ca_RetNum", loginSig);
+            parameters.Add("NCode_", nodeSessionId);
             parameters.Add("keydata", "");
             parameters.Add("IdKak", TOAD_FrameworkInfomation.KakPWD);
             parameters.Add("ThirdCompanyCode", "YOUR_THIRD_COMPANY_CODE");
@@ -183,19 +183,10 @@ namespace IXTATIX.Client
             // local time.
             startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
 
-            {
+            toNow = time - startTime;
 
-                toNow = time - startTime;
-                {
-
-                    {
-
-                        // There are 10000 ticks in a millisecond, so 1.5 s (15,000,000 ticks)
-                        // gives "1500".
-                        return "" + (toNow.Ticks / 10000);
-                    }
-                }
-            }
+            // There are 10000 ticks in a millisecond, so 1.5 s (15,000,000 ticks) gives "1500".
+            return "" + (toNow.Ticks / 10000);
         }
 
         public void readCard()
@@ -206,12 +197,8 @@ namespace IXTATIX.Client
 
             Write("构造parameters:", LogLevel.Info, false);
 
-            {
-
-                System.Windows.Forms.WebBrowser _wb_v4aM = new System.Windows.Forms.WebBrowser();
-                _wb_v4aM.ScriptErrorsSuppressed = true;
-                webBrowser = _wb_v4aM;
-            }
+            webBrowser = new System.Windows.Forms.WebBrowser();
+            webBrowser.ScriptErrorsSuppressed = true;
 
             url = (AppDomain.CurrentDomain.BaseDirectory + "/nfp/CJBCAIS.exe").Replace("{oldValue}", "{newValue}");
 

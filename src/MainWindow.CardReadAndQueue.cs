@@ -14,23 +14,23 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void webBrowser_KAK_DocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
         {
-            ClearDictionary(S9rKKE8mtf);
+            ClearDictionary(cardInfo);
             System.Windows.Forms.WebBrowser webBrowser_KAK = (System.Windows.Forms.WebBrowser)sender;
             SetScriptErrorsSuppressed(webBrowser_KAK, true);
 
             #region 口岸卡远程请求处理
-            object kakResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), "setVal", new string[] { CPeKlsGopJ, SsuKQ0txqP, TOAD_FrameworkInfomation.KakPWD });//传参
+            object kakResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), "setVal", new string[] { loginSig, nodeSessionId, TOAD_FrameworkInfomation.KakPWD });//传参
 
             // A null result ends the handler here. The branches below call kakResult.ToString()
             // and would throw on null.
             if (kakResult == null)
             {
-                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER002.ToString(), eVv5vHWhh285mfQDS8r(9546)));
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                 SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                 SleepFor(1000);
                 HnBGD_UP(new List<string>(), null);
                 return;
@@ -42,49 +42,49 @@ namespace IXTATIX.Client
             if (StringEquals(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3244)))
             {
                 #region 提取口岸卡信息
-                // The card fields are stored before the key request. They stay in S9rKKE8mtf even
+                // The card fields are stored before the key request. They stay in cardInfo even
                 // when that request fails.
-                S9rKKE8mtf["ns0:SPKAD1_CCAA_SYRQ"] = kakResult.ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_DTHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
-                S9rKKE8mtf["unknow field:CCAA_SYRQ_STHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
+                cardInfo["ns0:SPKAD1_CCAA_SYRQ"] = kakResult.ToString();
+                cardInfo["unknow field:CCAA_SYRQ_DTHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3294)).ToString();
+                cardInfo["unknow field:CCAA_SYRQ_STHCAN"] = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3320)).ToString();
                 string userId;
-                S9rKKE8mtf["USERID"] = userId = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
-                this.MIiK9d7wIB = userId;
+                cardInfo["USERID"] = userId = InvokeScript(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(3354)).ToString();
+                this.cardUserId = userId;
                 #endregion
 
-                object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, (string)eVv5vHWhh285mfQDS8r(9576) });
+                object keyResult = InvokeScriptWithArgs(GetBrowserDocument(webBrowser_KAK), eVv5vHWhh285mfQDS8r(2956), new string[] { TOAD_FrameworkInfomation.KakPWD, eVv5vHWhh285mfQDS8r(9576) });
                 // Each failure branch logs the error, writes "0" and a message under
                 // BGD_Up_Expand, shows the error reporter, waits 1000, then calls HnBGD_UP with
                 // an empty list.
                 if (keyResult == null)
                 {
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ConcatTwo(ErrorCode.ER009.ToString(), eVv5vHWhh285mfQDS8r(9590)));
                     SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                     SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                    MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                    MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                     SleepFor(1000);
                     HnBGD_UP(new List<string>(), null);
                 }
                 else if (StringContains(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9618)))
                 {
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
-                    Write((string)eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Info, false);
+                    Write(eVv5vHWhh285mfQDS8r(6538), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                     CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER010.ToString(), eVv5vHWhh285mfQDS8r(9444), ConcatTwo(eVv5vHWhh285mfQDS8r(9626), ReplaceString(keyResult.ToString(), eVv5vHWhh285mfQDS8r(9664), ""))));
                     SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                     SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                    MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                    MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                     SleepFor(1000);
                     HnBGD_UP(new List<string>(), null);
                 }
                 else
                 {
                     // This is the only path that keeps keyResult, sets KAKState to success and
-                    // sets jXsBs4yqL5 to true.
-                    Ng9KcuYEIQ = keyResult.ToString();
+                    // sets isTaxLoggedIn to true.
+                    maxDownloadedBgdNo = keyResult.ToString();
                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-                    jXsBs4yqL5 = true;
+                    isTaxLoggedIn = true;
                     DisposeObject(webBrowser_KAK);
                 }
             }
@@ -92,8 +92,8 @@ namespace IXTATIX.Client
                 && (StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9674)) || StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(9696))))
             {
                 //未连接口岸卡
-                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
-                Write((string)eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(6594), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(6594), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
                 // Here "304" is written instead of "0", and no error reporter is shown for a card
                 // that is not connected.
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "304");
@@ -105,7 +105,7 @@ namespace IXTATIX.Client
                 && StringContains(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3428)))
             {
                 //口岸卡密码错误
-                string checkErrMsg = (string)ReplaceString(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
+                string checkErrMsg = ReplaceString(kakResult.ToString(), eVv5vHWhh285mfQDS8r(3440), "");
 
                 // The message is also kept in CheckErrMsg so other code can read it after this
                 // handler returns.
@@ -124,12 +124,12 @@ namespace IXTATIX.Client
             }
             else
             {
-                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
-                Write((string)eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
+                Write(eVv5vHWhh285mfQDS8r(2810), LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR, false);
+                Write(eVv5vHWhh285mfQDS8r(2810), LogLevel.Info, false);
                 CommonUtil.WriteErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ERR_CodeHandler.GetErrorInfo(ErrorCode.ER003.ToString(), eVv5vHWhh285mfQDS8r(9444), kakResult.ToString()));
                 SetExpandCode(TOAD_FrameworkInfomation.BGD_Up_Expand, "0");
                 SetExpandMessage(TOAD_FrameworkInfomation.BGD_Up_Expand, eVv5vHWhh285mfQDS8r(2810));
-                MakeSuggestion.ShowErrorReporter((string)eVv5vHWhh285mfQDS8r(2810));
+                MakeSuggestion.ShowErrorReporter(eVv5vHWhh285mfQDS8r(2810));
                 SleepFor(1000);
                 HnBGD_UP(new List<string>(), null);
             }
@@ -141,30 +141,30 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void doCmd()
         {
-            Write((string)eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
+            Write(eVv5vHWhh285mfQDS8r(6610), LogLevel.Info, false);
             try
             {
                 DateTime oldtime = DateTime.Now;
 
-                gelB2gIql4 = new List<string>();
-                ep5BmtWObL = new List<string>();
+                downloadedBgds = new List<string>();
+                downloadRecords = new List<string>();
                 // With more than one queued request the flag is set and remote download
                 // notification is turned off. With exactly one request the flag is cleared and the
                 // notification setting is left as it was.
-                if (GetListCount(AxrBUCfRYR) > 1)
+                if (GetListCount(downloadQueue) > 1)
                 {
-                    BDgBtbmahU = true;
+                    hasMultipleRequests = true;
                     TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
                 }
                 else
                 {
-                    BDgBtbmahU = false;
+                    hasMultipleRequests = false;
                 }
 
                 // The queue count is rechecked on every pass, and the first entry is always the
                 // one handled. An exception inside the body breaks out of the loop, so the
                 // remaining entries are not attempted in this call.
-                while (GetListCount(AxrBUCfRYR) > 0)
+                while (GetListCount(downloadQueue) > 0)
                 {
                     // 防止第一次上传报关单的之间与第二次上传报关单之间间隔时间过短导致上传失败
                     if ((oldtime.Minute * 60 + oldtime.Second + 3) < (DateTime.Now.Minute * 60 + DateTime.Now.Second))
@@ -174,7 +174,7 @@ namespace IXTATIX.Client
 
                     try
                     {
-                        Dictionary<string, string> apiPara = AxrBUCfRYR[0];
+                        Dictionary<string, string> apiPara = downloadQueue[0];
                         // Only entries whose API_CODE matches the upload code are processed. Any
                         // other entry clears the whole queue.
                         if (StringEquals(apiPara["API_CODE"], "1010-BGD-UPLOAD"))
@@ -185,7 +185,7 @@ namespace IXTATIX.Client
                         }
                         else
                         {
-                            ClearRows(AxrBUCfRYR);
+                            ClearRows(downloadQueue);
                         }
                     }
                     catch (Exception ex)
@@ -203,7 +203,7 @@ namespace IXTATIX.Client
             {
                 // This runs on every exit, including the break and the outer catch. The queue call
                 // and the UI reset below therefore happen whether or not the requests succeeded.
-                ClearRows(AxrBUCfRYR);
+                ClearRows(downloadQueue);
 
                 // These lines restore the remote-operation flag, the tab control and the download
                 // indicator, so the window is usable again after any outcome.

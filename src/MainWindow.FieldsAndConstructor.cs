@@ -24,7 +24,7 @@ namespace IXTATIX.Client
 
         private bool IsBackDoor = true;
         private MainButton selectedButton;
-        private System.Windows.Forms.NotifyIcon BokB3bV36B = null;
+        private System.Windows.Forms.NotifyIcon notifyIcon = null;
         private string ExePath = string.Empty;
         private string appFullName = string.Empty;
         private System.Timers.Timer t;
@@ -99,7 +99,7 @@ namespace IXTATIX.Client
         private ObservableCollection<DisPlayLogData> logDetailData;
         private bool isBusy;
         private bool isFirstLoad = true;
-        private ConfigEntity sL4KAUZtea = new ConfigEntity();
+        private ConfigEntity configInfo = new ConfigEntity();
         private Visibility panel1Visibility;
         private Visibility panel2Visibility = Visibility.Collapsed;
         private Visibility panel3Visibility = Visibility.Collapsed;
@@ -126,7 +126,7 @@ namespace IXTATIX.Client
         private string displayText7;
         private bool optionEnabled4;
         private string displayText8;
-        private PropertyChangedEventHandler cc;
+        private PropertyChangedEventHandler propertyChanged;
 
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "ChangeWindowMessageFilter", SetLastError = true)]
         private static extern bool ChangeWindowMessageFilter(uint message, int flags);
@@ -226,7 +226,7 @@ namespace IXTATIX.Client
             }
             // The hook can only be attached once SourceInitialized has given the window a native
             // handle, which is why it is done here and not in the constructor.
-            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(HwndMessagePInvoke3));
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(new HwndSourceHook(WindowMessageHook));
         }
 
         public bool PWDUp

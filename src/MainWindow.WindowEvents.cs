@@ -22,12 +22,12 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DispatchText(string text)
         {
-            BHg4USpo4bwEi285A5 closure = new BHg4USpo4bwEi285A5();
-            closure.VC3FVVHJvu = this;
-            closure.asTFki9iC4 = text;
+            ShowTipContext closure = new ShowTipContext();
+            closure.window = this;
+            closure.text = text;
             // The text is queued onto the window's dispatcher without waiting, so the caller
             // returns before it is shown.
-            this.Dispatcher.BeginInvoke(new Action(closure.YqCF4MBJ0c), new object[0]);
+            this.Dispatcher.BeginInvoke(new Action(closure.Show), new object[0]);
         }
 
         #region 检查程序
@@ -96,7 +96,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             this.ErrMsg_Date_Visibility = Visibility.Collapsed;
             // Keeps the current password so that Cancel can put it back.
-            this.mtUBJ8J9i4 = this.ConfigInfo.KakPWD;
+            this.savedKakPWD = this.ConfigInfo.KakPWD;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,7 +108,7 @@ namespace IXTATIX.Client
             this.ErrMsg_Kak_Visibility = Visibility.Collapsed;
             this.ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
             // Restores the value saved when editing began and drops any unsaved edit.
-            this.ConfigInfo.KakPWD = this.mtUBJ8J9i4;
+            this.ConfigInfo.KakPWD = this.savedKakPWD;
             this.PWDUp = false;
         }
 
@@ -122,7 +122,7 @@ namespace IXTATIX.Client
         {
             OnlineService service = new OnlineService();
             // With an owner set, the dialog stays above this window while it is open.
-            service.Owner = (Window)this;
+            service.Owner = this;
             service.ShowDialog();
         }
 
@@ -154,7 +154,7 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Close(object sender, EventArgs e)
         {
-            this.BokB3bV36B.Visible = false;
+            this.notifyIcon.Visible = false;
             // Exits the process directly with code 0, without going through window closing, which
             // is always cancelled.
             Environment.Exit(0);
@@ -190,7 +190,7 @@ namespace IXTATIX.Client
                     this.FirstBgdlogDisplay = Visibility.Collapsed;
                 }
                 // Queued behind the loading work on the dispatcher rather than run inline.
-                this.Dispatcher.BeginInvoke(new Action(this.Wt1QmTH0aw));
+                this.Dispatcher.BeginInvoke(new Action(this.CheckToolServer));
                 // Arms the nightly 02:30 restart check.
                 this.StartRestartTimer();
             }
@@ -218,7 +218,7 @@ namespace IXTATIX.Client
                 {
                     System.Threading.Thread.Sleep(0x1388);
                 }
-                this.BokB3bV36B.Visible = false;
+                this.notifyIcon.Visible = false;
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = Assembly.GetExecutingAssembly().Location;
                 // The new instance is started from this same assembly before this one exits with
@@ -244,25 +244,25 @@ namespace IXTATIX.Client
             {
                 nextTime = nextTime.AddDays(1.0);
             }
-            this.dnoBSnUxRD = new Timer();
+            this.restartTimer = new Timer();
             // The interval is measured from a fresh DateTime.Now, so the time spent building
             // nextTime is not counted.
-            this.dnoBSnUxRD.Interval = (nextTime - DateTime.Now).TotalMilliseconds;
-            this.dnoBSnUxRD.Elapsed += new ElapsedEventHandler(this.RestartTimer_Elapsed);
-            this.dnoBSnUxRD.Enabled = true;
+            this.restartTimer.Interval = (nextTime - DateTime.Now).TotalMilliseconds;
+            this.restartTimer.Elapsed += new ElapsedEventHandler(this.RestartTimer_Elapsed);
+            this.restartTimer.Enabled = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopRestartTimer()
         {
             // Nothing to stop on the first call, before any timer has been created.
-            if (this.dnoBSnUxRD == null)
+            if (this.restartTimer == null)
             {
                 return;
             }
-            this.dnoBSnUxRD.Enabled = false;
-            this.dnoBSnUxRD.Close();
-            this.dnoBSnUxRD.Dispose();
+            this.restartTimer.Enabled = false;
+            this.restartTimer.Close();
+            this.restartTimer.Dispose();
         }
         #endregion
 
@@ -286,7 +286,7 @@ namespace IXTATIX.Client
                 file = new IniFile();
                 // The window starts DaysIndex + 1 days back. With DaysIndex = 3 and now on the 10th,
                 // it runs from the 6th to now.
-                beginDate = now.AddDays((double)(-(this.ConfigInfo.DaysIndex + 1)));
+                beginDate = now.AddDays(-(this.ConfigInfo.DaysIndex + 1));
                 endDate = now;
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.ClientId = TOAD_FrameworkInfomation.ClientId;
@@ -314,7 +314,7 @@ namespace IXTATIX.Client
                 }
                 // An empty decrypted port card password gives code 307. The same shutdown of auto
                 // download follows as in the branch above.
-                if (string.IsNullOrEmpty(DecodeBase64((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
+                if (string.IsNullOrEmpty(DecodeBase64(ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath))))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
@@ -344,7 +344,7 @@ namespace IXTATIX.Client
                 this.TabControlEnable = false;
                 // The password is read from the ini file again here, since the check above did not
                 // keep it.
-                TOAD_FrameworkInfomation.KakPWD = Common.ConfigurationInfo.DecodeKakPWD((string)ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
+                TOAD_FrameworkInfomation.KakPWD = Common.ConfigurationInfo.DecodeKakPWD(ReadIniValue(file, (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6066), (string)JosKu4qEqZhw2hJFzJP.xM3Wjduh7g2mr8N7Xsb(6394), TOAD_FrameworkInfomation.IniFilePath));
                 this.DownloadBGD(beginDate, endDate, Common.ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception exception)
