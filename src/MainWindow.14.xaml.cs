@@ -399,16 +399,16 @@ namespace IXTATIX.Client
         }
 
         /// <summary>
-        /// 重新载入登录后的页面，页面脚本经 testrest 回传 cenoText
+        /// 重新载入登录后的页面，页面脚本经 testrest 回传 resultText
         /// </summary>
         private void reloadBgdBrowser()
         {
-            BWWBOaPiyE.cenoText = string.Empty;
+            BWWBOaPiyE.resultText = string.Empty;
             BWWBOaPiyE.Navigate(BWWBOaPiyE.Url);
         }
 
         /// <summary>
-        /// 带上查询条件重新载入页面，页面脚本经 testsgin 回传签名 sginText
+        /// 带上查询条件重新载入页面，页面脚本经 testsgin 回传签名 signText
         /// </summary>
         private void reloadBgdBrowserSign(ModelDataXML data)
         {

@@ -190,7 +190,7 @@ namespace IXTATIX.Client
                 Logger.Writer.Warn(" 2222");
                 THREAD_ThreadWork.totalcountGDan = Decimal.Parse(THREAD_ThreadWork.nCurrentRecordQuery.ToString());
                 Logger.Writer.Warn(" 333");
-                THREAD_ThreadWork.firshQuery = true;
+                THREAD_ThreadWork.firstQuery = true;
                 Logger.Writer.Warn(" 4444");
                 // Only the first chunk is passed here. If InitData logged an error and added
                 // nothing, the raw begin and end dates are used instead.

@@ -89,10 +89,10 @@ namespace IXTATIX.Client {
                         // Polls for at most about 28 seconds: seven waits of 4000 ms, and the
                         // seventh wait (count 7 > 6) gives up. DoEvents keeps queued messages
                         // moving while this thread is blocked. The loop waits on
-                        // BWWBOaPiyE.cenoText, which is expected to be filled once
+                        // BWWBOaPiyE.resultText, which is expected to be filled once
                         // reloadBgdBrowser runs on the dispatcher.
                         for (
-                        ; String.IsNullOrEmpty(BWWBOaPiyE.cenoText); 
+                        ; String.IsNullOrEmpty(BWWBOaPiyE.resultText); 
                         ) {
                             count++;
                             Thread.Sleep(4000);
@@ -108,7 +108,7 @@ namespace IXTATIX.Client {
                             }
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        Ng9KcuYEIQ = BWWBOaPiyE.cenoText;
+                        Ng9KcuYEIQ = BWWBOaPiyE.resultText;
                     }
 
                     // When BgdNoToDownload is empty, map must hold the range RQ and RQ1 even for the XmlId
@@ -181,7 +181,7 @@ namespace IXTATIX.Client {
                     // the same query data, and the query is sent again with the text it produces.
                     // Every later branch then reads the second reply, not the first.
                     if ((home["success"].ToString().Equals("false") == true)) {
-                        BWWBOaPiyE.sginText = string.Empty;
+                        BWWBOaPiyE.signText = string.Empty;
                         System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                                             reloadBgdBrowserSign(data);
                                         })
@@ -191,7 +191,7 @@ namespace IXTATIX.Client {
                         // seventh wait (reloginCount 7 > 6) gives up. The field is cleared above, before
                         // the reload, so a value left over from an earlier run cannot end this wait
                         // early.
-                        while (String.IsNullOrEmpty(BWWBOaPiyE.sginText)) {
+                        while (String.IsNullOrEmpty(BWWBOaPiyE.signText)) {
                             reloginCount++;
                             Thread.Sleep(2000);
                             if ((reloginCount > 6)) {
@@ -208,9 +208,9 @@ namespace IXTATIX.Client {
                             }
                         }
                         // The second request sends the same postData as the first, adding the text
-                        // from BWWBOaPiyE.sginText and "1". The response replaces Result, and home
+                        // from BWWBOaPiyE.signText and "1". The response replaces Result, and home
                         // is parsed again from it below.
-                        rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, BWWBOaPiyE.sginText, "1", System.Text.Encoding.Default, 2);
+                        rspToken = (System.Net.HttpWebResponse)IXTATIX.Client.Common.BrowserHelper.BroHelper_XMLHttpRequest(url, postData, dZoBHvKSYg, S5rBZu4Pmg, BWWBOaPiyE.signText, "1", System.Text.Encoding.Default, 2);
                         try {
                             Result = IXTATIX.Client.Common.HttpHelpers.GetResponseString(rspToken, System.Text.Encoding.Default);
                         }

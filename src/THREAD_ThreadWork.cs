@@ -25,7 +25,7 @@ namespace IXTATIX.Client
         /// <summary>
         /// 本次查询尚未开始下载
         /// </summary>
-        public static bool firshQuery;
+        public static bool firstQuery;
 
         /// <summary>
         /// 执行下载的主窗口（主窗口初始化时登记）
@@ -43,7 +43,7 @@ namespace IXTATIX.Client
                 endDate = QueryFailList[QueryFailList.Count - 1]["RQ1"];
             }
             Logger.Writer.Info(string.Format("{0}：{1} 至 {2}，共 {3} 个区间", command, beginDate, endDate, totalcountGDan));
-            firshQuery = false;
+            firstQuery = false;
             Window.StartWork(otherCond, DateTime.Parse(beginDate), DateTime.Parse(endDate));
         }
     }

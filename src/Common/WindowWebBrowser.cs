@@ -16,8 +16,8 @@ namespace IXTATIX.Client.Common
     {
         public WebBrowser webbro;
         public string AlertText;//JS代码调用C#
-        public string cenoText;//页面返回信息message
-        public string sginText;//页面解密出来的数据
+        public string resultText;//页面返回信息message
+        public string signText;//页面解密出来的数据
 
         /// <summary>
         /// Empty strings mean no callback has arrived yet.
@@ -25,8 +25,8 @@ namespace IXTATIX.Client.Common
         public WindowWebBrowser()
         {
             AlertText = "";
-            cenoText = "";
-            sginText = "";
+            resultText = "";
+            signText = "";
         }
         /// <summary>
         /// 调用JS代码注入js方法
@@ -79,11 +79,11 @@ namespace IXTATIX.Client.Common
         {
             // A null result keeps the previous message.
             if (res != null)
-                cenoText = res.ToString();
+                resultText = res.ToString();
         }
         public void testsgin(Object res)
         {
-            sginText = res.ToString();
+            signText = res.ToString();
         }
     }
 }
