@@ -108,10 +108,10 @@ namespace IXTATIX.Client.Common
                     {
                         // Line numbers are looked up two levels above fpdm, so each fpdm is paired
                         // with every fphx under that grandparent.
-                        foreach (XmlNode node2 in node.ParentNode.ParentNode.SelectNodes("fphx"))
+                        foreach (XmlNode lineNode in node.ParentNode.ParentNode.SelectNodes("fphx"))
                         {
                             BgdNoEntity item = new BgdNoEntity {
-                                bgdNo = node.InnerText + node2.InnerText.PadLeft(3, '0'),
+                                bgdNo = node.InnerText + lineNode.InnerText.PadLeft(3, '0'),
                                 ljDate = node.ParentNode.SelectSingleNode("ljrq").InnerText
                             };
                             list.Add(item);
@@ -143,12 +143,12 @@ namespace IXTATIX.Client.Common
                     document.LoadXml(str);
                     foreach (XmlNode node in document.SelectNodes("//fpdm"))
                     {
-                        XmlNodeList list2 = node.ParentNode.ParentNode.SelectNodes("fphx");
-                        if (list2.Count > 0)
+                        XmlNodeList lineNodes = node.ParentNode.ParentNode.SelectNodes("fphx");
+                        if (lineNodes.Count > 0)
                         {
-                            foreach (XmlNode node2 in list2)
+                            foreach (XmlNode lineNode in lineNodes)
                             {
-                                if (!existList.Contains(node.InnerText + node2.InnerText.PadLeft(3, '0')))
+                                if (!existList.Contains(node.InnerText + lineNode.InnerText.PadLeft(3, '0')))
                                 {
                                     if (count > 0)
                                     {
@@ -158,7 +158,7 @@ namespace IXTATIX.Client.Common
                                     {
                                         // Removes the line itself, then its group once no
                                         // lines (fphx) remain in it.
-                                        node2.ParentNode.RemoveChild(node2);
+                                        lineNode.ParentNode.RemoveChild(lineNode);
                                         if (node.ParentNode.ParentNode.SelectNodes("fphx").Count == 0)
                                         {
                                             node.ParentNode.ParentNode.ParentNode.RemoveChild(node.ParentNode.ParentNode);
@@ -193,29 +193,29 @@ namespace IXTATIX.Client.Common
             try
             {
                 DayOfWeek dayOfWeek = checkDate.DayOfWeek;
-                bool flag2 = timeIndex >= 0x13;
-                bool flag3 = (timeIndex >= 1) && (timeIndex <= 9);
-                bool flag4 = (dateIndex >= 1) && (dateIndex <= 7);
-                bool flag5 = dateIndex >= 8;
+                bool lateHour = timeIndex >= 0x13;
+                bool earlyHour = (timeIndex >= 1) && (timeIndex <= 9);
+                bool weekly = (dateIndex >= 1) && (dateIndex <= 7);
+                bool monthly = dateIndex >= 8;
                 if ((dayOfWeek == DayOfWeek.Saturday) || (dayOfWeek == DayOfWeek.Sunday))
                 {
                     flag = false;
                 }
-                else if ((dateIndex == 0) && (flag2 || flag3))
+                else if ((dateIndex == 0) && (lateHour || earlyHour))
                 {
                     flag = true;
                 }
-                else if (flag4 && (((int) dayOfWeek) == dateIndex) && flag2)
+                else if (weekly && (((int) dayOfWeek) == dateIndex) && lateHour)
                 {
                     flag = true;
                 }
-                else if (flag5 && (checkDate.Day == (dateIndex - 7)) && flag2)
+                else if (monthly && (checkDate.Day == (dateIndex - 7)) && lateHour)
                 {
                     flag = true;
                 }
                 else if (dayOfWeek == DayOfWeek.Friday)
                 {
-                    if ((dateIndex == 1) && flag3)
+                    if ((dateIndex == 1) && earlyHour)
                     {
                         flag = true;
                     }
@@ -223,7 +223,7 @@ namespace IXTATIX.Client.Common
                     {
                         flag = true;
                     }
-                    else if (flag5 && ((checkDate.AddDays(1.0).Day == (dateIndex - 7)) || (checkDate.AddDays(2.0).Day == (dateIndex - 7))))
+                    else if (monthly && ((checkDate.AddDays(1.0).Day == (dateIndex - 7)) || (checkDate.AddDays(2.0).Day == (dateIndex - 7))))
                     {
                         flag = true;
                     }
@@ -231,10 +231,10 @@ namespace IXTATIX.Client.Common
                     {
                         // A month day three days ahead (Monday) is checked on Friday only in the
                         // 1–9 time window.
-                        flag = flag5 && (checkDate.AddDays(3.0).Day == (dateIndex - 7)) && flag3;
+                        flag = monthly && (checkDate.AddDays(3.0).Day == (dateIndex - 7)) && earlyHour;
                     }
                 }
-                else if (flag4 && (((int) dayOfWeek) == (dateIndex - 1)) && flag3)
+                else if (weekly && (((int) dayOfWeek) == (dateIndex - 1)) && earlyHour)
                 {
                     flag = true;
                 }
@@ -242,7 +242,7 @@ namespace IXTATIX.Client.Common
                 {
                     // Monthly: the day before the target day counts in the 1–9 window, e.g.
                     // dateIndex 17 (day 10) is checked on day 9.
-                    flag = flag5 && (checkDate.Day == (dateIndex - 8)) && flag3;
+                    flag = monthly && (checkDate.Day == (dateIndex - 8)) && earlyHour;
                 }
             }
             catch (Exception exception)
@@ -336,18 +336,18 @@ namespace IXTATIX.Client.Common
 
         public static bool SendMessage(string phone)
         {
-            string str;
+            string body;
             try
             {
-                string str2 = GetMD5();
+                string md5 = GetMD5();
                 // No code is sent without a non-empty MD5 value.
-                if (string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(md5))
                 {
                     return false;
                 }
-                str = GetSendYZMString(phone, str2);
+                body = GetSendYZMString(phone, md5);
                 CompactPostRes req = new CompactPostRes();
-                if (string.IsNullOrEmpty(HttpPost(GetMonitor(), str, ref req)))
+                if (string.IsNullOrEmpty(HttpPost(GetMonitor(), body, ref req)))
                 {
                     return false;
                 }

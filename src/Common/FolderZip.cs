@@ -38,23 +38,23 @@ namespace IXTATIX.Client.Common
 		private void CompressDirectory(string startPath, string sourceDirectory, ZipOutputStream zipOutputStream, byte[] buffer)
 		{
 			string[] fileSystemEntries = Directory.GetFiles(sourceDirectory);
-			string[] array = Directory.GetDirectories(sourceDirectory);
+			string[] directories = Directory.GetDirectories(sourceDirectory);
 			// Relative entry prefix: with startPath "C:\\a" and sourceDirectory "C:\\a\\b\\c" this
 			// yields "\\b\\c", then "/b/c/" below. The leading slash stays in the entry name.
-			string text = sourceDirectory.Replace(startPath, "");
-			if (text != "")
+			string entryPrefix = sourceDirectory.Replace(startPath, "");
+			if (entryPrefix != "")
 			{
-				text = text.Replace("\\", "/") + "/";
+				entryPrefix = entryPrefix.Replace("\\", "/") + "/";
 			}
 
 			string[] array2 = fileSystemEntries;
 			for (int i = 0; i < array2.Length; i = 1 + i)
 			{
-				string text2 = array2[i];
-				ZipEntry entry = new ZipEntry(text + Path.GetFileName(text2));
+				string filePath = array2[i];
+				ZipEntry entry = new ZipEntry(entryPrefix + Path.GetFileName(filePath));
 				entry.DateTime = DateTime.Now;
 				zipOutputStream.PutNextEntry(entry);
-				using (FileStream fileStream = File.OpenRead(text2))
+				using (FileStream fileStream = File.OpenRead(filePath))
 				{
 					int num;
 					do
@@ -68,15 +68,15 @@ namespace IXTATIX.Client.Common
 				}
 			}
 
-			string[] array3 = array;
+			string[] array3 = directories;
 			for (int i = 0; i < array3.Length; i = 1 + i)
 			{
-				string sourceDirectory2 = array3[i];
+				string subDirectory = array3[i];
 				// An explicit folder entry is written before recursing, so empty subfolders still
 				// appear in the archive.
-				ZipEntry directoryEntry = new ZipEntry(sourceDirectory2.Replace(startPath, "").Replace("\\", "/") + "/");
+				ZipEntry directoryEntry = new ZipEntry(subDirectory.Replace(startPath, "").Replace("\\", "/") + "/");
 				zipOutputStream.PutNextEntry(directoryEntry);
-				CompressDirectory(startPath, sourceDirectory2, zipOutputStream, buffer);
+				CompressDirectory(startPath, subDirectory, zipOutputStream, buffer);
 			}
 		}
 
@@ -268,16 +268,16 @@ namespace IXTATIX.Client.Common
 
 				zipInputStream = new ZipInputStream(File.OpenRead(filePath));
 				ZipEntry nextEntry;
-				string text = fileDir;
-				string text2 = "";
+				string targetFolder = fileDir;
+				string topFolder = "";
 				while ((nextEntry = zipInputStream.GetNextEntry()) != null)
 				{
-					text2 = Path.GetDirectoryName(nextEntry.Name);
-					// text2 keeps only the first path segment plus its trailing '\\', e.g. "a\\b"
+					topFolder = Path.GetDirectoryName(nextEntry.Name);
+					// topFolder keeps only the first path segment plus its trailing '\\', e.g. "a\\b"
 					// becomes "a\\".
-					if (text2.IndexOf("\\") >= 0)
+					if (topFolder.IndexOf("\\") >= 0)
 					{
-						text2 = text2.Substring(0, text2.IndexOf("\\") + 1);
+						topFolder = topFolder.Substring(0, topFolder.IndexOf("\\") + 1);
 					}
 
 					string directoryName = Path.GetDirectoryName(nextEntry.Name);
@@ -289,34 +289,34 @@ namespace IXTATIX.Client.Common
 
 					if (directoryName != "")
 					{
-						text = fileDir + "\\" + directoryName;
-						if (!Directory.Exists(text))
+						targetFolder = fileDir + "\\" + directoryName;
+						if (!Directory.Exists(targetFolder))
 						{
-							Directory.CreateDirectory(text);
+							Directory.CreateDirectory(targetFolder);
 						}
 					}
 					else if (directoryName == "" && fileName != "")
 					{
-						text = fileDir;
+						targetFolder = fileDir;
 						// Only files at the archive root are returned in the list; files in
 						// subfolders are extracted but not listed.
-						list.Add(Path.Combine(text, fileName));
+						list.Add(Path.Combine(targetFolder, fileName));
 					}
 					else if (directoryName != "" && fileName != "" && directoryName.IndexOf("\\") > 0)
 					{
-						text = fileDir + "\\" + directoryName;
+						targetFolder = fileDir + "\\" + directoryName;
 					}
 
-					// When an entry's folder equals text2 it is extracted under fileDir plus that
+					// When an entry's folder equals topFolder it is extracted under fileDir plus that
 					// folder.
-					if (directoryName == text2)
+					if (directoryName == topFolder)
 					{
-						text = fileDir + "\\" + text2;
+						targetFolder = fileDir + "\\" + topFolder;
 					}
 
-					if (fileName != string.Empty && IsInsideFolder(fileDir, text + "\\" + fileName))
+					if (fileName != string.Empty && IsInsideFolder(fileDir, targetFolder + "\\" + fileName))
 					{
-						using (FileStream fileStream = File.Create(text + "\\" + fileName))
+						using (FileStream fileStream = File.Create(targetFolder + "\\" + fileName))
 						{
 							int num = 2048;
 							byte[] array = new byte[2048];

@@ -113,10 +113,10 @@ namespace IXTATIX.Client.Log
             // brackets, then the message. The caller frame is not read on this path.
             if (this.level <= LogLevel.Debug)
             {
-                string value2 = string.Format(" <{0},{1}>", this.level, this.displayColour);
+                string levelAndColour = string.Format(" <{0},{1}>", this.level, this.displayColour);
                 // A message containing "SSML" is written without a timestamp.
                 string dateText = this.message.Contains("SSML") ? "" : this.date.ToString("yyyy-MM-dd HH:mm:ss.fff");
-                return new StringBuilder(string.Format("{0}{1} {2}", dateText, value2, this.message)).ToString();
+                return new StringBuilder(string.Format("{0}{1} {2}", dateText, levelAndColour, this.message)).ToString();
             }
 
             string text = string.Format("{0} [{1}]", this.date.ToString("yyyy-MM-dd HH:mm:ss.fff"), this.level);
@@ -124,25 +124,25 @@ namespace IXTATIX.Client.Log
             // are read here.
             MethodBase methodBase = this.caller.GetMethod();
             Type type = methodBase.DeclaringType;
-            string value = string.Format("{0} {1}::{2}", text, type.Name, methodBase.Name);
+            string header = string.Format("{0} {1}::{2}", text, type.Name, methodBase.Name);
             // Carriage returns are dropped and trailing newlines trimmed first, so a message that
             // only ends in a newline still counts as a single line.
-            string[] array = this.message.Replace("\r", "").TrimEnd(new char[] { '\n' }).Split(new char[] { '\n' });
+            string[] lines = this.message.Replace("\r", "").TrimEnd(new char[] { '\n' }).Split(new char[] { '\n' });
 
-            if (array.Length <= 1)
+            if (lines.Length <= 1)
             {
                 // Single-line messages are appended unsplit.
-                return string.Format("{0} {1}", value, this.message);
+                return string.Format("{0} {1}", header, this.message);
             }
 
-            StringBuilder stringBuilder = new StringBuilder(string.Format("{0} {1}\n", value, array[0]), 64);
+            StringBuilder stringBuilder = new StringBuilder(string.Format("{0} {1}\n", header, lines[0]), 64);
             // Continuation lines are padded to the width of the time-and-level prefix. For
             // example, a 23-character timestamp plus " [Error]" is 31 characters, so each later
             // line starts with 31 spaces and a separator space.
             string lineFormat = string.Format("{{0,{0}}} {{1}}\n", text.Length);
-            for (int num2 = 1; num2 < array.Length; num2++)
+            for (int i = 1; i < lines.Length; i++)
             {
-                stringBuilder.AppendFormat(lineFormat, "", array[num2]);
+                stringBuilder.AppendFormat(lineFormat, "", lines[i]);
             }
             // Drops the newline appended after the last line.
             stringBuilder.Length = stringBuilder.Length - 1;
