@@ -190,8 +190,6 @@ namespace IXTATIX.Client.Common {
         /// <returns></returns>
         public static T DeserializeJsonToObject<T>(string json)
         {
-            JsonSerializer DeserializedJsonObj = new JsonSerializer();
-            StringReader sr = new StringReader(json);
             return JsonConvert.DeserializeObject<T>(json);
         }
         #endregion
@@ -331,8 +329,7 @@ namespace IXTATIX.Client.Common {
                 IDictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("protocol", jsonpara);
 
-                string _SerialAndUploadBgdNoUrl = TOAD_FrameworkInfomation.SerialAndUploadBgdNoUrl;
-                string jsonResult = HttpPost(_SerialAndUploadBgdNoUrl, dic);
+                string jsonResult = HttpPost(TOAD_FrameworkInfomation.SerialAndUploadBgdNoUrl, dic);
 
                 if (!string.IsNullOrEmpty(jsonResult))
                 {

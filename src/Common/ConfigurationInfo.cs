@@ -280,7 +280,7 @@ namespace IXTATIX.Client.Common
             {
                 var ini = new IniFile();
 
-                result = (string)ini.IniReadValue(cpcode, "ERROR_COUNT", TOAD_FrameworkInfomation.IniFilePath);
+                result = ini.IniReadValue(cpcode, "ERROR_COUNT", TOAD_FrameworkInfomation.IniFilePath);
             }
             catch
             {
@@ -539,11 +539,11 @@ namespace IXTATIX.Client.Common
 
         private static string GetConfigValue(string section, string key)
         {
-            string value = (string)m_IniFile.IniReadValue(section, key, TOAD_FrameworkInfomation.IniFilePath);
+            string value = m_IniFile.IniReadValue(section, key, TOAD_FrameworkInfomation.IniFilePath);
 
             if (!string.IsNullOrEmpty(value))
             {
-                return BizFunction.DESDecrypst((string)value, TOAD_FrameworkInfomation.KEY);
+                return BizFunction.DESDecrypst(value, TOAD_FrameworkInfomation.KEY);
             }
             else
                 return string.Empty;

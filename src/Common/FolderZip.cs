@@ -47,10 +47,9 @@ namespace IXTATIX.Client.Common
 				entryPrefix = entryPrefix.Replace("\\", "/") + "/";
 			}
 
-			string[] array2 = fileSystemEntries;
-			for (int i = 0; i < array2.Length; i = 1 + i)
+			for (int i = 0; i < fileSystemEntries.Length; i = 1 + i)
 			{
-				string filePath = array2[i];
+				string filePath = fileSystemEntries[i];
 				ZipEntry entry = new ZipEntry(entryPrefix + Path.GetFileName(filePath));
 				entry.DateTime = DateTime.Now;
 				zipOutputStream.PutNextEntry(entry);
@@ -68,10 +67,9 @@ namespace IXTATIX.Client.Common
 				}
 			}
 
-			string[] array3 = directories;
-			for (int i = 0; i < array3.Length; i = 1 + i)
+			for (int i = 0; i < directories.Length; i = 1 + i)
 			{
-				string subDirectory = array3[i];
+				string subDirectory = directories[i];
 				// An explicit folder entry is written before recursing, so empty subfolders still
 				// appear in the archive.
 				ZipEntry directoryEntry = new ZipEntry(subDirectory.Replace(startPath, "").Replace("\\", "/") + "/");

@@ -122,14 +122,13 @@ namespace IXTATIX.Client.Common
 
                         // 按版本号比较取最新版本（字符串比较时 9.0.9 会大于 9.0.10），下载也取这一版本
                         string strNewVersion = TOAD_FrameworkInfomation.DsSysVar.Tables[TOAD_FrameworkInfomation.CurrSysVersionType].AsEnumerable().Select(p => p.Field<string>("版本")).OrderBy(v => new Version(v)).Last();
-                        string strVer = strNewVersion;
                         Version currVersion = new Version(TOAD_FrameworkInfomation.CurrSysVersion);
                         Version newVersion = new Version(strNewVersion);
                         if (currVersion < newVersion)
                         {
                             TOAD_FrameworkInfomation.NewSysVersion = strNewVersion;
                             TOAD_FrameworkInfomation.FlagIsUpdate = true;
-                            TOAD_FrameworkInfomation.NewSysVerUrl = strVer;
+                            TOAD_FrameworkInfomation.NewSysVerUrl = strNewVersion;
                             TOAD_FrameworkInfomation.UpdatedDetail = GetSysVerInfo(TOAD_FrameworkInfomation.NewSysVerUrl).Replace("UpdatedDetail:", "").TrimStart();
                         }
                         else

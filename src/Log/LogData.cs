@@ -116,7 +116,7 @@ namespace IXTATIX.Client.Log
                 string levelAndColour = string.Format(" <{0},{1}>", this.level, this.displayColour);
                 // A message containing "SSML" is written without a timestamp.
                 string dateText = this.message.Contains("SSML") ? "" : this.date.ToString("yyyy-MM-dd HH:mm:ss.fff");
-                return new StringBuilder(string.Format("{0}{1} {2}", dateText, levelAndColour, this.message)).ToString();
+                return string.Format("{0}{1} {2}", dateText, levelAndColour, this.message);
             }
 
             string text = string.Format("{0} [{1}]", this.date.ToString("yyyy-MM-dd HH:mm:ss.fff"), this.level);
