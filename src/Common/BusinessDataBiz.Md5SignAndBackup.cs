@@ -352,7 +352,7 @@ namespace IXTATIX.Client.Common
                 // The backup runs on a background STA thread so the caller never waits; exceptions
                 // inside are logged here and never reach the caller. STEP is written but not read
                 // in this method.
-                Thread Thrd = new Thread(new ThreadStart(delegate
+                Thread backupThread = new Thread(new ThreadStart(delegate
                 {
                     /*云代办有关代码段begin*/
                     try
@@ -395,16 +395,16 @@ namespace IXTATIX.Client.Common
                             serials.Add(((int)CommonStatusEnum.CLOUD_AUTO_TYPE).ToStr()); //自动代办
                             serials.Add(ConfigurationInfo.CfgEntity.Name); //企业名称
                             int res = DataBackOrRestore.BackToCloud(true, serials); //执行备份数据到云端动作
-                            var ress = new Tuple<int, string>(res, ((int)CommonStatusEnum.NO5).ToStr()); //自动备份文书
-                            STEP = ThreadEntrance(ress);  //备份文书到云端
+                            var backupResult = new Tuple<int, string>(res, ((int)CommonStatusEnum.NO5).ToStr()); //自动备份文书
+                            STEP = ThreadEntrance(backupResult);  //备份文书到云端
                         }
                     }
                     catch (Exception ex) { CommonUtil.WriteErrorLog(MethodBase.GetCurrentMethod().Name, ex.ToString()); }
                     /*云代办有关代码段end*/
                 }));
-                Thrd.SetApartmentState(ApartmentState.STA);
-                Thrd.IsBackground = true;
-                Thrd.Start();
+                backupThread.SetApartmentState(ApartmentState.STA);
+                backupThread.IsBackground = true;
+                backupThread.Start();
             }
             catch (Exception)
             {
@@ -456,7 +456,7 @@ namespace IXTATIX.Client.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<object> BackAccess()
         {
-            List<object> Accounts = new List<object>();
+            List<object> accounts = new List<object>();
             try
             { 
                 string jsonResult = string.Empty;
@@ -473,16 +473,16 @@ namespace IXTATIX.Client.Common
                     qylx = ConfigurationInfo.CfgEntity.QYLX,
                 };
                 jsonResult = GetHttpUrlAutoBack(userInfo, TOAD_FrameworkInfomation.CloudUrl_BackAccess);
-                Accounts = GetCloudBackupAccess(jsonResult);
+                accounts = GetCloudBackupAccess(jsonResult);
             }
             catch (Exception)
             {
                 // On an exception the list has two entries, an error code and null, which
                 // AutoUpLoadData treats as a failure because it expects four.
-                Accounts.Add((int)CommonStatusEnum.CLOUD_NET_ERROR); //网络异常 通知信息
-                Accounts.Add(null); //帐号
+                accounts.Add((int)CommonStatusEnum.CLOUD_NET_ERROR); //网络异常 通知信息
+                accounts.Add(null); //帐号
             }
-            return Accounts;
+            return accounts;
         }
 
 

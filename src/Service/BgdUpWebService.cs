@@ -89,11 +89,11 @@ namespace IXTATIX.Client.Service
                 RTN_DATA_INFO = new RtnDataInfo() { PAGE_NUM = "", PAGE_TOTAL_NUM = "", }
 
             };
-            Expand expand1 = new Expand()
+            Expand expand = new Expand()
             {
                 CPCODE = Cpcode
             };
-            head.EXPAND = expand1;
+            head.EXPAND = expand;
             Body body=new Body();
             //生成SERVICE
             ServiceBody serviceBody = new ServiceBody()
@@ -188,11 +188,10 @@ namespace IXTATIX.Client.Service
                 SERVICE = serviceBody
             };
 
-            // The payload is JSON despite the variable name; InvokeService encrypts it before
-            // sending.
-            string xmlinfo = JsonConvert.SerializeObject(entity);
+            // InvokeService encrypts the JSON payload before sending.
+            string requestJson = JsonConvert.SerializeObject(entity);
             //调用webservice
-            return JObject.Parse(InvokeService(xmlinfo));
+            return JObject.Parse(InvokeService(requestJson));
         }
 
     }

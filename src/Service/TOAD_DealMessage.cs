@@ -107,28 +107,28 @@ namespace IXTATIX.Client.Service
         /// Builds a flat JSON object by hand, in the dictionary's enumeration order. A null or
         /// empty dictionary gives an empty string, not "{}".
         /// </summary>
-        private static string HashMap2StringFormat(Dictionary<string, string> a)
+        private static string HashMap2StringFormat(Dictionary<string, string> map)
         {
 
 
             StringBuilder sb = new StringBuilder();
-            if (a != null && a.Count > 0)
+            if (map != null && map.Count > 0)
             {
                 sb.Append("{");
-                foreach (var key in a)
+                foreach (var entry in map)
                 {
                     sb.Append("\"");
-                    sb.Append(key.Key);
+                    sb.Append(entry.Key);
                     sb.Append("\":");
                     // A value that is whole JSON starting with "{" or "[" is written raw as nested
                     // JSON, such as an inner map built by this method. Any other value is wrapped
                     // in quotes and escaped as a JSON string. A null value throws here.
-                    bool nested = (key.Value.StartsWith("{") || key.Value.StartsWith("[")) && BizFunction.IsJson(key.Value);
+                    bool nested = (entry.Value.StartsWith("{") || entry.Value.StartsWith("[")) && BizFunction.IsJson(entry.Value);
                     if (!nested)
                     {
                         sb.Append("\"");
                     }
-                    sb.Append(nested ? key.Value : System.Web.HttpUtility.JavaScriptStringEncode(key.Value));
+                    sb.Append(nested ? entry.Value : System.Web.HttpUtility.JavaScriptStringEncode(entry.Value));
                     if (!nested)
                     {
                         sb.Append("\"");
