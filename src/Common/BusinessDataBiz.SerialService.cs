@@ -406,7 +406,7 @@ namespace IXTATIX.Client.Common {
                 cpName,
                 string.Empty,
                 suggest
-            }), new int?(5000), "", null).GetResponseStream(Encoding.UTF8));
+            }), 5000, "", null).GetResponseStream(Encoding.UTF8));
 
 
                 if (result["retcode"].ToString().Equals("200"))

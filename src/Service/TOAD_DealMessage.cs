@@ -34,7 +34,7 @@ namespace IXTATIX.Client.Service
             try
             {
                 //解密
-                msg = ExtendLogic.DecodeCBCstr(msg, TOAD_FrameworkInfomation.Crypt_Key) as string;
+                msg = ExtendLogic.DecodeCBCstr(msg, TOAD_FrameworkInfomation.Crypt_Key);
 
                 // The decrypted text must be a JSON object with a "msg_body" field. If the field
                 // is missing, the indexer returns null and the next line throws, so the method
