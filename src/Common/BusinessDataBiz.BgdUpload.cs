@@ -26,13 +26,13 @@ namespace IXTATIX.Client.Common
             CompactPostRes result = new CompactPostRes();
             try
             {
-                string tempSrt = GetLoginData(hgdm, shxyNo, cName, qylx, phone);
-                if (string.IsNullOrEmpty(tempSrt))
+                string requestData = GetLoginData(hgdm, shxyNo, cName, qylx, phone);
+                if (string.IsNullOrEmpty(requestData))
                 {
                     return result;
                 }
                 parameters = new Dictionary<string, string>();
-                parameters.Add("data", tempSrt);
+                parameters.Add("data", requestData);
                 //超时30秒
                 strBodyData = HttpPost(TOAD_FrameworkInfomation.AddPopenidMapUrl, parameters, 30000);
                 if (string.IsNullOrEmpty(strBodyData))
@@ -410,13 +410,13 @@ namespace IXTATIX.Client.Common
             CompactPostRes result = new CompactPostRes();
             try
             {
-                string tempSrt = GetSerialBgd(config, bgdFileName, autoFlag);
-                if (string.IsNullOrEmpty(tempSrt))
+                string requestData = GetSerialBgd(config, bgdFileName, autoFlag);
+                if (string.IsNullOrEmpty(requestData))
                 {
                     return result;
                 }
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add("data", tempSrt);
+                parameters.Add("data", requestData);
 
                 //这块是通过config配置的接口地址的。
                 //超时30秒
@@ -481,10 +481,10 @@ namespace IXTATIX.Client.Common
                 {
                     bgd = new BgdFileEntity();
                     bgd.bgdFileName = bgdFileName[i];
-                    var tempVar = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(bgdData[i]));
-                    tempVar = tempVar.Replace("+", "_");
-                    tempVar = tempVar.Replace("/", "-");
-                    bgd.bytes = tempVar;
+                    var base64 = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(bgdData[i]));
+                    base64 = base64.Replace("+", "_");
+                    base64 = base64.Replace("/", "-");
+                    bgd.bytes = base64;
                     body2.Add(bgd);
                 }
 
@@ -512,13 +512,13 @@ namespace IXTATIX.Client.Common
             CompactPostRes result = new CompactPostRes();
             try
             {
-                string tempSrt = GetSerialBgdNo(config, bgdNoList, bgdData, bgdFileName);
-                if (string.IsNullOrEmpty(tempSrt))
+                string requestData = GetSerialBgdNo(config, bgdNoList, bgdData, bgdFileName);
+                if (string.IsNullOrEmpty(requestData))
                 {
                     return result;
                 }
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add("data", tempSrt);
+                parameters.Add("data", requestData);
 
                 //这块是通过config配置的接口地址的。
                 //超时30秒

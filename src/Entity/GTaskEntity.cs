@@ -31,28 +31,28 @@ namespace IXTATIX.Client.Entity
         {
             get
             {                              
-                string tempStr = string.Empty;
-                MsgId tempEnum = MsgId.None;
+                string displayText = string.Empty;
+                MsgId msgId = MsgId.None;
                 // When msgId is not a MsgId name, the display text is empty. This path expects
                 // Token to be non-null.
-                if (!Enum.TryParse<MsgId>(Token.msgId, out tempEnum))
+                if (!Enum.TryParse<MsgId>(Token.msgId, out msgId))
                 {
-                    return tempStr;
+                    return displayText;
                 }
-                switch (tempEnum)
+                switch (msgId)
                 {
                     case MsgId.XTSV1001:
                     case MsgId.XTSV1002:
                     case MsgId.XTSV1003:
                     case MsgId.XTTS1001:
-                        tempStr = Token.msgTitle;
+                        displayText = Token.msgTitle;
                         break;
                     case MsgId.XTSV1004:
                     case MsgId.XTJL1007:
                     case MsgId.XTSV2001:
                         // Formats the report month together with the title through the
                         // GTask_ShowText template.
-                        tempStr = string.Format(Message.GTask_ShowText, Token.sbYm, Token.msgTitle); 
+                        displayText = string.Format(Message.GTask_ShowText, Token.sbYm, Token.msgTitle); 
                         break;
                     
                     #region 预留                        
@@ -70,7 +70,7 @@ namespace IXTATIX.Client.Entity
                     default:
                         break;
                 }
-                return tempStr;
+                return displayText;
             }
         }
        
