@@ -110,7 +110,7 @@ namespace IXTATIX.Client.Common
         #endregion
         public const string CurrentStatus = "．．．";//当前状态显示文字
         /// <summary>
-        /// 180000 ms = 180 s = 3 minutes, matching the Chinese note.
+        /// 180000 ms = 180 s = 3 minutes.
         /// </summary>
         public const int DownBGDTimeout = 180000;//下载报关单超时时间（3分钟）
         /// <summary>
