@@ -358,19 +358,19 @@ namespace IXTATIX.Client.Common
         /// <returns>加密后的字符串</returns> 
         public static string DESEncrypt(string originalValue, string key)
         {
-            var server = new TripleDESCryptoServiceProvider();
-            server.Key = Encoding.UTF8.GetBytes(key);
-            server.Mode = CipherMode.ECB;
-            server.Padding = PaddingMode.PKCS7;
-            var de = server.CreateEncryptor();
+            var tripleDes = new TripleDESCryptoServiceProvider();
+            tripleDes.Key = Encoding.UTF8.GetBytes(key);
+            tripleDes.Mode = CipherMode.ECB;
+            tripleDes.Padding = PaddingMode.PKCS7;
+            var encryptor = tripleDes.CreateEncryptor();
 
-            byte[] scriptByte = Encoding.UTF8.GetBytes(originalValue);
-            MemoryStream msg = new MemoryStream();
-            CryptoStream cryptoStream = new CryptoStream(msg, de, CryptoStreamMode.Write);
-            cryptoStream.Write(scriptByte, 0, scriptByte.Length);
+            byte[] input = Encoding.UTF8.GetBytes(originalValue);
+            MemoryStream output = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(output, encryptor, CryptoStreamMode.Write);
+            cryptoStream.Write(input, 0, input.Length);
             cryptoStream.FlushFinalBlock();
             cryptoStream.Close();
-            return Convert.ToBase64String(msg.ToArray());
+            return Convert.ToBase64String(output.ToArray());
         }
 
         /// <summary>
@@ -381,21 +381,21 @@ namespace IXTATIX.Client.Common
         /// <returns></returns>
         public static string DESDecrypst(string data, string key)
         {
-            SymmetricAlgorithm server;
-            ICryptoTransform de;
+            SymmetricAlgorithm tripleDes;
+            ICryptoTransform decryptor;
 
-            MemoryStream msg = new MemoryStream();
-            server = new TripleDESCryptoServiceProvider();
-            server.Key = Encoding.UTF8.GetBytes(key);
-            server.Mode = CipherMode.ECB;
-            de = server.CreateDecryptor(server.Key, server.IV);
+            MemoryStream output = new MemoryStream();
+            tripleDes = new TripleDESCryptoServiceProvider();
+            tripleDes.Key = Encoding.UTF8.GetBytes(key);
+            tripleDes.Mode = CipherMode.ECB;
+            decryptor = tripleDes.CreateDecryptor(tripleDes.Key, tripleDes.IV);
 
-            byte[] scriptByte = Convert.FromBase64String(data);
-            CryptoStream cryptoStream = new CryptoStream(msg, de, CryptoStreamMode.Write);
-            cryptoStream.Write(scriptByte, 0, scriptByte.Length);
+            byte[] input = Convert.FromBase64String(data);
+            CryptoStream cryptoStream = new CryptoStream(output, decryptor, CryptoStreamMode.Write);
+            cryptoStream.Write(input, 0, input.Length);
             cryptoStream.FlushFinalBlock();
             cryptoStream.Close();
-            return Encoding.UTF8.GetString(msg.ToArray());
+            return Encoding.UTF8.GetString(output.ToArray());
         }
 
         #endregion      
@@ -490,11 +490,11 @@ namespace IXTATIX.Client.Common
             Encoding unicode = Encoding.GetEncoding("utf-8");
 
             int ix = 0;
-            foreach (string aa in str)
+            foreach (string text in str)
             {
                 resultStr[ix] =
                 gb2312.GetString(
-                System.Text.Encoding.Convert(unicode, gb2312, unicode.GetBytes(aa))
+                System.Text.Encoding.Convert(unicode, gb2312, unicode.GetBytes(text))
                 ).Replace("utf-8", "gb2312");
                 ix++;
             }
@@ -518,10 +518,10 @@ namespace IXTATIX.Client.Common
             Encoding unicode = Encoding.GetEncoding("utf-8");
 
             int i = 0;
-            foreach (string aa in str)
+            foreach (string text in str)
             {
                 resultStr[i] = unicode.GetString(
-                    System.Text.Encoding.Convert(gb2312, unicode, gb2312.GetBytes(aa))
+                    System.Text.Encoding.Convert(gb2312, unicode, gb2312.GetBytes(text))
                     ).Replace("gb2312", "");
                 i++;
             }

@@ -278,11 +278,11 @@ namespace IXTATIX.Client.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetCryptHttpStr(ref string str)
         {
-            var ff = string.Empty;
-            ff = Marshal.PtrToStringAnsi(Crypt_Str(str, 1));
-            ff = ff.Replace("+", "_");
-            ff = ff.Replace("/", "-");
-            str = ff;
+            var cipher = string.Empty;
+            cipher = Marshal.PtrToStringAnsi(Crypt_Str(str, 1));
+            cipher = cipher.Replace("+", "_");
+            cipher = cipher.Replace("/", "-");
+            str = cipher;
         }
 
         /// <summary>

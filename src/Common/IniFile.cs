@@ -45,16 +45,16 @@ namespace IXTATIX.Client.Common
 
 		public string[] IniGetAllItems(string iniFile, string section)
 		{
-			uint num = 32767u;
-			string[] array = new string[0];
-			IntPtr lpReturnedString = Marshal.AllocCoTaskMem((int)num * 2);
-			uint privateProfileSection = GetPrivateProfileSection(section, lpReturnedString, num, iniFile);
-			if (privateProfileSection != num - 2)
+			uint bufferSize = 32767u;
+			string[] items = new string[0];
+			IntPtr lpReturnedString = Marshal.AllocCoTaskMem((int)bufferSize * 2);
+			uint length = GetPrivateProfileSection(section, lpReturnedString, bufferSize, iniFile);
+			if (length != bufferSize - 2)
 			{
-				array = Marshal.PtrToStringAuto(lpReturnedString, (int)privateProfileSection).Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
+				items = Marshal.PtrToStringAuto(lpReturnedString, (int)length).Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
 			}
 			Marshal.FreeCoTaskMem(lpReturnedString);
-			return array;
+			return items;
 		}
 	}
 }

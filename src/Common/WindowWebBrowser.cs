@@ -35,34 +35,34 @@ namespace IXTATIX.Client.Common
         {
             // The sender is kept so later calls use the browser that just navigated.
             webbro = (WebBrowser)sender;
-            string m = "";
+            string script = "";
 
-            m = "document.querySelector('.u-form').setAttribute('style','width:90%')";
+            script = "document.querySelector('.u-form').setAttribute('style','width:90%')";
             // The optional blocks are styled only if the page has them, so the script does not
             // fail on pages without them.
-            m = m + ";document.querySelector('.div_hbgs')!=null?document.querySelector('.div_hbgs').setAttribute('style','margin-left:160'):''";
-            m = m + ";document.querySelector('.divOCX')!=null?document.querySelector('.divOCX').setAttribute('style','margin-left:200'):''";
+            script = script + ";document.querySelector('.div_hbgs')!=null?document.querySelector('.div_hbgs').setAttribute('style','margin-left:160'):''";
+            script = script + ";document.querySelector('.divOCX')!=null?document.querySelector('.divOCX').setAttribute('style','margin-left:200'):''";
             mshtml.IHTMLWindow2 win = (mshtml.IHTMLWindow2)webbro.Document.Window.DomWindow;
-            win.execScript(m, "JavaScript");
+            win.execScript(script, "JavaScript");
             // Set on each navigation so page script can call back into this object.
             webbro.ObjectForScripting = this;
         }
         public void webBrowser1_Navigated2(object sender, WebBrowserNavigatedEventArgs e)
         {
             webbro = (WebBrowser)sender;
-            string m = "";
+            string script = "";
 
             // These selectors are tied to element ids of one specific page layout.
-            m = "window.document.body.childNodes[0].style='font-size: 12px;width:95%'";
-            m=m+";document.querySelector('#id_condition_condition2').firstChild.style='width:240px'";
-            m=m+";document.querySelector('#box_4177830771').firstChild.style='padding-left:50px'";
-            m=m+";document.querySelector('#box_4177830772').firstChild.style='padding-left:265px'";
-            m=m+";document.querySelector('#box_4177831221').firstChild.style='padding-left:460px'";
-            m = m + ";document.querySelector('#box_4179028956').firstChild.style='padding-left:50px'";
-            m = m + ";document.querySelector('#box_4179028957').firstChild.style='padding-left:265px'";
-            m = m + ";document.querySelector('#box_4179028958').firstChild.style='padding-left:460px'";
+            script = "window.document.body.childNodes[0].style='font-size: 12px;width:95%'";
+            script=script+";document.querySelector('#id_condition_condition2').firstChild.style='width:240px'";
+            script=script+";document.querySelector('#box_4177830771').firstChild.style='padding-left:50px'";
+            script=script+";document.querySelector('#box_4177830772').firstChild.style='padding-left:265px'";
+            script=script+";document.querySelector('#box_4177831221').firstChild.style='padding-left:460px'";
+            script = script + ";document.querySelector('#box_4179028956').firstChild.style='padding-left:50px'";
+            script = script + ";document.querySelector('#box_4179028957').firstChild.style='padding-left:265px'";
+            script = script + ";document.querySelector('#box_4179028958').firstChild.style='padding-left:460px'";
             mshtml.IHTMLWindow2 win = (mshtml.IHTMLWindow2)webbro.Document.Window.DomWindow;
-            win.execScript(m, "JavaScript");
+            win.execScript(script, "JavaScript");
             webbro.ObjectForScripting = this;
         }
         /// <summary>
