@@ -58,7 +58,7 @@ namespace IXTATIX.Client.Entity
                     return;
                 }
 
-                switch (value.ToString())
+                switch (value)
                 {
                     case "CheckRemoteUserSignStatus":
                         EnumActionCommand = ActionCommand.RemoteSign;
@@ -69,7 +69,7 @@ namespace IXTATIX.Client.Entity
                             // Records which download variant was asked for in shared static state,
                             // here "bgdDownload", so later download code can tell it apart from
                             // "checkBGDDL".
-                            TOAD_FrameworkInfomation.BGDDownloadType = value.ToString();
+                            TOAD_FrameworkInfomation.BGDDownloadType = value;
                             break;
                         }
                     case "checkBGDDL":
@@ -77,7 +77,7 @@ namespace IXTATIX.Client.Entity
                             EnumActionCommand = ActionCommand.RemoteBGDPLDownload;
                             // Stores "checkBGDDL" in the same shared field, overwriting any
                             // earlier value.
-                            TOAD_FrameworkInfomation.BGDDownloadType = value.ToString();
+                            TOAD_FrameworkInfomation.BGDDownloadType = value;
                             break;
                         }
                     case "checkBGD":
