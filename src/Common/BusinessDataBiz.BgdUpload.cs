@@ -239,7 +239,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                result = -89;
+                result = (int)CommonStatusEnum.CLOUD_NET_ERROR;
                 Logger.Writer.Error(ex.ToString());
             }
             return result;
@@ -347,7 +347,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                result = -89;
+                result = (int)CommonStatusEnum.CLOUD_NET_ERROR;
                 Logger.Writer.Error("从阿里云获取Word文件失败:" + ex.ToString());
             }
             return result;

@@ -50,7 +50,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;
@@ -115,12 +115,12 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    returnValue = -89;
+                    returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
                 }
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;
@@ -172,7 +172,7 @@ namespace IXTATIX.Client.Common
                     if (IXTATIX.Common.CommonFileManage.CheckFileExist(backUpFileName, backUpFileName + ".zip") != 0)
                     {
                         if (Directory.Exists(zipFilePath)) { Directory.Delete(zipFilePath, true); }
-                        obj[2] = -90;
+                        obj[2] = (int)CommonStatusEnum.BACKUP_DBERROR;
                         return;
                     }
                 }
@@ -181,7 +181,7 @@ namespace IXTATIX.Client.Common
                     /*数据错误，中断备份*/
                     TOAD_FrameworkInfomation.backUpFilePath = string.Empty;
                     if (Directory.Exists(zipFilePath)) { Directory.Delete(zipFilePath, true); }
-                    obj[2] = -90;
+                    obj[2] = (int)CommonStatusEnum.BACKUP_DBERROR;
                     return;
                 }
 
@@ -213,7 +213,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;
@@ -288,7 +288,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;
@@ -323,7 +323,7 @@ namespace IXTATIX.Client.Common
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;
@@ -371,12 +371,12 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    returnValue = -89;
+                    returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
                 }
             }
             catch (Exception ex)
             {
-                returnValue = -89;
+                returnValue = (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
 
             return returnValue;

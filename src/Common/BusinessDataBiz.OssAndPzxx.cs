@@ -105,13 +105,13 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    iResult = -89;//阿里云OSS服务异常
+                    iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 }
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，fileName={0}；异常信息：{1}", fileKey, ex.ToString()));
             }
             catch (Exception ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             return iResult;
@@ -172,24 +172,24 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    iResult = -89;//阿里云OSS服务异常
+                    iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 }
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，fileName={0}；异常信息：{1}", fileKey, ex.ToString()));
                 
             }
             catch (WebException ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             catch (IOException ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是操作文件失败；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             catch (Exception ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
 

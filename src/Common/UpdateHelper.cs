@@ -151,7 +151,7 @@ namespace IXTATIX.Client.Common
                 {
                     return -87;
                 }
-                return -89;
+                return (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
             catch (Exception e)
             {
