@@ -62,7 +62,7 @@ namespace IXTATIX.Client.Common
                 finally
                 {
                     if (response != null)
-                        ((IDisposable)response).Dispose();
+                        response.Dispose();
                 }
                 return false;
             }
