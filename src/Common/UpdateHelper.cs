@@ -415,12 +415,12 @@ namespace IXTATIX.Client.Common
                 string strArguments = "";
                 if (null != param)
                 {
-                    object strTemp;
-                    int strParamterCount;
-                    for (strParamterCount = 0; strParamterCount < param.Length; strParamterCount++)
+                    object argument;
+                    int index;
+                    for (index = 0; index < param.Length; index++)
                     {
-                        strTemp = param[strParamterCount];
-                        strArguments += strTemp.ToString() + " ";
+                        argument = param[index];
+                        strArguments += argument.ToString() + " ";
                     }
                 }
                 if (strArguments != string.Empty)
