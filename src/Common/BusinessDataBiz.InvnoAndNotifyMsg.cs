@@ -275,7 +275,7 @@ namespace IXTATIX.Client.Common
         /// <param name="msgId"></param>
         /// <param name="flag"></param>
         /// <returns></returns>
-        private static string PackNotifyMsgQueryData(ConfigEntity info, object msgId, object flag)
+        private static string PackNotifyMsgQueryData(ConfigEntity info, string msgId, string flag)
         {
             string queryData = "";
             try
@@ -283,7 +283,7 @@ namespace IXTATIX.Client.Common
                 Dictionary<string, string> dicData = new Dictionary<string, string>();
                 Dictionary<string, string> dicPostDataTemp = new Dictionary<string, string>();
                 dicData.Add("Key", string.Empty);
-                dicData.Add("MsgId", (string)msgId); //消息Id
+                dicData.Add("MsgId", msgId); //消息Id
                 dicData.Add("QyId", info.QyId);
                 dicData.Add("UserGuid", info.UserGuid);
                 dicData.Add(vJiGl01UUJfXfNWas3.DyyVDbaRvM1YfIq9il.KX0HrYNeb(28542), vJiGl01UUJfXfNWas3.DyyVDbaRvM1YfIq9il.KX0HrYNeb(28558));
@@ -442,14 +442,14 @@ namespace IXTATIX.Client.Common
         /// <param name="info"></param>
         /// <param name="res"></param>
         /// <returns></returns>
-        private static string PackNotifyMsgDeleteData(ConfigEntity info, object res)
+        private static string PackNotifyMsgDeleteData(ConfigEntity info, CompactPostRes res)
         {
             string queryData = "";
             try
             {
                 Dictionary<string, object> dicData = new Dictionary<string, object>();
                 Dictionary<string, string> dicPostDataTemp = new Dictionary<string, string>();
-                dicData.Add("MsgInfo", ((CompactPostRes)res).SVMsgInfo[0].Guid);
+                dicData.Add("MsgInfo", res.SVMsgInfo[0].Guid);
                 string json = SerializeJsonToString(dicData);
 
                 //加密json

@@ -221,25 +221,23 @@ namespace IXTATIX.Client.Common
         /// <param name="bucketName">桶</param>
         /// <param name="key"></param>
         /// <returns></returns>
-        private static void DownloadPart(object memory, long start, long end, object bucketName, object key)
+        private static void DownloadPart(Stream memory, long start, long end, string bucketName, string key)
         {
             Stream stream = null;
             try
             {
-                // The bucket and key arrive as object and are cast back to string. Passing any
-                // other type throws InvalidCastException.
-                var getObjectRequest = new GetObjectRequest((string)bucketName, (string)key);
+                var getObjectRequest = new GetObjectRequest(bucketName, key);
                 getObjectRequest.SetRange(start, end);
                 var ossObject = ossClient.GetObject(getObjectRequest);
                 // The segment is copied through a 1 MiB buffer, so at most ten reads are needed
                 // for a full part.
                 var readBytes = new byte[1048576];
                 var readBytesCount = 0;
-                ((Stream)memory).Seek(start, SeekOrigin.Begin);
+                memory.Seek(start, SeekOrigin.Begin);
                 stream = ossObject.Content;
                 while ((readBytesCount = stream.Read(readBytes, 0, readBytes.Length)) > 0)
                 {
-                    ((Stream)memory).Write(readBytes, 0, readBytesCount);
+                    memory.Write(readBytes, 0, readBytesCount);
                 }
             }
             catch (Exception)

@@ -36,18 +36,18 @@ namespace IXTATIX.Client.Common {
             return rtn;
         }
 
-        private static string GenValidateMessagePara(object phone, object yzm,object cName,object hgdm, object shxyNo, object qylx, object sellerId) {
+        private static string GenValidateMessagePara(string phone, string yzm,string cName,string hgdm, string shxyNo, string qylx, string sellerId) {
             string rtn = "";
             try {
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 Dictionary<string, string> dicRes = new Dictionary<string, string>();
-                dic.Add("phone", (string)phone);
-                dic.Add("yzm", (string)yzm);
-                dic.Add("cName", (string)cName);
-                dic.Add("hgdm", (string)hgdm);
-                dic.Add("shxyNo", (string)shxyNo);
-                dic.Add("qylx", (string)qylx);
-                dic.Add("sellerId", (string)sellerId);
+                dic.Add("phone", phone);
+                dic.Add("yzm", yzm);
+                dic.Add("cName", cName);
+                dic.Add("hgdm", hgdm);
+                dic.Add("shxyNo", shxyNo);
+                dic.Add("qylx", qylx);
+                dic.Add("sellerId", sellerId);
                 string data = GenDataEntity(dic);
                 dicRes.Add("data", data);
                 dicRes.Add("cpId", TOAD_FrameworkInfomation.HardwareWritePro.CpId);
