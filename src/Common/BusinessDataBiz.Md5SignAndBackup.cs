@@ -48,7 +48,7 @@ namespace IXTATIX.Client.Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string PostData(object info, object res)
+        private static string PostData(ConfigEntity info, CompactPostRes res)
         {
             string result = "";
             try
@@ -59,10 +59,10 @@ namespace IXTATIX.Client.Common
                 List<string> id = new List<string>();
                 // Only the first message of SVMsgInfo is sent; an empty or null list throws and
                 // the caller gets "" back, which means no request is posted.
-                id.Add(((CompactPostRes)res).SVMsgInfo[0].svmsgid);
+                id.Add(res.SVMsgInfo[0].svmsgid);
                 jsonData.Add("ids", id);
                 // sj is the send time taken from that same first message.
-                jsonData.Add("sj", ((CompactPostRes)res).SVMsgInfo[0].fssj);
+                jsonData.Add("sj", res.SVMsgInfo[0].fssj);
                 string jsonStr = jsonData.JsonHelperSerializeObject();
                 // The inner JSON is encrypted with the shared key and wrapped as field "1";
                 // datatype 1 marks it as encrypted, and gj picks the operation: 1 deletes a
@@ -119,7 +119,7 @@ namespace IXTATIX.Client.Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string QueryData(object info)
+        private static string QueryData(ConfigEntity info)
         {
             string result = "";
             try
@@ -175,7 +175,7 @@ namespace IXTATIX.Client.Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string PostDataMsg(object info, object res)
+        private static string PostDataMsg(ConfigEntity info, JQDataInfo res)
         {
             string result = "";
             try
@@ -185,14 +185,14 @@ namespace IXTATIX.Client.Common
                 // Field names are reused from the query: xhlast carries the path, isrt the file
                 // name, sj the version and dwdm the type. The status zt is always 1.
                 jsonData.Add("xhfist", "20");
-                jsonData.Add("xhlast", ((JQDataInfo)res).path);
+                jsonData.Add("xhlast", res.path);
                 jsonData.Add("qylx", Common.ReadQyLxCode(info.ToStr()));              //企业类型
                 jsonData.Add("code", info.ToStr());
                 jsonData.Add("zt", "1");
-                jsonData.Add("isrt", ((JQDataInfo)res).fileName);
-                jsonData.Add("sj", ((JQDataInfo)res).version);
-                jsonData.Add("dwdm", ((JQDataInfo)res).type);
-                jsonData.Add("md5", ((JQDataInfo)res).md5Sign);
+                jsonData.Add("isrt", res.fileName);
+                jsonData.Add("sj", res.version);
+                jsonData.Add("dwdm", res.type);
+                jsonData.Add("md5", res.md5Sign);
                 string jsonStr = jsonData.JsonHelperSerializeObject();
                 jsonStr = jsonStr.Encrypt(Helper.Encrypt.GetKey());
                 configData.Add("datatype", "1"); //加密格式
