@@ -349,14 +349,14 @@ namespace IXTATIX.Client.Common {
             return compactPostRes;
         }
 
-        private static string GetSerialUploadBgdNoPara(object hgdm, object shxyNo, object yhTel, object yhGuid, List<BgdNoEntity> bgdNoList,List<string> bgdData,List<string> bgdFileName)
+        private static string GetSerialUploadBgdNoPara(string hgdm, string shxyNo, string yhTel, string yhGuid, List<BgdNoEntity> bgdNoList,List<string> bgdData,List<string> bgdFileName)
         {
             string rtn = "";
             try
             {
                 Dictionary<string, string> dic = new Dictionary<string, string>();
-                dic.Add("hgdm", (string)hgdm);
-                dic.Add("shxyNo", (string)shxyNo);
+                dic.Add("hgdm", hgdm);
+                dic.Add("shxyNo", shxyNo);
                 dic.Add("cpId", TOAD_FrameworkInfomation.CpId);
                 string jsonstr = Newtonsoft.Json.JsonConvert.SerializeObject(dic);
                 jsonstr = ExtendLogic.EncodeCBCstr(jsonstr, TOAD_FrameworkInfomation.DES_YZM_Key);
@@ -365,8 +365,8 @@ namespace IXTATIX.Client.Common {
                 uploadbgd.ywlx= "6";
                 uploadbgd.method = "ReportBgdSns";
                 uploadbgd.token = jsonstr;
-                uploadbgd.yhTel = (string)yhTel;
-                uploadbgd.yhGuid = (string)yhGuid;
+                uploadbgd.yhTel = yhTel;
+                uploadbgd.yhGuid = yhGuid;
                 uploadbgd.body = bgdNoList;
 
                 List<BgdFileEntity> listbgds = new List<BgdFileEntity>();

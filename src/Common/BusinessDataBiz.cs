@@ -369,15 +369,15 @@ namespace IXTATIX.Client.Common
         [DllImport(@"SPSecureAPI.dll")]
         private static extern IntPtr SpcGetErrMsg(int code);
 
-        private static string GetSignHeader(object param, object uuid)
+        private static string GetSignHeader(string param, string uuid)
         {
             string str = "";
             try
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
                 Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-                dictionary.Add("uuid", (string) uuid);
-                dictionary.Add("param", (string) param);
+                dictionary.Add("uuid", uuid);
+                dictionary.Add("param", param);
                 string str2 = BuildSigPostParam(dictionary);
                 // The signed parameter string is URL-encoded as UTF-8 before going into the
                 // Pinter-Sign header.
