@@ -122,14 +122,13 @@ namespace IXTATIX.Client.Common
 
                         // 按版本号比较取最新版本（字符串比较时 9.0.9 会大于 9.0.10），下载也取这一版本
                         string strNewVersion = TOAD_FrameworkInfomation.DsSysVar.Tables[TOAD_FrameworkInfomation.CurrSysVersionType].AsEnumerable().Select(p => p.Field<string>("版本")).OrderBy(v => new Version(v)).Last();
-                        string strVer = strNewVersion;
                         Version currVersion = new Version(TOAD_FrameworkInfomation.CurrSysVersion);
                         Version newVersion = new Version(strNewVersion);
                         if (currVersion < newVersion)
                         {
                             TOAD_FrameworkInfomation.NewSysVersion = strNewVersion;
                             TOAD_FrameworkInfomation.FlagIsUpdate = true;
-                            TOAD_FrameworkInfomation.NewSysVerUrl = strVer;
+                            TOAD_FrameworkInfomation.NewSysVerUrl = strNewVersion;
                             TOAD_FrameworkInfomation.UpdatedDetail = GetSysVerInfo(TOAD_FrameworkInfomation.NewSysVerUrl).Replace("UpdatedDetail:", "").TrimStart();
                         }
                         else
@@ -152,7 +151,7 @@ namespace IXTATIX.Client.Common
                 {
                     return -87;
                 }
-                return -89;
+                return (int)CommonStatusEnum.CLOUD_NET_ERROR;
             }
             catch (Exception e)
             {
@@ -416,12 +415,12 @@ namespace IXTATIX.Client.Common
                 string strArguments = "";
                 if (null != param)
                 {
-                    object strTemp;
-                    int strParamterCount;
-                    for (strParamterCount = 0; strParamterCount < param.Length; strParamterCount++)
+                    object argument;
+                    int index;
+                    for (index = 0; index < param.Length; index++)
                     {
-                        strTemp = param[strParamterCount];
-                        strArguments += strTemp.ToString() + " ";
+                        argument = param[index];
+                        strArguments += argument.ToString() + " ";
                     }
                 }
                 if (strArguments != string.Empty)

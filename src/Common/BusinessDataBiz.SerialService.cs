@@ -36,18 +36,18 @@ namespace IXTATIX.Client.Common {
             return rtn;
         }
 
-        private static string GenValidateMessagePara(object phone, object yzm,object cName,object hgdm, object shxyNo, object qylx, object sellerId) {
+        private static string GenValidateMessagePara(string phone, string yzm,string cName,string hgdm, string shxyNo, string qylx, string sellerId) {
             string rtn = "";
             try {
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 Dictionary<string, string> dicRes = new Dictionary<string, string>();
-                dic.Add("phone", (string)phone);
-                dic.Add("yzm", (string)yzm);
-                dic.Add("cName", (string)cName);
-                dic.Add("hgdm", (string)hgdm);
-                dic.Add("shxyNo", (string)shxyNo);
-                dic.Add("qylx", (string)qylx);
-                dic.Add("sellerId", (string)sellerId);
+                dic.Add("phone", phone);
+                dic.Add("yzm", yzm);
+                dic.Add("cName", cName);
+                dic.Add("hgdm", hgdm);
+                dic.Add("shxyNo", shxyNo);
+                dic.Add("qylx", qylx);
+                dic.Add("sellerId", sellerId);
                 string data = GenDataEntity(dic);
                 dicRes.Add("data", data);
                 dicRes.Add("cpId", TOAD_FrameworkInfomation.HardwareWritePro.CpId);
@@ -190,8 +190,6 @@ namespace IXTATIX.Client.Common {
         /// <returns></returns>
         public static T DeserializeJsonToObject<T>(string json)
         {
-            JsonSerializer DeserializedJsonObj = new JsonSerializer();
-            StringReader sr = new StringReader(json);
             return JsonConvert.DeserializeObject<T>(json);
         }
         #endregion
@@ -331,8 +329,7 @@ namespace IXTATIX.Client.Common {
                 IDictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("protocol", jsonpara);
 
-                string _SerialAndUploadBgdNoUrl = TOAD_FrameworkInfomation.SerialAndUploadBgdNoUrl;
-                string jsonResult = HttpPost(_SerialAndUploadBgdNoUrl, dic);
+                string jsonResult = HttpPost(TOAD_FrameworkInfomation.SerialAndUploadBgdNoUrl, dic);
 
                 if (!string.IsNullOrEmpty(jsonResult))
                 {
@@ -352,14 +349,14 @@ namespace IXTATIX.Client.Common {
             return compactPostRes;
         }
 
-        private static string GetSerialUploadBgdNoPara(object hgdm, object shxyNo, object yhTel, object yhGuid, List<BgdNoEntity> bgdNoList,List<string> bgdData,List<string> bgdFileName)
+        private static string GetSerialUploadBgdNoPara(string hgdm, string shxyNo, string yhTel, string yhGuid, List<BgdNoEntity> bgdNoList,List<string> bgdData,List<string> bgdFileName)
         {
             string rtn = "";
             try
             {
                 Dictionary<string, string> dic = new Dictionary<string, string>();
-                dic.Add("hgdm", (string)hgdm);
-                dic.Add("shxyNo", (string)shxyNo);
+                dic.Add("hgdm", hgdm);
+                dic.Add("shxyNo", shxyNo);
                 dic.Add("cpId", TOAD_FrameworkInfomation.CpId);
                 string jsonstr = Newtonsoft.Json.JsonConvert.SerializeObject(dic);
                 jsonstr = ExtendLogic.EncodeCBCstr(jsonstr, TOAD_FrameworkInfomation.DES_YZM_Key);
@@ -368,8 +365,8 @@ namespace IXTATIX.Client.Common {
                 uploadbgd.ywlx= "6";
                 uploadbgd.method = "ReportBgdSns";
                 uploadbgd.token = jsonstr;
-                uploadbgd.yhTel = (string)yhTel;
-                uploadbgd.yhGuid = (string)yhGuid;
+                uploadbgd.yhTel = yhTel;
+                uploadbgd.yhGuid = yhGuid;
                 uploadbgd.body = bgdNoList;
 
                 List<BgdFileEntity> listbgds = new List<BgdFileEntity>();
@@ -409,7 +406,7 @@ namespace IXTATIX.Client.Common {
                 cpName,
                 string.Empty,
                 suggest
-            }), new int?(5000), "", null).GetResponseStream(Encoding.UTF8));
+            }), 5000, "", null).GetResponseStream(Encoding.UTF8));
 
 
                 if (result["retcode"].ToString().Equals("200"))

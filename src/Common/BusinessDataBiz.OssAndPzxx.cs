@@ -105,13 +105,13 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    iResult = -89;//阿里云OSS服务异常
+                    iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 }
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，fileName={0}；异常信息：{1}", fileKey, ex.ToString()));
             }
             catch (Exception ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             return iResult;
@@ -172,24 +172,24 @@ namespace IXTATIX.Client.Common
                 }
                 else
                 {
-                    iResult = -89;//阿里云OSS服务异常
+                    iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 }
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，fileName={0}；异常信息：{1}", fileKey, ex.ToString()));
                 
             }
             catch (WebException ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             catch (IOException ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是操作文件失败；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
             catch (Exception ex)
             {
-                iResult = -89;//阿里云OSS服务异常
+                iResult = (int)CommonStatusEnum.CLOUD_NET_ERROR;//阿里云OSS服务异常
                 LogHelper.WriteLogMes(LogHelper.ErrorMesType.Exception, new BusinessDataBiz(), string.Format("阿里云服务异常，关键可能是断网了；key={0}，fileLocalPath={1}，异常信息：{2}", fileKey, localFilePath, ex.ToString()));
             }
 
@@ -221,25 +221,23 @@ namespace IXTATIX.Client.Common
         /// <param name="bucketName">桶</param>
         /// <param name="key"></param>
         /// <returns></returns>
-        private static void DownloadPart(object memory, long start, long end, object bucketName, object key)
+        private static void DownloadPart(Stream memory, long start, long end, string bucketName, string key)
         {
             Stream stream = null;
             try
             {
-                // The bucket and key arrive as object and are cast back to string. Passing any
-                // other type throws InvalidCastException.
-                var getObjectRequest = new GetObjectRequest((string)bucketName, (string)key);
+                var getObjectRequest = new GetObjectRequest(bucketName, key);
                 getObjectRequest.SetRange(start, end);
                 var ossObject = ossClient.GetObject(getObjectRequest);
                 // The segment is copied through a 1 MiB buffer, so at most ten reads are needed
                 // for a full part.
                 var readBytes = new byte[1048576];
                 var readBytesCount = 0;
-                ((Stream)memory).Seek(start, SeekOrigin.Begin);
+                memory.Seek(start, SeekOrigin.Begin);
                 stream = ossObject.Content;
                 while ((readBytesCount = stream.Read(readBytes, 0, readBytes.Length)) > 0)
                 {
-                    ((Stream)memory).Write(readBytes, 0, readBytesCount);
+                    memory.Write(readBytes, 0, readBytesCount);
                 }
             }
             catch (Exception)
