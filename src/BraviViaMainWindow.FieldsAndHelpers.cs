@@ -19,26 +19,26 @@ namespace IXTATIX.Client
     public partial class BraviViaMainWindow
     {
         #region 字段
-        private PropertyChangedEventHandler ca;
-        private Visibility kXtQ8c77jq = Visibility.Visible;
-        private Visibility kf8Q5gIGHQ = Visibility.Collapsed;
-        private Visibility cI1Qg33IQY = Visibility.Collapsed;
-        private Visibility eIpQyKlnht = Visibility.Collapsed;
-        private Visibility BisQcVvJKv = Visibility.Collapsed;
-        private string VSmQ02j1Li = string.Empty;
-        private string C3NQ6Lg1Kw = string.Empty;
-        private Visibility mGoQCN4qjU = Visibility.Visible;
-        private Visibility CPaQr422Yd = Visibility.Collapsed;
-        private Visibility BajQLdFMmS = Visibility.Visible;
-        private Visibility SIwQpMkSGD = Visibility.Collapsed;
-        private Brush V9cQw6RtCl;
-        private bool k67QFujJgX = true;
-        private string vinQiwVWfR = string.Empty;
-        private string j5CQx8d2R9 = string.Empty;
-        private Visibility HojQDfN29c = Visibility.Collapsed;
-        private bool VpeQGGoZOE = true;
-        private bool qJKQWUwdu2;
-        private Visibility Ju0Qdy70JT = Visibility.Collapsed;
+        private PropertyChangedEventHandler propertyChanged;
+        private Visibility editVisibility = Visibility.Visible;
+        private Visibility saveVisibility = Visibility.Collapsed;
+        private Visibility errMsgDateVisibility = Visibility.Collapsed;
+        private Visibility errMsgKakVisibility = Visibility.Collapsed;
+        private Visibility errMsgKakAutoVisibility = Visibility.Collapsed;
+        private string errMsgDate = string.Empty;
+        private string errMsgKak = string.Empty;
+        private Visibility noAuthorityUser = Visibility.Visible;
+        private Visibility authorityUser = Visibility.Collapsed;
+        private Visibility loginUser = Visibility.Visible;
+        private Visibility logoutUser = Visibility.Collapsed;
+        private Brush rightColour;
+        private bool tabControlEnable = true;
+        private string authorityEndDate = string.Empty;
+        private string authorityCount = string.Empty;
+        private Visibility waitingState = Visibility.Collapsed;
+        private bool saveEnable = true;
+        private bool kakPWDEnable;
+        private Visibility downLoading = Visibility.Collapsed;
 
         //编辑前的口岸卡密码
         private string LXrlRnlNw6;

@@ -21,40 +21,40 @@ namespace IXTATIX.Client
         //编辑按钮显示状态
         public Visibility EditVisibility
         {
-            get { return kXtQ8c77jq; }
+            get { return editVisibility; }
             set
             {
-                this.kXtQ8c77jq = value;
+                this.editVisibility = value;
                 OnPropertyChanged("EditVisibility");
             }
         }        
         //保存按钮显示状态
         public Visibility SaveVisibility
         {
-            get { return kf8Q5gIGHQ; }
+            get { return saveVisibility; }
             set
             {
-                this.kf8Q5gIGHQ = value;
+                this.saveVisibility = value;
                 this.OnPropertyChanged("SaveVisibility");
             }
         }
         //申报日期输入错误提示Icon
         public Visibility ErrMsg_Date_Visibility
         {
-            get { return cI1Qg33IQY; }
+            get { return errMsgDateVisibility; }
             set
             {
-                cI1Qg33IQY = value;
+                errMsgDateVisibility = value;
                 OnPropertyChanged("ErrMsg_Date_Visibility");
             }
         }
         //KAK操作员卡输入错误提示Icon
         public Visibility ErrMsg_Kak_Visibility
         {
-            get { return eIpQyKlnht; }
+            get { return errMsgKakVisibility; }
             set
             {
-                eIpQyKlnht = value;
+                errMsgKakVisibility = value;
                 OnPropertyChanged("ErrMsg_Kak_Visibility");
             }            
         }
@@ -63,11 +63,11 @@ namespace IXTATIX.Client
         {
             get
             {
-                return BisQcVvJKv;
+                return errMsgKakAutoVisibility;
             }
             set
             {
-                BisQcVvJKv = value;
+                errMsgKakAutoVisibility = value;
                 OnPropertyChanged("ErrMsg_Kak_Auto_Visibility");
             }
         }
@@ -77,10 +77,10 @@ namespace IXTATIX.Client
         /// </summary>
         public string ErrMsg_Date
         {
-            get { return VSmQ02j1Li; }
+            get { return errMsgDate; }
             set
             {
-                VSmQ02j1Li = value;
+                errMsgDate = value;
                 OnPropertyChanged("ErrMsg_Date");
             }
         }
@@ -89,10 +89,10 @@ namespace IXTATIX.Client
         /// </summary>
         public string ErrMsg_Kak
         {
-            get { return C3NQ6Lg1Kw; }
+            get { return errMsgKak; }
             set
             {
-                C3NQ6Lg1Kw = value;
+                errMsgKak = value;
                 OnPropertyChanged("ErrMsg_Kak");
             }            
         }
@@ -101,12 +101,12 @@ namespace IXTATIX.Client
         /// </summary>
         public Visibility NoAuthorityUser
         {
-            get { return mGoQCN4qjU; }
+            get { return noAuthorityUser; }
             set {
 
                 // NoAuthorityUser and AuthorityUser both write RightColour with opposite mappings,
                 // so whichever setter runs last decides the background.
-                mGoQCN4qjU = value;
+                noAuthorityUser = value;
                 OnPropertyChanged("NoAuthorityUser");
                 if (value == Visibility.Collapsed)
                 {
@@ -124,12 +124,12 @@ namespace IXTATIX.Client
         /// </summary>
         public Visibility AuthorityUser
         {
-            get { return CPaQr422Yd; }
+            get { return authorityUser; }
             set
             {
                 // Showing the remaining-days notice makes the background transparent, and
                 // collapsing it turns it white. This is the reverse of NoAuthorityUser.
-                CPaQr422Yd = value;
+                authorityUser = value;
                 OnPropertyChanged("AuthorityUser");
                 if (value == Visibility.Collapsed)
                 {
@@ -147,10 +147,10 @@ namespace IXTATIX.Client
         /// </summary>
         public Visibility LoginUser
         {
-            get { return BajQLdFMmS; }
+            get { return loginUser; }
             set
             {
-                BajQLdFMmS = value;
+                loginUser = value;
                 OnPropertyChanged("LoginUser");
             }
         }
@@ -159,20 +159,20 @@ namespace IXTATIX.Client
         /// </summary>
         public Visibility LogoutUser
         {
-            get { return SIwQpMkSGD; }
+            get { return logoutUser; }
             set
             {
-                SIwQpMkSGD = value;
+                logoutUser = value;
                 OnPropertyChanged("LogoutUser");
             }
         }
        //背景色
         public Brush RightColour
         {
-            get { return V9cQw6RtCl; }
+            get { return rightColour; }
             set {
 
-                V9cQw6RtCl = value;
+                rightColour = value;
                 OnPropertyChanged("RightColour");
             }
         }
@@ -181,10 +181,10 @@ namespace IXTATIX.Client
         /// </summary>
         public bool TabControlEnable
         {
-            get { return k67QFujJgX; }
+            get { return tabControlEnable; }
             set
             {
-                k67QFujJgX = value;
+                tabControlEnable = value;
                 OnPropertyChanged("TabControlEnable");
                 // The queued action is empty, so setting this property only raises the change
                 // notification.
@@ -198,30 +198,30 @@ namespace IXTATIX.Client
         //备案剩余天数
         public string AuthorityEndDate
         {
-            get { return vinQiwVWfR; }
+            get { return authorityEndDate; }
             set
             {
-                vinQiwVWfR = value;
+                authorityEndDate = value;
                 OnPropertyChanged("AuthorityEndDate");
             }
         }
         //备案剩余数量
         public string AuthorityCount
         {
-            get { return j5CQx8d2R9; }
+            get { return authorityCount; }
             set
             {
-                j5CQx8d2R9 = value;
+                authorityCount = value;
                 OnPropertyChanged("AuthorityCount");
             }
         }
 
         public Visibility WaitingState
         {
-            get { return HojQDfN29c; }
+            get { return waitingState; }
             set
             {
-                HojQDfN29c = value;
+                waitingState = value;
                 OnPropertyChanged("WaitingState");
             }
         }
@@ -231,10 +231,10 @@ namespace IXTATIX.Client
         /// </summary>
         public bool SaveEnable
         {
-            get { return VpeQGGoZOE; }
+            get { return saveEnable; }
             set
             {
-                VpeQGGoZOE = value;
+                saveEnable = value;
                 OnPropertyChanged("SaveEnable");
             }
         }
@@ -243,20 +243,20 @@ namespace IXTATIX.Client
         /// </summary>
         public bool KakPWDEnable
         {
-            get { return qJKQWUwdu2; }
+            get { return kakPWDEnable; }
             set
             {
-                qJKQWUwdu2 = value;
+                kakPWDEnable = value;
                 OnPropertyChanged("KakPWDEnable");
             }
         }
 
         public Visibility DownLoading
         {
-            get { return Ju0Qdy70JT; }
+            get { return downLoading; }
             set
             {
-                Ju0Qdy70JT = value;
+                downLoading = value;
                 OnPropertyChanged("DownLoading");
             }
         }

@@ -118,13 +118,13 @@ namespace IXTATIX.Client
             {
                 // Lock-free subscribe: retry the combine until no other thread has swapped the
                 // delegate in between, so concurrent adds are never lost.
-                PropertyChangedEventHandler current = ca;
+                PropertyChangedEventHandler current = propertyChanged;
                 PropertyChangedEventHandler original;
                 do
                 {
                     original = current;
                     PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref ca, combined, original);
+                    current = Interlocked.CompareExchange(ref propertyChanged, combined, original);
                 }
                 while (current != original);
             }
@@ -133,13 +133,13 @@ namespace IXTATIX.Client
             {
                 // Same compare-and-swap retry as add, so a concurrent add or remove is never
                 // overwritten.
-                PropertyChangedEventHandler current = ca;
+                PropertyChangedEventHandler current = propertyChanged;
                 PropertyChangedEventHandler original;
                 do
                 {
                     original = current;
                     PropertyChangedEventHandler removed = (PropertyChangedEventHandler)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref ca, removed, original);
+                    current = Interlocked.CompareExchange(ref propertyChanged, removed, original);
                 }
                 while (current != original);
             }
@@ -150,9 +150,9 @@ namespace IXTATIX.Client
         {
             // Handlers run only when at least one is subscribed; invoking a null delegate would
             // throw.
-            if (this.ca != null)
+            if (this.propertyChanged != null)
             {
-                this.ca(this, new PropertyChangedEventArgs(propertyName));
+                this.propertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
         #endregion
