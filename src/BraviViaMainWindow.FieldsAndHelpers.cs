@@ -41,33 +41,33 @@ namespace IXTATIX.Client
         private Visibility downLoading = Visibility.Collapsed;
 
         //编辑前的口岸卡密码
-        private string LXrlRnlNw6;
+        private string kakPWDBeforeEdit;
         //每天2点30分的升级检查定时器
-        private System.Timers.Timer WOClvbBfNn;
+        private System.Timers.Timer dayTimer;
         //最新一行日志（ForegroundTextBlock 显示）
         private ObservableCollection<DisPlayLogData> LogList = new ObservableCollection<DisPlayLogData>();
 
         //下载队列：每行一个身份（KAKLX、ALKEYSJSWJG、ALKEYNSRSBH）与日期区间（bdate、edate）
-        private List<Dictionary<string, string>> bh5lNHeqPO = new List<Dictionary<string, string>>();
-        private List<string> mbblA1jotB = new List<string>();
-        private List<string> MTllhKpEKn = new List<string>();
-        private int Csbln43QwU;
-        private bool E63l339NlS;
+        private List<Dictionary<string, string>> downloadQueue = new List<Dictionary<string, string>>();
+        private List<string> bgdDataList = new List<string>();
+        private List<string> bgdFileNames = new List<string>();
+        private int netErrorCount;
+        private bool loginSucceeded;
         private bool tXPlHwY3Gs;
-        private bool cOmle4lwZX;
+        private bool isBatchDown;
         private Thread cmdThread;
         private List<Dictionary<string, string>> loginRecords = new List<Dictionary<string, string>>();
         private string loginResult = string.Empty;
 
         //电子税务局登录页与读卡的结果
-        private Dictionary<string, string> asNlof4Jdj = new Dictionary<string, string>();
-        private string q7GlJp1WsF = string.Empty;
-        private string MfBltn3MjO = string.Empty;
-        private string tngljbQWxd = string.Empty;
-        private string kVVlSB3IXn = string.Empty;
-        private string m0Ul2OAjJI = string.Empty;
-        private string YKVlmSdw5M = string.Empty;
-        private string SxHlEtafXD = string.Empty;
+        private Dictionary<string, string> cardLoginData = new Dictionary<string, string>();
+        private string loginOrg = string.Empty;
+        private string loginExecution = string.Empty;
+        private string loginAppId = string.Empty;
+        private string loginSignCheck = string.Empty;
+        private string loginMobileNum = string.Empty;
+        private string loginRandomCheck = string.Empty;
+        private string loginGnmwsukey = string.Empty;
         #endregion
 
         #region 启动与设置
@@ -126,7 +126,7 @@ namespace IXTATIX.Client
         /// </summary>
         private void DelRemoteOperate()
         {
-            bh5lNHeqPO.Clear();
+            downloadQueue.Clear();
             TOAD_FrameworkInfomation.IsRemoteOperate = false;
             TOAD_FrameworkInfomation.RemoteOperating = false;
         }
@@ -412,19 +412,19 @@ namespace IXTATIX.Client
         private void getRes(DateTime beginTime, DateTime endTime, bool relodFlag)
         {
             Force_PreLog(beginTime, endTime);
-            foreach (Dictionary<string, string> row in bh5lNHeqPO)
+            foreach (Dictionary<string, string> row in downloadQueue)
             {
                 row["KAKLX"] = "2";
                 row["ALKEYSJSWJG"] = ConfigInfo.SwCode;
                 row["ALKEYNSRSBH"] = ConfigInfo.Code;
             }
-            E63l339NlS = false;
+            loginSucceeded = false;
             // 大厅更新中或需确认时不登录（提示在界面线程上）
             if ((bool)Dispatcher.Invoke(new Func<bool>(downloadBGD)))
             {
                 cmd_login();
             }
-            if (E63l339NlS)
+            if (loginSucceeded)
             {
                 cmd_loginCompleted(relodFlag, beginTime, endTime);
                 return;
@@ -437,8 +437,8 @@ namespace IXTATIX.Client
         /// </summary>
         private void LoadAccountList(List<string> accounts)
         {
-            bh5lNHeqPO.RemoveAll(row => !row.ContainsKey("ALKEYNSRSBH") || !accounts.Contains(row["ALKEYNSRSBH"]));
-            if (bh5lNHeqPO.Count > 0)
+            downloadQueue.RemoveAll(row => !row.ContainsKey("ALKEYNSRSBH") || !accounts.Contains(row["ALKEYNSRSBH"]));
+            if (downloadQueue.Count > 0)
             {
                 return;
             }
@@ -468,7 +468,7 @@ namespace IXTATIX.Client
 
         private void ResetBatchDownFlag()
         {
-            cOmle4lwZX = false;
+            isBatchDown = false;
         }
 
         private void SetLoadBGZT(bool loading)

@@ -44,29 +44,29 @@ namespace IXTATIX.Client
             {
                 DateTime dt = DateTime.Now;
                 //业务类型集合
-                mbblA1jotB = new List<string>();
+                bgdDataList = new List<string>();
                 //主体类型集合
-                MTllhKpEKn = new List<string>();
+                bgdFileNames = new List<string>();
                 //本批的连续网络错误从零计数
-                Csbln43QwU = 0;
+                netErrorCount = 0;
 
                 #region 远程申报消息查询提交
                 // With more than one identity, the remote download notice is switched off up
                 // front, so it is not raised once for each identity.
-                if (bh5lNHeqPO.Count > 1)//多身份
+                if (downloadQueue.Count > 1)//多身份
                 {
-                    cOmle4lwZX = true;
+                    isBatchDown = true;
                     TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
                 }
                 else
                 {
-                    cOmle4lwZX = false;
+                    isBatchDown = false;
                 }
                 // The loop never advances the queue itself. It ends only when
                 // cmd_downloadReportsByXml removes the head identity or clears the list. If that
                 // method only counts a network error and returns, the same identity is tried again
                 // on the next pass.
-                while (bh5lNHeqPO.Count > 0)
+                while (downloadQueue.Count > 0)
                 {
                     //循环消息处理时间
                     if (dt.Minute * 60 + dt.Second + 3 < DateTime.Now.Minute * 60 + DateTime.Now.Second)
@@ -76,7 +76,7 @@ namespace IXTATIX.Client
 
                     try
                     {
-                        var map = bh5lNHeqPO[0];//得多身份信息
+                        var map = downloadQueue[0];//得多身份信息
                         // Only card type "2" is handled. Any other type at the head of the queue
                         // drops every remaining identity, which ends the loop.
                         if (map["KAKLX"] == "2")
@@ -85,7 +85,7 @@ namespace IXTATIX.Client
                         }
                         else
                         {
-                            bh5lNHeqPO.Clear();
+                            downloadQueue.Clear();
                         }
                     }
                     catch (Exception e)
@@ -107,7 +107,7 @@ namespace IXTATIX.Client
             finally
             {
                 //清空身份信息
-                bh5lNHeqPO.Clear();
+                downloadQueue.Clear();
                 //远程申报解锁
                 TOAD_FrameworkInfomation.IsRemoteOperate = false;
                 // Flags are released only after the queue is cleared, so the screen unlocks with
@@ -149,7 +149,7 @@ namespace IXTATIX.Client
                 if (rsp.IndexOf("SessionKey") > -1)
                 {
                     // 需要签到
-                    E63l339NlS = false;
+                    loginSucceeded = false;
 
                     // The success flag is reset before cmd_login, so after the call it reflects
                     // only the outcome of this sign-in.
@@ -157,29 +157,29 @@ namespace IXTATIX.Client
 
                     TOAD_FrameworkInfomation.NeedTONotifyRemoteBGDDownload = false;
 
-                    if (E63l339NlS)
+                    if (loginSucceeded)
                     {
-                        // 签到的 tag 与 data 取自上面 CheckCkeyWin10 的应答（读卡时 asNlof4Jdj 已清空重填）
+                        // 签到的 tag 与 data 取自上面 CheckCkeyWin10 的应答（读卡时 cardLoginData 已清空重填）
                         var checkReply = JsonConvert.DeserializeObject<Dictionary<string, object>>(rsp);
-                        asNlof4Jdj["tag"] = checkReply["tag"].ToString();
-                        asNlof4Jdj["data"] = checkReply["data"].ToString();
+                        cardLoginData["tag"] = checkReply["tag"].ToString();
+                        cardLoginData["data"] = checkReply["data"].ToString();
                         //消息查询URL
-                        var url_bgd = new Uri(url).GetLeftPart(UriPartial.Authority) + "/KJSWGrpSvlt?device=" + asNlof4Jdj["tag"].Replace("&", "?");
+                        var url_bgd = new Uri(url).GetLeftPart(UriPartial.Authority) + "/KJSWGrpSvlt?device=" + cardLoginData["tag"].Replace("&", "?");
                         parameters.Clear();
-                        parameters.Add("data", asNlof4Jdj["data"].Replace("\r\n", ""));
+                        parameters.Add("data", cardLoginData["data"].Replace("\r\n", ""));
                         var resJT = HttpHelpers.CreatePostHttpResponseNoUrlEncode(url_bgd, parameters, 180000, null, null, Encoding.UTF8);
                         using (resJT)
                         {
                             rsp = resJT.GetResponseString(Encoding.UTF8);
                         }
                         var responseM = IXTATIX.Client.Common.BusinessDataBiz.DeserializeJsonToObject<Response>(rsp);
-                        kVVlSB3IXn = responseM.data.tinycode;
-                        m0Ul2OAjJI = responseM.data.json;
-                        SxHlEtafXD = responseM.data.gnmwsukey;
+                        loginSignCheck = responseM.data.tinycode;
+                        loginMobileNum = responseM.data.json;
+                        loginGnmwsukey = responseM.data.gnmwsukey;
 
                         // The later steps go ahead only when the returned gnmwsukey is exactly
                         // "/". Any other value drops the whole queue.
-                        if (SxHlEtafXD == "/")
+                        if (loginGnmwsukey == "/")
                         {
                             //远程申报消息查询
                             this.LogMessage("【登录】 ", LogLevel.Info);
@@ -187,13 +187,13 @@ namespace IXTATIX.Client
                             {
                                 this.LogMessage("【登录返回异常】 ", LogLevel.Info);
                                 this.LogMessage("【返回失败】 " + rsp, LogLevel.Error);
-                                bh5lNHeqPO.Clear();
+                                downloadQueue.Clear();
                                 Thread.Sleep(1000);
                             }
                             // 签到后仍要求签到：与网络异常同样计数，超过次数即结束本批
-                            else if (++Csbln43QwU > 5)
+                            else if (++netErrorCount > 5)
                             {
-                                bh5lNHeqPO.Clear();
+                                downloadQueue.Clear();
                             }
                         }
                         else
@@ -201,13 +201,13 @@ namespace IXTATIX.Client
                             WriteLog("未获取到身份后台地址 ", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                             this.LogMessage("未获取到身份后台地址 ", LogLevel.Info);
                             MakeSuggestion.ShowErrorReporter("未获取到身份后台地址 ");
-                            bh5lNHeqPO.Clear();
+                            downloadQueue.Clear();
                             Thread.Sleep(1000);
                         }
                     }
                     else
                     {
-                        bh5lNHeqPO.Clear();
+                        downloadQueue.Clear();
                         Thread.Sleep(1000);
                     }
                 }
@@ -328,18 +328,18 @@ namespace IXTATIX.Client
                             {
                                 // This is checked before RemoveAt, so it compares the identity
                                 // being dropped with the one that follows it.
-                                if (bh5lNHeqPO.Count > 1 && bh5lNHeqPO[0]["KAKLX"] == bh5lNHeqPO[1]["KAKLX"])
+                                if (downloadQueue.Count > 1 && downloadQueue[0]["KAKLX"] == downloadQueue[1]["KAKLX"])
                                 {
                                     tXPlHwY3Gs = false;
                                 }
-                                bh5lNHeqPO.RemoveAt(0);
-                                E63l339NlS = false;
+                                downloadQueue.RemoveAt(0);
+                                loginSucceeded = false;
                                 return;
                             }
 
-                            E63l339NlS = true;
+                            loginSucceeded = true;
                             //应答正常：连续网络错误计数清零
-                            IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref Csbln43QwU, true);
+                            IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref netErrorCount, true);
 
                             JObject jobj = null;
                             //CA证书等为WorksInfo类型需处理
@@ -359,7 +359,7 @@ namespace IXTATIX.Client
                                 // Both lists get one entry per successful identity in the same
                                 // order, so index i of each refers to the same identity when they
                                 // are uploaded.
-                                mbblA1jotB.Add(sbxx);
+                                bgdDataList.Add(sbxx);
 
                                 if (string.IsNullOrEmpty(BgdNo))
                                 {
@@ -367,11 +367,11 @@ namespace IXTATIX.Client
                                     // taxpayer number, the end of the row's date range as
                                     // yyyyMMdd, and then 1. The iccid form puts the iccid in
                                     // place of office and number, with today's date.
-                                    MTllhKpEKn.Add(IXTATIX.Client.Common.BusinessDataBiz.GetBgdFileName(ConfigInfo.QyId, map));
+                                    bgdFileNames.Add(IXTATIX.Client.Common.BusinessDataBiz.GetBgdFileName(ConfigInfo.QyId, map));
                                 }
                                 else
                                 {
-                                    MTllhKpEKn.Add(ConfigInfo.QyId + ' '
+                                    bgdFileNames.Add(ConfigInfo.QyId + ' '
                                         + BgdNo + ' '
                                         + DateTime.Now.ToString("yyyyMMdd")
                                         + " 1");
@@ -379,14 +379,14 @@ namespace IXTATIX.Client
 
                                 // The identity is removed only after its result is stored. The
                                 // count and upload run once, after the last identity.
-                                bh5lNHeqPO.RemoveAt(0);
+                                downloadQueue.RemoveAt(0);
 
-                                if (bh5lNHeqPO.Count <= 0)
+                                if (downloadQueue.Count <= 0)
                                 {
                                     int count = 0;
                                     int errcount = 0;
                                     //计算消息数
-                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(mbblA1jotB, ref count, ref errcount);
+                                    IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(bgdDataList, ref count, ref errcount);
                                     // A total of zero is treated as a failed download and asks the
                                     // user to retry. The upload still runs with a success code.
                                     if (count == 0)
@@ -403,7 +403,7 @@ namespace IXTATIX.Client
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
                                     TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.成功.ToString();
 
-                                    UploadBgdCxxt(mbblA1jotB);
+                                    UploadBgdCxxt(bgdDataList);
                                 }
                             }
                             else
@@ -411,9 +411,9 @@ namespace IXTATIX.Client
                                 if (jobj.ToString().Contains("RESULT"))
                                 {
                                     string result = jobj["RESULT"].ToString();
-                                    // This reads bh5lNHeqPO[0] before the list is cleared below,
+                                    // This reads downloadQueue[0] before the list is cleared below,
                                     // so the message names the identity that failed.
-                                    string restext = "状态（提交失败）：身份信息（" + bh5lNHeqPO[0]["ALKEYSJSWJG"] + '-' + bh5lNHeqPO[0]["ALKEYNSRSBH"] + "），错误号（" + result + "）。";
+                                    string restext = "状态（提交失败）：身份信息（" + downloadQueue[0]["ALKEYSJSWJG"] + '-' + downloadQueue[0]["ALKEYNSRSBH"] + "），错误号（" + result + "）。";
                                     this.LogMessage(restext, LogLevel.Info);
                                     WriteLog(restext, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
 
@@ -425,20 +425,20 @@ namespace IXTATIX.Client
                                     // code. Results already gathered for earlier identities are
                                     // not sent.
                                     UploadBgdCxxt(new List<string>());
-                                    bh5lNHeqPO.Clear();
+                                    downloadQueue.Clear();
                                 }
                                 else
                                 {
                                     // CENTERERROR, or any other answer, skips the identity without
                                     // recording any result. If it was the last one, the results
                                     // gathered so far are still counted and uploaded.
-                                    bh5lNHeqPO.RemoveAt(0);
+                                    downloadQueue.RemoveAt(0);
 
-                                    if (bh5lNHeqPO.Count <= 0)
+                                    if (downloadQueue.Count <= 0)
                                     {
                                         int count = 0;
                                         int errcount = 0;
-                                        IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(mbblA1jotB, ref count, ref errcount);
+                                        IXTATIX.Client.Common.BusinessDataBiz.GetBgdNumInfo(bgdDataList, ref count, ref errcount);
                                         if (count == 0)
                                         {
                                             this.LogMessage("[" + TOAD_FrameworkInfomation.PLEASE_RETRY_DOWN_TIP + "]", LogLevel.Info);
@@ -453,19 +453,19 @@ namespace IXTATIX.Client
                                         TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteResult.成功).ToString();
                                         TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.成功.ToString();
 
-                                        UploadBgdCxxt(mbblA1jotB);
+                                        UploadBgdCxxt(bgdDataList);
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            bh5lNHeqPO.Clear();
+                            downloadQueue.Clear();
                         }
                     }
                     else
                     {
-                        bh5lNHeqPO.Clear();
+                        downloadQueue.Clear();
                     }
                 }
 
@@ -475,7 +475,7 @@ namespace IXTATIX.Client
                 CommonUtil.WriteErrorLog(MethodInfo.GetCurrentMethod().Name, ex.ToString());
                 // The counter is cleared only by a good reply, so six network errors in a row are
                 // retried. The next one drops the queue and reports a network failure.
-                if (IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref Csbln43QwU, false))
+                if (IXTATIX.Client.Common.BusinessDataBiz.CountNetError(ref netErrorCount, false))
                 {
                     WriteLog(TOAD_FrameworkInfomation.NET_EXCEPTION_TIP, LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
                 }
@@ -483,7 +483,7 @@ namespace IXTATIX.Client
                 {
                     this.LogMessage("下载中断", LogLevel.Info);
                     WriteLog("下载中断", LogLevel.Operate, TOAD_FrameworkInfomation.ERR_LEVEL_COLOR);
-                    bh5lNHeqPO.Clear();
+                    downloadQueue.Clear();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.CODE = ((int)TOAD_RemoteProgress.本地任务错误).ToString();
                     TOAD_FrameworkInfomation.BGD_Up_Expand.MSG = TOAD_RemoteResult.网络异常.ToString();
                     Thread.Sleep(1000);
@@ -512,7 +512,7 @@ namespace IXTATIX.Client
                     // Manual jobs just upload.
                     if (TOAD_FrameworkInfomation.BGD_Up_Expand.COMMAND.Equals(TOAD_FrameworkInfomation.BgdInterfaceCommandAuto))
                     {
-                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "true");
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, bgdFileNames, "true");
                         if (success)
                         {
                             PushBGD(null, null);
@@ -520,7 +520,7 @@ namespace IXTATIX.Client
                     }
                     else
                     {
-                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, MTllhKpEKn, "false");
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, bgdFileNames, "false");
                     }
                     return;
                 }

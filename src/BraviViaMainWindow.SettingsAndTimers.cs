@@ -42,7 +42,7 @@ namespace IXTATIX.Client
             ErrMsg_Date_Visibility = Visibility.Collapsed;
 
             // 保存编辑前的口岸卡密码
-            LXrlRnlNw6 = ConfigInfo.KakPWD;
+            kakPWDBeforeEdit = ConfigInfo.KakPWD;
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace IXTATIX.Client
             ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
 
             // 恢复编辑前的口岸卡密码
-            ConfigInfo.KakPWD = LXrlRnlNw6;
+            ConfigInfo.KakPWD = kakPWDBeforeEdit;
 
             PWDUp = false;
         }
@@ -315,13 +315,13 @@ namespace IXTATIX.Client
                 datetimeOut = datetimeOut.AddDays(1);
             }
 
-            this.WOClvbBfNn = new System.Timers.Timer();
+            this.dayTimer = new System.Timers.Timer();
             // Interval is computed from a fresh DateTime.Now rather than datetimeNow, so time
             // spent since line 279 is not added to the wait. Example: at 14:00 the target is 02:30
             // tomorrow, giving 12.5 h = 45,000,000 ms.
-            this.WOClvbBfNn.Interval = (datetimeOut - DateTime.Now).TotalMilliseconds;
-            this.WOClvbBfNn.Elapsed += new System.Timers.ElapsedEventHandler(this.DayTimer_Elapsed);
-            this.WOClvbBfNn.Enabled = true;
+            this.dayTimer.Interval = (datetimeOut - DateTime.Now).TotalMilliseconds;
+            this.dayTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.DayTimer_Elapsed);
+            this.dayTimer.Enabled = true;
         }
 
         /// <summary>
@@ -329,14 +329,14 @@ namespace IXTATIX.Client
         /// </summary>
         private void StopTimer()
         {
-            if (this.WOClvbBfNn == null)
+            if (this.dayTimer == null)
             {
                 return;
             }
 
-            this.WOClvbBfNn.Enabled = false;
-            this.WOClvbBfNn.Stop();
-            this.WOClvbBfNn.Dispose();
+            this.dayTimer.Enabled = false;
+            this.dayTimer.Stop();
+            this.dayTimer.Dispose();
         }
 
         /// <summary>

@@ -24,15 +24,15 @@ namespace IXTATIX.Client
                 {
                     if (size.Name == "org")
                     {
-                        q7GlJp1WsF = (string)size.GetAttribute("value");
+                        loginOrg = (string)size.GetAttribute("value");
                     }
                     if (size.Name == "execution")
                     {
-                        MfBltn3MjO = (string)size.GetAttribute("value");
+                        loginExecution = (string)size.GetAttribute("value");
                     }
                     if (size.Name == "appid")
                     {
-                        tngljbQWxd = (string)size.GetAttribute("value");
+                        loginAppId = (string)size.GetAttribute("value");
                     }
                 }
             }
@@ -46,13 +46,13 @@ namespace IXTATIX.Client
         {
             string str = "https://login.chinatax.gov.cn/cas/login?service=http%3A%2F%2Fehandle.etax.chinatax.gov.cn%3A80%2Fqfgl%2FwechatLogin.do%3Fginfo%3D20";
             Dictionary<string, string> strs = new Dictionary<string, string>();
-            strs.Add("signCheck", kVVlSB3IXn);
+            strs.Add("signCheck", loginSignCheck);
             strs.Add("certcode", "");
-            strs.Add("lt", YKVlmSdw5M);
-            strs.Add("appid", tngljbQWxd);
-            strs.Add("mobilenum", m0Ul2OAjJI);
-            strs.Add("execution", MfBltn3MjO);
-            strs.Add("org", q7GlJp1WsF);
+            strs.Add("lt", loginRandomCheck);
+            strs.Add("appid", loginAppId);
+            strs.Add("mobilenum", loginMobileNum);
+            strs.Add("execution", loginExecution);
+            strs.Add("org", loginOrg);
             strs.Add("certencode", "");
             strs.Add("username", TOAD_FrameworkInfomation.KakPWD);
             strs.Add("_eventId", "submit");
@@ -144,10 +144,10 @@ namespace IXTATIX.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnLoginPageCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            this.asNlof4Jdj.Clear();
+            this.cardLoginData.Clear();
             WebBrowser webBrowser = (WebBrowser)sender;
             webBrowser.ScriptErrorsSuppressed = true;
-            object obj = webBrowser.Document.InvokeScript("certClick", new string[] { this.MfBltn3MjO, this.q7GlJp1WsF, TOAD_FrameworkInfomation.KakPWD });
+            object obj = webBrowser.Document.InvokeScript("certClick", new string[] { this.loginExecution, this.loginOrg, TOAD_FrameworkInfomation.KakPWD });
             if (obj == null)
             {
                 LogMessage("查询证书与进入主页错误,请检查本地口岸卡电子税务局环境并重试", LogLevel.Info, false);
@@ -161,14 +161,14 @@ namespace IXTATIX.Client
             }
             if (obj.ToString() == "成功")
             {
-                this.asNlof4Jdj["loginResult"] = obj.ToString();
-                this.asNlof4Jdj["signCheck"] = webBrowser.Document.InvokeScript("getSignCheck").ToString();
-                this.asNlof4Jdj["wtax_cookie"] = webBrowser.Document.InvokeScript("getCookie").ToString();
+                this.cardLoginData["loginResult"] = obj.ToString();
+                this.cardLoginData["signCheck"] = webBrowser.Document.InvokeScript("getSignCheck").ToString();
+                this.cardLoginData["wtax_cookie"] = webBrowser.Document.InvokeScript("getCookie").ToString();
                 string str2 = webBrowser.Document.InvokeScript("getRandomCheck").ToString();
-                this.asNlof4Jdj["randomCheck"] = str2;
-                this.YKVlmSdw5M = str2;
+                this.cardLoginData["randomCheck"] = str2;
+                this.loginRandomCheck = str2;
                 TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.成功;
-                E63l339NlS = true;
+                loginSucceeded = true;
                 webBrowser.Stop();
                 return;
             }

@@ -175,7 +175,7 @@ namespace IXTATIX.Client
             // The display collection and the date-range row list are reset before the worker
             // starts, so results from an earlier run never mix in.
             LogDetailData = new ObservableCollection<DisPlayLogData>();
-            bh5lNHeqPO.Clear();
+            downloadQueue.Clear();
 
             Thread getLogDetail = new Thread(() => getRes(sTime, eTime, relodFlag));
             // STA is set on the worker thread, since the work it runs may need a single-threaded
@@ -215,7 +215,7 @@ namespace IXTATIX.Client
                     dic[""] = "";
                     dic["bdate"] = begin.ToString("yyyy-MM-dd");
                     dic["edate"] = end.ToString("yyyy-MM-dd");
-                    bh5lNHeqPO.Add(dic);
+                    downloadQueue.Add(dic);
                     return;
                 }
 
@@ -239,7 +239,7 @@ namespace IXTATIX.Client
                     _eTime = monthEnd.ToString("yyyy-MM-dd");
 
                     dic["edate"] = _eTime;
-                    bh5lNHeqPO.Add(dic);
+                    downloadQueue.Add(dic);
 
                     monthSet--;
                     startM++;
@@ -260,7 +260,7 @@ namespace IXTATIX.Client
                     dic[""] = "";
                     dic["bdate"] = _bTime;
                     dic["edate"] = end.ToString("yyyy-MM-dd");
-                    bh5lNHeqPO.Add(dic);
+                    downloadQueue.Add(dic);
                 }
             }
             catch (Exception ex)
@@ -405,7 +405,7 @@ namespace IXTATIX.Client
                 
 
                 // The page is parsed again only when the first load left that value empty.
-                if (string.IsNullOrEmpty(MfBltn3MjO))
+                if (string.IsNullOrEmpty(loginExecution))
                 {
                     WBKak.Navigate("");
                     WBKak.Document.Write(_KAKPage);
@@ -414,15 +414,15 @@ namespace IXTATIX.Client
                     {
                         if (webElement.Id == "002")
                         {
-                            q7GlJp1WsF = webElement.GetAttribute("value");
+                            loginOrg = webElement.GetAttribute("value");
                         }
                         if (webElement.Id == "001")
                         {
-                            MfBltn3MjO = webElement.GetAttribute("value");
+                            loginExecution = webElement.GetAttribute("value");
                         }
                         if (webElement.Id == "003")
                         {
-                            tngljbQWxd = webElement.GetAttribute("value");
+                            loginAppId = webElement.GetAttribute("value");
                         }
                     }
                 }
