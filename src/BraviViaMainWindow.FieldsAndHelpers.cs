@@ -420,7 +420,7 @@ namespace IXTATIX.Client
             }
             loginSucceeded = false;
             // 大厅更新中或需确认时不登录（提示在界面线程上）
-            if ((bool)Dispatcher.Invoke(new Func<bool>(downloadBGD)))
+            if (Dispatcher.Invoke(new Func<bool>(downloadBGD)))
             {
                 cmd_login();
             }

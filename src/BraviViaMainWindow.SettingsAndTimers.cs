@@ -64,7 +64,7 @@ namespace IXTATIX.Client
 
                 // The password must be exactly 8 characters. On failure, save and edit are
                 // re-enabled so the user can correct it.
-                if (ConfigInfo.KakPWD.ToString().Length != 8)
+                if (ConfigInfo.KakPWD.Length != 8)
                 {
                     ErrMsg_Kak = "口岸卡密码不能为空且为八位!";
                     ErrMsg_Kak_Visibility = Visibility.Visible;
@@ -92,7 +92,7 @@ namespace IXTATIX.Client
                 // from a previous attempt is not shown again.
                 TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = string.Empty;
                 TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
-                TOAD_FrameworkInfomation.KakPWD = ConfigInfo.KakPWD.ToString();
+                TOAD_FrameworkInfomation.KakPWD = ConfigInfo.KakPWD;
 
                 SaveConfigInfo();
             }
@@ -412,7 +412,7 @@ namespace IXTATIX.Client
 
                 // An empty CLEAR_LOG_UIN value ends the run with code 307, so the download never
                 // starts without a port card password.
-                if (String.IsNullOrEmpty(iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString()))
+                if (String.IsNullOrEmpty(iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath)))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
@@ -439,7 +439,7 @@ namespace IXTATIX.Client
 
                 // The password is read from the ini file again here, not taken from the value
                 // checked above.
-                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString();
+                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath);
 
                 ExportInfomation(prevDate2, endDate, ActionCommand.LocalBGDDownload, false);
             }

@@ -24,15 +24,15 @@ namespace IXTATIX.Client
                 {
                     if (size.Name == "org")
                     {
-                        loginOrg = (string)size.GetAttribute("value");
+                        loginOrg = size.GetAttribute("value");
                     }
                     if (size.Name == "execution")
                     {
-                        loginExecution = (string)size.GetAttribute("value");
+                        loginExecution = size.GetAttribute("value");
                     }
                     if (size.Name == "appid")
                     {
-                        loginAppId = (string)size.GetAttribute("value");
+                        loginAppId = size.GetAttribute("value");
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace IXTATIX.Client {
         }
 
         private void OnClosePopupRemind(object sender, CloseRemindEventArgs e) {
-            ShowMsgInfo((SVMsgInfo)e.MsgInfo);
+            ShowMsgInfo(e.MsgInfo);
             // ShowMsgInfo runs before the null check, so it is called even when the event carries
             // no message; it must tolerate a null argument.
             if (e.MsgInfo == null) {

@@ -128,7 +128,7 @@ namespace IXTATIX.Client
                 else
                 {
                     TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = ((int)(TOAD_FrameworkInfomation.KAKState)).ToString();
-                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = TOAD_FrameworkInfomation.CheckErrMsg.ToString();
+                    TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = TOAD_FrameworkInfomation.CheckErrMsg;
                 }
 
                 if (TOAD_FrameworkInfomation.KAKState == TOAD_RemoteResult.成功)

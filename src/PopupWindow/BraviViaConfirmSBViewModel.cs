@@ -117,7 +117,7 @@ namespace IXTATIX.Client.PopupWindow
                 bool? flag = reason.ShowDialog();
                 if (flag == true)
                 {
-                    string reasonText = (string) reason.Reason;
+                    string reasonText = reason.Reason;
                     System.Threading.Thread t = new System.Threading.Thread(() =>
                     {
                         try

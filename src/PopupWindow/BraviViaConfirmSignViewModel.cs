@@ -185,7 +185,7 @@ namespace IXTATIX.Client.PopupWindow
 
                 // The reason is read here on the UI thread, before the worker starts, so the
                 // worker never touches the popup window.
-                var reason = (string)msgbox.Reason;
+                var reason = msgbox.Reason;
 
                 // 启动线程处理申报
                 Thread threadProc = new Thread(() =>
@@ -412,7 +412,7 @@ namespace IXTATIX.Client.PopupWindow
                 return;
             }
 
-            CompactPostRes tokenJQMd5 = (CompactPostRes)BusinessDataBiz.Md5SignListQuery(ConfigurationInfo.CfgEntity);
+            CompactPostRes tokenJQMd5 = BusinessDataBiz.Md5SignListQuery(ConfigurationInfo.CfgEntity);
             // The signing data is matched by month as well; if no entry matches, JQDataInfo keeps
             // its earlier value, which is the empty object set in the constructor on first load.
             foreach (var item in tokenJQMd5.JQDataInfo)

@@ -51,7 +51,7 @@ namespace IXTATIX.Client.PopupWindow
             // Checks and registration run on the UI thread, as Remove does, so they never
             // interleave and no thread holds the lock while it waits on the UI thread.
             if (!Application.Current.Dispatcher.CheckAccess())
-                return (bool)Application.Current.Dispatcher.Invoke(new Func<bool>(() => ShowRemind(token)));
+                return Application.Current.Dispatcher.Invoke(new Func<bool>(() => ShowRemind(token)));
             /*
              * 已有提醒时，处理逻辑如下：
              * 1.同类型的提醒只显示一次，已经存在时忽略这次提醒（不弹窗）；
@@ -83,7 +83,7 @@ namespace IXTATIX.Client.PopupWindow
             // This runs on the UI thread, so Dispatcher.Invoke runs the delegate inline.
             lock (_syncObj)
             {
-                return (bool)Application.Current.Dispatcher.Invoke(new Func<bool>(() =>
+                return Application.Current.Dispatcher.Invoke(new Func<bool>(() =>
                 {
                     PopupRemind remindWindow = null;
                     // An msgId that does not parse as MsgId leaves remindWindow null, so nothing
@@ -136,7 +136,7 @@ namespace IXTATIX.Client.PopupWindow
                             // its excluded kinds.
                             if (_closed != null)
                             {
-                                _closed(remindWindow, new CloseRemindEventArgs((SVMsgInfo)remindWindow.Token));
+                                _closed(remindWindow, new CloseRemindEventArgs(remindWindow.Token));
                             }
 
                             _instance.Remove(token.msgId);

@@ -606,15 +606,15 @@ namespace IXTATIX.Client.UserInfo
                     {
                         if (item.Name == "id")
                         {
-                            yhm = (string)item.GetAttribute("value");
+                            yhm = item.GetAttribute("value");
                         }
                         if (item.Name == "hid_rand_code")
                         {
-                            HID_RAND_CODE = (string)item.GetAttribute("value");
+                            HID_RAND_CODE = item.GetAttribute("value");
                         }
                         if (item.Name == "kh")
                         {
-                            userCode = (string)item.GetAttribute("value");
+                            userCode = item.GetAttribute("value");
                         }
                     }
                 }
@@ -638,15 +638,15 @@ namespace IXTATIX.Client.UserInfo
                 {
                     if (item.Name == "id")
                     {
-                        yhm = (string)item.GetAttribute("value");
+                        yhm = item.GetAttribute("value");
                     }
                     if (item.Name == "hid_rand_code")
                     {
-                        HID_RAND_CODE = (string)item.GetAttribute("value");
+                        HID_RAND_CODE = item.GetAttribute("value");
                     }
                     if (item.Name == "kh")
                     {
-                        userCode = (string)item.GetAttribute("value");
+                        userCode = item.GetAttribute("value");
                     }
                 }
             }
