@@ -580,9 +580,8 @@ namespace IXTATIX.Client.UserInfo
                 {
                     result = HttpHelpers.GetResponseString(response, System.Text.Encoding.UTF8);
                 }
-                WebBrowser wbhb = new WebBrowser();
-                wbhb.ScriptErrorsSuppressed=true;
-                WebBrowser wb = wbhb;
+                WebBrowser wb = new WebBrowser();
+                wb.ScriptErrorsSuppressed=true;
                 wb.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(wb_DocumentCompleted);
                 wb.Navigate("about:blank");
                 wb.DocumentText = result;
@@ -704,8 +703,7 @@ namespace IXTATIX.Client.UserInfo
                 if (JQDKdatas.ToString().Contains("0x10") || JQDKdatas.ToString().Contains("没有插入口岸卡"))
                 {
                     TOAD_FrameworkInfomation.KAKState = TOAD_RemoteResult.未连接口岸卡;
-                    TOAD_RemoteResult error = TOAD_RemoteResult.未连接口岸卡;
-                    TOAD_FrameworkInfomation.CheckErrMsg = error.ToString();
+                    TOAD_FrameworkInfomation.CheckErrMsg = TOAD_RemoteResult.未连接口岸卡.ToString();
                     Thread.Sleep(1000);
                     return;
                 }
