@@ -20,19 +20,19 @@ namespace IXTATIX.Client
         {
             try
             {
-                foreach (HtmlElement size in ((WebBrowser)sender).Document.GetElementsByTagName("input"))
+                foreach (HtmlElement input in ((WebBrowser)sender).Document.GetElementsByTagName("input"))
                 {
-                    if (size.Name == "org")
+                    if (input.Name == "org")
                     {
-                        loginOrg = size.GetAttribute("value");
+                        loginOrg = input.GetAttribute("value");
                     }
-                    if (size.Name == "execution")
+                    if (input.Name == "execution")
                     {
-                        loginExecution = size.GetAttribute("value");
+                        loginExecution = input.GetAttribute("value");
                     }
-                    if (size.Name == "appid")
+                    if (input.Name == "appid")
                     {
-                        loginAppId = size.GetAttribute("value");
+                        loginAppId = input.GetAttribute("value");
                     }
                 }
             }

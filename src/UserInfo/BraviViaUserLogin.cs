@@ -377,9 +377,9 @@ namespace IXTATIX.Client.UserInfo
         /// <summary>
         /// 页面加载
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private void Window_Loaded(object a, RoutedEventArgs b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             txtUserName.Focus();
             Phone = Regex.Replace(ConfigInfo.Phone, "-", "");
@@ -391,9 +391,9 @@ namespace IXTATIX.Client.UserInfo
         /// <summary>
         /// onclose
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private void Window_Closed(object a, EventArgs b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Window_Closed(object sender, EventArgs e)
         {
             cb_serviceStartTime.SelectionChanged -= new SelectionChangedEventHandler(ComboBox_SelectionChanged);
         }
@@ -404,9 +404,9 @@ namespace IXTATIX.Client.UserInfo
         /// <summary>
         /// 登录
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private void Login_Click(object a, RoutedEventArgs b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Login_Click(object sender, RoutedEventArgs e)
         {
             ErrMsg = string.Empty;
             ErrMsgVisibility = Visibility.Hidden;
@@ -459,10 +459,10 @@ namespace IXTATIX.Client.UserInfo
                 return;
             }
 
-            var v1 = BusinessDataBiz.QyPzxxUpdate(ConfigInfo);
-            if (v1.code != 200)
+            var updateResult = BusinessDataBiz.QyPzxxUpdate(ConfigInfo);
+            if (updateResult.code != 200)
             {
-                ErrMsg = v1.msg;
+                ErrMsg = updateResult.msg;
                 ErrMsgVisibility = Visibility.Visible; return;
             }
             ConfigurationInfo.CfgEntity = ConfigInfo;
@@ -482,9 +482,9 @@ namespace IXTATIX.Client.UserInfo
         /// <summary>
         /// 退出
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private void Cancel_Click(object a, RoutedEventArgs b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Cancel_Click(object sender, RoutedEventArgs e)
         {
             if (!IsLogin)
             {
@@ -500,16 +500,16 @@ namespace IXTATIX.Client.UserInfo
             }
         }
         
-        private void SettingFrame_click(object a, RoutedEventArgs b)
+        private void SettingFrame_click(object sender, RoutedEventArgs e)
         {
         }
 
         /// <summary>
         /// 下载
         /// </summary>
-        /// <param name="a"></param>
-        /// <param name="b"></param>
-        private void DownLoad_Click(object a, RoutedEventArgs b)
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void DownLoad_Click(object sender, RoutedEventArgs e)
         {
             string url = BusinessDataBiz.GetXufeiUrl(ConfigInfo);
             if (!string.IsNullOrEmpty(url))
@@ -539,7 +539,7 @@ namespace IXTATIX.Client.UserInfo
         #endregion
 
         #region 显示和关闭帮助界面
-        private void btnShow_Click(object a, RoutedEventArgs b)
+        private void btnShow_Click(object sender, RoutedEventArgs e)
         {
             this.fyBuylist.IsOpen = true;
         }
@@ -551,7 +551,7 @@ namespace IXTATIX.Client.UserInfo
         #endregion
 
         #region 选择报关单信息下载时间
-        private void ComboBox_SelectionChanged(object a, SelectionChangedEventArgs b)
+        private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (ConfigInfo.ServiceStartTime > 10)
             {
@@ -561,7 +561,7 @@ namespace IXTATIX.Client.UserInfo
         #endregion
 
         #region 选择进项数据范围
-        private void rbYjRange_checked(object a, RoutedEventArgs b)
+        private void rbYjRange_checked(object sender, RoutedEventArgs e)
         {
             switch (ConfigInfo.InvType)
             {
@@ -755,10 +755,10 @@ namespace IXTATIX.Client.UserInfo
                         return;
                     }
 
-                    var v2 = BusinessDataBiz.QyPzxxUpdate(ConfigInfo);
-                    if (v2.code != 200)
+                    var updateResult = BusinessDataBiz.QyPzxxUpdate(ConfigInfo);
+                    if (updateResult.code != 200)
                     {
-                        ErrMsg = v2.msg;
+                        ErrMsg = updateResult.msg;
                         ErrMsgVisibility = Visibility.Visible; return;
                     }
                     if (IsLogin)

@@ -19,7 +19,7 @@ namespace IXTATIX.Client.Resource.Helper
         /// so a first invalid edit clears it. Boxes are held weakly, so a closed window's boxes can
         /// be collected.
         /// </summary>
-        static ConditionalWeakTable<TextBox, StrongBox<string>> dic_callback = new ConditionalWeakTable<TextBox, StrongBox<string>>();
+        static ConditionalWeakTable<TextBox, StrongBox<string>> lastAcceptedText = new ConditionalWeakTable<TextBox, StrongBox<string>>();
 
         #region 只能输入正整数
 
@@ -40,9 +40,9 @@ namespace IXTATIX.Client.Resource.Helper
         {
             TextBox textbox = d as TextBox;
             // Re-setting the property must not add the same box twice, or Add would throw.
-            if (!dic_callback.TryGetValue(textbox, out _))
+            if (!lastAcceptedText.TryGetValue(textbox, out _))
             {
-                dic_callback.Add(textbox, new StrongBox<string>(string.Empty));
+                lastAcceptedText.Add(textbox, new StrongBox<string>(string.Empty));
             }
             // Detaching first means toggling the property repeatedly never stacks duplicate
             // handlers.
@@ -67,13 +67,13 @@ namespace IXTATIX.Client.Resource.Helper
             // Accepts whole numbers with no leading zero, so "0" and "012" are rejected.
             if (new Regex(@"^[1-9]\d*$").IsMatch(textBox.Text))
             {
-                dic_callback.GetOrCreateValue(textBox).Value = textBox.Text;
+                lastAcceptedText.GetOrCreateValue(textBox).Value = textBox.Text;
             }
             else
             {
                 // Setting Text raises TextChanged again; the restored text is then accepted or is
                 // empty, so the recursion ends after one pass.
-                textBox.Text = dic_callback.GetOrCreateValue(textBox).Value;
+                textBox.Text = lastAcceptedText.GetOrCreateValue(textBox).Value;
                 // Moves the caret back one place from where the rejected edit left it, e.g. from 3
                 // to 2.
                 if (count - 1 >= 0)
@@ -102,9 +102,9 @@ namespace IXTATIX.Client.Resource.Helper
         private static void SetIsDecimal_CallBack(object d, DependencyPropertyChangedEventArgs e)
         {
             TextBox textbox = d as TextBox;
-            if (!dic_callback.TryGetValue(textbox, out _))
+            if (!lastAcceptedText.TryGetValue(textbox, out _))
             {
-                dic_callback.Add(textbox, new StrongBox<string>(string.Empty));
+                lastAcceptedText.Add(textbox, new StrongBox<string>(string.Empty));
             }
             textbox.TextChanged -= textbox_TextChanged_D;
             textbox.LostFocus -= textbox_LostFocus;
@@ -138,11 +138,11 @@ namespace IXTATIX.Client.Resource.Helper
             // any digits, so "0.", "12.5" and "" pass but "01" and "-1" do not.
             if (new Regex(@"^(([1-9]{1}\d*)|(0{1}))(\.\d*)?$").IsMatch(textbox.Text))
             {
-                dic_callback.GetOrCreateValue(textbox).Value = textbox.Text;
+                lastAcceptedText.GetOrCreateValue(textbox).Value = textbox.Text;
             }
             else
             {
-                textbox.Text = dic_callback.GetOrCreateValue(textbox).Value;
+                textbox.Text = lastAcceptedText.GetOrCreateValue(textbox).Value;
                 if (count - 1 >= 0)
                     textbox.SelectionStart = count - 1;
             }
