@@ -127,8 +127,9 @@ namespace IXTATIX.Client
                         }
                     }));
                 }
-                // This runs before any of the actions queued with BeginInvoke above. The queued
-                // action at 55 can therefore still show the window again after this Hide.
+                // This runs before any of the actions queued with BeginInvoke above. The first of
+                // them, the show-or-hide decision, can therefore still show the window again after
+                // this Hide.
                 this.Hide();
             }
             catch (Exception ex)

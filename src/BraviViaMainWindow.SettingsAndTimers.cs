@@ -317,8 +317,8 @@ namespace IXTATIX.Client
 
             this.dayTimer = new System.Timers.Timer();
             // Interval is computed from a fresh DateTime.Now rather than datetimeNow, so time
-            // spent since line 279 is not added to the wait. Example: at 14:00 the target is 02:30
-            // tomorrow, giving 12.5 h = 45,000,000 ms.
+            // spent since datetimeNow was read is not added to the wait. Example: at 14:00 the
+            // target is 02:30 tomorrow, giving 12.5 h = 45,000,000 ms.
             this.dayTimer.Interval = (datetimeOut - DateTime.Now).TotalMilliseconds;
             this.dayTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.DayTimer_Elapsed);
             this.dayTimer.Enabled = true;
