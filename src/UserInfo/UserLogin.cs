@@ -309,7 +309,7 @@ namespace IXTATIX.Client.UserInfo
         /// <summary>
         /// Seconds left before another SMS code may be requested.
         /// </summary>
-        private int V_Code = 60;
+        private int smsSecondsLeft = 60;
 
         #endregion
 
@@ -351,10 +351,10 @@ namespace IXTATIX.Client.UserInfo
         {
             if (this.EditVisibility == Visibility.Visible)
             {
-                string Title = string.Empty;
+                string mismatchTip = string.Empty;
                 string nsrsbh = string.Empty;
                 string cname = string.Empty;
-                GetNsrsbhCName(ref nsrsbh, ref cname, ref Title);
+                GetNsrsbhCName(ref nsrsbh, ref cname, ref mismatchTip);
                 ConfigInfo.Code = nsrsbh;
                 ConfigInfo.CName = cname;
                 // If either value is still empty, queryTimer retries every 5000 ms until both are
@@ -387,20 +387,20 @@ namespace IXTATIX.Client.UserInfo
 
         /// <summary>
         /// 向服务器查询企业配置，取服务器登记的纳税人识别号和企业名称；查不到时二者为空。
-        /// Title 为显示在不一致一栏下的提示。
+        /// mismatchTip 为显示在不一致一栏下的提示。
         /// </summary>
-        private void GetNsrsbhCName(ref string nsrsbh, ref string cname, ref string Title)
+        private void GetNsrsbhCName(ref string nsrsbh, ref string cname, ref string mismatchTip)
         {
             CompactPostRes res = BusinessDataBiz.QyPzxxQuery(ConfigInfo);
             if (res.Code == 200 && res.Data != null)
             {
                 nsrsbh = res.Data.shxyNo ?? string.Empty;
                 cname = res.Data.qyMc ?? string.Empty;
-                Title = "与服务器登记的企业信息不一致";
+                mismatchTip = "与服务器登记的企业信息不一致";
             }
             else
             {
-                Title = string.IsNullOrEmpty(res.msg) ? "服务器未查到该企业的登记信息" : res.msg;
+                mismatchTip = string.IsNullOrEmpty(res.msg) ? "服务器未查到该企业的登记信息" : res.msg;
             }
         }
 
@@ -413,11 +413,11 @@ namespace IXTATIX.Client.UserInfo
             this.SaveEnable = false;
             this.CtrlEnable = false;
             this.Loading = Visibility.Visible;
-            Thread SaveThread = new Thread(new ThreadStart(LoginThread));
+            Thread loginThread = new Thread(new ThreadStart(LoginThread));
             // As a background thread, the login cannot keep the process alive after the window
             // closes.
-            SaveThread.IsBackground = true;
-            SaveThread.Start();
+            loginThread.IsBackground = true;
+            loginThread.Start();
         }
         #endregion
 
@@ -461,8 +461,8 @@ namespace IXTATIX.Client.UserInfo
                 timer.Enabled = true;
                 // This thread is not marked background, so a pending send can keep the process
                 // alive.
-                Thread SaveThread = new Thread(new ThreadStart(SendMessageThread));
-                SaveThread.Start();
+                Thread sendThread = new Thread(new ThreadStart(SendMessageThread));
+                sendThread.Start();
             }
         }
 
@@ -581,7 +581,7 @@ namespace IXTATIX.Client.UserInfo
                 CNameTip = string.Empty;
                 PhoneTip = string.Empty;
                 ErrMsg = string.Empty;
-                string Title = string.Empty;
+                string mismatchTip = string.Empty;
                 string nsrsbh = string.Empty;
                 string cname = string.Empty;
                 // This starts true, and any failed check clears it. It gates the service call and
@@ -702,16 +702,16 @@ namespace IXTATIX.Client.UserInfo
                     Color_YZM = Brushes.White;
                 }
                 // Code and CName must equal the values returned here. On a mismatch, the returned
-                // Title is shown under the field that differs and login stops.
-                GetNsrsbhCName(ref nsrsbh, ref cname, ref Title);
+                // mismatchTip is shown under the field that differs and login stops.
+                GetNsrsbhCName(ref nsrsbh, ref cname, ref mismatchTip);
                 if (!ConfigInfo.Code.Equals(nsrsbh))
                 {
-                    NSRNOTip = Title;
+                    NSRNOTip = mismatchTip;
                     ischeck = false;
                 }
                 if (!ConfigInfo.CName.Equals(cname))
                 {
-                    CNameTip = Title;
+                    CNameTip = mismatchTip;
                     ischeck = false;
                 }
 
@@ -769,18 +769,18 @@ namespace IXTATIX.Client.UserInfo
         /// </summary>
         private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // With V_Code starting at 60, the first tick shows "59秒" and the 60th tick reaches 0.
+            // With smsSecondsLeft starting at 60, the first tick shows "59秒" and the 60th tick reaches 0.
             // Each tick decrements before it displays.
-            V_Code--;
-            YZM_Msg = string.Format("{0}秒", V_Code);
-            // At zero the timer is stopped and disposed, and V_Code is reset to 60 so the next
+            smsSecondsLeft--;
+            YZM_Msg = string.Format("{0}秒", smsSecondsLeft);
+            // At zero the timer is stopped and disposed, and smsSecondsLeft is reset to 60 so the next
             // send starts a full countdown. Each send creates a new timer.
-            if (V_Code == 0)
+            if (smsSecondsLeft == 0)
             {
                 timer.Enabled = false;
                 timer.Stop();
                 timer.Dispose();
-                V_Code = 60;
+                smsSecondsLeft = 60;
                 YZM_Msg = "发送验证码";
                 this.YZMEnbale = true;
             }
@@ -788,10 +788,10 @@ namespace IXTATIX.Client.UserInfo
 
         private void queryTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            string Title = string.Empty;
+            string mismatchTip = string.Empty;
             string nsrsbh = string.Empty;
             string cname = string.Empty;
-            GetNsrsbhCName(ref nsrsbh, ref cname, ref Title);
+            GetNsrsbhCName(ref nsrsbh, ref cname, ref mismatchTip);
             ConfigInfo.Code = nsrsbh;
             ConfigInfo.CName = cname;
             // Polling stops only once both values are non-empty. Until then each tick overwrites
