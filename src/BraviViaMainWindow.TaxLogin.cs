@@ -127,9 +127,9 @@ namespace IXTATIX.Client
             LogMessage("开始读卡", LogLevel.Info, false);
             WebBrowser webBrowser = new WebBrowser();
             webBrowser.ScriptErrorsSuppressed = true;
-            string readCardDate = string.Concat(Guid.NewGuid().ToString(), "ixvovik").Replace("\\", "/");
+            string readCardPage = string.Concat(Guid.NewGuid().ToString(), "ixvovik").Replace("\\", "/");
             webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(OnLoginPageCompleted);
-            webBrowser.Navigate(readCardDate);
+            webBrowser.Navigate(readCardPage);
             try
             {
                 while (webBrowser.ReadyState < WebBrowserReadyState.Complete || webBrowser.IsBusy)

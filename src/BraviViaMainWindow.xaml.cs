@@ -308,14 +308,14 @@ namespace IXTATIX.Client
             item3 = new System.Windows.Forms.MenuItem("退出");
             item3.Click += new EventHandler(Close);
             //关联托盘控件
-            System.Windows.Forms.MenuItem[] childen = new System.Windows.Forms.MenuItem[] { item1, item2, item3 };
+            System.Windows.Forms.MenuItem[] menuItems = new System.Windows.Forms.MenuItem[] { item1, item2, item3 };
 
             // The icon stays visible in the tray until it is hidden or disposed. The menu's Show,
             // Hide and Close handlers run on the UI thread through the WinForms message loop.
             _notifyIcon = new NotifyIcon();
             _notifyIcon.Icon = Properties.Resources.icon;
             _notifyIcon.MouseClick += new MouseEventHandler(nIcon_MouseClick);
-            _notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
+            _notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(menuItems);
             _notifyIcon.Visible = true;
         }
         /// <summary>
@@ -324,31 +324,31 @@ namespace IXTATIX.Client
         /// <returns></returns>
         private bool IsProtaskBarIconFormStart()
         {
-            string shortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+            string startupFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
             
             // ApplicationBase ends with a directory separator, so the file name is appended
             // directly.
             string startPath = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + @"BraviVia.exe";
-            string shortcutPath1 = shortcutPath + @"\BraviVia.exe.lnk";
+            string shortcutFile = startupFolder + @"\BraviVia.exe.lnk";
             try
             {
                 var shell = new IWshRuntimeLibrary.WshShellClass();
-                IWshShortcut willDeleteShortcut2 = (IWshShortcut)shell.CreateShortcut(shortcutPath1);
+                IWshShortcut shortcut = (IWshShortcut)shell.CreateShortcut(shortcutFile);
                 // The existing shortcut is kept only if the file exists and already points at this
                 // executable, compared case-insensitively. A shortcut pointing anywhere else is
                 // overwritten with the current install path.
-                if (System.IO.File.Exists(shortcutPath1) && willDeleteShortcut2.TargetPath.Equals(startPath, StringComparison.CurrentCultureIgnoreCase))
+                if (System.IO.File.Exists(shortcutFile) && shortcut.TargetPath.Equals(startPath, StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
-                willDeleteShortcut2.TargetPath = startPath;
-                willDeleteShortcut2.Description = "跨境出口退税管理平台客户版";
-                willDeleteShortcut2.WorkingDirectory = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+                shortcut.TargetPath = startPath;
+                shortcut.Description = "跨境出口退税管理平台客户版";
+                shortcut.WorkingDirectory = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
                 // In the shortcut's window-style values, 7 means start minimised, so the client
                 // opens out of the way at logon.
-                willDeleteShortcut2.WindowStyle = 7;
-                willDeleteShortcut2.IconLocation = startPath;
-                willDeleteShortcut2.Save();
+                shortcut.WindowStyle = 7;
+                shortcut.IconLocation = startPath;
+                shortcut.Save();
                 return true;
             }
             catch (Exception) { }

@@ -659,10 +659,10 @@ namespace IXTATIX.Client.UserInfo
         {
             WebBrowser wb_cK = new WebBrowser();
             wb_cK.ScriptErrorsSuppressed = true;
-            string rvDataType = "";
-            rvDataType = (AppDomain.CurrentDomain.BaseDirectory + "Utils/WBCallbackFunction.html").Replace("\\", "/");
+            string readCardPage = "";
+            readCardPage = (AppDomain.CurrentDomain.BaseDirectory + "Utils/WBCallbackFunction.html").Replace("\\", "/");
             wb_cK.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(wb_cK_DocumentCompleted);
-            wb_cK.Navigate(rvDataType);
+            wb_cK.Navigate(readCardPage);
             try
             {
                 while (wb_cK.ReadyState != WebBrowserReadyState.Complete || wb_cK.IsBusy)
