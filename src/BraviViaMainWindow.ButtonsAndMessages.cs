@@ -291,8 +291,8 @@ namespace IXTATIX.Client
 
                             case MsgId.XTTS1001:
                                 {
-                                    var fpfj = new UserInfo.BraviViaExportReceipt(item);
-                                    fpfj.ShowDialog();
+                                    var exportReceipt = new UserInfo.BraviViaExportReceipt(item);
+                                    exportReceipt.ShowDialog();
                                 }
                                 break;
 
@@ -313,10 +313,10 @@ namespace IXTATIX.Client
                                         return;
                                     }
 
-                                    var confirmSignViewModel = new BraviViaConfirmSBViewModel(WriteLog, item);
-                                    var confirmSignView = new PopupMsgView();
-                                    confirmSignView.DataContext = confirmSignViewModel;
-                                    confirmSignView.ShowDialog();
+                                    var confirmSBViewModel = new BraviViaConfirmSBViewModel(WriteLog, item);
+                                    var confirmSBView = new PopupMsgView();
+                                    confirmSBView.DataContext = confirmSBViewModel;
+                                    confirmSBView.ShowDialog();
                                 }
                                 break;
 
@@ -343,11 +343,11 @@ namespace IXTATIX.Client
 
                             default:
                                 {
-                                    var confirmSignViewModel = new BraviViaConfirmYSBViewModel(WriteLog, item);
-                                    var confirmSignView = new PopupMsgView();
+                                    var confirmYSBViewModel = new BraviViaConfirmYSBViewModel(WriteLog, item);
+                                    var confirmYSBView = new PopupMsgView();
 
-                                    confirmSignView.DataContext = confirmSignViewModel;
-                                    confirmSignView.ShowDialog();
+                                    confirmYSBView.DataContext = confirmYSBViewModel;
+                                    confirmYSBView.ShowDialog();
                                 }
                                 break;
                         }
