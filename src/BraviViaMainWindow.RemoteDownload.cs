@@ -136,9 +136,9 @@ namespace IXTATIX.Client
                 parameters.Add("sign", "[{'tag':'i001'}]");
                 var rsp = "";
 
-                // The timeout is given in milliseconds, so 180000 is three minutes per request.
+                // DownBGDTimeout is given in milliseconds: three minutes per request.
                 // The same value is used for every call below.
-                var res = HttpHelpers.CreatePostHttpResponse(url, parameters, 180000, null, null, Encoding.UTF8);
+                var res = HttpHelpers.CreatePostHttpResponse(url, parameters, TOAD_FrameworkInfomation.DownBGDTimeout, null, null, Encoding.UTF8);
                 using (res)
                 {
                     rsp = res.GetResponseString(Encoding.UTF8);
@@ -167,7 +167,7 @@ namespace IXTATIX.Client
                         var url_bgd = new Uri(url).GetLeftPart(UriPartial.Authority) + "/KJSWGrpSvlt?device=" + cardLoginData["tag"].Replace("&", "?");
                         parameters.Clear();
                         parameters.Add("data", cardLoginData["data"].Replace("\r\n", ""));
-                        var resJT = HttpHelpers.CreatePostHttpResponseNoUrlEncode(url_bgd, parameters, 180000, null, null, Encoding.UTF8);
+                        var resJT = HttpHelpers.CreatePostHttpResponseNoUrlEncode(url_bgd, parameters, TOAD_FrameworkInfomation.DownBGDTimeout, null, null, Encoding.UTF8);
                         using (resJT)
                         {
                             rsp = resJT.GetResponseString(Encoding.UTF8);
@@ -248,19 +248,19 @@ namespace IXTATIX.Client
                             // 身份后台地址是主机名，后续请求都发往该主机
                             var bgdhost = "https://" + bgdurl + "/";
 
-                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdhost, 180000, null, null);
+                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdhost, TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                             using (res4)
                             {
                                 rsp = res4.GetResponseString(Encoding.UTF8);
                             }
 
                             //消息初始化
-                            var res2 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=goInit", 180000, null, null);
+                            var res2 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=goInit", TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                             using (res2)
                             {
                                 rsp = res2.GetResponseString(Encoding.UTF8);
                             }
-                            var res3 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
+                            var res3 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                             using (res3)
                             {
                                 rsp = res3.GetResponseString(Encoding.UTF8);
@@ -273,7 +273,7 @@ namespace IXTATIX.Client
 
                                     var SHXYDM = ConfigInfo.Code;
 
-                                    var res6 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
+                                    var res6 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                                     using (res6)
                                     {
                                         rsp = res6.GetResponseString(Encoding.UTF8);
@@ -296,7 +296,7 @@ namespace IXTATIX.Client
                                         + "&edate=" + map["edate"]
                                         + "&ywlx=" + cardType
                                         + "&cxlx=" + "1"
-                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
+                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                                 using (res8)
                                 {
                                     rsp = res8.GetResponseString(Encoding.UTF8);
@@ -308,7 +308,7 @@ namespace IXTATIX.Client
                                     bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next()
                                         + "&iccid=" + BgdNo
                                         + "&ywlx=" + cardType
-                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), 180000, null, null);
+                                        + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
                                 using (res8)
                                 {
                                     rsp = res8.GetResponseString(Encoding.UTF8);

@@ -109,7 +109,7 @@ namespace IXTATIX.Client {
                 // 0x00AA is passed to the user32 message filter with flag 1 so that message can
                 // reach this window; any exception from the call is swallowed and the hook below
                 // is still added.
-                ChangeWindowMessageFilter(0x00AA, 1);
+                ChangeWindowMessageFilter(TOAD_FrameworkInfomation.POST_MESSAGE, 1);
             } catch { }
             // The handle only exists once the source is initialized, which is why this hook is
             // added here and not in the constructor.

@@ -284,7 +284,7 @@ namespace IXTATIX.Client
         IntPtr DockWndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) 
         {
             //响应停靠条消息
-            if (msg == 0xAA)
+            if (msg == TOAD_FrameworkInfomation.POST_MESSAGE)
             {
                 // Only message 0xAA triggers this. All other messages fall through unhandled,
                 // because handled is never set and IntPtr.Zero is returned.
