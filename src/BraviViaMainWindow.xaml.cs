@@ -13,7 +13,7 @@ using IXTATIX.Client.WebSocketService;
 namespace IXTATIX.Client
 {
     /// <summary>
-    /// MainWindow.xaml
+    /// BraviViaMainWindow.xaml
     /// </summary>
     public partial class BraviViaMainWindow : MetroWindow,INotifyPropertyChanged
     {
