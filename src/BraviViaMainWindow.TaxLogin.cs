@@ -57,7 +57,7 @@ namespace IXTATIX.Client
             strs.Add("username", TOAD_FrameworkInfomation.KakPWD);
             strs.Add("_eventId", "submit");
             string headhtml = "";
-            using (HttpWebResponse response = HttpHelpers.CreatePostHttpResponse(str, strs, new int?(180000), null, null, Encoding.UTF8))
+            using (HttpWebResponse response = HttpHelpers.CreatePostHttpResponse(str, strs, 180000, null, null, Encoding.UTF8))
             {
                 headhtml = response.GetResponseString(Encoding.UTF8);
             }
@@ -96,7 +96,7 @@ namespace IXTATIX.Client
                     return false;
                 }
                 str += headhtml.Substring(num + 1, end - num - 1);
-                using (HttpWebResponse response = HttpHelpers.CreateGetHttpResponse(str, new int?(180000), null, null))
+                using (HttpWebResponse response = HttpHelpers.CreateGetHttpResponse(str, 180000, null, null))
                 {
                     headhtml = response.GetResponseString(Encoding.UTF8);
                 }
