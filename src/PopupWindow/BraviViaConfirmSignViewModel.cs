@@ -337,7 +337,7 @@ namespace IXTATIX.Client.PopupWindow
             this.CompactPost = BusinessDataBiz.NotifyMsgQuery(ConfigurationInfo.CfgEntity, string.Empty, "Md5Sign");
 
             // 遍历加签列表
-            bool isID1008 = false;
+            bool hasNotice = false;
 
             // Any non-200 query result closes the dialog at once and shows only the numeric code.
             if (this.CompactPost.code != 200)
@@ -367,7 +367,7 @@ namespace IXTATIX.Client.PopupWindow
                 }
 
                 // 经过处理
-                isID1008 = true;
+                hasNotice = true;
 
                 // 申报消息显示
                 this.SVMsgInfo = item;
@@ -397,7 +397,7 @@ namespace IXTATIX.Client.PopupWindow
             }
 
             // 无待确认信息
-            if (isID1008 == false)
+            if (hasNotice == false)
             {
                 // Closing goes through the dispatcher because LoadSignInfo is also called from the
                 // worker's dispatcher callback and from Loaded; with nothing to confirm the dialog
