@@ -248,22 +248,22 @@ namespace IXTATIX.Client
                             // 身份后台地址是主机名，后续请求都发往该主机
                             var bgdhost = "https://" + bgdurl + "/";
 
-                            var res4 = HttpHelpers.CreateGetHttpResponse(bgdhost, TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                            using (res4)
+                            var homeRes = HttpHelpers.CreateGetHttpResponse(bgdhost, TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
+                            using (homeRes)
                             {
-                                rsp = res4.GetResponseString(Encoding.UTF8);
+                                rsp = homeRes.GetResponseString(Encoding.UTF8);
                             }
 
                             //消息初始化
-                            var res2 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=goInit", TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                            using (res2)
+                            var initRes = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=goInit", TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
+                            using (initRes)
                             {
-                                rsp = res2.GetResponseString(Encoding.UTF8);
+                                rsp = initRes.GetResponseString(Encoding.UTF8);
                             }
-                            var res3 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                            using (res3)
+                            var queryRes = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=queryMessage&source=98996700-" + random_str() + "-prepare-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
+                            using (queryRes)
                             {
-                                rsp = res3.GetResponseString(Encoding.UTF8);
+                                rsp = queryRes.GetResponseString(Encoding.UTF8);
                                 string code = JsonConvert.DeserializeObject<Dictionary<string, object>>(rsp)["code"].ToString();
                                 // Codes 502 and 220 mean the CA session must be renewed.
                                 // treatSKeyExpired is called once and the query below still goes
@@ -273,10 +273,10 @@ namespace IXTATIX.Client
 
                                     var SHXYDM = ConfigInfo.Code;
 
-                                    var res6 = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                                    using (res6)
+                                    var renewRes = HttpHelpers.CreateGetHttpResponse(bgdhost + "kjsvr/KJSSBGrpSvr?device=treatSKeyExpired&source=98996700-" + random_str() + "-treatSKeyExpired-" + SHXYDM + "-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
+                                    using (renewRes)
                                     {
-                                        rsp = res6.GetResponseString(Encoding.UTF8);
+                                        rsp = renewRes.GetResponseString(Encoding.UTF8);
                                     }
 
                                 }
@@ -284,12 +284,12 @@ namespace IXTATIX.Client
 
                             //下载消息
                             var rnd = new System.Random(Guid.NewGuid().GetHashCode());
-                            HttpWebResponse res8;
+                            HttpWebResponse sbInfoRes;
                             // With no iccid, the identity is addressed by tax office plus taxpayer
                             // number. Otherwise the iccid alone is used, and cxlx is not sent.
                             if (string.IsNullOrEmpty(BgdNo))
                             {
-                                res8 = HttpHelpers.CreateGetHttpResponse(
+                                sbInfoRes = HttpHelpers.CreateGetHttpResponse(
                                     bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next() + "&swjgdm=" + map["ALKEYSJSWJG"]
                                         + "&nsrsbh=" + map["ALKEYNSRSBH"]
                                         + "&bdate=" + map["bdate"]
@@ -297,21 +297,21 @@ namespace IXTATIX.Client
                                         + "&ywlx=" + cardType
                                         + "&cxlx=" + "1"
                                         + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                                using (res8)
+                                using (sbInfoRes)
                                 {
-                                    rsp = res8.GetResponseString(Encoding.UTF8);
+                                    rsp = sbInfoRes.GetResponseString(Encoding.UTF8);
                                 }
                             }
                             else
                             {
-                                res8 = HttpHelpers.CreateGetHttpResponse(
+                                sbInfoRes = HttpHelpers.CreateGetHttpResponse(
                                     bgdhost + "kjsvr/KJSSBGrpSvr?device=querySBInfo&fscqd=" + rnd.Next()
                                         + "&iccid=" + BgdNo
                                         + "&ywlx=" + cardType
                                         + "&source=98996700-querySBInfo-" + ConvertDateTimeToInt(DateTime.Now), TOAD_FrameworkInfomation.DownBGDTimeout, null, null);
-                                using (res8)
+                                using (sbInfoRes)
                                 {
-                                    rsp = res8.GetResponseString(Encoding.UTF8);
+                                    rsp = sbInfoRes.GetResponseString(Encoding.UTF8);
                                 }
                             }
 
