@@ -349,7 +349,7 @@ namespace IXTATIX.Client
             DateTime nowDate;
             IniFile iniFileEntity;
 
-            DateTime prevDate2;
+            DateTime beginDate;
             DateTime endDate;
             try
             {
@@ -380,14 +380,14 @@ namespace IXTATIX.Client
                 iniFileEntity = new IniFile();
 
                 //查询三个月前的月初至今的报关单
-                prevDate2 = new DateTime(nowDate.AddMonths(-3).Year, nowDate.AddMonths(-3).Month, 1);
+                beginDate = new DateTime(nowDate.AddMonths(-3).Year, nowDate.AddMonths(-3).Month, 1);
                 endDate = nowDate;
 
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SerialNo = GetSerialNo();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Command = TOAD_FrameworkInfomation.BgdInterfaceCommandAuto;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Parameter = "";
-                TOAD_FrameworkInfomation.BGD_Up_Expand.StartDate = prevDate2.ToString("yyyy-MM-dd");
+                TOAD_FrameworkInfomation.BGD_Up_Expand.StartDate = beginDate.ToString("yyyy-MM-dd");
                 TOAD_FrameworkInfomation.BGD_Up_Expand.EndDate = endDate.ToString("yyyy-MM-dd");
 
                 if (IsNeedCheckCode())
@@ -441,7 +441,7 @@ namespace IXTATIX.Client
                 // checked above.
                 TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath);
 
-                ExportInfomation(prevDate2, endDate, ActionCommand.LocalBGDDownload, false);
+                ExportInfomation(beginDate, endDate, ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception ex)
             {
