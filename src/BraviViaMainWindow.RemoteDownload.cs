@@ -495,9 +495,9 @@ namespace IXTATIX.Client
         /// <summary>
         /// 身份信息上传
         /// </summary>
-        /// <param name="bgdNewXxt2">身份号集合</param>
+        /// <param name="bgdData">身份号集合</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void UploadBgdCxxt(List<string> bgdNewXxt2)
+        void UploadBgdCxxt(List<string> bgdData)
         {
             // A failed upload leaves the flags of the operation set; every other exit, including
             // the early returns, resets them in finally.
@@ -512,7 +512,7 @@ namespace IXTATIX.Client
                     // Manual jobs just upload.
                     if (TOAD_FrameworkInfomation.BGD_Up_Expand.COMMAND.Equals(TOAD_FrameworkInfomation.BgdInterfaceCommandAuto))
                     {
-                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, bgdFileNames, "true");
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdData, bgdFileNames, "true");
                         if (success)
                         {
                             PushBGD(null, null);
@@ -520,7 +520,7 @@ namespace IXTATIX.Client
                     }
                     else
                     {
-                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdNewXxt2, bgdFileNames, "false");
+                        success = IXTATIX.Client.Common.BusinessDataBiz.SerialUploadBgdNoNew(ConfigInfo, bgdData, bgdFileNames, "false");
                     }
                     return;
                 }
