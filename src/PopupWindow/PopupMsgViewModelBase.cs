@@ -183,11 +183,11 @@ namespace IXTATIX.Client.PopupWindow
                     // The content is split on the "$$$" marker: the part before it is the message
                     // text, the part after it becomes the link. Any further "$$$" pieces are
                     // ignored.
-                    string[] text = token.msgContent.Split(new string[] { "$$$" }, StringSplitOptions.None);
-                    this.Text = text[0];
-                    if (text.Count() > 1)
+                    string[] parts = token.msgContent.Split(new string[] { "$$$" }, StringSplitOptions.None);
+                    this.Text = parts[0];
+                    if (parts.Count() > 1)
                     {
-                        this.LinkUri = text[1];
+                        this.LinkUri = parts[1];
                     }
                 }
                 // A null title becomes an empty string, so the title binding never receives null.
