@@ -42,7 +42,7 @@ namespace IXTATIX.Client
             ErrMsg_Date_Visibility = Visibility.Collapsed;
 
             // 保存编辑前的口岸卡密码
-            LXrlRnlNw6 = ConfigInfo.KakPWD;
+            kakPWDBeforeEdit = ConfigInfo.KakPWD;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace IXTATIX.Client
 
                 // The password must be exactly 8 characters. On failure, save and edit are
                 // re-enabled so the user can correct it.
-                if (ConfigInfo.KakPWD.ToString().Length != 8)
+                if (ConfigInfo.KakPWD.Length != 8)
                 {
                     ErrMsg_Kak = "口岸卡密码不能为空且为八位!";
                     ErrMsg_Kak_Visibility = Visibility.Visible;
@@ -92,7 +92,7 @@ namespace IXTATIX.Client
                 // from a previous attempt is not shown again.
                 TOAD_FrameworkInfomation.BGD_Up_PWD_CheckCode = string.Empty;
                 TOAD_FrameworkInfomation.BGD_Up_PWD_CheckMsg = string.Empty;
-                TOAD_FrameworkInfomation.KakPWD = ConfigInfo.KakPWD.ToString();
+                TOAD_FrameworkInfomation.KakPWD = ConfigInfo.KakPWD;
 
                 SaveConfigInfo();
             }
@@ -127,7 +127,7 @@ namespace IXTATIX.Client
             ErrMsg_Kak_Auto_Visibility = Visibility.Collapsed;
 
             // 恢复编辑前的口岸卡密码
-            ConfigInfo.KakPWD = LXrlRnlNw6;
+            ConfigInfo.KakPWD = kakPWDBeforeEdit;
 
             PWDUp = false;
         }
@@ -315,13 +315,13 @@ namespace IXTATIX.Client
                 datetimeOut = datetimeOut.AddDays(1);
             }
 
-            this.WOClvbBfNn = new System.Timers.Timer();
+            this.dayTimer = new System.Timers.Timer();
             // Interval is computed from a fresh DateTime.Now rather than datetimeNow, so time
-            // spent since line 279 is not added to the wait. Example: at 14:00 the target is 02:30
-            // tomorrow, giving 12.5 h = 45,000,000 ms.
-            this.WOClvbBfNn.Interval = (datetimeOut - DateTime.Now).TotalMilliseconds;
-            this.WOClvbBfNn.Elapsed += new System.Timers.ElapsedEventHandler(this.DayTimer_Elapsed);
-            this.WOClvbBfNn.Enabled = true;
+            // spent since datetimeNow was read is not added to the wait. Example: at 14:00 the
+            // target is 02:30 tomorrow, giving 12.5 h = 45,000,000 ms.
+            this.dayTimer.Interval = (datetimeOut - DateTime.Now).TotalMilliseconds;
+            this.dayTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.DayTimer_Elapsed);
+            this.dayTimer.Enabled = true;
         }
 
         /// <summary>
@@ -329,14 +329,14 @@ namespace IXTATIX.Client
         /// </summary>
         private void StopTimer()
         {
-            if (this.WOClvbBfNn == null)
+            if (this.dayTimer == null)
             {
                 return;
             }
 
-            this.WOClvbBfNn.Enabled = false;
-            this.WOClvbBfNn.Stop();
-            this.WOClvbBfNn.Dispose();
+            this.dayTimer.Enabled = false;
+            this.dayTimer.Stop();
+            this.dayTimer.Dispose();
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace IXTATIX.Client
             DateTime nowDate;
             IniFile iniFileEntity;
 
-            DateTime prevDate2;
+            DateTime beginDate;
             DateTime endDate;
             try
             {
@@ -380,14 +380,14 @@ namespace IXTATIX.Client
                 iniFileEntity = new IniFile();
 
                 //查询三个月前的月初至今的报关单
-                prevDate2 = new DateTime(nowDate.AddMonths(-3).Year, nowDate.AddMonths(-3).Month, 1);
+                beginDate = new DateTime(nowDate.AddMonths(-3).Year, nowDate.AddMonths(-3).Month, 1);
                 endDate = nowDate;
 
                 TOAD_FrameworkInfomation.BGD_Up_Expand = new Expand();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.SerialNo = GetSerialNo();
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Command = TOAD_FrameworkInfomation.BgdInterfaceCommandAuto;
                 TOAD_FrameworkInfomation.BGD_Up_Expand.Parameter = "";
-                TOAD_FrameworkInfomation.BGD_Up_Expand.StartDate = prevDate2.ToString("yyyy-MM-dd");
+                TOAD_FrameworkInfomation.BGD_Up_Expand.StartDate = beginDate.ToString("yyyy-MM-dd");
                 TOAD_FrameworkInfomation.BGD_Up_Expand.EndDate = endDate.ToString("yyyy-MM-dd");
 
                 if (IsNeedCheckCode())
@@ -412,7 +412,7 @@ namespace IXTATIX.Client
 
                 // An empty CLEAR_LOG_UIN value ends the run with code 307, so the download never
                 // starts without a port card password.
-                if (String.IsNullOrEmpty(iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString()))
+                if (String.IsNullOrEmpty(iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath)))
                 {
                     TOAD_FrameworkInfomation.IsCheckState = false;
                     TOAD_FrameworkInfomation.IsRemoteOperate = false;
@@ -439,9 +439,9 @@ namespace IXTATIX.Client
 
                 // The password is read from the ini file again here, not taken from the value
                 // checked above.
-                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath).ToString();
+                TOAD_FrameworkInfomation.KakPWD = iniFileEntity.IniReadValue("PARAMETER", "CLEAR_LOG_UIN", TOAD_FrameworkInfomation.IniFilePath);
 
-                ExportInfomation(prevDate2, endDate, ActionCommand.LocalBGDDownload, false);
+                ExportInfomation(beginDate, endDate, ActionCommand.LocalBGDDownload, false);
             }
             catch (Exception ex)
             {
