@@ -277,7 +277,7 @@ namespace IXTATIX.Client
         {
             SetForegroundWindow(instance.MainWindowHandle);
             ShowWindowAsync(instance.MainWindowHandle, WS_SHOWNORMAL);
-            PostMessage(FindWindow(null, "用hh后退返回"), 0x00AA, IntPtr.Zero, IntPtr.Zero);
+            PostMessage(FindWindow(null, "用hh后退返回"), TOAD_FrameworkInfomation.POST_MESSAGE, IntPtr.Zero, IntPtr.Zero);
             KillProce();
         }
 

@@ -216,10 +216,10 @@ namespace IXTATIX.Client
         {
             try
             {
-                // Message 170 (0xAA) is allowed through the UIPI message filter (flag 1 adds it)
+                // POST_MESSAGE (0xAA) is allowed through the UIPI message filter (flag 1 adds it)
                 // so a lower-integrity process can still post it to this window; failure is
                 // ignored because the hook below works without it.
-                ChangeWindowMessageFilter(170u, 1);
+                ChangeWindowMessageFilter(TOAD_FrameworkInfomation.POST_MESSAGE, 1);
             }
             catch
             {

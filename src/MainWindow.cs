@@ -439,10 +439,10 @@ namespace IXTATIX.Client
 
 		private IntPtr WindowMessageHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
 		{
-			// The window hook shows the main window only for message 170. It always returns zero
-			// and never sets handled, so every message, 170 included, still reaches the other
+			// The window hook shows the main window only for POST_MESSAGE (0xAA). It always returns zero
+			// and never sets handled, so every message, POST_MESSAGE included, still reaches the other
 			// handlers.
-			if (msg == 170)
+			if (msg == TOAD_FrameworkInfomation.POST_MESSAGE)
 			{
 				this.ShowMainWindow();
 			}
